@@ -1,0 +1,34 @@
+using System.Data;
+
+using ixdavan.Utility;
+using ixdavan.BaseClasses;
+using ixdavan.DataProvider;
+
+namespace ixdavan.FunctionModules
+{
+    public class ThreadListsModule
+    {
+        /// <summary>
+        /// 获取主题
+        /// </summary>
+        /// <param name="pc"></param>
+        /// <returns></returns>
+        public static DataTable getData(PageControl pc)
+        {
+            IDataProvider dp = DataProviderFactory.getDataProvider();
+            return dp.getThreadLists(pc);
+        }
+
+
+        /// <summary>
+        /// 获取主题附件
+        /// </summary>
+        /// <param name="pc"></param>
+        /// <returns></returns>
+        public static DataTable getAtts(PageControl pc)
+        {
+            IDataProvider dp = DataProviderFactory.getDataProvider();
+            return dp.getThreadAttachments(pc);
+        }
+    }
+}

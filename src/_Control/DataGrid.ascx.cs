@@ -1,0 +1,616 @@
+using System;
+using System.Collections;
+using System.Data;
+using System.Reflection;
+using System.Web;
+using System.Web.Security;
+using System.Web.UI;
+using System.Web.UI.WebControls;
+using System.Web.UI.HtmlControls;
+
+namespace ixdavan
+{
+	/// <summary>
+	///单元名称：DataGrid
+	///功能说明：基础数据容器
+	///</summary>
+	public class DataGrid : System.Web.UI.UserControl
+	{
+		private ixdavan.Utility.Sql sqlHelper = ixdavan.Utility.SqlProvider.createInstance();
+		private DataSet dataSet = new DataSet();
+		private ixdavan.Utility.kCode codeHelper = new ixdavan.Utility.kCode();
+		private string[][] columnParams = new string[0][];
+		private bool isBound = false;
+
+		protected System.Web.UI.WebControls.DataGrid DataGridTemplate = new System.Web.UI.WebControls.DataGrid();
+		protected System.Web.UI.WebControls.Button DataGridTemplate_Delete_Checked = new System.Web.UI.WebControls.Button();
+		protected Literal PageMeta = new Literal();
+		protected Literal PageSize = new Literal();
+		protected Literal ASC_Sorted_ColumnCss = new Literal();
+		protected Literal DESC_Sorted_ColumnCss = new Literal();
+		protected Literal DefaultSortExpression = new Literal();
+		protected Literal SQL = new Literal();
+		protected Literal SQL_Params = new Literal();
+		protected Literal SQL_SP = new Literal();
+		protected Literal SQL_UPDATE = new Literal();
+		protected Literal SQL_UPDATE_Params = new Literal();
+		protected Literal SQL_UPDATE_SP = new Literal();
+		protected Literal SQL_DELETE = new Literal();
+		protected Literal SQL_DELETE_Params = new Literal();
+		protected Literal SQL_DELETE_SP = new Literal();
+		protected Literal SQL_DELETE_Checked = new Literal();
+		protected Literal SQL_DropDownList = new Literal();
+		protected Literal SQL_DropDownList_Params = new Literal();
+		protected Literal SQL_DropDownList_SP = new Literal();
+		protected Literal DataGrid_Params = new Literal();
+		protected Literal DataSource_PrimaryKeyIndex = new Literal();
+		protected Literal CACHE_Relation = new Literal();
+		protected Literal Value_Optital = new Literal();
+		protected Literal DataSource_Filter = new Literal();
+		protected Literal XML_Path = new Literal();
+		protected Literal XML_Table = new Literal();
+		protected Literal Plugin_ItemCommand = new Literal();
+		protected Literal Plugin_ItemDataBound = new Literal();
+
+		private System.Data.DataView CurrentView
+		{
+			get
+			{
+				System.Data.DataView c;
+				if (XML_Path.Text.Trim().Length > 0 && XML_Table.Text.Trim().Length > 0)
+				{
+					System.Data.DataTable e = dataSet.Tables[XML_Table.Text.Trim()];
+					c = e.DefaultView;
+				}
+				else
+				{
+					c = dataSet.Tables[0].DefaultView;
+				}
+				if (this.ViewState["SortIndex"] == null)
+				{
+					this.ViewState["SortIndex"] = "ASC";
+				}
+				if (this.ViewState["SortField"] == null)
+				{
+					this.ViewState["SortField"] = DefaultSortExpression.Text.Trim();
+				}
+				if (this.ViewState["SortField"].ToString().Length > 0)
+				{
+					c.Sort = this.ViewState["SortField"].ToString() + " " + this.ViewState["SortIndex"].ToString();
+				}
+				if (DataSource_Filter.Text.Trim().Length > 0)
+				{
+					c.RowFilter = DataSource_Filter.Text;
+				}
+				return c;
+			}
+		}
+		protected override void OnInit(EventArgs e)
+		{
+			base.OnInit(e);
+			DataGridTemplate.CancelCommand += new DataGridCommandEventHandler(this.Item_Cancel);
+			DataGridTemplate.EditCommand += new DataGridCommandEventHandler(this.Item_Edit);
+			DataGridTemplate.ItemCommand += new DataGridCommandEventHandler(this.Item_Command);
+			DataGridTemplate.ItemDataBound += new DataGridItemEventHandler(this.Item_Bind);
+			DataGridTemplate.SortCommand += new DataGridSortCommandEventHandler(this.Sort_Item);
+			DataGridTemplate.UpdateCommand += new DataGridCommandEventHandler(this.Item_Update);
+			DataGridTemplate.DeleteCommand += new DataGridCommandEventHandler(Item_Delete);
+			DataGridTemplate_Delete_Checked.Click += new EventHandler(this.Item_DeleteChecked);
+			DataGridTemplate_Delete_Checked.Attributes.Add("onclick", string.Format("return confirm('{0}');", ixdavan.Utility.kLang.Instance["DataGrid", "DeleteSelected_Confirm"]));
+		}
+		private void LoadData()
+		{
+			if(!this.isBound)
+			{
+				Get_SQLQuery();
+				Get_ParamsQuery();
+				DataBindInfo();
+				DataBindHandler();
+			}
+		}
+		protected override void OnPreRender(EventArgs e)
+		{
+			base.OnPreRender(e);
+			LoadData();
+		}
+		private void RunPlugin(string[] b, object c, object e)
+		{
+			object p = GetType().InvokeMember(b[0], BindingFlags.InvokeMethod, null, this, new object[] { c, e });
+			if (p == null) return;
+			if ((bool)p)
+			{
+				if (b[1].Length > 0)
+				{
+					ixdavan.Utility.Global._INFO_Page(string.Concat("<><><>", b[1]));
+				}
+			}
+			else if (b[2].Length > 0)
+			{
+				ixdavan.Utility.Global._ERR_Page(string.Concat("<><><>", b[2]));
+			}
+		}
+		private void Get_ParamsQuery()
+		{
+			if (DataGrid_Params.Text.Trim().Length > 0)
+			{
+				Literal p = DataGrid_Params;
+				string[] b, c;
+				b = p.Text.Trim().Split('|');
+				columnParams = new string[b.Length][];
+				for (int i = 0; i < b.Length; i++)
+				{
+					c = b[i].Split('$');
+					columnParams[i] = new string[5];
+					columnParams[i][0] = c[0];
+					columnParams[i][1] = c[1];
+					columnParams[i][2] = c[2];
+					columnParams[i][3] = c[3];
+					columnParams[i][4] = c[4];
+				}
+			}
+		}
+		private void Get_SQLQuery()
+		{
+			SQL.Text = SQL.Text.Replace("[Table]", ixdavan.Utility.Config.Instance.Const_String[24]);
+			SQL_Params.Text = SQL_Params.Text.Replace("[Table]", ixdavan.Utility.Config.Instance.Const_String[24]);
+			SQL_UPDATE.Text = SQL_UPDATE.Text.Replace("[Table]", ixdavan.Utility.Config.Instance.Const_String[24]);
+			SQL_UPDATE_Params.Text = SQL_UPDATE_Params.Text.Replace("[Table]", ixdavan.Utility.Config.Instance.Const_String[24]);
+			SQL_DELETE.Text = SQL_DELETE.Text.Replace("[Table]", ixdavan.Utility.Config.Instance.Const_String[24]);
+			SQL_DELETE_Params.Text = SQL_DELETE_Params.Text.Replace("[Table]", ixdavan.Utility.Config.Instance.Const_String[24]);
+			SQL_DELETE_Checked.Text = SQL_DELETE_Checked.Text.Replace("[Table]", ixdavan.Utility.Config.Instance.Const_String[24]);
+			SQL_DropDownList.Text = SQL_DropDownList.Text.Replace("[Table]", ixdavan.Utility.Config.Instance.Const_String[24]);
+			SQL_DropDownList_Params.Text = SQL_DropDownList_Params.Text.Replace("[Table]", ixdavan.Utility.Config.Instance.Const_String[24]);
+			if (Value_Optital.Text.Trim().Length > 0)
+			{
+				string[] b = Value_Optital.Text.Trim().Split('|');
+				for (int i = 0; i < b.Length; i++)
+				{
+					string c = ixdavan.Utility.Global.GetCtlValue(this.Page, b[i]);
+					SQL.Text = SQL.Text.Replace(string.Concat("[", i, "]"), c);
+					SQL_Params.Text = SQL_Params.Text.Replace(string.Concat("[", i, "]"), c);
+					SQL_UPDATE.Text = SQL_UPDATE.Text.Replace(string.Concat("[", i, "]"), c);
+					SQL_UPDATE_Params.Text = SQL_UPDATE_Params.Text.Replace(string.Concat("[", i, "]"), c);
+					SQL_DELETE.Text = SQL_DELETE.Text.Replace(string.Concat("[", i, "]"), c);
+					SQL_DELETE_Params.Text = SQL_DELETE_Params.Text.Replace(string.Concat("[", i, "]"), c);
+					SQL_DropDownList.Text = SQL_DropDownList.Text.Replace(string.Concat("[", i, "]"), c);
+					SQL_DropDownList_Params.Text = SQL_DropDownList_Params.Text.Replace(string.Concat("[", i, "]"), c);
+					SQL_DELETE_Checked.Text = SQL_DELETE_Checked.Text.Replace(string.Concat("[", i, "]"), c);
+				}
+			}
+		}
+		private object[][] GetParams(string b)
+		{
+			string[] c;
+			object[][] e;
+			if (b.Length <= 0)
+			{
+				c = new string[0];
+			}
+			else
+			{
+				c = b.Split('|');
+			}
+			e = new object[c.Length][];
+			for (int p = 0; p < c.Length; p++)
+			{
+				string[] r;
+				r = c[p].Split('$');
+				e[p] = new object[3];
+				e[p][0] = r[0];
+				e[p][1] = Convert.ToInt32(r[1]);
+				e[p][2] = r[2];
+			}
+			return e;
+		}
+		private void DataBindInfo()
+		{
+			int b = 1;
+			if (HttpContext.Current.Request.QueryString[PageMeta.Text.Trim()] != null)
+			{
+				if (ixdavan.Utility.Global.IsInteger(HttpContext.Current.Request.QueryString[PageMeta.Text.Trim()]))
+				{
+					b = Convert.ToInt32(HttpContext.Current.Request.QueryString[PageMeta.Text.Trim()]);
+				}
+			}
+			else if (HttpContext.Current.Request.Form[PageMeta.Text.Trim()] != null)
+			{
+				b = ixdavan.Utility.Global.IsInteger(HttpContext.Current.Request.Form[PageMeta.Text.Trim()]) ? Convert.ToInt32(HttpContext.Current.Request.Form[PageMeta.Text.Trim()]) : 1;
+			}
+			if (b < 1) b = 1;
+
+			if (XML_Path.Text.Trim().Length > 0)
+			{
+				dataSet.ReadXml(HttpContext.Current.Server.MapPath(XML_Path.Text.Trim()), XmlReadMode.Auto);
+				return;
+			}
+			dataSet.Tables.Add(sqlHelper.query_multiline_DataTable(SQL.Text.Trim(), b, Convert.ToInt32(PageSize.Text.Trim()), 0, 0, GetParams(SQL_Params.Text.Trim()), SQL_SP.Text.Trim()));
+		}
+		private void DataBindHandler()
+		{
+			( DataGridTemplate).DataSource = CurrentView;
+			( DataGridTemplate).DataBind();
+			isBound = true;
+		}
+		private Control FindCellControl(DataGridItem item, int index)
+		{
+			return item.Cells[Convert.ToInt32(columnParams[index][0])].FindControl(columnParams[index][1]);
+		}
+		private void Sort_Item(object sender, DataGridSortCommandEventArgs e)
+		{
+			if (this.ViewState["SortField"].ToString() == e.SortExpression)
+			{
+				if (this.ViewState["SortIndex"].ToString() == "ASC")
+				{
+					this.ViewState["SortIndex"] = "DESC";
+				}
+				else
+				{
+					this.ViewState["SortIndex"] = "ASC";
+				}
+			}
+			this.ViewState["SortField"] = e.SortExpression;
+			LoadData();
+		}
+		private void Item_Edit(object sender, DataGridCommandEventArgs e)
+		{
+			DataGridTemplate.EditItemIndex = e.Item.ItemIndex;
+			LoadData();
+		}
+		private void Item_Cancel(object sender, DataGridCommandEventArgs e)
+		{
+			( DataGridTemplate).EditItemIndex = -1;
+			LoadData();
+		}
+		private void Item_Update(object sender, DataGridCommandEventArgs e)
+		{
+			Get_SQLQuery();
+			Get_ParamsQuery();
+			DataBindInfo();
+
+			( DataGridTemplate).EditItemIndex = -1;
+			System.Data.DataRowView c;
+			c = (System.Data.DataRowView)CurrentView[e.Item.ItemIndex];
+			for (int i = 0; i < columnParams.Length; i++)
+			{
+				if (Convert.ToBoolean(columnParams[i][3])) continue;
+				int field = Convert.ToInt32(columnParams[i][4]);
+				if (columnParams[i][1].Length == 0 || columnParams[i][2].Length == 0)
+				{
+					c[field] = ((System.Web.UI.WebControls.TextBox)e.Item.Cells[Convert.ToInt32(columnParams[i][0])].Controls[0]).Text;
+				}
+				else
+				{
+					switch (columnParams[i][2])
+					{
+						case "1":
+							c[field] = ((System.Web.UI.WebControls.CheckBox)FindCellControl(e.Item, i)).Checked ? 1 : 0;
+							break;
+						case "2":
+						case "7":
+						case "8":
+							c[field] = ((DropDownList)FindCellControl(e.Item, i)).SelectedValue;
+							break;
+						case "3":
+							c[field] = ((System.Web.UI.WebControls.TextBox)FindCellControl(e.Item, i)).Text;
+							break;
+						case "4":
+							if (c[field].ToString() != ((System.Web.UI.WebControls.TextBox)FindCellControl(e.Item, i)).Text)
+							{
+								c[field] = FormsAuthentication.HashPasswordForStoringInConfigFile(((System.Web.UI.WebControls.TextBox)FindCellControl(e.Item, i)).Text, "sha1");
+							}
+							break;
+						case "5":
+							if (c[field].ToString() != ((System.Web.UI.WebControls.TextBox)FindCellControl(e.Item, i)).Text)
+							{
+								c[field] = FormsAuthentication.HashPasswordForStoringInConfigFile(((System.Web.UI.WebControls.TextBox)FindCellControl(e.Item, i)).Text, "md5");
+							}
+							break;
+						case "6":
+							c[field] = ((ForumBrowser)FindCellControl(e.Item, i)).SelectedValue;
+							break;
+						case "9":
+							c[field] = ((HtmlEditor)FindCellControl(e.Item, i)).Text;
+							break;
+					}
+				}
+				string value;
+				if (new ixdavan.BaseClasses.UserControls().UserAllowPostHtml)
+				{
+					value = c[field].ToString();
+				}
+				else
+				{
+					value = codeHelper.kbb_HTML(c[field].ToString(), false, false);
+				}
+				c[field] = codeHelper.kbb_UBB(value);
+			}
+
+			if (XML_Path.Text.Trim().Length > 0)
+			{
+				dataSet.WriteXml(HttpContext.Current.Server.MapPath(XML_Path.Text.Trim()), XmlWriteMode.WriteSchema);
+			}
+			else
+			{
+				object[][] p = GetParams(SQL_UPDATE_Params.Text.Trim());
+				for (int r = 0; r < p.Length; r++)
+				{
+					for (int s = 0; s < columnParams.Length; s++)
+					{
+						if (columnParams[s][0] == p[r][2].ToString())
+						{
+							p[r][2] = c[Convert.ToInt32(columnParams[s][4])];
+							break;
+						}
+					}
+				}
+				if (sqlHelper.query_none(SQL_UPDATE.Text.Trim(), p, SQL_UPDATE_SP.Text.Trim()) > 0 && CACHE_Relation.Text.Trim().Length > 0)
+				{
+					int key = Convert.ToInt32(DataSource_PrimaryKeyIndex.Text.Trim());
+					string filter = string.Concat(CurrentView.Table.Columns[key].ColumnName, "=", c[key]);
+					DataRow cached = ixdavan.Utility.kCache.Instance.searchRow(ixdavan.Utility.kCache.Instance.getTableEnum(CACHE_Relation.Text.Trim()), null, filter, "", false);
+					if (cached != null)
+					{
+						ArrayList columns = new ArrayList();
+						for (int d = 0; d < cached.ItemArray.Length; d++)
+						{
+							for (int f = 0; f < c.Row.ItemArray.Length; f++)
+							{
+								if (c.Row.Table.Columns[f].ColumnName == cached.Table.Columns[d].ColumnName)
+								{
+									columns.Add(c.Row.Table.Columns[f]);
+									break;
+								}
+							}
+						}
+						object[][] values = new object[columns.Count][];
+						for (int g = 0; g < columns.Count; g++)
+						{
+							DataColumn column = (DataColumn)columns[g];
+							values[g] = new object[3];
+							values[g][0] = column.ColumnName;
+							values[g][1] = c[column.ColumnName];
+							values[g][2] = ixdavan.Utility.kCache.Instance.getColumnEnum(column.DataType.ToString().Split('.')[1]);
+						}
+						ixdavan.Utility.kCache.Instance.updateRow(ixdavan.Utility.kCache.Instance.getTableEnum(CACHE_Relation.Text.Trim()), filter, "", values, true, null);
+					}
+				}
+			}
+			DataBindHandler();
+		}
+		private void Item_Bind(object sender, DataGridItemEventArgs e)
+		{
+			switch (e.Item.ItemType)
+			{
+				case ListItemType.Header:
+					if (DESC_Sorted_ColumnCss.Text.Trim().Length > 0 || ASC_Sorted_ColumnCss.Text.Trim().Length > 0)
+					{
+						for (int b = 0; b < DataGridTemplate.Columns.Count; b++)
+						{
+							if (this.ViewState["SortField"].ToString() == DataGridTemplate.Columns[b].SortExpression)
+							{
+								if (this.ViewState["SortIndex"].ToString() == "ASC")
+								{
+									e.Item.Cells[b].CssClass = ASC_Sorted_ColumnCss.Text.Trim();
+								}
+								else if (this.ViewState["SortIndex"].ToString() == "DESC")
+								{
+									e.Item.Cells[b].CssClass = DESC_Sorted_ColumnCss.Text.Trim();
+								}
+								break;
+							}
+						}
+					}
+					break;
+				case ListItemType.Item:
+				case ListItemType.AlternatingItem:
+					try
+					{
+						((System.Web.UI.WebControls.Button)e.Item.FindControl("DataGridTemplate_Delete")).Attributes.Add("onclick", string.Format("return confirm('{0}');", ixdavan.Utility.kLang.Instance["DataGrid", "Delete_Confirm"]));
+					}
+					catch { }
+					break;
+				case ListItemType.EditItem:
+					try
+					{
+						((System.Web.UI.WebControls.Button)e.Item.FindControl("DataGridTemplate_Delete")).Attributes.Add("onclick", string.Format("return confirm('{0}');", ixdavan.Utility.kLang.Instance["DataGrid", "Delete_Confirm"]));
+					}
+					catch { }
+					for (int i = 0; i < columnParams.Length; i++)
+					{
+						if (Convert.ToBoolean(columnParams[i][3])) continue;
+						if (columnParams[i][1].Length <= 0 || columnParams[i][2].Length <= 0) continue;
+						DataRowView row = (DataRowView)e.Item.DataItem;
+						int field = Convert.ToInt32(columnParams[i][4]);
+						switch (columnParams[i][2])
+						{
+							case "1":
+								((System.Web.UI.WebControls.CheckBox)FindCellControl(e.Item, i)).Checked = row[field].ToString() == "1";
+								break;
+							case "2":
+								try
+								{
+									((DropDownList)FindCellControl(e.Item, i)).SelectedValue = row[field].ToString();
+								}
+								catch { }
+								break;
+							case "3":
+							case "4":
+							case "5":
+								((System.Web.UI.WebControls.TextBox)FindCellControl(e.Item, i)).Text = row[field].ToString();
+								break;
+							case "6":
+								try
+								{
+									((ForumBrowser)FindCellControl(e.Item, i)).SelectedValue = row[field].ToString();
+								}
+								catch { }
+								break;
+							case "7":
+								{
+									DropDownList list = (DropDownList)FindCellControl(e.Item, i);
+									list.DataSource = CurrentView;
+									list.DataValueField = CurrentView.Table.Columns[field].ColumnName;
+									list.DataTextField = CurrentView.Table.Columns[field].ColumnName;
+									list.DataBind();
+									try
+									{
+										list.SelectedValue = row[field].ToString();
+									}
+									catch { }
+								}
+								break;
+							case "8":
+								{
+									string[] b = SQL_DropDownList.Text.Trim().Split('|');
+									string[] p = SQL_DropDownList_Params.Text.Trim().Split('|');
+									string[] r = SQL_DropDownList_SP.Text.Trim().Split('|');
+									for (int s = 0; s < b.Length; s++)
+									{
+										string[] a = b[s].Split('$');
+										if (a[0] == columnParams[i][0])
+										{
+											DataTable table = sqlHelper.query_multiline_DataTable(a[1], GetParams(p[s]), r[s]);
+											foreach (DataRow dr in table.Rows)
+											{
+												string text = table.Columns.Count <= 1 ? dr[0].ToString() : dr[1].ToString();
+												((DropDownList)FindCellControl(e.Item, i)).Items.Add(new ListItem(a[2].Replace("{0}", text), a[3].Replace("{0}", dr[0].ToString())));
+											}
+										}
+									}
+									try
+									{
+										((DropDownList)FindCellControl(e.Item, i)).SelectedValue = row[field].ToString();
+									}
+									catch { }
+								}
+								break;
+							case "9":
+								((HtmlEditor)FindCellControl(e.Item, i)).Text = row[field].ToString();
+								break;
+						}
+					}
+					break;
+			}
+			if (Plugin_ItemDataBound.Text.Trim().Length > 0)
+			{
+				RunPlugin(Plugin_ItemDataBound.Text.Trim().Split('$'), sender, e);
+			}
+		}
+		private void Item_Delete(object sender, DataGridCommandEventArgs e)
+		{
+			Get_SQLQuery();
+			Get_ParamsQuery();
+			DataBindInfo();
+			DataGridTemplate.EditItemIndex = -1;
+			if (XML_Path.Text.Trim().Length > 0)
+			{
+				CurrentView.Delete(e.Item.ItemIndex);
+				dataSet.WriteXml(HttpContext.Current.Server.MapPath(XML_Path.Text.Trim()), XmlWriteMode.WriteSchema);
+			}
+			else
+			{
+				object[][] c;
+				c = GetParams(SQL_DELETE_Params.Text.Trim());
+				for (int i = 0; i < c.Length; i++)
+				{
+					for (int p = 0; p < columnParams.Length; p++)
+					{
+						if (columnParams[p][0] == c[i][2].ToString())
+						{
+							c[i][2] = CurrentView[e.Item.ItemIndex][System.Convert.ToInt32(columnParams[p][4])];
+							break;
+						}
+					}
+				}
+				if (sqlHelper.query_none(SQL_DELETE.Text.Trim(), c, SQL_DELETE_SP.Text.Trim()) > 0 && CACHE_Relation.Text.Trim().Length > 0)
+				{
+					ixdavan.Utility.kCache.Instance.deleteRow(ixdavan.Utility.kCache.Instance.getTableEnum(CACHE_Relation.Text.Trim()), false, string.Concat(CurrentView.Table.Columns[Convert.ToInt32(DataSource_PrimaryKeyIndex.Text.Trim())].ColumnName, "=", CurrentView[e.Item.ItemIndex][Convert.ToInt32(DataSource_PrimaryKeyIndex.Text.Trim())]));
+				}
+				CurrentView.Delete(e.Item.ItemIndex);
+			}
+			DataBindHandler();
+		}
+		private void Item_DeleteChecked(Object sender, EventArgs e)
+		{
+			Get_SQLQuery();
+			Get_ParamsQuery();
+			DataBindInfo();
+			DataGridTemplate.EditItemIndex = -1;
+			String u ="";
+			int c = 0;
+			ArrayList filters = new ArrayList();
+			for (int i = 0; i < DataGridTemplate.Items.Count; i++)
+			{
+				System.Web.UI.WebControls.CheckBox p = DataGridTemplate.Items[i].FindControl("DataGridTemplate_Delete_Check") as System.Web.UI.WebControls.CheckBox;
+				if (null == p || !p.Checked) continue;
+				DataRowView row = CurrentView[DataGridTemplate.Items[i].ItemIndex - c];
+				u += row[Convert.ToInt32(DataSource_PrimaryKeyIndex.Text.Trim())] + ",";
+				filters.Add(string.Concat(CurrentView.Table.Columns[Convert.ToInt32(DataSource_PrimaryKeyIndex.Text.Trim())].ColumnName, "=", row[Convert.ToInt32(DataSource_PrimaryKeyIndex.Text.Trim())]));
+				CurrentView.Delete(DataGridTemplate.Items[i].ItemIndex - c);
+				c++;
+			}
+			if (u.IndexOf(",") != -1)
+			{
+				if (XML_Path.Text.Trim().Length > 0)
+				{
+					dataSet.WriteXml(HttpContext.Current.Server.MapPath(XML_Path.Text.Trim()), XmlWriteMode.WriteSchema);
+				}
+				else
+				{
+					u = u.Substring(0, u.Length - 1);
+					int count = sqlHelper.query_none(SQL_DELETE_Checked.Text.Trim().Replace("[Key]", u), "", new object[0][]);
+					if (count > 0 && CACHE_Relation.Text.Trim().Length > 0)
+					{
+						foreach (string filter in filters)
+						{
+							ixdavan.Utility.kCache.Instance.deleteRow(ixdavan.Utility.kCache.Instance.getTableEnum(CACHE_Relation.Text.Trim()), false, filter);
+						}
+					}
+				}
+			}
+			DataBindHandler();
+		}
+		private void Item_Command(object sender, DataGridCommandEventArgs e)
+		{
+			string[] c;
+			if (Plugin_ItemCommand.Text.Trim().Length == 0)
+			{
+				c = new string[0];
+			}
+			else
+			{
+				c = Plugin_ItemCommand.Text.Trim().Split('|');
+			}
+			for (int i = 0; i < c.Length; i++)
+			{
+				string[] p = c[i].Split('$');
+				bool matched;
+				if (p[4] == "0")
+				{
+					matched = p[3] == e.CommandName;
+				}
+				else if (p[4] == "1")
+				{
+					matched = e.CommandName.StartsWith(p[3]);
+				}
+				else if (p[4] == "2")
+				{
+					matched = e.CommandName.EndsWith(p[3]);
+				}
+				else if (p[4] == "3")
+				{
+					matched = e.CommandName.IndexOf(p[3]) != -1;
+				}
+				else
+				{
+					matched = false;
+				}
+				if (matched)
+				{
+					RunPlugin(p, sender, e);
+					return;
+				}
+			}
+		}
+	}
+}

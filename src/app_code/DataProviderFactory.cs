@@ -1,0 +1,27 @@
+namespace ixdavan.DataProvider
+{
+	/// <summary>
+	/// DataProviderFactory 创建不同的数据库的DataProvider 的类
+	/// </summary>
+	public class DataProviderFactory
+	{
+		public static IDataProvider getDataProvider()
+		{
+			IDataProvider ret=null;
+
+			switch(ixdavan.Utility.Config.DB_TYPE)
+			{
+				case ixdavan.Utility.DbType.Access:
+					ret = new AccessProvider();
+					break;
+				case ixdavan.Utility.DbType.SqlServer:
+					ret = new SqlServerProvider();
+					break;
+				default:
+					throw new System.NotImplementedException();
+			}
+			return ret;
+		}
+
+	}
+}

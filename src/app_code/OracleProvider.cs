@@ -1,0 +1,9 @@
+namespace ixdavan.DataProvider
+{
+	public class OracleProvider
+	{
+		internal OracleProvider()
+		{
+		}
+	}
+}

@@ -1,0 +1,28 @@
+using System;
+using System.Data.OleDb;
+
+namespace ixdavan.Utility
+{
+	public class OracleHelper:DBHelper
+	{
+		internal OracleHelper(){}
+		public string DATEDIFF(string TimeType, string TimeSpan, string DateTimePast, string DateTimeNow){
+			return null;
+		}
+		public string NOW(){
+			return null;
+		}
+        public string FilterSStr(string Str)
+        {
+            return null;
+        }
+		public string SqlPagination(int pageSize,int pageIndex, string tableName, string queryFields,string primaryKey,bool ascending,string condition)
+		{
+			return null;
+		}
+		public string SqlPagination(int pageSize,int pageIndex, string tableName, string queryFields,string primaryKey,bool ascending,string condition,bool iscount)
+		{
+			return null;
+		}
+	}
+}

@@ -1,0 +1,205 @@
+using System;
+using System.Web;
+using System.Web.Security;
+using System.Web.UI;
+using System.Web.UI.WebControls;
+using System.Web.UI.WebControls.WebParts;
+using System.Web.UI.HtmlControls;
+using System.Data.SqlClient;
+using ixdavan.Utility;
+using ixdavan.BaseClasses;
+
+namespace ixdavan {
+    public class ForumLostPass : BASE {
+        protected PlaceHolder Panel_1 = new PlaceHolder();
+        protected TextBox Panel_1_UserName = new TextBox();
+        protected TextBox Panel_1_VerifyNum = new TextBox();
+        protected Button Panel_1_Submit = new Button();
+
+        protected PlaceHolder Panel_2 = new PlaceHolder();
+        protected Literal Panel_2_Question = new Literal();
+        protected TextBox Panel_2_Answer = new TextBox();
+        protected TextBox Panel_2_VerifyNum = new TextBox();
+        protected Button Panel_2_Submit = new Button();
+
+        protected PlaceHolder Panel_3 = new PlaceHolder();
+        protected Literal Panel_3_Question = new Literal();
+        protected Literal Panel_3_Answer = new Literal();
+        protected TextBox Panel_3_UserPass = new TextBox();
+        protected TextBox Panel_3_UserPassConfirm = new TextBox();
+        protected Button Panel_3_Submit = new Button();
+
+        protected Literal UserActiveMail = new Literal();
+
+        private Sql nr = SqlProvider.createInstance();
+
+        #region
+
+        private void FormVerifyPanel_1() {
+            string strError = "";
+            if (Panel_1_UserName.Text.Trim().Length == 0) {
+                strError += "<><><>" + this["UserName_NullErr"];
+            }
+            if (this.Panel_1_VerifyNum.Visible) {
+                if (kSession.getValue(kSession.cacheSession.VCode) == null || Panel_1_VerifyNum.Text.Trim() != kSession.getValue(kSession.cacheSession.VCode).ToString()) {
+                    strError += "<><><>" + this["VerifyNum_EqualErr"];
+                }
+                kSession.setValue(kSession.cacheSession.VCode, null);
+            }
+            if (strError.Length > 0) {
+                Global._ERR_Page(strError);
+            }
+        }
+        private void FormVerify_Panel_1(object sender, EventArgs e) {
+            FormVerifyPanel_1();
+
+            object[][] objValues = new object[1][];
+
+            objValues[0] = new object[3];
+            objValues[0][0] = "@UserName";
+            objValues[0][1] = 3;
+            objValues[0][2] = Global.QueryFilter(Panel_1_UserName.Text.Trim(), false);
+            string[] UserInfo = nr.query_single("SELECT UserID,Question,Answer,UserEmail FROM torralin_User WHERE UserName=@UserName", objValues, "ixdavan_LPUser");
+            if (UserInfo.Length > 0) {
+                Panel_2_Question.Text = UserInfo[1];
+                ViewState["User"] = UserInfo;
+                this.Panel_1.Visible = false;
+                this.Panel_2.Visible = true;
+            } else {
+                Global._ERR_Page("<><><>" + this["Profile_NullErr"]);
+            }
+        }
+        #endregion
+
+        #region
+
+        private void FormVerifyPanel_2() {
+            string strError = "";
+            if (Panel_2_Answer.Text.Trim().Length == 0) {
+                strError += "<><><>" + this["Answer_NullErr"];
+            }
+            
+            if (this.Panel_2_VerifyNum.Visible) {
+                if (kSession.getValue(kSession.cacheSession.VCode) == null) {
+                    strError += "<><><>" + this["VerifyNum_EqualErr"];
+                } else {
+                    string strCode = Panel_2_VerifyNum.Text;
+                    if (strCode.Trim() != kSession.getValue(kSession.cacheSession.VCode).ToString()) {
+                        strError += "<><><>" + this["VerifyNum_EqualErr"];
+                    }
+                }
+                kSession.setValue(kSession.cacheSession.VCode, null);
+            }
+
+            if (strError.Length > 0) {
+                Global._ERR_Page(strError);
+            }
+        }
+        private void FormVerify_Panel_2(object sender, EventArgs e) {
+            FormVerifyPanel_2();
+            string[] UserInfo = (string[])ViewState["User"];
+
+            if (UserInfo[2] == FormsAuthentication.HashPasswordForStoringInConfigFile(Panel_2_Answer.Text.Trim(), "md5")) {
+                this.Panel_2.Visible = false;
+                this.Panel_3.Visible = true;
+                Panel_3_Question.Text = UserInfo[1];
+                Panel_3_Answer.Text = UserInfo[2];
+            } else {
+                Global._ERR_Page("<><><>" + this["Answer_EqualErr"]);
+            }
+        }
+        #endregion
+
+        #region
+        private void FormVerifyPanel_3() {
+            string strError = "";
+            string[][] strArrUnAllowedPassword = new string[2][];
+            strArrUnAllowedPassword[0] = new string[2];
+            strArrUnAllowedPassword[0][0] = this.Panel_3_UserPassConfirm.Text.Trim();
+            strArrUnAllowedPassword[0][1] = this["UserPassConfirm_UnAllowedErr"];
+            strArrUnAllowedPassword[1] = new string[2];
+            strArrUnAllowedPassword[1][0] = this.Panel_3_UserPass.Text.Trim();
+            strArrUnAllowedPassword[1][1] = this["UserPass_UnAllowedErr"];
+            strError = Global.FilterString(strArrUnAllowedPassword);
+
+            if (Panel_3_UserPass.Text.Trim().Length < 6) {
+                strError += "<><><>" + this["UserPass_LenErr"];
+            } else if (Panel_3_UserPass.Text.Trim().Length > 20) {
+                strError += "<><><>" + this["UserPass_LenErr"];
+            }
+            if (Panel_3_UserPassConfirm.Text.Trim().Length < 6) {
+                strError += "<><><>" + this["UserPassConfirm_LenErr"];
+            } else if (Panel_3_UserPassConfirm.Text.Trim().Length > 20) {
+                strError += "<><><>" + this["UserPassConfirm_LenErr"];
+            }
+            if (strError.Length > 0) {
+                Global._ERR_Page(strError);
+            }
+            if (Panel_3_UserPass.Text != Panel_3_UserPassConfirm.Text) {
+                strError += "<><><>" + this["UserPass_EqualErr"];
+            }
+            if (strError.Length > 0) {
+                Global._ERR_Page(strError);
+            }
+        }
+        private void FormVerify_Panel_3(object sender, EventArgs e) {
+            FormVerifyPanel_3();
+            string[] UserInfo = (string[])ViewState["User"];
+            if (Config.Instance.Const_Int[23] == 1) {
+                //生成临时查询码及过期时间
+                string cacheCode = Global.GetRandomString(10, false);
+                try {
+                    MailSender mSender = new MailSender(Config.Instance.Const_String[9]);
+                    string[] strConfig = Config.Instance.Const_String;
+                    string strMailTo = UserInfo[3];
+                    DateTime expireDate = DateTime.Now; expireDate = expireDate.AddDays(7);
+                    string strTitle = this["ActiveMail_Title"].Trim().Replace("{0}", Config.Instance.Const_String[3]);
+                    string strBody = this["ActiveMail_Content"].Trim().Replace("{0}", Panel_1_UserName.Text.Trim()).Replace("{1}", cacheCode).Replace("{2}", expireDate.ToString()).Replace("{3}",Global.GetHandlerUrl()).Replace("{4}",Config.Instance.Const_String[3]);
+
+                    mSender.send(strConfig[13], strConfig[3], strMailTo, Panel_1_UserName.Text.Trim(), strTitle, strBody);
+
+                    //设置取回密码缓存码
+                    object[][] objValues = new object[4][];
+                    objValues[0] = new object[3];
+                    objValues[0][0] = "@ActivePwd";
+                    objValues[0][1] = 3;
+                    objValues[0][2] = FormsAuthentication.HashPasswordForStoringInConfigFile(Panel_3_UserPassConfirm.Text.Trim(), "md5");
+                    objValues[1] = new object[3];
+                    objValues[1][0] = "@ActiveCode";
+                    objValues[1][1] = 3;
+                    objValues[1][2] = cacheCode;
+                    objValues[2] = new object[3];
+                    objValues[2][0] = "@ActiveExpires";
+                    objValues[2][1] = 5;
+                    objValues[2][2] = expireDate;
+                    objValues[3] = new object[3];
+                    objValues[3][0] = "@UserID";
+                    objValues[3][1] = 1;
+                    objValues[3][2] = UserInfo[0];
+                    if (nr.query_none("UPDATE torralin_User SET ActivePwd=@ActivePwd,ActiveCode=@ActiveCode,ActiveExpires=@ActiveExpires WHERE UserID=@UserID", objValues, "ixdavan_LPUserActiveCode") <= 0) {
+                        Global._ERR_Page("<><><>" + this["Update_Err"]);
+                    }
+                } catch {
+                    Global._ERR_Page("<><><>" + this["SendMail_Err"]);
+                }
+            } else {
+                object[][] objValues2 = new object[2][];
+                objValues2[0] = new object[3];
+                objValues2[0][0] = "@UserID";
+                objValues2[0][1] = 1;
+                objValues2[0][2] = UserInfo[0];
+
+                objValues2[1] = new object[3];
+                objValues2[1][0] = "@UserPassword";
+                objValues2[1][1] = 3;
+                objValues2[1][2] = FormsAuthentication.HashPasswordForStoringInConfigFile(Panel_3_UserPassConfirm.Text.Trim(), "md5");
+
+                if (nr.query_none("UPDATE torralin_User SET UserPassword=@UserPassword WHERE UserID=@UserID", objValues2, "ixdavan_LPUserActivePass") <= 0) {
+                    Global._ERR_Page("<><><>" + this["Update_Err"]);
+                }
+            }
+            Global._INFO_Page(this["Sucess_Title"] + "<><><>" + ((Config.Instance.Const_Int[23] == 1) ? this["SucessMail_Body"] : this["Sucess_Body"]));
+        }
+        #endregion
+    }
+}
