@@ -10,9 +10,9 @@ namespace ixdavan
 
     public class OnlineList : ForumControlUI
     {
-        private bool[] _b;
-        private string[] _s;
-        private int[] _i;
+        private bool[] _b = new bool[4];
+        private string[] _s = new string[] { "user", "sms", "", "", "", "", "" };
+        private int[] _i = new int[4];
         private SType _Type;
 
         protected override void CreateChildControls()
@@ -37,31 +37,31 @@ namespace ixdavan
                 {
                     object[] objArray8 = new object[] {
                         s,
-                        "\n<script type=\"text/javascript\">\nfunction __doOnlineList(){\ndocument.frames[\"hiddenframe\"].location.replace(\"?OnlineList=",
+                        "\n<script type=\"text/javascript\">\nfunction __doOnlineList(){\nwindow.frames[\"hiddenframe\"].location.replace(\"?OnlineList=",
                         forumId.ToString(),
-                        "&amp;DetailTag=",
+                        "&DetailTag=",
                         detailId.ToString(),
-                        "&amp;ShowPopMenu=",
+                        "&ShowPopMenu=",
                         _b[1],
-                        "&amp;ShowGuest=",
+                        "&ShowGuest=",
                         _b[2],
-                        "&amp;ShowMiniPic=",
+                        "&ShowMiniPic=",
                         _b[3],
-                        "&amp;SmsPage=",
+                        "&SmsPage=",
                         _s[1],
-                        "&amp;UserPage=",
+                        "&UserPage=",
                         _s[0],
-                        "&amp;ShowMode=",
+                        "&ShowMode=",
                         Convert.ToInt32(_Type),
-                        "&amp;ShowString=",
+                        "&ShowString=",
                         HttpUtility.UrlEncode(_s[5]),
-                        "&amp;HideString=",
+                        "&HideString=",
                         HttpUtility.UrlEncode(_s[4]),
-                        "&amp;Hide=On&amp;PageSize=",
+                        "&Hide=On&PageSize=",
                         _i[2],
-                        "&amp;RowSize",
+                        "&RowSize=",
                         _i[3],
-                        "&amp;HRcolor=",
+                        "&HRcolor=",
                         HttpUtility.UrlEncode(_s[6]),
                         "\");\n}\nsetTimeout(\"__doOnlineList();\",0);\n</script>\n"
                     };
@@ -75,7 +75,7 @@ namespace ixdavan
             Controls.Add(new LiteralControl(s));
         }
 
-        private string BuildList(int forumId, int detailId, bool showPopMenu, bool showGuest, bool showMiniPic, string smsPage, string userPage, int showMode, int pageSize, int rowSize, string hrColor)
+        internal string BuildList(int forumId, int detailId, bool showPopMenu, bool showGuest, bool showMiniPic, string smsPage, string userPage, int showMode, int pageSize, int rowSize, string hrColor)
         {
             string html = "";
             int total = 0;

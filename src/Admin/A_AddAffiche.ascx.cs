@@ -67,7 +67,7 @@ namespace ixdavan.Admin
 				,ArrySQL
 				,"ixdavan_A_AfficheInsert")>0)
 			{
-				kCache.Instance.reBuild(kCache.cacheTable.Affiche);
+				kCache.Instance.reBuild(kCache.cacheTable.cacheAffiche);
 				JsInfo(this["jsInfo"]);					
 			}
 			else

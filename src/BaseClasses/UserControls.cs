@@ -324,7 +324,7 @@ namespace ixdavan.BaseClasses
 			}
 
 			string strCount = kCookie.getValue("StatUserID");
-			kSession.setValue(kSession.cacheSession.U_UserOnlineTime,Convert.ToInt64(strCount));
+			kSession.setValue(kSession.cacheSession.U_StatID,Convert.ToInt64(strCount));
 		}
 
 		/// <summary>

@@ -268,7 +268,7 @@ namespace ixdavan.DataProvider
 			dbtable = dbsql.query_multiline_DataTable(strSql,"ixdavan_ThreadAttachments",SqlPara);
 
 			//保存当前帖子的文件数组
-			kSession.setValue(kSession.cacheSession.Get_ThreadAttachments, dbtable);
+			kSession.setValue(kSession.cacheSession.Attachments, dbtable);
 
 			return dbtable;
 		}

@@ -9,7 +9,6 @@ using System.Web.UI.HtmlControls;
 using ixdavan.Utility;
 using ixdavan.FunctionModules;
 using ixdavan.BaseClasses;
-using FredCK.FCKeditorV2;
 using System.Text.RegularExpressions;
 
 
@@ -591,7 +590,7 @@ namespace ixdavan
                 #region 更新Session
                 if (User_Pass_Old.Text.Trim().Length > 0)
                 {
-                    kSession.setValue(kSession.cacheSession.UserPass,
+                    kSession.setValue(kSession.cacheSession.U_UserPass,
                             FormsAuthentication.HashPasswordForStoringInConfigFile(
                             Global.QueryFilter(User_Pass_Confirm.Text.Trim(), false), "md5"));
 

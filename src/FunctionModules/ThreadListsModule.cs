@@ -9,6 +9,11 @@ namespace ixdavan.FunctionModules
     public class ThreadListsModule
     {
         /// <summary>
+        /// 帖子作者状态(torralin_User.lockuser: 0 正常, 1 锁定, 2 屏蔽, 3 待激活)
+        /// </summary>
+        public class Thread { public enum ViewAble { Hide = 2 } }
+
+        /// <summary>
         /// 获取主题
         /// </summary>
         /// <param name="pc"></param>

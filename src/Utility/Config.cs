@@ -190,8 +190,8 @@ namespace ixdavan.Utility
 			Const_String[21] = ss[7];
 
 			//过滤词
-			Global.BadWords = ss[12].Split(new char[]{'|'});
-			Global.BadWordsReplace = ss[13].Split(new char[]{'|'});
+			Global._badwords = ss[12].Split(new char[]{'|'});
+			Global._replacements = ss[13].Split(new char[]{'|'});
 
 			//安装日期
 			d = DateTime.Parse(ss[14], System.Threading.Thread.CurrentThread.CurrentCulture);

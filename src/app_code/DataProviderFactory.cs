@@ -11,10 +11,10 @@ namespace ixdavan.DataProvider
 
 			switch(ixdavan.Utility.Config.DB_TYPE)
 			{
-				case ixdavan.Utility.DbType.Access:
+				case global::DbType.Access:
 					ret = new AccessProvider();
 					break;
-				case ixdavan.Utility.DbType.SqlServer:
+				case global::DbType.SqlServer:
 					ret = new SqlServerProvider();
 					break;
 				default:

@@ -2,14 +2,12 @@ using System;
 using System.Data.Sql;
 using System.Data.SqlTypes;
 using System.Web.UI;
-using System.Web.UI.Design;
 using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Web.SessionState;
 using System.Web.Security;
 
 using ixdavan.BaseClasses;
-using ixdavan.DataAccess;
 using ixdavan.UrlManager;
 using ixdavan.Utility;
 

@@ -3,14 +3,12 @@ using System.Web;
 using System.Data.Sql;
 using System.Data.SqlTypes;
 using System.Web.UI;
-using System.Web.UI.Design;
 using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Web.SessionState;
 using System.Web.Security;
 
 using ixdavan.BaseClasses;
-using ixdavan.DataAccess;
 using ixdavan.UrlManager;
 using ixdavan.Utility;
 
@@ -18,9 +16,9 @@ namespace ixdavan
 {
  public class OnlineListLink:ForumControlUI
  {
-  private bool[] displayFlags;
-  private string[] textValues;
-  private int[] numberValues;
+  private bool[] displayFlags = new bool[4];
+  private string[] textValues = new string[] { "user", "sms", "", "", "", "", "" };
+  private int[] numberValues = new int[4];
   private SType showMode;
 
   protected override void CreateChildControls()

@@ -33,14 +33,14 @@ namespace ixdavan {
         if (ForumID!=0) bar = SplitString + cs.kbb_UnHTML(ForumTitle);
       }
       if( iClassID < 0 ) {
-        DataRow _dr = kCache.Instance.searchRow(kCache.cacheTable.Forums , -iClassID, "", "", false);
+        DataRow _dr = kCache.Instance.searchRow(kCache.cacheTable.cacheBoard , -iClassID, "", "", false);
         if (_dr!=null) {
           bar= SplitString + cs.kbb_UnHTML(_dr[2].ToString()) + bar;
           bar= get_Forum(iForumID , (int)_dr[1] ,iLevel + 1) + bar;
         }
       } else {
         if (iClassID > 0) {
-          DataRow _dr=kCache.Instance.searchRow(kCache.cacheTable.Class , iClassID, "", "", false);
+          DataRow _dr=kCache.Instance.searchRow(kCache.cacheTable.cacheClass , iClassID, "", "", false);
           if (_dr!=null) {
             bar= SplitString + cs.kbb_UnHTML(_dr[1].ToString()) + bar;
           }

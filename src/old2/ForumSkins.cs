@@ -22,7 +22,7 @@ namespace ixdavan
             doFormatString(ref _template);
 			
 
-            UserControl myc = ControlLoader.LoadControl(_template,this.Page);
+            Control myc = ControlLoader.LoadControl(_template,this.Page);
 
             Control Obj = myc.FindControl("ForumSkin");
 

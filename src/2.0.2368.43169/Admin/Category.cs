@@ -12,7 +12,7 @@ namespace ixdavan.Admin
 {
   public class A_Category : A_BASE
   {
-    protected DataGrid List = new DataGrid();
+    protected System.Web.UI.WebControls.DataGrid List = new System.Web.UI.WebControls.DataGrid();
     protected ForumBrowser SForum = new ForumBrowser();
     protected TextBox Name = new TextBox();
     protected Button Submit = new Button();
@@ -122,7 +122,7 @@ namespace ixdavan.Admin
         if (ForumTitle != null)
         { 
           Category c = (Category)e.Item.DataItem;
-          System.Data.DataRow r = kCache.Instance.searchRow(kCache.cacheTable.Forum, c.ForumID, "", "", false);
+          System.Data.DataRow r = kCache.Instance.searchRow(kCache.cacheTable.cacheBoard, c.ForumID, "", "", false);
           if (r != null)
           { 
             ForumTitle.Text = r["BoardTitle"].ToString();

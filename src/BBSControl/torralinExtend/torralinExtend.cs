@@ -144,7 +144,7 @@ namespace ixdavan{
 			}
 
 			if(ClassID==0){
-                System.Data.DataRow[] crows = ixdavan.Utility.kCache.Instance.searchRows(null, ixdavan.Utility.kCache.cacheTable.Class, "", "Order ASC", 0, 0);
+                System.Data.DataRow[] crows = ixdavan.Utility.kCache.Instance.searchRows(null, ixdavan.Utility.kCache.cacheTable.cacheClass, "", "Order ASC", 0, 0);
 				for(int i=0;i<crows.Length;i++){
 					System.Data.DataRow row = crows[i];
 					string classTitle = this.ClassStr + this.kc.kbb_UnHTML(row["ClassTitle"].ToString());
@@ -156,7 +156,7 @@ namespace ixdavan{
 						Items.Add(new System.Web.UI.WebControls.ListItem(classTitle, classValue));
 					}
 
-	                System.Data.DataRow[] rows = ixdavan.Utility.kCache.Instance.searchRows(null, ixdavan.Utility.kCache.cacheTable.Boards, "ClassID=" + row["ClassID"].ToString(), "Order ASC", 0, 0);
+	                System.Data.DataRow[] rows = ixdavan.Utility.kCache.Instance.searchRows(null, ixdavan.Utility.kCache.cacheTable.cacheBoard, "ClassID=" + row["ClassID"].ToString(), "Order ASC", 0, 0);
 					for(int j=0;j<rows.Length;j++){
 						System.Data.DataRow rr = rows[j];
 						string boardTitle = this.ForumStr + this.kc.kbb_UnHTML(rr["BoardTitle"].ToString());
@@ -174,7 +174,7 @@ namespace ixdavan{
 			}
 
 			if(ClassID>0){
-                System.Data.DataRow[] rows = ixdavan.Utility.kCache.Instance.searchRows(null, ixdavan.Utility.kCache.cacheTable.Boards, "ClassID=" + ClassID, "Order ASC", 0, 0);
+                System.Data.DataRow[] rows = ixdavan.Utility.kCache.Instance.searchRows(null, ixdavan.Utility.kCache.cacheTable.cacheBoard, "ClassID=" + ClassID, "Order ASC", 0, 0);
 				for(int i=0;i<rows.Length;i++){
 					System.Data.DataRow rr = rows[i];
 					string boardTitle = this.ForumStr + this.kc.kbb_UnHTML(rr["BoardTitle"].ToString());

@@ -71,7 +71,7 @@ namespace ixdavan.Admin
 					int UGID = Convert.ToInt32(System.Web.HttpContext.Current.Request.QueryString["UserGroupID"]);
 					if(UGID > 0)
 					{
-						rs=kCache.Instance.searchRow(kCache.cacheTable.UserGroup,Convert.ToInt32(System.Web.HttpContext.Current.Request.QueryString["UserGroupID"]),"","",false);
+						rs=kCache.Instance.searchRow(kCache.cacheTable.cacheUserGroup,Convert.ToInt32(System.Web.HttpContext.Current.Request.QueryString["UserGroupID"]),"","",false);
 					} 
 				}
 			}
@@ -293,7 +293,7 @@ namespace ixdavan.Admin
 									new object[] { "UA",UASTR,kCache.columnType.String }
 						};
 			kCache bbscache = kCache.Instance;
-			bbscache.updateRow(kCache.cacheTable.UserGroup,"", "", parms1, true, (int)rs[0]);
+			bbscache.updateRow(kCache.cacheTable.cacheUserGroup,"", "", parms1, true, (int)rs[0]);
 			int id=(int)rs[0];
 			int[] constInt=Config.Instance.Const_Int;
 			if (id == constInt[26])

@@ -139,7 +139,7 @@ namespace ixdavan.Admin
             }
             param = new object[1][];
             param[0] = new object[3] { "UA", dataUA, kCache.columnType.String };
-            bool operateResult = kCache.Instance.updateRow(kCache.cacheTable.cacheForum, "",
+            bool operateResult = kCache.Instance.updateRow(kCache.cacheTable.cacheBoard, "",
                     "", param, true, FC.ForumID);
 
             JsInfo(this["jsInfo"].Replace("{0}", FC.ForumTitle));

@@ -92,6 +92,39 @@ namespace ixdavan.Utility
 			cache.insertRow(kCache.cacheTable.cacheOnline, dr, false);
 		}
 
+		public static void UpdateUser(int Location_1, int Location_2)
+		{
+			kCache cache = kCache.Instance;
+			long statID = (long)kSession.getValue(kSession.cacheSession.U_StatID);
+			DataRow dr = cache.searchRow(kCache.cacheTable.cacheOnline, statID, "", "", false);
+
+			//登录后在线记录已换人:删除旧记录重新加入
+			if (dr != null && (int)dr["UserID"] != (int)kSession.getValue(kSession.cacheSession.U_UserID)) {
+				cache.deleteRow(kCache.cacheTable.cacheOnline, statID, "");
+				dr = null;
+			}
+
+			if (dr == null) {
+				insertRow(Location_1, Location_2, GetOnline());
+				return;
+			}
+
+			System.DateTime _date_time = System.DateTime.Now;
+			cache.updateRow(kCache.cacheTable.cacheOnline, "", "", new object[][] {
+				new object[] { "Location1", Location_1, kCache.columnType.Int32 },
+				new object[] { "Location2", Location_2, kCache.columnType.Int32 },
+				new object[] { "ActiveTime", _date_time, kCache.columnType.DateTime },
+				new object[] { "ActiveTicks", _date_time.Ticks, kCache.columnType.Int64 },
+				new object[] { "UserHide", (int)kSession.getValue(kSession.cacheSession.U_UserHide), kCache.columnType.Int32 },
+				new object[] { "LocationInfo", GetInfo(Location_2), kCache.columnType.String } }, true, statID);
+		}
+
+		public static void DelExpiresUser()
+		{
+			long expires = System.DateTime.Now.AddMinutes(-Config.Instance.Const_Int[10]).Ticks;
+			kCache.Instance.deleteRow(kCache.cacheTable.cacheOnline, null, "SYS_LOCK=0 AND ActiveTicks<" + expires.ToString());
+		}
+
 		public static int OnlineNum(int Type, int Location_1, int Location_2)
 		{
 			string searchText = "";

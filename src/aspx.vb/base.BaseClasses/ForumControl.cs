@@ -520,7 +520,7 @@ namespace ixdavan.BaseClasses
 		}
 		private void Sql_ClassID(int id,bool storeCache){
 			kCache t=kCache.Instance;
-			DataRow r=t.searchRow(kCache.cacheTable.torralin_Class,id,"","",false);
+			DataRow r=t.searchRow(kCache.cacheTable.cacheClass,id,"","",false);
 			if(r!=null){
 				tableClassRow=new string[2];
 				tableClassRow[0]=r[0].ToString();

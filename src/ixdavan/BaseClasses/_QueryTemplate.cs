@@ -255,7 +255,7 @@ namespace ixdavan
 													+ "<channel>" + "\r\n"
 													+ "  <title>" + HttpContext.Current.Server.HtmlEncode(Config.Instance.Const_String[3]+"-" + CC.kbb_UnHTML(CC.kbb_UBB(temp[0]))) + "</title> \r\n"
 													+ "  <link>" + HttpContext.Current.Server.HtmlEncode(Global.GetOriginalUrl().ToString()) + "</link> \r\n"
-													+ "  <language>" + HttpContext.Current.Server.HtmlEncode(kItem.getValue(kItem.cacheItem.Cache_Language).ToString()) + "</language> \r\n"
+													+ "  <language>" + HttpContext.Current.Server.HtmlEncode(kItem.getValue(kItem.cacheItem.Skin_CultureInfo).ToString()) + "</language> \r\n"
 													+ "  <description>" + HttpContext.Current.Server.HtmlEncode(Config.Instance.Const_String[3]) + "</description> \r\n"
 													+ "  <webMaster>" + HttpContext.Current.Server.HtmlEncode(Config.Instance.Const_String[13])+"</webMaster>"
 													+ nsNews.ToString() + "\r\n"

@@ -111,7 +111,7 @@ namespace ixdavan.FunctionModules
 		/// <summary>
 		/// 生成要保存的完整设置字符串.
 		/// </summary>
-		private static string GetSettingsString()
+		internal static string GetSettingsString()
 		{
 			Config cfg = Config.Instance;
 			object[] parts = new object[]
@@ -120,7 +120,7 @@ namespace ixdavan.FunctionModules
 				cfg.Const_Int[6], cfg.Const_Int[7], cfg.Const_Int[8], cfg.Const_String[9], cfg.Const_String[14],
 				cfg.Const_Int[24], cfg.Const_String[24], cfg.Const_Int[20], cfg.Const_Int[21], cfg.Const_String[33],
 				cfg.Const_Int[18], cfg.Const_Int[22], cfg.Const_Int[23], cfg.Const_String[12], cfg.Const_Int[25],
-				cfg.Const_String[0], cfg.Const_String[42], cfg.Const_Int[0], cfg.Const_Int[28], cfg.Const_Int[29],
+				cfg.Const_String[0], cfg.Const_String[42], cfg.Const_Int[0] / 1024, cfg.Const_Int[28], cfg.Const_Int[29],
 				cfg.Const_Int[30], cfg.Const_Int[31], cfg.Const_Int[32], cfg.Const_Int[33]
 			};
 			return string.Join("|||", parts);

@@ -80,5 +80,42 @@ namespace ixdavan.FunctionModules
             return true;
         }
 
+        /// <summary>
+        /// 把Score写回积分设置(Const_String[0])并保存论坛设置
+        /// </summary>
+        public bool updateScoreSetting()
+        {
+            //字段顺序与scorelist的解析一致, 第18项为版面ID
+            string record = string.Join("$", new string[] {
+                _score.R_UserWealth.ToString(), _score.L_UserWealth.ToString(), _score.AT_UserWealth.ToString(),
+                _score.AR_UserWealth.ToString(), _score.G_UserWealth.ToString(), _score.D_UserWealth.ToString(),
+                _score.R_UserEP.ToString(), _score.L_UserEP.ToString(), _score.AT_UserEP.ToString(),
+                _score.AR_UserEP.ToString(), _score.G_UserEP.ToString(), _score.D_UserEP.ToString(),
+                _score.R_UserCP.ToString(), _score.L_UserCP.ToString(), _score.AT_UserCP.ToString(),
+                _score.AR_UserCP.ToString(), _score.G_UserCP.ToString(), _score.D_UserCP.ToString(),
+                _score.BoardID.ToString() });
+            string scorestr = Config.Instance.Const_String[0];
+            string[] records = scorestr.Length > 0 ? scorestr.Split('|') : new string[0];
+            bool found = false;
+            for(int i = 0; i < records.Length; i++)
+            {
+                string[] tempstr = records[i].Split('$');
+                if(tempstr.Length > 18 && tempstr[18] == _score.BoardID.ToString())
+                {
+                    records[i] = record;
+                    found = true;
+                    break;
+                }
+            }
+            scorestr = string.Join("|", records);
+            if(!found)
+            {
+                scorestr = scorestr.Length > 0 ? scorestr + "|" + record : record;
+            }
+            Config.Instance.Const_String[0] = scorestr;
+            object[][] Param_Array_ = new object[1][] { new object[3] { "@Forum_Settings", 4, bbsCategoryModule.GetSettingsString() } };
+            return SqlProvider.createInstance().query_none("UPDATE torralin_Config SET Forum_Settings=@Forum_Settings", Param_Array_, "ixdavan_A_ChgScoreConst") > 0;
+        }
+
     }
 }

@@ -391,8 +391,8 @@ namespace ixdavan.Utility
 				kSession.removeKey(kSession.cacheSession.U_UserGroupID);
 				kSession.removeKey(kSession.cacheSession.U_UserHide);
 				kSession.removeKey(kSession.cacheSession.U_UserID);
-				kSession.removeKey(kSession.cacheSession.U_Name);
-				kSession.removeKey(kSession.cacheSession.U_Pass);
+				kSession.removeKey(kSession.cacheSession.U_UserName);
+				kSession.removeKey(kSession.cacheSession.U_UserPass);
 				kSession.removeKey(kSession.cacheSession.Cache_User);//用户ID的Session,会员保存，则此session清除
 				kSession.removeKey(kSession.cacheSession.OnlineAdmin);
 				//由于未知原因，故只好动态取得积分设置变量
@@ -446,8 +446,8 @@ namespace ixdavan.Utility
 					kSession.setValue(kSession.cacheSession.U_UserGroupID, System.Convert.ToInt32(Result[1]));
 					kSession.setValue(kSession.cacheSession.U_UserHide, UserHide);
 					kSession.setValue(kSession.cacheSession.U_UserID, System.Convert.ToInt32(Result[0]));
-					kSession.setValue(kSession.cacheSession.U_Name, User);
-					kSession.setValue(kSession.cacheSession.U_Pass, System.Web.Security.FormsAuthentication.HashPasswordForStoringInConfigFile(Pass, "md5"));
+					kSession.setValue(kSession.cacheSession.U_UserName, User);
+					kSession.setValue(kSession.cacheSession.U_UserPass, System.Web.Security.FormsAuthentication.HashPasswordForStoringInConfigFile(Pass, "md5"));
 				}
 			}
 			else
@@ -673,7 +673,7 @@ namespace ixdavan.Utility
 				result=LocationStr;
 			else if(tag1 > 0)
 			{
-				DataRow rowa = kCache.Instance.searchRow(kCache.cacheTable.cacheForum, tag1, "", "", false);
+				DataRow rowa = kCache.Instance.searchRow(kCache.cacheTable.cacheBoard, tag1, "", "", false);
 				if(rowa == null)
 					result=kLang.Instance["Global","BoardIDErr"];
 				else

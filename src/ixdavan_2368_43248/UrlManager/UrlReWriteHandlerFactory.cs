@@ -16,7 +16,7 @@ namespace ixdavan.UrlManager {
                 for (int i = 0; i < rules.Count; i++) {
                     Regex re = new Regex("^" + RewriterUtils.ResolveUrl(context.Request.ApplicationPath, rules[i].pattern) + '$', RegexOptions.IgnoreCase);
                     if (re.IsMatch(url)) {
-                        kItem.setValue(kItem.cacheItem.Position, context.Request.Url);
+                        kItem.setValue(kItem.cacheItem.Page_Url, context.Request.Url);
                         string appPath = context.Request.ApplicationPath;
                         string actualLocation = RewriterUtils.ResolveUrl(appPath, re.Replace(url, rules[i].target));
                         String newFilePath;

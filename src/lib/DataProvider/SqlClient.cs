@@ -64,6 +64,13 @@ namespace ixdavan.DataProvider
 
         #region 去掉没用的
 
+        private AcDb _AcDb = AcDb.Main;
+        public AcDb AcDb
+        {
+            get { return _AcDb; }
+            set { _AcDb = value; }
+        }
+
         /// <summary>
         /// 数据库类型。(默认为SqlServer)
         /// </summary>

@@ -401,7 +401,7 @@ namespace ixdavan.Utility
             new object[]{"@File_Info",3,""},
                             }, "ixdavan_UploadAddFile");
 
-                    FastObject[] obj = query.query_single("SELECT TOP 1 File_ID FROM torralin_UpFile WHERE File_UploaderID=@File_UploaderID ORDER BY File_ID DESC", "ixdavan_UploadFileID", 
+                    string[] obj = query.query_single("SELECT TOP 1 File_ID FROM torralin_UpFile WHERE File_UploaderID=@File_UploaderID ORDER BY File_ID DESC", "ixdavan_UploadFileID", 
                           new object[][] {
                             new object[]{"@File_UploaderID",1,forumControl.UserID},
                           }

@@ -213,7 +213,7 @@ namespace ixdavan
 					kSession.setValue(kSession.cacheSession.U_UserName,Config.Instance.Const_String[37]);
 					kSession.setValue(kSession.cacheSession.U_UserID,0);
 					kSession.setValue(kSession.cacheSession.U_UserPass,Config.Instance.Const_String[37]);
-					kSession.setValue(kSession.cacheSession.U_UserState,Config.Instance.Const_Int[26]);
+					kSession.setValue(kSession.cacheSession.U_UserGroupID,Config.Instance.Const_Int[26]);
 					kSession.setValue(kSession.cacheSession.U_UserHide,0);
 					kSession.removeKey(kSession.cacheSession.Cache_User);
 					kSession.removeKey(kSession.cacheSession.OnlineAdmin);

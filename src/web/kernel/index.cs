@@ -124,6 +124,7 @@ namespace ixdavan
 				_doWriteTemplate("Init Error","Initialize PageConfiguration Error!!!");
 			}
 			Global_PageInfo[3] = skinTable.Rows[0]["LicensePage"].ToString();
+			kItem.setValue(kItem.cacheItem.Page_EoI,skinTable.Rows[0]["EoIPage"].ToString());
 
 			string page_id = HttpContext.Current.Request.QueryString["p"];
 			if (Global_PageInfo[1].Length>0) page_id = Global_PageInfo[1];
@@ -149,8 +150,7 @@ namespace ixdavan
 			try
 			{
 				string[] PageSetting = skinTable.Rows[0][page_id].ToString().Split('|');
-				kItem.setValue(kItem.cacheItem.Page_Title,PageSetting[6]);
-				kItem.setValue(kItem.cacheItem.Page_Location,PageSetting[2]);
+				kItem.setValue(kItem.cacheItem.Page_Info,PageSetting[6]);
 				_Forum = new ForumControl();
 				_Code = new kCode();
 				_ParseRequest();
@@ -248,7 +248,7 @@ namespace ixdavan
 			Control tempControl = doLoadControl(this,new LoadControlEventArgs(Global_PageInfo[0]+kItem.getValue(kItem.cacheItem.Skin_Path)+_PageControl+".ascx"));
 			if (_PageID==_EoIPage)
 			{
-				if (Global_PageInfo[2].Length>0) kItem.setValue(kItem.cacheItem.Cahce_SQL,Global_PageInfo[2]);
+				if (Global_PageInfo[2].Length>0) kItem.setValue(kItem.cacheItem.Cache_SQL,Global_PageInfo[2]);
 				string ShowHolder = "";
 				string HideHolder = "";
 				string TitleName = "";
@@ -319,7 +319,7 @@ namespace ixdavan
 		public void __Unload()
 		{
 			torralin_sql.DBClose();
-			string sqlLogText = (string)kItem.getValue(kItem.cacheItem.Cahce_SQL);
+			string sqlLogText = (string)kItem.getValue(kItem.cacheItem.Cache_SQL);
 			string[] sqlList;
 			if (sqlLogText==null)
 			{

@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using ixdavan.DAConfiguration;
 using ixdavan.BaseClasses;
 
 namespace ixdavan.Components

@@ -2,7 +2,6 @@ using System;
 using System.Xml.Serialization;
 using System.Configuration;
 using System.Web;
-using ixdavan.DAConfiguration;
 
 namespace ixdavan.Configuration
 {

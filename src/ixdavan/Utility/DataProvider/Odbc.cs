@@ -21,6 +21,13 @@ namespace ixdavan.DataProvider
 		#region --- 變量或屬性 ---
 
 		private DbType _DbType;
+		private AcDb _AcDb = AcDb.Main;
+		public AcDb AcDb
+		{
+			get { return _AcDb; }
+			set { _AcDb = value; }
+		}
+
 		/// <summary>
 		/// 數據源(MDB,MSSQL,ODBC)
 		/// </summary>

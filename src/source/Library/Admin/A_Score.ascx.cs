@@ -119,7 +119,7 @@ namespace ixdavan.Admin
             else
             {
                 kCode cd = new kCode();
-                DataRow dRow = kCache.Instance.searchRow( kCache.cacheTable.kbb_Boards, int.Parse( this.SForum.SelectedValue ), "", "", false );
+                DataRow dRow = kCache.Instance.searchRow( kCache.cacheTable.cacheBoard, int.Parse( this.SForum.SelectedValue ), "", "", false );
                 Name = cd.kbb_UnHTML( dRow["BoardTitle"].ToString() );
             }
             JsInfo( this[ "jsInfo" ].Replace( "{0}", Name ) );

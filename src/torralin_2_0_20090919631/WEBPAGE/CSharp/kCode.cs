@@ -317,6 +317,41 @@ namespace ixdavan.Utility
 		}
 
 		/// <summary>
+		/// 替换附件标记：图片直接显示，其它文件为下载链接
+		/// </summary>
+		/// <param name="str"> 要替换的字符串 </param>
+		/// <param name="files"> 本页帖子的附件表(torralin_UpFile) </param>
+		/// <returns> 返回替换后的字符串 </returns>
+		public string kbb_replaceAttachment(string str, System.Data.DataTable files)
+		{
+			foreach (Match m in R_attach.Matches(str))
+			{
+				str = str.Replace(m.ToString(), this.kbb_Attachment(m.Groups["attach"].Value, files, false));
+			}
+
+			//[attach1] 为保存到本地的远程图片
+			foreach (Match m in R_attach1.Matches(str))
+			{
+				str = str.Replace(m.ToString(), this.kbb_Attachment(m.Groups["attach"].Value, files, true));
+			}
+
+			return str;
+		}
+
+		private string kbb_Attachment(string id, System.Data.DataTable files, bool isImage)
+		{
+			System.Data.DataRow[] dr = files.Select("File_ID=" + id);
+			string name = dr.Length > 0 ? System.Web.HttpUtility.HtmlEncode(dr[0]["Real_Name"].ToString()) : kLang.Instance["kCode", "DownFile"];
+			if (isImage || (dr.Length > 0 && Global.CheckImg(dr[0]["File_Ext"].ToString(), true)))
+			{
+				return "<img src=\"?ViewUpfile=" + id + "&amp;IsDownload=false\" alt=\"" + name + "\" />";
+			}
+			string link = "<a href=\"?ViewUpfile=" + id + "\">" + name + "</a>";
+			//文件类型图标
+			return dr.Length > 0 ? "<img src=\"" + Config.Instance.Const_String[32] + "/" + dr[0]["File_Ext"].ToString().ToLower() + ".gif\" alt=\"\" /> " + link : link;
+		}
+
+		/// <summary>
 		/// 过滤为Text字符串形式，并过滤特定标记。用于论坛摘要功能。
 		/// </summary>
 		/// <param name="str"> 要过滤的字符串 </param>

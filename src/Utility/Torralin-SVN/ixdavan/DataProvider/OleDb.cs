@@ -23,6 +23,13 @@ namespace ixdavan.DataProvider
         }
 
         DbType dbt;
+        private AcDb _AcDb = AcDb.Main;
+        public AcDb AcDb
+        {
+            get { return _AcDb; }
+            set { _AcDb = value; }
+        }
+
         /// <summary>
         /// 获取或设置数据库类型
         /// </summary>

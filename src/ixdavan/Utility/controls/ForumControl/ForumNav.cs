@@ -93,7 +93,7 @@ namespace ixdavan {
 			if (parentID < 0)
 			{
 				//板块
-				DataRow dr = Utility.kCache.Instance.searchRow(Utility.kCache.cacheTable.Board,-parentID,"","",false);
+				DataRow dr = Utility.kCache.Instance.searchRow(Utility.kCache.cacheTable.cacheBoard,-parentID,"","",false);
 				if (dr == null)
 					return s;
 				switch (mode)
@@ -127,7 +127,7 @@ namespace ixdavan {
 				return s;
 
 			//分类
-			DataRow row = Utility.kCache.Instance.searchRow(Utility.kCache.cacheTable.Class,parentID,"","",false);
+			DataRow row = Utility.kCache.Instance.searchRow(Utility.kCache.cacheTable.cacheClass,parentID,"","",false);
 			if (row == null)
 				return s;
 			switch (mode)
@@ -186,7 +186,7 @@ namespace ixdavan {
             int I;
             for (I = 0; I < depth; I++)
 				s1 += _DataFormat[13];
-            DataRow[] rows = Utility.kCache.Instance.searchRows(null, Utility.kCache.cacheTable.Board, "ClassID=-" + classID.ToString(), "Order ASC", 0, 0);
+            DataRow[] rows = Utility.kCache.Instance.searchRows(null, Utility.kCache.cacheTable.cacheBoard, "ClassID=-" + classID.ToString(), "Order ASC", 0, 0);
             DataRow dr;
             for (I = 0; I < rows.Length; I++)
             {
