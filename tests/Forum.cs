@@ -28,7 +28,7 @@ namespace ixdavan.Tests
             Copy(Path.Combine(Root, "site"), Site);
             int port = FreePort();
             Url = "http://127.0.0.1:" + port + "/";
-            ProcessStartInfo psi = new ProcessStartInfo("setsid", "bash start.sh " + port);
+            ProcessStartInfo psi = new ProcessStartInfo("bash", "start.sh " + port);
             psi.WorkingDirectory = Root;
             psi.UseShellExecute = false;
             psi.RedirectStandardOutput = true;
@@ -75,7 +75,7 @@ namespace ixdavan.Tests
 
         public void Dispose()
         {
-            try { Process.Start("kill", "-TERM -" + server.Id).WaitForExit(); server.WaitForExit(10000); } catch { }
+            try { Process.Start("kill", "-TERM " + server.Id).WaitForExit(); server.WaitForExit(10000); } catch { }
         }
     }
 

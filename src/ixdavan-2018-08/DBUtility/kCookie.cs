@@ -16,6 +16,7 @@ namespace ixdavan.Utility
 			HttpCookie cookie = new HttpCookie(Config.Instance.Const_String[10]);
 			cookie.Expires = DateTime.Now.AddYears(1);
 			HttpContext.Current.Response.Cookies.Add(cookie);
+			HttpContext.Current.Request.Cookies.Add(cookie);
 		}
 
 		/// <summary>

@@ -1,0 +1,2 @@
+<%@ Control Language="C#" %>
+<ix:ForumGroups runat="server" Template="${skinpath}ForumGroups.ascx" />
