@@ -23,6 +23,18 @@ namespace ixdavan
 		Sql					db=SqlProvider.createInstance();
 		string[]			userInfo=new string[0];
 
+		protected override void OnInit(EventArgs e)
+		{
+			base.OnInit(e);
+			CheckSmsPermission();
+			Submit.Click += new EventHandler(Submit_Click);
+			Save.Click += new EventHandler(Save_Click);
+			if (!Page.IsPostBack)
+			{
+				LoadMessage();
+			}
+		}
+
 		#region Permission
 		private void CheckSmsPermission()
 		{
@@ -75,7 +87,7 @@ namespace ixdavan
 				pars[0]=new object[3]{"@Sender",3,FC.UserName};
 				pars[1]=new object[3]{"@MessageID",1,request.QueryString["MessageID"]};
 				
-				DataTable dt_draft=db.query_multiline_DataTable("SELECT Sender,Topic,Body FROM torralin_Message WHERE Sender=@Sender AND IsOutBox=1 AND IsSendBox=0 AND IsSaveBox=0 AND MessageID=@MessageID",pars,"ixdavan_SMSOutBox");
+				DataTable dt_draft=db.query_multiline_DataTable("SELECT Incept,Topic,Body FROM torralin_Message WHERE Sender=@Sender AND IsOutBox=1 AND IsSendBox=0 AND IsSaveBox=0 AND MessageID=@MessageID",pars,"ixdavan_SMSOutBox");
 				if( dt_draft.Rows.Count > 0 )
 				{
 					DraftID.Text=request.QueryString["MessageID"];
