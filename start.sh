@@ -93,6 +93,15 @@ http {
 			fastcgi_param SCRIPT_FILENAME \$document_root\$fastcgi_script_name;
 			fastcgi_param PATH_INFO "";
 		}
+
+		# Web 服务的 HTTP POST/GET 调用：ForumServices.asmx/方法名
+		location ~* ^(.+\.asmx)(/.*)\$ {
+			fastcgi_split_path_info ^(.+\.asmx)(/.*)\$;
+			fastcgi_pass 127.0.0.1:$FCGI_PORT;
+			include /etc/nginx/fastcgi_params;
+			fastcgi_param SCRIPT_FILENAME \$document_root\$fastcgi_script_name;
+			fastcgi_param PATH_INFO \$fastcgi_path_info;
+		}
 	}
 }
 EOF
