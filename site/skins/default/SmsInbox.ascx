@@ -7,5 +7,5 @@
 <ix:QueryTemplate ID="SmsInboxList" runat="server" Template="${skinpath}SmsList.ascx" PageSize="20" ValueOptital="Me"
 	Sql="SELECT MessageID,Sender,Incept,Topic,Adddate,IsRead,IsOutBox,IsSendBox FROM torralin_Message WHERE Incept=@Me AND IsOutBox=0 AND IsSendBox=0 AND IsSaveBox=0 ORDER BY MessageID DESC" PQuery="@Me$3$[0]"
 	SqlCount="SELECT COUNT(*) FROM torralin_Message WHERE Incept=@Me AND IsOutBox=0 AND IsSendBox=0 AND IsSaveBox=0" PCount="@Me$3$[0]" />
-<ix:PageComponent runat="server" ControlTo="SmsInboxList" DataFormatString="{6}" />
+<ix:PageComponent runat="server" ControlTo="SmsInboxList" DataFormatString="{6}" FirstString="首页" PreviousString="上一页" NextString="下一页" LastString="末页" />
 <p><input type="button" value="删除选中" onclick="__smsDelete(1)" /> <input type="button" value="清空" onclick="__smsDeleteAll(1)" /></p>

@@ -6,5 +6,5 @@
 <ix:QueryTemplate ID="SmsSendList" runat="server" Template="${skinpath}SmsList.ascx" PageSize="20" ValueOptital="Me"
 	Sql="SELECT MessageID,Sender,Incept,Topic,Adddate,IsRead,IsOutBox,IsSendBox FROM torralin_Message WHERE Sender=@Me AND IsSendBox=1 AND IsOutBox=0 AND IsSaveBox=0 ORDER BY MessageID DESC" PQuery="@Me$3$[0]"
 	SqlCount="SELECT COUNT(*) FROM torralin_Message WHERE Sender=@Me AND IsSendBox=1 AND IsOutBox=0 AND IsSaveBox=0" PCount="@Me$3$[0]" />
-<ix:PageComponent runat="server" ControlTo="SmsSendList" DataFormatString="{6}" />
+<ix:PageComponent runat="server" ControlTo="SmsSendList" DataFormatString="{6}" FirstString="首页" PreviousString="上一页" NextString="下一页" LastString="末页" />
 <p><input type="button" value="删除选中" onclick="__smsDelete(3)" /> <input type="button" value="清空" onclick="__smsDeleteAll(3)" /></p>
