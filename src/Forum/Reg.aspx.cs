@@ -139,7 +139,7 @@ namespace ixdavan
             string[] files = Directory.GetFiles(server.MapPath(Config.Instance.Const_String[39]));
             foreach (string f in files)
             {
-                User_Face_List.Items.Add(new ListItem(f.Substring(f.LastIndexOf("\\") + 1), Config.Instance.Const_String[39] + "/" + f.Substring(f.LastIndexOf("\\") + 1)));
+                User_Face_List.Items.Add(new ListItem(Path.GetFileName(f), Config.Instance.Const_String[39] + "/" + Path.GetFileName(f)));
             }
             if (FC.UserFace.Length > 0)
             {

@@ -196,9 +196,9 @@ namespace ixdavan
             try
             {
                 MailSender s = new MailSender(Utility.Config.Instance.Const_String[9]);
-                foreach (string mailto in Mailer)
+                foreach (string mailto in Mailer[2].Split(','))
                 {
-                    s.send(mailto, Mailer[1], Mailer[2], Mailer[3], Mailer[4], Mailer[5]);
+                    s.send(Mailer[0], Mailer[1], mailto, Mailer[3], Mailer[4], Mailer[5]);
                 }
                 res = "1";
             }

@@ -33,6 +33,13 @@ namespace ixdavan {
 
         private Sql nr = SqlProvider.createInstance();
 
+        protected override void OnInit(EventArgs e) {
+            base.OnInit(e);
+            Panel_1_Submit.Click += new EventHandler(FormVerify_Panel_1);
+            Panel_2_Submit.Click += new EventHandler(FormVerify_Panel_2);
+            Panel_3_Submit.Click += new EventHandler(FormVerify_Panel_3);
+        }
+
         #region
 
         private void FormVerifyPanel_1() {

@@ -9,3 +9,11 @@
 <div class="head">
 <a href="?"><%= ixdavan.Utility.Config.Instance.Const_String[3] %></a>
 </div>
+<div class="nav userbar">
+<% ixdavan.BaseClasses.UserControls headUser = new ixdavan.BaseClasses.UserControls(); %>
+<% if (headUser.UserID == 0) { %>
+<a href="?p=login">登录</a> | <a href="?p=reg">注册</a> | <a href="?p=lostpass">取回密码</a> | <a href="?p=activecode">帐号激活</a>
+<% } else { %>
+<%= HttpUtility.HtmlEncode(headUser.UserName) %><%= headUser.UserHide == 1 ? "（隐身）" : "" %> | <a href="?p=profile">修改资料</a> | <a href="?Logout=1"><%= headUser.UserHide == 1 ? "取消隐身" : "隐身" %></a> | <a href="?Logout=0">退出</a>
+<% } %>
+</div>
