@@ -98,6 +98,7 @@ namespace ixdavan.DataProvider
 
 			//合并置顶帖
 			if(dt!=null && dt.Rows.Count>0){
+				if(!listNormal) dbtable = dt.Clone();
 				dbview = dt.DefaultView;
 				if(ThisCategory>0){
 					dbview.RowFilter = "Category="+ThisCategory;

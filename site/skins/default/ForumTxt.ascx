@@ -1,0 +1,2 @@
+<%@ Control Language="C#" %>
+<ix:ThreadGroups_Txt runat="server" /><asp:Literal ID="__COPYRIGHT" runat="server" />
