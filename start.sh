@@ -114,6 +114,9 @@ export TMPDIR=$RUN/tmp
 export HOME=${HOME:-$RUN}
 [ -w "$HOME" ] || export HOME=$RUN
 export XDG_CONFIG_HOME=$RUN/tmp
+# Mono 的 FileSystemWatcher 每个监视占一个 inotify 实例（每用户默认最多 128 个），用完后不再发现
+# web.config、Skins.config、Page.config、Language.config 的改动；改用 Mono 的托管（轮询）实现
+export MONO_MANAGED_WATCHER=${MONO_MANAGED_WATCHER:-1}
 
 fastcgi-mono-server4 /applications=/:"$SITE" /socket=tcp:127.0.0.1:"$FCGI_PORT" \
 	/logfile="$RUN/fastcgi.log" /loglevels=Standard > "$RUN/fastcgi.out" 2>&1 &

@@ -1,2 +1,6 @@
 <%@ Control Language="C#" %>
-<ix:ForumGroups runat="server" Template="${skinpath}ForumGroups.ascx" />
+<%-- 分类页 (?ClassID=) 与版面页 (?ForumID=) 的子版面；版面的主题列表 (ThreadGroups) 加在其下 --%>
+<ix:ForumGroups runat="server" Template="${skinpath}ForumGroups.ascx"
+	ForumPic_New="${skinpath}images/forum_new.gif" ForumPic_NoNew="${skinpath}images/forum_nonew.gif" ForumPic_Lock="${skinpath}images/forum_lock.gif"
+	ForumLastPic_New="${skinpath}images/last_new.gif" ForumLastPic_NoNew="${skinpath}images/last_nonew.gif"
+	TreeNode_Plus="${skinpath}images/plus.gif" TreeNode_Nofollow="${skinpath}images/nofollow.gif" />

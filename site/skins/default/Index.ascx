@@ -1,2 +1,6 @@
 <%@ Control Language="C#" %>
-<ix:ForumGroups runat="server" Template="${skinpath}ForumGroups.ascx" />
+<ix:ForumGroups runat="server" Template="${skinpath}ForumGroups.ascx"
+	ForumPic_New="${skinpath}images/forum_new.gif" ForumPic_NoNew="${skinpath}images/forum_nonew.gif" ForumPic_Lock="${skinpath}images/forum_lock.gif"
+	ForumLastPic_New="${skinpath}images/last_new.gif" ForumLastPic_NoNew="${skinpath}images/last_nonew.gif"
+	TreeNode_Plus="${skinpath}images/plus.gif" TreeNode_Nofollow="${skinpath}images/nofollow.gif" />
+<div class="nav"><ix:OnlineNum runat="server" DataFormatString="在线 {2} 人：会员 {4} 人，游客 {0} 人" /></div>
