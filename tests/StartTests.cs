@@ -1,20 +1,240 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Text.RegularExpressions;
+using System.Threading;
 using Xunit;
 
 namespace ixdavan.Tests
 {
+    /// <summary>Issue 4: the kernel jobs on Default.aspx (A1-A5, A13-A16), the board index and the class page (B6, B7).</summary>
     [Collection("forum")]
     public class StartTests
     {
         readonly ForumSite site;
         public StartTests(ForumSite site) { this.site = site; }
 
-        [Fact]
-        public void DefaultPageShowsTheBoardIndexWithItsClassesAndBoards()
+        const string BlueCss = "skins/default/css/style.css", GreenCss = "skins/default/css/green/style.css";
+
+        // Config (torralin_Config), kCache (classes, boards, online list) and the locked IP list are read once and
+        // kept in memory; as after a change of web.config, the restarted forum reads them from the database again.
+        void Restart(Browser b = null)
         {
-            site.Sql("INSERT INTO torralin_Class(ClassTitle,Child,ClassMode,[Order]) VALUES('测试分类',1,0,9)");
+            if (b == null) b = new Browser(site);
+            b.Get("Default.aspx?p=info");
+            string sid = SessionID(b);
+            File.SetLastWriteTime(Path.Combine(site.Site, "web.config"), DateTime.Now);
+            for (int i = 0; i < 150 && SessionID(b) == sid; i++) { Thread.Sleep(200); b.Get("Default.aspx?p=info"); }
+        }
+
+        string SessionID(Browser b)
+        {
+            Cookie c = b.Cookies.GetCookies(new Uri(site.Url))["ASP.NET_SessionId"];
+            return c == null ? "" : c.Value;
+        }
+
+        // Forum_Settings field i (fields separated by |||)
+        void SetSetting(int i, string value)
+        {
+            string[] st = Regex.Split(site.Sql("SELECT Forum_Settings FROM torralin_Config")[0], @"\|\|\|");
+            st[i] = value;
+            site.Sql("UPDATE torralin_Config SET Forum_Settings='" + string.Join("|||", st) + "'");
+        }
+
+        int AddClass(string title, int mode)
+        {
+            return int.Parse(site.Sql("INSERT INTO torralin_Class(ClassTitle,Child,ClassMode,[Order]) VALUES('" + title + "',0," + mode + ",50); SELECT last_insert_rowid()")[0]);
+        }
+
+        int AddBoard(int classID, int rootCID, string title, int topics, int replies, int today)
+        {
+            return int.Parse(site.Sql("INSERT INTO torralin_Board(ClassID,RootCID,BoardTitle,BoardInfo,[Order],TopicNum,ReNum,TodayNum) VALUES("
+                + classID + "," + rootCID + ",'" + title + "','" + title + "说明',1," + topics + "," + replies + "," + today + "); SELECT last_insert_rowid()")[0]);
+        }
+
+        static string Css(string page)
+        {
+            return Regex.Match(page, "<link rel=\"stylesheet\" type=\"text/css\" href=\"([^\"]*)\"").Groups[1].Value;
+        }
+
+        [Fact]
+        public void DefaultPageAndPageIdLoadTheirViewsAndAnUnknownIdShowsTheErrorPage()
+        {
             Browser b = new Browser(site);
-            string page = b.Get("Default.aspx?p=index");
+            string page = b.Get("");
+            Assert.Contains("<title>ixdavan论坛-首页</title>", page);
+            Assert.Contains("在线 ", page);
             Assert.Contains("Powered by", page);
+            Assert.Contains("<title>ixdavan论坛-论坛</title>", b.Get("Default.aspx?p=forum"));
+
+            page = b.Get("Default.aspx?p=nosuchpage");
+            Assert.Contains("<h2>页面加载错误</h2>", page);
+            Assert.DoesNotContain("Powered by", page);
+        }
+
+        [Fact]
+        public void AnErrorWhileBuildingThePageEndsOnTheInfoPage()
+        {
+            Browser b = new Browser(site);
+            string page = b.Get("Default.aspx?p=forum&ClassID=987654");
+            Assert.Contains("<div class=\"err\">", page);
+            Assert.Contains("分类不存在或编号错误", page);
+            Assert.Contains("<title>ixdavan论坛-信息</title>", page);
+            Assert.Contains("Powered by", page);
+        }
+
+        [Fact]
+        public void SkinInTheQueryHoldsForOneRequestAndForItsErrorRedirect()
+        {
+            Browser b = new Browser(site);
+            Assert.Equal(GreenCss, Css(b.Get("Default.aspx?_Skin=plain")));
+            Assert.Equal(BlueCss, Css(b.Get("Default.aspx")));
+
+            string page = b.Get("Default.aspx?_Skin=plain&p=forum&ClassID=987654");
+            Assert.Contains("分类不存在或编号错误", page);
+            Assert.Equal(GreenCss, Css(page));
+        }
+
+        [Fact]
+        public void ChosenSkinIsKeptInTheCookie()
+        {
+            Browser b = new Browser(site);
+            b.Get("Default.aspx");
+            Assert.Equal(GreenCss, Css(b.Get("Default.aspx?Skin=plain")));
+            Assert.Equal(GreenCss, Css(b.Get("Default.aspx?p=forum")));
+            Assert.Contains("SkinName=plain", b.Cookies.GetCookies(new Uri(site.Url))["ixdavan"].Value);
+
+            // an unknown skin changes nothing
+            Assert.Equal(GreenCss, Css(b.Get("Default.aspx?Skin=nosuchskin")));
+            Assert.Equal(BlueCss, Css(b.Get("Default.aspx?Skin=default")));
+        }
+
+        [Fact]
+        public void ChosenCssIsKeptInTheCookie()
+        {
+            Browser b = new Browser(site);
+            b.Get("Default.aspx");
+            string page = b.Get("Default.aspx?CSS=green&Url=" + Uri.EscapeDataString("?p=forum"));
+            Assert.Contains("<title>ixdavan论坛-论坛</title>", page);
+            Assert.Equal(GreenCss, Css(page));
+            Assert.Equal(GreenCss, Css(b.Get("Default.aspx")));
+            Assert.Contains("CSSName=green", b.Cookies.GetCookies(new Uri(site.Url))["ixdavan"].Value);
+
+            // a CSS the skin doesn't have changes nothing
+            Assert.Equal(GreenCss, Css(b.Get("Default.aspx?CSS=nosuchcss")));
+        }
+
+        [Fact]
+        public void ClosedForumAndLockedIpRangeShowTheErrorPage()
+        {
+            Browser b = new Browser(site);
+            try
+            {
+                SetSetting(10, "1");
+                Restart();
+                string page = b.Get("Default.aspx");
+                Assert.Contains("论坛暂时关闭", page);
+                Assert.DoesNotContain("Powered by", page);
+                // pages marked open when closed (Page.config field 3 = 1) still load
+                Assert.Contains("Powered by", b.Get("Default.aspx?p=info&Mode=Info"));
+
+                SetSetting(10, "0");
+                // 127.0.0.1 is stored as a·256³+b·256²+c·256+d-1, as A_LockIP stores it
+                site.Sql("INSERT INTO torralin_LockIP(ip1,ip2,sip1,sip2) VALUES(2130706431,2130706433,'127.0.0.0','127.0.0.2')");
+                Restart();
+                page = b.Get("Default.aspx?p=forum");
+                Assert.Contains("您的 IP 地址已被禁止访问本论坛", page);
+                Assert.DoesNotContain("Powered by", page);
+            }
+            finally
+            {
+                SetSetting(10, "0");
+                site.Sql("DELETE FROM torralin_LockIP WHERE sip1='127.0.0.0'");
+                Restart();
+            }
+            Assert.Contains("Powered by", b.Get("Default.aspx"));
+        }
+
+        [Fact]
+        public void VisitorsAreTrackedOnlineAndTheMostOnlineIsRecorded()
+        {
+            Browser first = new Browser(site);
+            first.Get("Default.aspx");   // online before the record is reset: no new visitor while restarting
+            site.Sql("UPDATE torralin_Config SET Maxonline_Num=0");
+            Restart(first);
+            Assert.Equal("1", site.Sql("SELECT Maxonline_Num FROM torralin_Config")[0]);
+            Assert.Contains("在线 2 人", new Browser(site).Get("Default.aspx"));
+            Assert.Equal("2", site.Sql("SELECT Maxonline_Num FROM torralin_Config")[0]);
+        }
+
+        [Fact]
+        public void VisitorWithoutAValidLoginCookieIsAGuest()
+        {
+            // the log-in from the remember-me cookie needs a member log-in to issue the cookie (issue 6)
+            Browser first = new Browser(site);
+            Match before = Regex.Match(first.Get("Default.aspx"), @"会员 (\d+) 人，游客 (\d+) 人");
+            Browser b = new Browser(site);
+            b.Cookies.Add(new Uri(site.Url), new Cookie("__ixdavan", "0123456789ABCDEF"));
+            Match after = Regex.Match(b.Get("Default.aspx"), @"会员 (\d+) 人，游客 (\d+) 人");
+            Assert.Equal(before.Groups[1].Value, after.Groups[1].Value);
+            Assert.Equal(int.Parse(before.Groups[2].Value) + 1, int.Parse(after.Groups[2].Value));
+        }
+
+        [Fact]
+        public void EveryPageEndsWithTheCopyrightAndTimingLine()
+        {
+            string page = new Browser(site).Get("Default.aspx?p=forum");
+            Assert.Contains("Powered by: <span title=\"20060626\">torralin 4.0.1</span>", page);
+            Assert.Matches(@"Processed in [0-9.]+ second\(s\), \d+ queries, Memory Use [0-9, ]+ kb", page);
+        }
+
+        [Fact]
+        public void BoardIndexShowsClassesWithTheirBoardsAndTheClassPageOnlyItsOwn()
+        {
+            int cid = AddClass("索引测试分类", 0);
+            int board = AddBoard(cid, cid, "索引测试版面甲", 12, 34, 5);
+            AddBoard(cid, cid, "索引测试版面乙", 7, 8, 0);
+            AddBoard(-board, cid, "索引测试子版面", 3, 0, 0);
+            AddClass("索引测试另一分类", 0);
+            Restart();
+
+            Browser b = new Browser(site);
+            string page = b.Get("Default.aspx");
+            Assert.Contains("<a href=\"?p=forum&amp;ClassID=" + cid + "\">索引测试分类</a>", page);
+            Assert.Contains("索引测试另一分类", page);
+            Assert.Matches(">索引测试版面甲</a>.*\\s*<td>12 / 34 / 5</td>", page);
+            Assert.Matches(">索引测试版面乙</a>.*\\s*<td>7 / 8 / 0</td>", page);
+            Assert.Contains("forum_new.gif", page);
+            Assert.Contains("子版面", page);   // in the board's pop-up menu
+
+            page = b.Get("Default.aspx?p=forum&ClassID=" + cid);
+            Assert.Contains("<title>ixdavan论坛-索引测试分类-论坛</title>", page);
+            Assert.Contains("索引测试版面乙", page);
+            Assert.DoesNotContain("索引测试另一分类", page);
+
+            page = b.Get("Default.aspx?p=forum&ForumID=" + board);
+            Assert.Contains("<a href=\"?p=forum&amp;ForumID=" + board + "\">索引测试版面甲</a></th>", page);
+            Assert.Matches(">索引测试子版面</a>.*\\s*<td>3 / 0 / 0</td>", page);
+        }
+
+        [Fact]
+        public void ClassCanBeSwitchedBetweenNormalAndSimpleDisplay()
+        {
+            int cid = AddClass("显示测试分类", 0);
+            AddBoard(cid, cid, "显示测试版面", 1, 2, 3);
+            Restart();
+
+            Browser b = new Browser(site);
+            Assert.Matches(">显示测试版面</a>.*\\s*<td>1 / 2 / 3</td>", b.Get("Default.aspx"));
+            string page = b.Get("Default.aspx?SimpleClass=" + cid);
+            Assert.Contains("href=\"?NormalClass=" + cid + "#" + cid + "\"><img src=\"skins/default/images/plus.gif\" alt=\"展开显示该分类的版面\"", page);
+            Assert.Matches(">显示测试版面</a> \\(3\\)", page);
+            Assert.DoesNotMatch(">显示测试版面</a>.*\\s*<td>1 / 2 / 3</td>", page);
+            Assert.Matches(">显示测试版面</a> \\(3\\)", b.Get("Default.aspx"));   // kept in the cookie
+
+            page = b.Get("Default.aspx?NormalClass=" + cid);
+            Assert.Contains("href=\"?SimpleClass=" + cid + "#" + cid + "\"><img src=\"skins/default/images/nofollow.gif\" alt=\"简洁显示该分类的版面\"", page);
+            Assert.Matches(">显示测试版面</a>.*\\s*<td>1 / 2 / 3</td>", page);
         }
     }
 }
