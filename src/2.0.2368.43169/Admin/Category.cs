@@ -17,6 +17,20 @@ namespace ixdavan.Admin
     protected TextBox Name = new TextBox();
     protected Button Submit = new Button();
     
+    protected override void OnInit(EventArgs e)
+    {
+      base.OnInit(e);
+      SForum.SelectedIndexChanged += new EventHandler(SForum_SelectedIndexChanged);
+      Submit.Click += new EventHandler(Submit_Click);
+      List.EditCommand += new DataGridCommandEventHandler(List_EditCommand);
+      List.CancelCommand += new DataGridCommandEventHandler(List_CancelCommand);
+      List.UpdateCommand += new DataGridCommandEventHandler(List_UpdateCommand);
+      List.DeleteCommand += new DataGridCommandEventHandler(List_DeleteCommand);
+      List.ItemDataBound += new DataGridItemEventHandler(List_ItemDataBound);
+      if (!Page.IsPostBack)
+        Show();
+    }
+    
     private void Show()
     {
       int forum = 0;

@@ -39,6 +39,17 @@ namespace ixdavan.Admin
         protected TextBox L_UserEP = new TextBox();
         protected TextBox L_UserCP = new TextBox();
 
+        protected override void OnInit( EventArgs e )
+        {
+            base.OnInit( e );
+            this.SForum.SelectedIndexChanged += new EventHandler( this.SForum_SelectedIndexChanged );
+            this.Submit.Click += new EventHandler( this.Submit_Click );
+            if ( !this.Page.IsPostBack )
+            {
+                GetScore( this.SForum.SelectedValue );
+            }
+        }
+
         private void GetScore( string BoardID )
         {
             bbsScoreModule scoreObj = new bbsScoreModule( );
