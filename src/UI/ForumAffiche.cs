@@ -148,9 +148,9 @@ namespace ixdavan
 
             html += "/Fader.js\" type=\"text/javascript\"></script>\r\n<script type=\"text/javascript\">\r\n<!--\r\nprefix=\"\";\r\narNews = [\"<acronym>";
 
-            html += (sformat[1].Length > 0 ? "<img src=\"" + sformat[1] + "\" alt=\"\" /> " : "");
+            html += (sformat[1].Length > 0 ? "<img src='" + sformat[1] + "' alt='' /> " : "");
 
-            html += ((int)row["AfficheID"] != 0) ? "<a href=\"" + UrlManager.ForumUrlManager.getNavigateUrl("?p=" + sformat[0] + "&amp;ForumID=" + iForumID + "&amp;AfficheID=" + row["AfficheID"]) + "\">" + HttpUtility.JavaScriptStringEncode(topicHtml(row)) + "</a>" : HttpUtility.JavaScriptStringEncode(topicHtml(row));
+            html += ((int)row["AfficheID"] != 0) ? "<a href='" + UrlManager.ForumUrlManager.getNavigateUrl("?p=" + sformat[0] + "&amp;ForumID=" + iForumID + "&amp;AfficheID=" + row["AfficheID"]) + "'>" + HttpUtility.JavaScriptStringEncode(topicHtml(row)) + "</a>" : HttpUtility.JavaScriptStringEncode(topicHtml(row));
 
             html += " (";
 
