@@ -20,7 +20,7 @@ namespace ixdavan {
       if (ClassID==0 && ForumID==0 && ThreadID==0) {
         _s=Config.Instance.Const_String[3] + SplitString + kItem.getValue(kItem.cacheItem.Page_Info);
       } else {
-        _s=Config.Instance.Const_String[3] + get_Forum(ForumID , ClassID,0);
+        _s=Config.Instance.Const_String[3] + get_Forum(ForumID , (ForumID > 0) ? ForumCID : ClassID,0);
         if (ThreadID!=0) _s=_s + SplitString + Global.ReplaceBadWord(cs.kbb_UnHTML(cs.kbb_UnUBB(ThreadTopic)));
         _s=_s + SplitString + kItem.getValue(kItem.cacheItem.Page_Info);
       }
