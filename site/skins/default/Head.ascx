@@ -4,7 +4,7 @@
 <meta http-equiv="Content-Type" content="text/html; charset=utf-8" />
 <title><ix:ForumHead runat="server" /></title>
 <link rel="stylesheet" type="text/css" href="${path}style.css" />
-<script type="text/javascript" src="inc/menu.js"></script>
+<script type="text/javascript" src="${skinpath}menu.js"></script>
 </head>
 <body>
 <div class="head">
@@ -18,3 +18,6 @@
 <%= HttpUtility.HtmlEncode(headUser.UserName) %><%= headUser.UserHide == 1 ? "（隐身）" : "" %> | <a href="?p=profile">修改资料</a> | <a href="?Logout=1"><%= headUser.UserHide == 1 ? "取消隐身" : "隐身" %></a> | <a href="?Logout=0">退出</a>
 <% } %>
 </div>
+<%-- 导航与公告 --%>
+<div class="nav"><ix:ForumNav runat="server" DataFormatString="{0}" NavPic="" ShowString="" LinkCss="" ClassPage="forum" ForumPage="forum" ForumPageMeta="Page" ThreadPage="thread" SplitString=" &raquo; " ShowPopMenu="true" ShowThread="true" ClassStr="" ForumStr="" ForumStrL="" ForumStrS="&nbsp;&nbsp;" ForumStrR="" /></div>
+<div class="affiche"><ix:ForumAffiche runat="server" ShowType="Marquee" /></div>
