@@ -92,6 +92,8 @@ http {
 			include /etc/nginx/fastcgi_params;
 			fastcgi_param SCRIPT_FILENAME \$document_root\$fastcgi_script_name;
 			fastcgi_param PATH_INFO "";
+			# 请求的主机名 (Request.Url 与 UrlReferrer 同源才允许下载附件)
+			fastcgi_param SERVER_NAME \$host;
 		}
 	}
 }

@@ -251,7 +251,9 @@ CREATE TABLE torralin_Vote (
 	votedata TEXT COLLATE NOCASE,
 	votetype INT DEFAULT 0,
 	voters INT DEFAULT 0,
-	timeout DATETIME
+	timeout DATETIME,
+	votetitle TEXT COLLATE NOCASE,
+	lockvote INT DEFAULT 0
 );
 
 -- 投票记录
@@ -357,5 +359,14 @@ INSERT INTO torralin_Admin (AdminUser, AdminPass, UserName) VALUES ('admin', '7F
 
 -- 当前帖子表
 INSERT INTO torralin_TableList (Table_Name, Table_String) VALUES ('torralin_bbs1', '帖子数据表1');
+
+-- 一个分类和其中一个版面（发帖、投票、附件的测试用）
+INSERT INTO torralin_Class (ClassID, ClassTitle, Child, ClassMode, [Order]) VALUES (1, '默认分类', 1, 0, 1);
+INSERT INTO torralin_Board (BoardID, ClassID, RootCID, BoardTitle, BoardInfo, BoardMaster, BoardPic, [Order]) VALUES (1, 1, 1, '默认版面', '', '', '', 1);
+
+-- 有发帖间隔（60 秒）的会员组（顶层组，不参与按文章数升级）
+INSERT INTO torralin_UserGroup (UserGroupID, ParentGID, UserTitle, MinArticle, TitlePic, MiniPic, MiniTitle, MiniStyle, UA, [Order]) VALUES
+	(6, 0, '限时会员', 0, '', '', '限时会员', '{0}',
+	 '1,1,1,1,1,1,1,1,0,1,0,5,20,gif|jpg|jpeg|png|bmp|zip|rar|txt,500,1,1,1,0,0,0,0,1,1,60,100,1,1,1,0,1,20,50,1,0,0,0,0,1,1,1,1,1,1,1', 6);
 
 COMMIT;

@@ -84,6 +84,7 @@ namespace ixdavan.Utility
 				return false;
 
 			kCookie.WriteCookie("SkinName", HttpUtility.UrlEncode(_SkinRow.Name), false, false);
+			kCookie.WriteCookie("SkinPath", _SkinRow.Path, false, false);
 
 			if (_SkinRow.CSS.Length <= 0) {
 				kCookie.WriteCookie("CSSName", string.Empty, false, false);
