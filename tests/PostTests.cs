@@ -1,0 +1,242 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Text;
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace ixdavan.Tests
+{
+    /// <summary>Posting: threads, polls, replies, quotes, edits, attachments, downloads, votes, paid posts.</summary>
+    [Collection("forum")]
+    public class PostTests
+    {
+        readonly ForumSite site;
+        public PostTests(ForumSite site) { this.site = site; }
+
+        /// <summary>A new member (password pass123) logged in through the login page.</summary>
+        Browser Member(string name, int group = 4, int wealth = 0)
+        {
+            site.Sql("INSERT INTO torralin_User (UserName, UserPassword, UserEmail, UserGroupID, UserTitle, TitlePic, Sex, homepage, face, face_Width, face_Height, addDate, birthday, TimeSpan, lockuser, Question, Answer, UserLastIP, UserThisIP, ActiveCode, UserWealth) VALUES ('"
+                + name + "', '32250170A0DCA92D53EC9624F336CA24', '" + name + "@localhost', " + group + ", '', '', 1, '', '', 64, 64, datetime('now','localtime'), '', 8, 0, '', '', '127.0.0.1', '127.0.0.1', '', " + wealth + ")");
+            Browser b = new Browser(site);
+            b.Get("?p=login");
+            b.Post("?p=login", "Login_User", name, "Login_Pass", "pass123", "Login_Submit", "登录");
+            Assert.Contains("登录成功", b.Page);
+            return b;
+        }
+
+        string One(string sql) { return site.Sql(sql)[0]; }
+
+        string NewThread(Browser b, string topic, string body)
+        {
+            b.Get("?p=post&ForumID=1");
+            b.Post("?p=post&ForumID=1", "Post_Topic", topic, "Post_Body_Text", body, "Post_Flag_Replay", "0", "Post_Submit", "发表");
+            return One("SELECT ThreadID FROM torralin_Thread WHERE Topic='" + topic + "'");
+        }
+
+        /// <summary>Posts the last page's server form as multipart/form-data with one file; returns the response body.</summary>
+        string PostFile(Browser b, string url, string fileField, string fileName, byte[] data, params string[] fields)
+        {
+            string boundary = "----ix" + Guid.NewGuid().ToString("N");
+            MemoryStream body = new MemoryStream();
+            Action<string> w = s => { byte[] x = Encoding.UTF8.GetBytes(s); body.Write(x, 0, x.Length); };
+            foreach (Match m in Regex.Matches(b.Page, "<input[^>]*type=\"hidden\"[^>]*name=\"([^\"]*)\"[^>]*value=\"([^\"]*)\"", RegexOptions.IgnoreCase))
+                w("--" + boundary + "\r\nContent-Disposition: form-data; name=\"" + m.Groups[1].Value + "\"\r\n\r\n" + WebUtility.HtmlDecode(m.Groups[2].Value) + "\r\n");
+            for (int i = 0; i < fields.Length; i += 2)
+                w("--" + boundary + "\r\nContent-Disposition: form-data; name=\"" + b.Name(fields[i]) + "\"\r\n\r\n" + fields[i + 1] + "\r\n");
+            w("--" + boundary + "\r\nContent-Disposition: form-data; name=\"" + b.Name(fileField) + "\"; filename=\"" + fileName + "\"\r\nContent-Type: application/octet-stream\r\n\r\n");
+            body.Write(data, 0, data.Length);
+            w("\r\n--" + boundary + "--\r\n");
+            HttpWebRequest req = (HttpWebRequest)WebRequest.Create(new Uri(new Uri(site.Url), url));
+            req.CookieContainer = b.Cookies;
+            req.AllowAutoRedirect = false;
+            req.Method = "POST";
+            req.ContentType = "multipart/form-data; boundary=" + boundary;
+            byte[] all = body.ToArray();
+            using (Stream s = req.GetRequestStream()) s.Write(all, 0, all.Length);
+            using (HttpWebResponse res = (HttpWebResponse)req.GetResponse())
+            using (StreamReader r = new StreamReader(res.GetResponseStream(), Encoding.UTF8))
+                return r.ReadToEnd();
+        }
+
+        static byte[] Png()
+        {
+            return Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAACgAAAAeCAIAAADRv8uKAAAAK0lEQVR42u3NMQ0AAAgDsIlFE2K5kAFHk/5N9ZyIWCwWi8VisVgsFov/xgvu9ShIqSunaQAAAABJRU5ErkJggg==");
+        }
+
+        [Fact]
+        public void MemberPostsANewThreadAndTheCountersFollow()
+        {
+            Browser b = Member("post_t1");
+            int threads = int.Parse(One("SELECT Forum_ThreadNum FROM torralin_Config"));
+            string id = NewThread(b, "新主题一", "第一篇内容");
+            Assert.Equal(One("SELECT ID FROM torralin_bbs1 WHERE RootID=" + id + " AND Body='第一篇内容'"), One("SELECT Flag FROM torralin_Thread WHERE ThreadID=" + id));
+            Assert.Equal("1", One("SELECT COUNT(*) FROM torralin_ThreadIndex WHERE ThreadID=" + id));
+            Assert.Equal((threads + 1).ToString(), One("SELECT Forum_ThreadNum FROM torralin_Config"));
+            Assert.Equal("1", One("SELECT Article FROM torralin_User WHERE UserName='post_t1'"));
+            Assert.StartsWith("post_t1$", One("SELECT LastPost FROM torralin_Board WHERE BoardID=1"));
+            b.Get("?p=post&ThreadID=" + id);
+            Assert.Contains("新主题一", b.Page);
+        }
+
+        [Fact]
+        public void MemberStartsAPoll()
+        {
+            Browser b = Member("post_v1");
+            b.Get("?p=post&ForumID=1&Vote=1");
+            b.Post("?p=post&ForumID=1&Vote=1", "Post_Topic", "投票一", "Post_Body_Text", "请投票", "Post_Vote_Topic", "喜欢哪个",
+                "Post_Vote_Body", "苹果\r\n香蕉", "Post_Vote_Type", "0", "Post_Vote_Timeout", "0", "Post_Flag_Replay", "0", "Post_Submit", "发表");
+            string id = One("SELECT ThreadID FROM torralin_Thread WHERE Topic='投票一' AND IsVote=1");
+            Assert.Equal("苹果|香蕉 0|0 喜欢哪个", One("SELECT vote || ' ' || votedata || ' ' || votetitle FROM torralin_Vote WHERE id=" + id));
+        }
+
+        [Fact]
+        public void MembersReplyAndQuote()
+        {
+            string id = NewThread(Member("post_r1"), "回复主题", "原帖内容");
+            string first = One("SELECT ID FROM torralin_bbs1 WHERE RootID=" + id);
+            Browser b = Member("post_r2");
+            b.Get("?p=post&ThreadID=" + id);
+            b.Post("?p=post&ThreadID=" + id, "Post_Body_Text", "普通回复", "Post_Flag_Replay", "0", "Post_Submit", "发表");
+            string quote = "?p=post&ThreadID=" + id + "&=" + first + "&Quote=1";
+            b.Get(quote);
+            Assert.Contains("[quote=post_r1,", b.Page);
+            Assert.Contains("原帖内容[/quote]", b.Page);
+            b.Post(quote, "Post_Body_Text", "[quote=post_r1]原帖内容[/quote]同意", "Post_Flag_Replay", "0", "Post_Submit", "发表");
+            Assert.Equal(3, One("SELECT Flag FROM torralin_Thread WHERE ThreadID=" + id).Split(',').Length);
+            Assert.Equal("2", One("SELECT Recount FROM torralin_Thread WHERE ThreadID=" + id));
+            Assert.Equal(first, One("SELECT ParentID FROM torralin_bbs1 WHERE RootID=" + id + " AND Body LIKE '%同意'"));
+            Assert.Equal("2", One("SELECT reann FROM torralin_User WHERE UserName='post_r2'"));
+        }
+
+        [Fact]
+        public void MemberEditsOwnPost()
+        {
+            Browser b = Member("post_e1");
+            string id = NewThread(b, "编辑前", "旧内容");
+            string post = One("SELECT ID FROM torralin_bbs1 WHERE RootID=" + id);
+            string edit = "?p=post&ThreadID=" + id + "&=" + post + "&Edit=1";
+            b.Get(edit);
+            Assert.Contains("value=\"编辑前\"", b.Page);
+            b.Post(edit, "Post_Topic", "编辑后", "Post_Body_Text", "新内容", "Post_Flag_Replay", "0", "Post_Submit", "发表");
+            Assert.Equal("编辑后", One("SELECT Topic FROM torralin_Thread WHERE ThreadID=" + id));
+            Assert.StartsWith("新内容", One("SELECT Body FROM torralin_bbs1 WHERE ID=" + post));
+            Assert.Contains("[edit]post_e1|", One("SELECT Body FROM torralin_bbs1 WHERE ID=" + post));
+        }
+
+        [Fact]
+        public void MemberUploadsAnImageWithThumbnailAndAttachesItToAPost()
+        {
+            Browser b = Member("post_u1");
+            b.Get("Upload.aspx?up_type=1&ForumID=1");
+            Assert.Contains("今天还可上传", b.Page);
+            string page = PostFile(b, "Upload.aspx?up_type=1&ForumID=1", "up_file", "pic.png", Png(), "up_thumbnailSize", "100", "up_submit", "上传");
+            string file = One("SELECT File_ID FROM torralin_UpFile WHERE File_Uploader='post_u1'");
+            Assert.Contains("UpClientJS(1,", page);
+            Assert.Contains("'" + file + "','png'", page);
+            Assert.Equal("0", One("SELECT File_bbsID FROM torralin_UpFile WHERE File_ID=" + file));
+            string id = NewThread(b, "带图主题", "看图[attach]" + file + "[/attach]");
+            Assert.Equal(One("SELECT ID FROM torralin_bbs1 WHERE RootID=" + id), One("SELECT File_bbsID FROM torralin_UpFile WHERE File_ID=" + file));
+            Assert.Equal("images/ext/png.gif", One("SELECT FilePic FROM torralin_Thread WHERE ThreadID=" + id));
+            Assert.Equal("1", One("SELECT TodayUpload FROM torralin_User WHERE UserName='post_u1'"));
+        }
+
+        [Fact]
+        public void MemberDeletesAnAttachmentWhileEditing()
+        {
+            Browser b = Member("post_d1");
+            b.Get("?p=post&ForumID=1");
+            PostFile(b, "?p=post&ForumID=1", "Post_File", "a.zip", Encoding.ASCII.GetBytes("PK zip"),
+                "Post_Topic", "附件主题", "Post_Body_Text", "有附件", "Post_Flag_Replay", "0", "Post_Submit", "发表");
+            string id = One("SELECT ThreadID FROM torralin_Thread WHERE Topic='附件主题'");
+            string post = One("SELECT ID FROM torralin_bbs1 WHERE RootID=" + id);
+            Assert.Equal("1", One("SELECT COUNT(*) FROM torralin_UpFile WHERE File_bbsID=" + post));
+            string edit = "?p=post&ThreadID=" + id + "&=" + post + "&Edit=1";
+            b.Get(edit);
+            string button = Regex.Match(b.Page, "__doPostBack\\(&#39;([^&]*Post_Attachment_Delete)&#39;").Groups[1].Value;
+            b.Post(edit, "__EVENTTARGET", button, "Post_Topic", "附件主题", "Post_Body_Text", "有附件", "Post_Flag_Replay", "0");
+            Assert.Equal("0", One("SELECT COUNT(*) FROM torralin_UpFile WHERE File_bbsID=" + post));
+            Assert.DoesNotContain("a.zip", b.Page);
+        }
+
+        [Fact]
+        public void MemberDownloadsAnAttachmentAndItIsCounted()
+        {
+            Browser b = Member("post_w1");
+            b.Get("?p=post&ForumID=1");
+            PostFile(b, "?p=post&ForumID=1", "Post_File", "notes.zip", Encoding.ASCII.GetBytes("PK notes"),
+                "Post_Topic", "下载主题", "Post_Body_Text", "请下载", "Post_Flag_Replay", "0", "Post_Submit", "发表");
+            string file = One("SELECT File_ID FROM torralin_UpFile WHERE Real_Name='notes.zip'");
+            Assert.Equal("PK notes", Member("post_w2").Get("?ViewUpfile=" + file));
+            Assert.Equal("1", One("SELECT File_ViewCount FROM torralin_UpFile WHERE File_ID=" + file));
+        }
+
+        [Fact]
+        public void MemberVotesInAPollAndTheChartIsDrawn()
+        {
+            Browser a = Member("post_p1");
+            a.Get("?p=post&ForumID=1&Vote=1");
+            a.Post("?p=post&ForumID=1&Vote=1", "Post_Topic", "投票二", "Post_Body_Text", "请投票", "Post_Vote_Topic", "选一个",
+                "Post_Vote_Body", "红\r\n绿\r\n蓝", "Post_Vote_Type", "0", "Post_Vote_Timeout", "7", "Post_Flag_Replay", "0", "Post_Submit", "发表");
+            string thread = One("SELECT ThreadID FROM torralin_Thread WHERE Topic='投票二'");
+            string vote = One("SELECT voteid FROM torralin_Vote WHERE id=" + thread);
+            Browser b = Member("post_p2");
+            b.Post("?p=index", "VoteID", vote, "VoteData", "2");
+            Assert.Equal("0|0|1 1", One("SELECT votedata || ' ' || voters FROM torralin_Vote WHERE voteid=" + vote));
+            Assert.Equal("1", One("SELECT VoteTotal FROM torralin_Thread WHERE ThreadID=" + thread));
+            Assert.Equal("2", One("SELECT VoteOption FROM torralin_VoteUser WHERE VoteID=" + vote));
+            string png = b.Get("DrawImage.aspx?Type=1&Width=300&Height=200&Data=0|0|1&Body=" + Uri.EscapeDataString("红|绿|蓝") + "&Topic=x");
+            Assert.StartsWith("PNG", png.Substring(1, 3));
+        }
+
+        [Fact]
+        public void MemberBuysTheHiddenPartOfAPaidPost()
+        {
+            Browser a = Member("post_m1");
+            string id = NewThread(a, "付费主题", "公开[usemoney=3]秘密[/usemoney]");
+            string post = One("SELECT ID FROM torralin_bbs1 WHERE RootID=" + id);
+            int author = int.Parse(One("SELECT UserWealth FROM torralin_User WHERE UserName='post_m1'"));
+            Browser b = Member("post_m2", 4, 10);
+            int buyer = int.Parse(One("SELECT UserWealth FROM torralin_User WHERE UserName='post_m2'"));
+            b.Post("?p=index", "BuyID", post, "BuyIDTable", "torralin_bbs1");
+            Assert.Equal("post_m2", One("SELECT PostBuyUser FROM torralin_bbs1 WHERE ID=" + post));
+            Assert.Equal((buyer - 3).ToString(), One("SELECT UserWealth FROM torralin_User WHERE UserName='post_m2'"));
+            Assert.Equal((author + 3).ToString(), One("SELECT UserWealth FROM torralin_User WHERE UserName='post_m1'"));
+        }
+
+        [Fact]
+        public void AThreadWithoutTopicIsRefused()
+        {
+            Browser b = Member("post_x1");
+            b.Get("?p=post&ForumID=1");
+            b.Post("?p=post&ForumID=1", "Post_Topic", "", "Post_Body_Text", "没有主题", "Post_Flag_Replay", "0", "Post_Submit", "发表");
+            Assert.Contains("主题不能为空", b.Page);
+            Assert.Equal("0", One("SELECT COUNT(*) FROM torralin_bbs1 WHERE Body='没有主题'"));
+        }
+
+        [Fact]
+        public void APostTooSoonAfterTheLastIsRefused()
+        {
+            Browser b = Member("post_x2", 6);
+            NewThread(b, "限时一", "内容");
+            b.Get("?p=post&ForumID=1");
+            Assert.Contains("两次发帖至少要间隔 60 秒", b.Page);
+        }
+
+        [Fact]
+        public void AGuestCannotVote()
+        {
+            Browser a = Member("post_x3");
+            a.Get("?p=post&ForumID=1&Vote=1");
+            a.Post("?p=post&ForumID=1&Vote=1", "Post_Topic", "投票三", "Post_Body_Text", "请投票", "Post_Vote_Topic", "选",
+                "Post_Vote_Body", "甲\r\n乙", "Post_Vote_Type", "0", "Post_Vote_Timeout", "0", "Post_Flag_Replay", "0", "Post_Submit", "发表");
+            string vote = One("SELECT v.voteid FROM torralin_Vote v INNER JOIN torralin_Thread t ON v.id=t.ThreadID WHERE t.Topic='投票三'");
+            Browser guest = new Browser(site);
+            guest.Get("?p=index");
+            guest.Post("?p=index", "VoteID", vote, "VoteData", "0");
+            Assert.Contains("您没有参与投票的权限", guest.Page);
+            Assert.Equal("0|0", One("SELECT votedata FROM torralin_Vote WHERE voteid=" + vote));
+        }
+    }
+}
