@@ -44,6 +44,24 @@ namespace ixdavan.Admin
         bool indexHidden = false;
         bbsScores scores = new bbsScores();
         bool scoreChanged = false;
+        protected override void OnInit(EventArgs e)
+        {
+            base.OnInit(e);
+            scores = FC.bbsScore;
+            Submit.Click += new EventHandler(Submit_Click);
+            Memo.TextChanged += new EventHandler(Memo_TextChanged);
+            Wealth.SelectedIndexChanged += new EventHandler(Wealth_SelectedIndexChanged);
+            EP.SelectedIndexChanged += new EventHandler(EP_SelectedIndexChanged);
+            CP.SelectedIndexChanged += new EventHandler(CP_SelectedIndexChanged);
+            BindScores();
+        }
+
+        protected override void OnLoad(EventArgs e)
+        {
+            base.OnLoad(e);
+            if (!IsPostBack)
+                BindData();
+        }
         void Memo_TextChanged(object sender, EventArgs e)
         {
             scoreChanged = true;
@@ -373,11 +391,11 @@ namespace ixdavan.Admin
                 int topAdd = 0;
                 if (this.TopMode.SelectedValue != "0" && this.FC.ThreadTopMode == 0)
                 {
-                    topAdd--;
+                    topAdd++;
                 }
                 else if (this.TopMode.SelectedValue == "0" && this.FC.ThreadTopMode != 0)
                 {
-                    topAdd++;
+                    topAdd--;
                 }
                 if (favAdd != 0 || topAdd != 0)
                 {

@@ -20,6 +20,11 @@ namespace ixdavan {
     protected System.Web.UI.WebControls.DropDownList CookieDate=new DropDownList();
     protected System.Web.UI.WebControls.DropDownList UserHide= new DropDownList();
     protected System.Web.UI.WebControls.Literal UrlReferrer=new Literal();
+
+    protected override void OnInit(EventArgs e) {
+      base.OnInit(e);
+      Login_Submit.Click += new EventHandler(Login_Submit_Click);
+    }
    
     private void Login_Submit_Click(object sender, System.EventArgs e) {
       CheckFields();

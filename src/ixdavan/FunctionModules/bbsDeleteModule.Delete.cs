@@ -39,13 +39,6 @@ namespace ixdavan.FunctionModules
 				};
 			sql.Err = "";
 
-			//帖子必须属于所给的版面
-			string[] thread = sql.query_single("SELECT BoardID FROM torralin_Thread WHERE ThreadID=@ThreadID", args, "ixdavan_bbsDeleteThread");
-			if (thread.Length == 0 || int.Parse(thread[0]) != forumID)
-			{
-				return sql.IsErr ? bbsSingle.actionResult.ErrOther : bbsSingle.actionResult.ErrID;
-			}
-
 			//要删除的帖子: 主题帖为整个主题的全部帖子
 			string where = isTopic ? "RootID=@RootID" : "ID=@ID";
 			string[][] posts = sql.query_multiline("SELECT ID,AuthorID,ParentID FROM " + table + " WHERE " + where, args, "ixdavan_bbsDeletePosts");
@@ -79,16 +72,6 @@ namespace ixdavan.FunctionModules
 			//附件
 			string[][] files = sql.query_multiline("SELECT File_ID,File_Name FROM torralin_UpFile WHERE File_bbsID IN (" + ids + ")", args, "ixdavan_bbsDeleteFiles");
 
-			//主题在本版置顶时索引被隐藏并计入版面TopNum
-			int topNum = 0;
-			if (isTopic)
-			{
-				string[] index = sql.query_single("SELECT IsHide FROM torralin_ThreadIndex WHERE ThreadID=@ThreadID", args, "ixdavan_bbsDeleteIndex");
-				if (index.Length > 0 && index[0] == "1")
-				{
-					topNum = 1;
-				}
-			}
 			if (sql.IsErr)
 			{
 				return bbsSingle.actionResult.ErrOther;
@@ -101,18 +84,14 @@ namespace ixdavan.FunctionModules
 					Math.Max(cfg.Const_Int[11] - posts.Length, 0),
 					Math.Max(cfg.Const_Int[12] - topicNum, 0),
 					Math.Max(cfg.Const_Int[14] - todayNum, 0),
-					Math.Max(cfg.Const_Int[13] - files.Length, 0),
-					Math.Max(cfg.Const_Int[17] - (isTopic && dc.ThreadIsFav ? 1 : 0), 0),
-					Math.Max(cfg.Const_Int[19] - (isTopic && dc.ThreadTopMode != 0 ? 1 : 0), 0)
+					Math.Max(cfg.Const_Int[13] - files.Length, 0)
 				};
 			int[] boardNum = new int[]
 				{
 					Math.Max(dc.ForumThreadNum - topicNum, 0),
 					Math.Max(dc.ForumReplayNum - replyNum, 0),
-					Math.Max(dc.ForumTodayNum - todayNum, 0),
-					Math.Max(dc.ForumTopNum - topNum, 0)
+					Math.Max(dc.ForumTodayNum - todayNum, 0)
 				};
-			ArrayList tops = new ArrayList();	//{BoardID,Flag}
 
 			sql.BeginTrans();
 			if (isTopic)
@@ -120,22 +99,6 @@ namespace ixdavan.FunctionModules
 				sql.query_none("DELETE FROM " + table + " WHERE RootID=@RootID", args, "ixdavan_bbsDeleteThreadPosts");
 				sql.query_none("DELETE FROM torralin_Thread WHERE ThreadID=@ThreadID", args, "ixdavan_bbsDeleteThreadAction");
 				sql.query_none("DELETE FROM torralin_ThreadIndex WHERE ThreadID=@ThreadID", args, "ixdavan_bbsDeleteIndexAction");
-
-				//从所有置顶位置中去掉该主题
-				DataRow[] rows = kCache.Instance.searchRows(null, kCache.cacheTable.cacheTop, "", "", 0, 0);
-				foreach (DataRow row in rows)
-				{
-					string flag = row["Flag"].ToString();
-					if (removeID(ref flag, threadID.ToString()))
-					{
-						tops.Add(new object[] { (int)row["BoardID"], flag });
-						sql.query_none("UPDATE torralin_ThreadTop SET Flag=@Flag WHERE BoardID=@BoardID", new object[][]
-							{
-								new object[] { "@Flag", 4, flag },
-								new object[] { "@BoardID", 1, (int)row["BoardID"] }
-							}, "ixdavan_A_EditTopUpdate");
-					}
-				}
 			}
 			else
 			{
@@ -153,23 +116,20 @@ namespace ixdavan.FunctionModules
 				sql.query_none("DELETE FROM torralin_UpFile WHERE File_bbsID IN (" + ids + ")", args, "ixdavan_UploadDeleteAction");
 			}
 
-			sql.query_none("UPDATE torralin_Board SET TopicNum=@TopicNum,ReNum=@ReNum,TodayNum=@TodayNum,TopNum=@TopNum WHERE BoardID=@BoardID", new object[][]
+			sql.query_none("UPDATE torralin_Board SET TopicNum=@TopicNum,ReNum=@ReNum,TodayNum=@TodayNum WHERE BoardID=@BoardID", new object[][]
 				{
 					new object[] { "@TopicNum", 1, boardNum[0] },
 					new object[] { "@ReNum", 1, boardNum[1] },
 					new object[] { "@TodayNum", 1, boardNum[2] },
-					new object[] { "@TopNum", 1, boardNum[3] },
 					new object[] { "@BoardID", 1, forumID }
 				}, "ixdavan_bbsDeleteBoardUpdate");
 
-			sql.query_none("UPDATE torralin_Config SET Forum_PostNum=@Forum_PostNum,Forum_ThreadNum=@Forum_ThreadNum,Forum_TodayNum=@Forum_TodayNum,Forum_UploadNum=@Forum_UploadNum,Forum_FavNum=@Forum_FavNum,Forum_TopNum=@Forum_TopNum", new object[][]
+			sql.query_none("UPDATE torralin_Config SET Forum_PostNum=@Forum_PostNum,Forum_ThreadNum=@Forum_ThreadNum,Forum_TodayNum=@Forum_TodayNum,Forum_UploadNum=@Forum_UploadNum", new object[][]
 				{
 					new object[] { "@Forum_PostNum", 1, forumNum[0] },
 					new object[] { "@Forum_ThreadNum", 1, forumNum[1] },
 					new object[] { "@Forum_TodayNum", 1, forumNum[2] },
-					new object[] { "@Forum_UploadNum", 1, forumNum[3] },
-					new object[] { "@Forum_FavNum", 1, forumNum[4] },
-					new object[] { "@Forum_TopNum", 1, forumNum[5] }
+					new object[] { "@Forum_UploadNum", 1, forumNum[3] }
 				}, "ixdavan_bbsDeleteConstUpdate");
 
 			//作者: 主题数、回复数、被删帖数, 并按版面积分设置扣除删帖积分(D_)
@@ -206,22 +166,12 @@ namespace ixdavan.FunctionModules
 			cfg.Const_Int[12] = forumNum[1];
 			cfg.Const_Int[14] = forumNum[2];
 			cfg.Const_Int[13] = forumNum[3];
-			cfg.Const_Int[17] = forumNum[4];
-			cfg.Const_Int[19] = forumNum[5];
 			kCache.Instance.updateRow(kCache.cacheTable.cacheBoard, "", "", new object[][]
 				{
 					new object[] { "TopicNum", boardNum[0], kCache.columnType.Int32 },
 					new object[] { "ReNum", boardNum[1], kCache.columnType.Int32 },
-					new object[] { "TodayNum", boardNum[2], kCache.columnType.Int32 },
-					new object[] { "TopNum", boardNum[3], kCache.columnType.Int32 }
+					new object[] { "TodayNum", boardNum[2], kCache.columnType.Int32 }
 				}, true, forumID);
-			foreach (object[] top in tops)
-			{
-				kCache.Instance.updateRow(kCache.cacheTable.cacheTop, "", "", new object[][]
-					{
-						new object[] { "Flag", top[1], kCache.columnType.String }
-					}, true, top[0]);
-			}
 			if (authors[dc.UserID] != null)
 			{
 				int[] n = (int[])authors[dc.UserID];

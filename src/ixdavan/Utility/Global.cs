@@ -1157,7 +1157,7 @@ namespace ixdavan.Utility
 		public static string GetHanderPage()
 		{
 			string output = HttpContext.Current.Request.ServerVariables["PATH_TRANSLATED"];
-			string[] temp = output.Split("\\".ToCharArray());
+			string[] temp = output.Split("\\/".ToCharArray());
 			output = temp[temp.Length-1];
 			return output;
 		}
