@@ -1,0 +1,206 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Text.RegularExpressions;
+using System.Threading;
+using Xunit;
+
+namespace ixdavan.Tests
+{
+    /// <summary>Issue 10: moderation (C1 A_bbsEdit, C2 A_bbsMove, C3 A_bbsMoveMore, C4 A_bbsDeleteMore).</summary>
+    [Collection("forum")]
+    public class ModerationTests
+    {
+        readonly ForumSite site;
+        static string ready;
+        static int boardA, boardB, author;
+        // threads: edit, rating, move, move several (2), delete (thread + a reply of another)
+        static int[] tEdit, tRate, tMove, tMore1, tMore2, tDel1, tDel2;
+
+        public ModerationTests(ForumSite site)
+        {
+            this.site = site;
+            if (ready == site.Url) return;
+            // boards are kept in memory (kCache): add them, and the threads whose counts they hold, then restart the forum
+            int cls = Id("INSERT INTO torralin_Class(ClassTitle,Child,ClassMode,[Order]) VALUES('版务分类',2,0,20)");
+            boardA = Id("INSERT INTO torralin_Board(ClassID,RootCID,BoardTitle,BoardInfo,BoardMaster,[Order]) VALUES(" + cls + "," + cls + ",'版务甲','','',1)");
+            boardB = Id("INSERT INTO torralin_Board(ClassID,RootCID,BoardTitle,BoardInfo,BoardMaster,[Order]) VALUES(" + cls + "," + cls + ",'版务乙','','',2)");
+            author = Id("INSERT INTO torralin_User(UserName,UserPassword,UserEmail,UserGroupID) VALUES('版务作者','" + Md5("pass1234") + "','m10@localhost',4)");
+            tEdit = AddThread(boardA, "待置顶的主题", 1, "");
+            tRate = AddThread(boardA, "有评分的主题", 0, "版主乙$2020-01-01 10:00:00$3$0$0$好");
+            tMove = AddThread(boardA, "待移动的主题", 1, "");
+            tMore1 = AddThread(boardA, "批量移动一", 0, "");
+            tMore2 = AddThread(boardA, "批量移动二", 2, "");
+            tDel1 = AddThread(boardA, "待删除的主题", 1, "");
+            tDel2 = AddThread(boardA, "删除一个回复", 1, "");
+            site.Sql("UPDATE torralin_User SET UserWealth=3 WHERE UserID=" + author);
+            Restart();
+            ready = site.Url;
+        }
+
+        int Id(string insert)
+        {
+            return int.Parse(site.Sql(insert + "; SELECT last_insert_rowid()")[0]);
+        }
+
+        static string Md5(string s)
+        {
+            using (var md5 = System.Security.Cryptography.MD5.Create())
+                return BitConverter.ToString(md5.ComputeHash(System.Text.Encoding.UTF8.GetBytes(s))).Replace("-", "");
+        }
+
+        /// <summary>A thread in torralin_Thread/ThreadIndex with its posts in torralin_bbs1; returns {ThreadID, topic post ID, reply IDs...}.</summary>
+        int[] AddThread(int board, string topic, int replies, string score)
+        {
+            int t = Id("INSERT INTO torralin_Thread(BoardID,Topic,PostTable,Author,AuthorID,AuthorIP,LastPost,Score,Emot,Recount) VALUES("
+                + board + ",'" + topic + "','torralin_bbs1','版务作者'," + author + ",'127.0.0.1','','','', " + replies + ")");
+            site.Sql("INSERT INTO torralin_ThreadIndex(ThreadID,BoardID,Category,IsHide) VALUES(" + t + "," + board + ",0,0)");
+            int[] ids = new int[replies + 2];
+            ids[0] = t;
+            for (int i = 0; i <= replies; i++)
+                ids[i + 1] = Id("INSERT INTO torralin_bbs1(BoardID,ParentID,RootID,Topic,Body,Author,AuthorID,AuthorIP,Emot,PostBuyUser,Score,Flag) VALUES("
+                    + board + "," + (i == 0 ? 0 : ids[1]) + "," + t + ",'" + topic + "','内容" + i + "','版务作者'," + author + ",'127.0.0.1','','','" + (i == 0 ? score : "") + "'," + (i + 1) + ")");
+            site.Sql("UPDATE torralin_Thread SET Flag='" + string.Join(",", Array.ConvertAll(ids, x => x.ToString()), 1, replies + 1) + "' WHERE ThreadID=" + t);
+            site.Sql("UPDATE torralin_Board SET TopicNum=TopicNum+1,ReNum=ReNum+" + replies + ",TodayNum=TodayNum+" + (replies + 1) + " WHERE BoardID=" + board);
+            return ids;
+        }
+
+        void Restart()
+        {
+            Browser b = new Browser(site);
+            b.Get("Default.aspx?p=info");
+            string sid = Session(b);
+            File.SetLastWriteTime(Path.Combine(site.Site, "web.config"), DateTime.Now);
+            for (int i = 0; i < 150 && Session(b) == sid; i++) { Thread.Sleep(200); b.Get("Default.aspx?p=info"); }
+        }
+
+        string Session(Browser b)
+        {
+            Cookie c = b.Cookies.GetCookies(new Uri(site.Url))["ASP.NET_SessionId"];
+            return c == null ? "" : c.Value;
+        }
+
+        Browser Login(string user, string pass)
+        {
+            Browser b = new Browser(site);
+            b.Get("Default.aspx?p=login");
+            b.Post("Default.aspx?p=login", "Login_User", user, "Login_Pass", pass, "CookieDate", "0", "UserHide", "0", "Login_Submit", "登录");
+            Assert.Contains("登录成功", b.Page);
+            return b;
+        }
+
+        // the post in the query string: key "" (ForumControl reads QueryString[""])
+        static string Post(string page, int board, int[] t, int post)
+        {
+            return "Default.aspx?p=" + page + "&ForumID=" + board + "&ThreadID=" + t[0] + "&=" + post;
+        }
+
+        string One(string sql) { return site.Sql(sql)[0]; }
+
+        [Fact]
+        public void ModeratorPinsLocksAndRatesAThread()
+        {
+            Browser b = Login("admin", "admin888");
+            string url = Post("bbsEdit", boardA, tEdit, tEdit[1]);
+            b.Get(url);
+            Assert.Contains("待置顶的主题", b.Page);
+            int wealth = int.Parse(One("SELECT UserWealth FROM torralin_User WHERE UserID=" + author));
+            b.Post(url, "TopMode", "1", "IsLock", "1", "Wealth", "5", "EP", "1", "Memo", "不错", "Submit", "保存");
+            Assert.Contains("帖子 " + tEdit[1] + " 已保存", b.Page);
+            Assert.Equal("1|1", string.Join("|", site.Sql("SELECT TopMode FROM torralin_Thread WHERE ThreadID=" + tEdit[0] + " UNION ALL SELECT IsLock FROM torralin_Thread WHERE ThreadID=" + tEdit[0])));
+            Assert.Contains(tEdit[0].ToString(), One("SELECT Flag FROM torralin_ThreadTop WHERE BoardID=" + boardA).Split(','));
+            Assert.StartsWith("admin$", One("SELECT Score FROM torralin_bbs1 WHERE ID=" + tEdit[1]));
+            Assert.Equal((wealth + 5).ToString(), One("SELECT UserWealth FROM torralin_User WHERE UserID=" + author));
+        }
+
+        [Fact]
+        public void AdminRemovesARating()
+        {
+            Browser b = Login("admin", "admin888");
+            string url = Post("bbsEdit", boardA, tRate, tRate[1]);
+            b.Get(url);
+            Assert.Contains("版主乙 于 2020-01-01 10:00:00", b.Page);
+            string target = Regex.Match(b.Page, @"__doPostBack\(&#39;([^&]*)&#39;,&#39;&#39;\)"">删除").Groups[1].Value;
+            int wealth = int.Parse(One("SELECT UserWealth FROM torralin_User WHERE UserID=" + author));
+            b.Post(url, "__EVENTTARGET", target, "__EVENTARGUMENT", "");
+            Assert.Contains("评分已删除", b.Page);
+            Assert.Equal("", One("SELECT Score FROM torralin_bbs1 WHERE ID=" + tRate[1]));
+            Assert.Equal((wealth - 3).ToString(), One("SELECT UserWealth FROM torralin_User WHERE UserID=" + author));
+        }
+
+        [Fact]
+        public void MemberWhoIsNotAModeratorCannotEdit()
+        {
+            Browser b = Login("版务作者", "pass1234");
+            b.Get(Post("bbsEdit", boardA, tEdit, tEdit[1]));
+            Assert.DoesNotContain("$Topic\"", b.Page);
+            Assert.Contains("-信息</title>", b.Page);
+        }
+
+        [Fact]
+        public void ModeratorMovesAThreadToAnotherBoard()
+        {
+            Browser b = Login("admin", "admin888");
+            string[] before = site.Sql("SELECT TopicNum||','||ReNum FROM torralin_Board WHERE BoardID IN (" + boardA + "," + boardB + ") ORDER BY BoardID").ToArray();
+            string url = Post("bbsMove", boardA, tMove, tMove[1]);
+            b.Get(url);
+            b.Post(url, "TargetForum", boardB.ToString(), "Submit", "移动");
+            Assert.Contains("已移动到", b.Page);
+            Assert.Equal(boardB.ToString(), One("SELECT BoardID FROM torralin_Thread WHERE ThreadID=" + tMove[0]));
+            Assert.Equal(new[] { boardB.ToString(), boardB.ToString() }, site.Sql("SELECT BoardID FROM torralin_bbs1 WHERE RootID=" + tMove[0]).ToArray());
+            string[] after = site.Sql("SELECT TopicNum||','||ReNum FROM torralin_Board WHERE BoardID IN (" + boardA + "," + boardB + ") ORDER BY BoardID").ToArray();
+            Assert.Equal(Shift(before[0], -1, -1), after[0]);
+            Assert.Equal(Shift(before[1], 1, 1), after[1]);
+        }
+
+        static string Shift(string counts, int topics, int replies)
+        {
+            string[] c = counts.Split(',');
+            return (int.Parse(c[0]) + topics) + "," + (int.Parse(c[1]) + replies);
+        }
+
+        [Fact]
+        public void MoveToTheSameBoardIsRefused()
+        {
+            Browser b = Login("admin", "admin888");
+            string url = Post("bbsMove", boardA, tEdit, tEdit[1]);
+            b.Get(url);
+            b.Post(url, "TargetForum", boardA.ToString(), "Submit", "移动");
+            Assert.Contains("目标版面错误", b.Page);
+            Assert.Equal(boardA.ToString(), One("SELECT BoardID FROM torralin_Thread WHERE ThreadID=" + tEdit[0]));
+        }
+
+        [Fact]
+        public void ModeratorMovesSeveralThreadsAtOnce()
+        {
+            Browser b = Login("admin", "admin888");
+            b.Get("Default.aspx?p=bbsMoveMore");
+            b.Post("Default.aspx?p=bbsMoveMore", "MoveMeta", boardA + "," + tMore1[0] + "," + tMore1[1] + "$" + boardA + "," + tMore2[0] + "," + tMore2[2], "MoveTag", boardB.ToString());
+            Assert.Contains("帖子 " + tMore1[1] + "," + tMore2[2] + " 已移动", b.Page);
+            Assert.Equal(new[] { boardB.ToString(), boardB.ToString() }, site.Sql("SELECT BoardID FROM torralin_ThreadIndex WHERE ThreadID IN (" + tMore1[0] + "," + tMore2[0] + ")").ToArray());
+        }
+
+        [Fact]
+        public void BadMoveMetaIsReported()
+        {
+            Browser b = Login("admin", "admin888");
+            b.Get("Default.aspx?p=bbsMoveMore");
+            b.Post("Default.aspx?p=bbsMoveMore", "MoveMeta", "版务甲", "MoveTag", boardB.ToString());
+            Assert.Contains("帖子列表或目标版面格式错误", b.Page);
+        }
+
+        [Fact]
+        public void ModeratorDeletesTwoPostsAtOnce()
+        {
+            Browser b = Login("admin", "admin888");
+            string before = One("SELECT TopicNum||','||ReNum FROM torralin_Board WHERE BoardID=" + boardA);
+            b.Get("Default.aspx?p=bbsDeleteMore");
+            b.Post("Default.aspx?p=bbsDeleteMore", "DeleteMeta", boardA + "," + tDel1[0] + "," + tDel1[1] + "$" + boardA + "," + tDel2[0] + "," + tDel2[2]);
+            Assert.Contains("帖子 " + tDel1[1] + "," + tDel2[2] + " 已删除", b.Page);
+            Assert.Empty(site.Sql("SELECT ThreadID FROM torralin_Thread WHERE ThreadID=" + tDel1[0]));
+            Assert.Empty(site.Sql("SELECT ID FROM torralin_bbs1 WHERE RootID=" + tDel1[0] + " OR ID=" + tDel2[2]));
+            Assert.Equal(tDel2[1].ToString(), One("SELECT Flag FROM torralin_Thread WHERE ThreadID=" + tDel2[0]));
+            Assert.Equal(Shift(before, -1, -2), One("SELECT TopicNum||','||ReNum FROM torralin_Board WHERE BoardID=" + boardA));
+        }
+    }
+}
