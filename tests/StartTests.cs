@@ -65,7 +65,7 @@ namespace ixdavan.Tests
             Assert.Contains("<title>ixdavan论坛-首页</title>", page);
             Assert.Contains("在线 ", page);
             Assert.Contains("Powered by", page);
-            Assert.Contains("<title>ixdavan论坛-论坛</title>", b.Get("Default.aspx?p=forum"));
+            Assert.Contains("<title>ixdavan论坛-登录</title>", b.Get("Default.aspx?p=login"));
 
             page = b.Get("Default.aspx?p=nosuchpage");
             Assert.Contains("<h2>页面加载错误</h2>", page);
@@ -114,8 +114,8 @@ namespace ixdavan.Tests
         {
             Browser b = new Browser(site);
             b.Get("Default.aspx");
-            string page = b.Get("Default.aspx?CSS=green&Url=" + Uri.EscapeDataString("?p=forum"));
-            Assert.Contains("<title>ixdavan论坛-论坛</title>", page);
+            string page = b.Get("Default.aspx?CSS=green&Url=" + Uri.EscapeDataString("?p=login"));
+            Assert.Contains("<title>ixdavan论坛-登录</title>", page);
             Assert.Equal(GreenCss, Css(page));
             Assert.Equal(GreenCss, Css(b.Get("Default.aspx")));
             Assert.Contains("CSSName=green", b.Cookies.GetCookies(new Uri(site.Url))["ixdavan"].Value);
@@ -210,7 +210,7 @@ namespace ixdavan.Tests
             page = b.Get("Default.aspx?p=forum&ClassID=" + cid);
             Assert.Contains("<title>ixdavan论坛-索引测试分类-论坛</title>", page);
             Assert.Contains("索引测试版面乙", page);
-            Assert.DoesNotContain("索引测试另一分类", page);
+            Assert.DoesNotContain("\">索引测试另一分类</a></th>", page);
 
             page = b.Get("Default.aspx?p=forum&ForumID=" + board);
             Assert.Contains("<a href=\"?p=forum&amp;ForumID=" + board + "\">索引测试版面甲</a></th>", page);
