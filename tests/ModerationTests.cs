@@ -129,6 +129,16 @@ namespace ixdavan.Tests
         }
 
         [Fact]
+        public void ThreadViewLinksTheModerationPagesOnlyForModerators()
+        {
+            string edit = "?p=bbsEdit&amp;ForumID=" + boardA + "&amp;ThreadID=" + tRate[0] + "&amp;=" + tRate[1];
+            Assert.Contains(edit, Login("admin", "admin888").Get("Default.aspx?p=thread&ThreadID=" + tRate[0]));
+            string page = Login("版务作者", "pass1234").Get("Default.aspx?p=thread&ThreadID=" + tRate[0]);
+            Assert.DoesNotContain(edit, page);
+            Assert.Contains("&amp;=" + tRate[1] + "&amp;Edit=1", page);
+        }
+
+        [Fact]
         public void MemberWhoIsNotAModeratorCannotEdit()
         {
             Browser b = Login("版务作者", "pass1234");

@@ -1,4 +1,8 @@
 <%@ Control Language="C#" %>
+<script runat="server">
+ixdavan.BaseClasses.ForumControl fc = new ixdavan.BaseClasses.ForumControl();
+bool Manager { get { return fc.UserIsAdmin || fc.UserIsSuperModerator || fc.UserIsThisModerator; } }
+</script>
 <ix:RepeaterPlus ID="ThreadVote" runat="server"><ItemTemplate>
 <div class="vote">
 <h3>投票：<%# Eval("VoteTitle") %>（<%# Eval("Voters") %> 人参与）</h3>
@@ -33,5 +37,11 @@
 <asp:Literal ID="NoAttUA" runat="server" Text='<div class="attach">${ThreadLists,NoAttUA}</div>' />
 <ix:RepeaterPlus ID="ThreadScore" runat="server" HeaderContent='<div class="score">评分：' FooterContent="</div>"><ItemTemplate><div><%# Eval("UserName") %> 金钱 <%# Eval("WealthStr") %> 经验 <%# Eval("EPStr") %> 魅力 <%# Eval("CPStr") %> <%# Eval("Memo") %> (<%# Eval("Time") %>)</div></ItemTemplate></ix:RepeaterPlus>
 <div class="sign"><%# Eval("AuthorSign") %></div>
+<div class="postlinks"><a href="?p=post&amp;ForumID=<%# Eval("ThreadForumID") %>&amp;ThreadID=<%# Eval("ThreadRootID") %>">回复</a>
+<a href="?p=post&amp;ForumID=<%# Eval("ThreadForumID") %>&amp;ThreadID=<%# Eval("ThreadRootID") %>&amp;=<%# Eval("ThreadID") %>&amp;Quote=1">引用</a>
+<asp:PlaceHolder runat="server" Visible='<%# fc.UserID > 0 && (Manager || (int)Eval("AuthorID") == fc.UserID) %>'><a href="?p=post&amp;ForumID=<%# Eval("ThreadForumID") %>&amp;ThreadID=<%# Eval("ThreadRootID") %>&amp;=<%# Eval("ThreadID") %>&amp;Edit=1">编辑</a></asp:PlaceHolder>
+<asp:PlaceHolder runat="server" Visible='<%# Manager %>'>| <a href="?p=bbsEdit&amp;ForumID=<%# Eval("ThreadForumID") %>&amp;ThreadID=<%# Eval("ThreadRootID") %>&amp;=<%# Eval("ThreadID") %>">管理</a>
+<a href="?p=bbsMove&amp;ForumID=<%# Eval("ThreadForumID") %>&amp;ThreadID=<%# Eval("ThreadRootID") %>&amp;=<%# Eval("ThreadID") %>">移动</a>
+<a href="?p=bbsDeleteMore&amp;DeleteMeta=<%# Eval("ThreadForumID") %>,<%# Eval("ThreadRootID") %>,<%# Eval("ThreadID") %>" onclick="return confirm('确定要删除吗？');">删除</a></asp:PlaceHolder></div>
 </td></tr></table>
 </ItemTemplate></ix:RepeaterPlus>
