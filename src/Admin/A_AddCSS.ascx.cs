@@ -19,6 +19,13 @@ namespace ixdavan.Admin
 		protected DropDownList CSS_IsDefault=new DropDownList();
 		protected Button Submit=new Button();
 
+		override protected void OnInit(EventArgs e)
+		{
+			base.OnInit (e);
+			if (!Page.IsPostBack) _BindData();
+			this.Submit.Click+=new System.EventHandler(this.Submit_Click);
+		}
+
 		private void _BindData()
 		{
 			Skin_Name.DataSource=kSkin.Skin;

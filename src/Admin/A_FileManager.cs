@@ -41,6 +41,26 @@ namespace ixdavan.Admin
 		
 		protected TextBox Tool_NewFile = new TextBox();
 		#endregion
+
+		#region OnInit
+		protected override void OnInit(EventArgs e)
+		{
+			base.OnInit(e);
+
+			//当前目录与文件
+			strDIR = (Request["dirnowvar"] != null) ? Request["dirnowvar"].Trim() : "";
+			strFILE = (Request["filenowvar"] != null) ? Request["filenowvar"].Trim() : "";
+
+			Tool_CreateDir.Click += new EventHandler(subCreateDir);
+			Tool_DeleteDir.Click += new EventHandler(subDeleteDir);
+			Tool_UploadFile.Click += new EventHandler(subUploadFile);
+			Tool_DeleteFile.Click += new EventHandler(subDeleteFile);
+			Tool_BackupFile.Click += new EventHandler(subBackupFile);
+			Tool_CreateFile.Click += new EventHandler(subCreateFile);
+
+			JobExecute();
+		}
+		#endregion
 		//事件处理
 
 		#region directory

@@ -6,6 +6,25 @@ using System.Web;
 using System.Web.UI.WebControls;
 namespace ixdavan.Admin {
 	public class A_KEY : BaseClasses.A_BASE {
+		protected override void OnInit(EventArgs e) {
+			base.OnInit(e);
+			this.BTN_RestartForum.Click += new EventHandler(this.BTN_RestartForum_Click);
+			this.BTN_ClearAllCache.Click += new EventHandler(this.BTN_ClearAllCache_Click);
+			this.BTN_ResetClassChild.Click += new EventHandler(this.BTN_ResetClassChild_Click);
+			this.BTN_ResetBoardChild.Click += new EventHandler(this.BTN_ResetBoardChild_Click);
+			this.BTN_ResetBoardRootCID.Click += new EventHandler(this.BTN_ResetBoardRootCID_Click);
+			this.BTN_ResetClassCache.Click += new EventHandler(this.BTN_ResetClassCache_Click);
+			this.BTN_ResetBoardCache.Click += new EventHandler(this.BTN_ResetBoardCache_Click);
+			this.BTN_ResetUserGroupCache.Click += new EventHandler(this.BTN_ResetUserGroupCache_Click);
+			this.BTN_ClearAfficheCache.Click += new EventHandler(this.BTN_ClearAfficheCache_Click);
+			this.BTN_ClearTableListCache.Click += new EventHandler(this.BTN_ClearTableListCache_Click);
+			this.BTN_ClearLockIPCache.Click += new EventHandler(this.BTN_ClearLockIPCache_Click);
+			this.BTN_ClearLinkCache.Click += new EventHandler(this.BTN_ClearLinkCache_Click);
+			this.BTN_ClearSkinCache.Click += new EventHandler(this.BTN_ClearSkinCache_Click);
+			this.BTN_ClearUAConfigCache.Click += new EventHandler(this.BTN_ClearUAConfigCache_Click);
+			this.BTN_ResetConst.Click += new EventHandler(this.BTN_ResetConst_Click);
+		}
+
 		private void BTN_ClearAllCache_Click(object sender, EventArgs e) {
 			IDictionaryEnumerator enumerator = HttpContext.Current.Cache.GetEnumerator();
 			while(enumerator.MoveNext()) {
