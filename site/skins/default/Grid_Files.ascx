@@ -9,7 +9,7 @@
 <asp:BoundColumn DataField="File_Uploader" HeaderText="上传者" ReadOnly="true" />
 <asp:BoundColumn DataField="File_Size" HeaderText="大小" ReadOnly="true" />
 <asp:BoundColumn DataField="File_Adddate" HeaderText="时间" ReadOnly="true" />
-<asp:HyperLinkColumn DataNavigateUrlField="File_ID" DataNavigateUrlFormatString="?p=filedelete&amp;File_ID={0}" Text="删除" />
+<asp:TemplateColumn><ItemTemplate><a href="?p=admin_filedelete&amp;File_ID=<%# Eval("File_ID") %>">删除</a></ItemTemplate></asp:TemplateColumn>
 
 </Columns>
 </asp:DataGrid>

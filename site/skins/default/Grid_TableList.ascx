@@ -5,6 +5,6 @@
 <Columns>
 <asp:BoundColumn DataField="Table_Name" HeaderText="数据表名" />
 <asp:BoundColumn DataField="Table_String" HeaderText="说明" />
-<asp:HyperLinkColumn DataNavigateUrlField="Table_Name" DataNavigateUrlFormatString="?p=tablelist&amp;Table_Name={0}" Text="设为当前数据表" />
+<asp:TemplateColumn><ItemTemplate><a href="?p=admin_tablelist&amp;Table_Name=<%# Eval("Table_Name") %>">设为当前数据表</a></ItemTemplate></asp:TemplateColumn>
 </Columns>
 </asp:DataGrid>

@@ -1,0 +1,297 @@
+using System;
+using System.IO;
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace ixdavan.Tests
+{
+    /// <summary>Back office, part 2 (issue 12): announcements, links, locked IPs, skins and CSS, post tables,
+    /// maintenance, files and the generic list grid.</summary>
+    [Collection("forum")]
+    public class BackOffice2Tests
+    {
+        readonly ForumSite site;
+        public BackOffice2Tests(ForumSite site) { this.site = site; }
+
+        static string NewName(string prefix) { return prefix + Guid.NewGuid().ToString("N").Substring(0, 8); }
+
+        Browser Admin()
+        {
+            Browser b = new Browser(site);
+            b.Get("Default.aspx?p=login");
+            b.Post("Default.aspx?p=login", "Login_User", "admin", "Login_Pass", "admin888", "CookieDate", "0", "Login_Submit", "登录");
+            b.Get("Default.aspx?p=admin_login");
+            b.Post("Default.aspx?p=admin_login", "Admin_Login_User", "admin", "Admin_Login_Pass", "admin888", "Admin_Login_Submit", "登录后台");
+            return b;
+        }
+
+        /// <summary>The name of the button with this id in the grid row that shows the given text.</summary>
+        static string RowButton(string page, string text, string id)
+        {
+            foreach (Match row in Regex.Matches(page, "<tr>.*?</tr>", RegexOptions.Singleline))
+                if (row.Value.Contains(">" + text + "<"))
+                    return Regex.Match(row.Value, "name=\"([^\"]*\\$" + id + ")\"").Groups[1].Value;
+            return null;
+        }
+
+        /// <summary>A skin of the test's own (skins/t12/ in the site copy) whose pages show the forum's announcement line,
+        /// links and skin list, and a plain post form; added through the skin form when missing.</summary>
+        void ShowSkin(Browser b)
+        {
+            string dir = Path.Combine(site.Site, "skins/t12");
+            if (File.Exists(Path.Combine(dir, "Page.config"))) return;
+            Directory.CreateDirectory(dir);
+            foreach (string f in new string[] { "Language.config", "Head.ascx", "Foot.ascx", "Info.ascx" })
+                File.Copy(Path.Combine(site.Site, "skins/default", f), Path.Combine(dir, f));
+            File.WriteAllText(Path.Combine(dir, "Show.ascx"), "<%@ Control Language=\"C#\" %>\n"
+                + "<div class=\"affiche\"><ix:ForumAffiche runat=\"server\" ShowType=\"Normal\" /></div>\n"
+                + "<ix:ForumLinks runat=\"server\" Template=\"${skinpath}Links.ascx\" />\n"
+                + "<ix:ForumSkins runat=\"server\" Template=\"${skinpath}Skins.ascx\" />\n");
+            File.WriteAllText(Path.Combine(dir, "Links.ascx"), "<%@ Control Language=\"C#\" %>\n"
+                + "<ix:RepeaterPlus ID=\"ForumLink\" runat=\"server\"><ItemTemplate><a href=\"<%# Eval(\"Url\") %>\"><%# Eval(\"Info\") %></a> </ItemTemplate></ix:RepeaterPlus>\n");
+            File.WriteAllText(Path.Combine(dir, "Skins.ascx"), "<%@ Control Language=\"C#\" %>\n"
+                + "<ix:RepeaterPlus ID=\"ForumSkin\" runat=\"server\"><ItemTemplate><a href=\"?Skin=<%# Eval(\"Name\") %>\"><%# Eval(\"Info\") %></a> </ItemTemplate></ix:RepeaterPlus>\n");
+            File.WriteAllText(Path.Combine(dir, "Post.ascx"), "<%@ Control Language=\"C#\" Inherits=\"ixdavan.ForumPost\" %>\n"
+                + "<asp:Literal ID=\"ShowMode\" runat=\"server\" Visible=\"false\" Text=\"1\" />\n"
+                + "<asp:Literal ID=\"ForumPage\" runat=\"server\" Visible=\"false\" Text=\"forum\" /><asp:Literal ID=\"ThreadPage\" runat=\"server\" Visible=\"false\" Text=\"thread\" />\n"
+                + "<form runat=\"server\"><asp:TextBox ID=\"Post_Topic\" runat=\"server\" />\n"
+                + "<ix:HtmlEditor ID=\"Post_Body\" runat=\"server\" EditorMode=\"TEXT\"><asp:TextBox ID=\"Post_Body_Text\" runat=\"server\" TextMode=\"MultiLine\" /></ix:HtmlEditor>\n"
+                + "<asp:TextBox ID=\"VerifyNum\" runat=\"server\" Visible=\"false\" /><asp:Button ID=\"Post_Submit\" runat=\"server\" Text=\"发表\" /></form>\n");
+            File.WriteAllText(Path.Combine(dir, "Page.config"), "<?xml version=\"1.0\" encoding=\"utf-8\"?>\n<Pages><Page>"
+                + "<DefaultPage>show</DefaultPage><LicensePage>show</LicensePage><EoIPage>info</EoIPage><Head>Head</Head><Foot>Foot</Foot>"
+                + "<info>Info|0|x|1|Head|Foot|x</info><show>Show|0|x|0|Head|Foot|x</show><post>Post|0|x|0|Head|Foot|x</post></Page></Pages>\n");
+            AddSkin(b, "t12", "测试皮肤", "skins/t12/");
+        }
+
+        static string AddSkin(Browser b, string name, string info, string path)
+        {
+            b.Get("Default.aspx?p=admin_addskin");
+            return b.Post("Default.aspx?p=admin_addskin", "Skin_Name", name, "Skin_Info", info, "Skin_Path", path,
+                "Skin_CultureInfo", "zh-CN", "Skin_IsAdmin", "1", "Skin_IsUrlReWrite", "0", "Submit", "添加皮肤");
+        }
+
+        /// <summary>Adds a class and a board to the database and rebuilds the forum's class and board caches
+        /// with the maintenance buttons; returns the board id.</summary>
+        string AddBoard(Browser b, string title)
+        {
+            string cid = site.Sql("INSERT INTO torralin_Class(ClassTitle,Child,ClassMode,[Order]) VALUES('" + title + "类',1,0,90); SELECT last_insert_rowid()")[0];
+            string bid = site.Sql("INSERT INTO torralin_Board(ClassID,RootCID,BoardTitle,BoardInfo,[Order]) VALUES(" + cid + "," + cid + ",'" + title + "','说明',1); SELECT last_insert_rowid()")[0];
+            b.Get("Default.aspx?p=admin_key");
+            b.Post("Default.aspx?p=admin_key", "BTN_ResetClassCache", "重建分类缓存");
+            b.Post("Default.aspx?p=admin_key", "BTN_ResetBoardCache", "重建版面缓存");
+            return bid;
+        }
+
+        [Fact]
+        public void AnAnnouncementIsShownOnTheAnnouncementLine()
+        {
+            Browser b = Admin();
+            ShowSkin(b);
+            string topic = NewName("公告");
+            b.Get("Default.aspx?p=admin_addaffiche");
+            Assert.Contains("公告已发布", b.Post("Default.aspx?p=admin_addaffiche", "Topic", topic, "Forum", "", "BodyText", "公告内容", "Submit", "发布公告"));
+            Assert.Equal(new[] { "0" }, site.Sql("SELECT BoardID FROM torralin_Affiche WHERE Topic='" + topic + "'").ToArray());
+            Assert.Contains(topic + "</a>", b.Get("Default.aspx?_Skin=t12&p=show"));
+
+            b.Get("Default.aspx?p=admin_addaffiche");
+            Assert.Contains("请填写公告标题", b.Post("Default.aspx?p=admin_addaffiche", "Topic", "", "Forum", "", "BodyText", "内容", "Submit", "发布公告"));
+        }
+
+        [Fact]
+        public void AFriendLinkIsShownWithTheLinks()
+        {
+            Browser b = Admin();
+            ShowSkin(b);
+            string word = NewName("友站");
+            b.Get("Default.aspx?p=admin_addlink");
+            Assert.Contains("友情链接已添加", b.Post("Default.aspx?p=admin_addlink", "Type", "0", "LinkWord", word, "Link", "http://" + word + ".example/", "Object", "朋友的网站", "Submit", "添加链接"));
+            Assert.Contains("<a href=\"http://" + word + ".example/\">" + word + "</a>", b.Get("Default.aspx?_Skin=t12&p=show"));
+
+            b.Get("Default.aspx?p=admin_addlink");
+            Assert.Contains("请填写网站地址", b.Post("Default.aspx?p=admin_addlink", "Type", "0", "LinkWord", word, "Link", "", "Object", "x", "Submit", "添加链接"));
+        }
+
+        [Fact]
+        public void ALockedIPRangeIsRefusedByTheForumUntilItIsRemoved()
+        {
+            Browser b = Admin();
+            b.Get("Default.aspx?p=admin_lockip");
+            Assert.Contains("起始 IP 格式不正确", b.Post("Default.aspx?p=admin_lockip", "IP_L", "127.0.0", "IP_R", "127.0.0.255", "Submit", "锁定"));
+            try
+            {
+                b.Get("Default.aspx?p=admin_lockip");
+                Assert.Contains("IP 已锁定", b.Post("Default.aspx?p=admin_lockip", "IP_L", "127.0.0.0", "IP_R", "127.0.0.255", "Submit", "锁定"));
+                Assert.Equal(new[] { "2130706431" }, site.Sql("SELECT ip1 FROM torralin_LockIP WHERE sip2='127.0.0.255'").ToArray());
+                Assert.Contains("您的 IP 地址已被禁止访问本论坛", b.Get("Default.aspx"));
+
+                // the back office still opens: the lock is removed in its list, then the lock cache is cleared
+                b.Get("Default.aspx?p=admin_lockips");
+                b.Post("Default.aspx?p=admin_lockips", RowButton(b.Page, "127.0.0.255", "DataGridTemplate_Delete"), "删除");
+                Assert.Empty(site.Sql("SELECT ID FROM torralin_LockIP"));
+            }
+            finally
+            {
+                site.Sql("DELETE FROM torralin_LockIP");
+                b.Get("Default.aspx?p=admin_key");
+                b.Post("Default.aspx?p=admin_key", "BTN_ClearLockIPCache", "清除锁定 IP 缓存");
+            }
+            Assert.Contains("Powered by", b.Get("Default.aspx"));
+        }
+
+        [Fact]
+        public void ANewSkinIsInTheSkinListAndCanBeUsed()
+        {
+            Browser b = Admin();
+            ShowSkin(b);
+            string name = NewName("s");
+            Assert.Contains("皮肤 " + name + " 已添加", AddSkin(b, name, name + "说明", "skins/t12/"));
+            Assert.Contains("<a href=\"?Skin=" + name + "\">" + name + "说明</a>", b.Get("Default.aspx?_Skin=t12&p=show"));
+            Assert.Contains("<a href=\"?Skin=" + name + "\">", b.Get("Default.aspx?_Skin=" + name));
+
+            Assert.Contains("请填写皮肤名称", AddSkin(b, "", "说明", "skins/t12/"));
+        }
+
+        [Fact]
+        public void ANewCSSVariantBecomesTheSkinsDefaultStylesheet()
+        {
+            Browser b = Admin();
+            string skin = NewName("s"), css = NewName("c");
+            AddSkin(b, skin, skin, "skins/default/");
+            b.Get("Default.aspx?p=admin_addcss");
+            Assert.Contains("<option value=\"" + skin + "\">", b.Page);
+            Assert.Contains("配色 " + css + " 已添加", b.Post("Default.aspx?p=admin_addcss", "Skin_Name", skin, "CSS_Name", css, "CSS_Info", "绿色", "CSS_Path", "css/green/", "CSS_IsDefault", "1", "Submit", "添加配色"));
+            Assert.Contains("href=\"skins/default/css/green/style.css\"", b.Get("Default.aspx?_Skin=" + skin));
+
+            b.Get("Default.aspx?p=admin_addcss");
+            Assert.Contains("请填写配色名称", b.Post("Default.aspx?p=admin_addcss", "Skin_Name", skin, "CSS_Name", "", "CSS_Info", "x", "CSS_Path", "css/", "CSS_IsDefault", "0", "Submit", "添加配色"));
+        }
+
+        [Fact]
+        public void ANewPostTableMadeCurrentTakesTheNextThread()
+        {
+            Browser b = Admin();
+            ShowSkin(b);
+            string board = AddBoard(b, NewName("版面"));
+            string table = NewName("bbs_"), before = site.Sql("SELECT Forum_Settings FROM torralin_Config")[0];
+            b.Get("Default.aspx?p=admin_tablelist");
+            Assert.Contains("数据表 " + table + " 已新建", b.Post("Default.aspx?p=admin_tablelist", "Table_Name", table, "Table_String", "新帖子表", "Submit", "新建数据表"));
+            Assert.Equal(new[] { "0" }, site.Sql("SELECT COUNT(*) FROM " + table).ToArray());
+            try
+            {
+                b.Get("Default.aspx?p=admin_tablelist&Table_Name=" + table);
+                Assert.Contains("当前帖子数据表已设为 " + table, b.Post("Default.aspx?p=admin_tablelist&Table_Name=" + table, "Update", "设为当前数据表"));
+                // only the current table changes in the settings (the download speed limit is stored back in KB)
+                Assert.Equal(before.Replace("|||torralin_bbs1|||", "|||" + table + "|||"), site.Sql("SELECT Forum_Settings FROM torralin_Config")[0]);
+
+                string topic = NewName("主题");
+                b.Get("Default.aspx?_Skin=t12&p=post&ForumID=" + board);
+                b.Post("Default.aspx?_Skin=t12&p=post&ForumID=" + board, "Post_Topic", topic, "Post_Body_Text", "正文", "Post_Submit", "发表");
+                Assert.Equal(new[] { table }, site.Sql("SELECT PostTable FROM torralin_Thread WHERE Topic='" + topic + "'").ToArray());
+                Assert.Equal(new[] { "正文" }, site.Sql("SELECT Body FROM " + table + " WHERE Topic='" + topic + "'").ToArray());
+            }
+            finally
+            {
+                b.Get("Default.aspx?p=admin_tablelist&Table_Name=torralin_bbs1");
+                b.Post("Default.aspx?p=admin_tablelist&Table_Name=torralin_bbs1", "Update", "设为当前数据表");
+            }
+            Assert.Equal(before, site.Sql("SELECT Forum_Settings FROM torralin_Config")[0]);
+
+            b.Get("Default.aspx?p=admin_tablelist");
+            Assert.Contains("数据表名不正确", b.Post("Default.aspx?p=admin_tablelist", "Table_Name", "1bad", "Table_String", "x", "Submit", "新建数据表"));
+        }
+
+        [Fact]
+        public void TheMaintenanceButtonsRebuildTheCachesAndRecountTheForum()
+        {
+            Browser b = Admin();
+            string title = NewName("版面");
+            site.Sql("INSERT INTO torralin_Class(ClassTitle,Child,ClassMode,[Order]) VALUES('" + title + "类',0,0,91)");
+            site.Sql("INSERT INTO torralin_Board(ClassID,RootCID,BoardTitle,BoardInfo,[Order]) VALUES((SELECT MAX(ClassID) FROM torralin_Class),(SELECT MAX(ClassID) FROM torralin_Class),'" + title + "','说明',1)");
+            Assert.DoesNotContain(title, b.Get("Default.aspx"));
+
+            b.Get("Default.aspx?p=admin_key");
+            b.Post("Default.aspx?p=admin_key", "BTN_ResetClassCache", "重建分类缓存");
+            b.Post("Default.aspx?p=admin_key", "BTN_ResetBoardCache", "重建版面缓存");
+            b.Post("Default.aspx?p=admin_key", "BTN_ResetClassChild", "重计分类下级数");
+            Assert.Contains(title, b.Get("Default.aspx"));
+            Assert.Equal(new[] { "1" }, site.Sql("SELECT Child FROM torralin_Class WHERE ClassTitle='" + title + "类'").ToArray());
+
+            site.Sql("UPDATE torralin_Config SET Forum_UserNum=0");
+            b.Get("Default.aspx?p=admin_key");
+            b.Post("Default.aspx?p=admin_key", "BTN_ResetConst", "重新统计论坛数据");
+            Assert.Equal(site.Sql("SELECT COUNT(*) FROM torralin_User"), site.Sql("SELECT Forum_UserNum FROM torralin_Config"));
+        }
+
+        [Fact]
+        public void ATextFileOfTheSiteIsEdited()
+        {
+            Browser b = Admin();
+            string name = NewName("t") + ".txt";
+            File.WriteAllText(Path.Combine(site.Site, "inc", name), "旧的内容");
+            Assert.Contains("旧的内容", b.Get("Default.aspx?p=admin_file&FilePath=inc/" + name));
+            Assert.Contains("已保存", b.Post("Default.aspx?p=admin_file&FilePath=inc/" + name, "Code", "utf-8", "Data", "新的内容", "Submit", "保存文件"));
+            Assert.Contains("新的内容", new Browser(site).Get("inc/" + name));
+
+            Assert.Contains("不存在", b.Get("Default.aspx?p=admin_file&FilePath=inc/no-" + name));
+        }
+
+        [Fact]
+        public void AnAttachmentIsDeletedWithItsFile()
+        {
+            Browser b = Admin();
+            string name = NewName("a") + ".txt", file = Path.Combine(site.Site, "UploadFile", name);
+            File.WriteAllText(file, "附件");
+            string id = site.Sql("INSERT INTO torralin_UpFile(File_Name,File_Ext,File_Uploader,Real_Name,File_Size) VALUES('" + name + "','txt','admin','" + name + "',6); SELECT last_insert_rowid()")[0];
+            Assert.Contains("?p=admin_filedelete&amp;File_ID=" + id, b.Get("Default.aspx?p=admin_files"));
+
+            b.Get("Default.aspx?p=admin_filedelete&File_ID=" + id);
+            Assert.Contains("附件 " + id + "（" + name + "）已删除", b.Post("Default.aspx?p=admin_filedelete&File_ID=" + id, "Submit", "删除附件"));
+            Assert.False(File.Exists(file));
+            Assert.Empty(site.Sql("SELECT File_ID FROM torralin_UpFile WHERE File_ID=" + id));
+
+            Assert.Contains("附件编号不正确", b.Get("Default.aspx?p=admin_filedelete&File_ID=abc"));
+        }
+
+        [Fact]
+        public void TheFileManagerCreatesAndDeletesFoldersAndFiles()
+        {
+            Browser b = Admin();
+            string dir = NewName("d"), path = Path.Combine(site.Site, "UploadFile", dir);
+            b.Get("Default.aspx?p=admin_filemanager");
+            b.Post("Default.aspx?p=admin_filemanager", "dirnowvar", "UploadFile", "Tool_Dir", dir, "Tool_CreateDir", "创建目录");
+            Assert.True(Directory.Exists(path));
+            b.Post("Default.aspx?p=admin_filemanager", "dirnowvar", "UploadFile/" + dir, "Tool_NewFile", "n.txt", "Tool_CreateFile", "创建文件");
+            b.Post("Default.aspx?p=admin_filemanager", "filenowvar", "UploadFile/" + dir + "/n.txt", "Tool_BackupFile", "备份当前文件");
+            Assert.True(File.Exists(Path.Combine(path, "n.txt.bak")));
+            b.Post("Default.aspx?p=admin_filemanager", "filenowvar", "UploadFile/" + dir + "/n.txt", "Tool_DeleteFile", "删除当前文件");
+            Assert.Equal(new[] { Path.Combine(path, "n.txt.bak") }, Directory.GetFiles(path));
+            // the jobs also run from the address, as the folder tree calls them
+            Assert.Contains("document.getElementById('dirnow').innerHTML = 'UploadFile';", b.Get("Default.aspx?p=admin_filemanager&job=deletedir&dirnowvar=UploadFile/" + dir));
+            Assert.False(Directory.Exists(path));
+
+            b.Get("Default.aspx?p=admin_filemanager");
+            Assert.Contains("alert('请填写目录名')", b.Post("Default.aspx?p=admin_filemanager", "dirnowvar", "UploadFile", "Tool_Dir", "", "Tool_CreateDir", "创建目录"));
+        }
+
+        [Fact]
+        public void AMemberLockedInTheMemberListCannotLogIn()
+        {
+            string name = NewName("m");
+            site.Sql("INSERT INTO torralin_User(UserName,UserPassword,UserEmail,UserGroupID,lockuser) VALUES('" + name + "','E52D98C459819A11775936D8DFBB7929','" + name + "@example.com',4,0)");
+            Browser b = Admin();
+            b.Get("Default.aspx?p=admin_users");
+            b.Post("Default.aspx?p=admin_users", RowButton(b.Page, name, "Edit"), "编辑");
+            string row = RowButton(b.Page, name, "Update");
+            Assert.NotNull(row);
+            string prefix = row.Substring(0, row.Length - "Update".Length);
+            b.Post("Default.aspx?p=admin_users", prefix + "UserGroupID", "5", prefix + "lockuser", "1", row, "保存");
+            Assert.Equal(new[] { "5" }, site.Sql("SELECT UserGroupID FROM torralin_User WHERE UserName='" + name + "'").ToArray());
+            Assert.Equal(new[] { "1" }, site.Sql("SELECT lockuser FROM torralin_User WHERE UserName='" + name + "'").ToArray());
+            Assert.Matches(name + "</td><td>[^<]*</td><td>锁定</td>", b.Page);
+
+            Browser m = new Browser(site);
+            m.Get("Default.aspx?p=login");
+            Assert.Contains("您的帐号已被锁定", m.Post("Default.aspx?p=login", "Login_User", name, "Login_Pass", "secret1", "CookieDate", "0", "Login_Submit", "登录"));
+        }
+    }
+}
