@@ -21,3 +21,24 @@
 <li><a href="?p=admin_usergroupua&amp;UserGroupID=<%= r["UserGroupID"] %>"><%= r["UserTitle"] %></a></li>
 <% } %>
 </ul>
+<h3>公告、链接、IP、皮肤、数据表与文件</h3>
+<ul>
+<li><a href="?p=admin_addaffiche">发布公告</a></li>
+<li><a href="?p=admin_affiches">公告管理</a></li>
+<li><a href="?p=admin_addlink">添加友情链接</a></li>
+<li><a href="?p=admin_links">友情链接管理</a></li>
+<li><a href="?p=admin_lockip">锁定 IP</a></li>
+<li><a href="?p=admin_lockips">锁定 IP 管理</a></li>
+<li><a href="?p=admin_addskin">添加皮肤</a></li>
+<li><a href="?p=admin_addcss">添加配色</a></li>
+<li><a href="?p=admin_skins">皮肤管理</a></li>
+<li><a href="?p=admin_tablelist">帖子数据表</a></li>
+<li><a href="?p=admin_key">论坛维护</a></li>
+<li><a href="?p=admin_file&amp;FilePath=skins/default/css/style.css">编辑样式表</a></li>
+<li><a href="?p=admin_filemanager">文件管理</a></li>
+<li><a href="?p=admin_files">附件管理</a></li>
+<li><a href="?p=admin_users">会员管理</a></li>
+<li><a href="?p=admin_forums">分类与版面管理</a></li>
+<li><a href="?p=admin_groups">用户组管理</a></li>
+<li><a href="?p=admin_admins">管理员帐号</a></li>
+</ul>
