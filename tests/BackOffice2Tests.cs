@@ -34,35 +34,6 @@ namespace ixdavan.Tests
             return null;
         }
 
-        /// <summary>A skin of the test's own (skins/t12/ in the site copy) whose pages show the forum's announcement line,
-        /// links and skin list, and a plain post form; added through the skin form when missing.</summary>
-        void ShowSkin(Browser b)
-        {
-            string dir = Path.Combine(site.Site, "skins/t12");
-            if (File.Exists(Path.Combine(dir, "Page.config"))) return;
-            Directory.CreateDirectory(dir);
-            foreach (string f in new string[] { "Language.config", "Head.ascx", "Foot.ascx", "Info.ascx" })
-                File.Copy(Path.Combine(site.Site, "skins/default", f), Path.Combine(dir, f));
-            File.WriteAllText(Path.Combine(dir, "Show.ascx"), "<%@ Control Language=\"C#\" %>\n"
-                + "<div class=\"affiche\"><ix:ForumAffiche runat=\"server\" ShowType=\"Normal\" /></div>\n"
-                + "<ix:ForumLinks runat=\"server\" Template=\"${skinpath}Links.ascx\" />\n"
-                + "<ix:ForumSkins runat=\"server\" Template=\"${skinpath}Skins.ascx\" />\n");
-            File.WriteAllText(Path.Combine(dir, "Links.ascx"), "<%@ Control Language=\"C#\" %>\n"
-                + "<ix:RepeaterPlus ID=\"ForumLink\" runat=\"server\"><ItemTemplate><a href=\"<%# Eval(\"Url\") %>\"><%# Eval(\"Info\") %></a> </ItemTemplate></ix:RepeaterPlus>\n");
-            File.WriteAllText(Path.Combine(dir, "Skins.ascx"), "<%@ Control Language=\"C#\" %>\n"
-                + "<ix:RepeaterPlus ID=\"ForumSkin\" runat=\"server\"><ItemTemplate><a href=\"?Skin=<%# Eval(\"Name\") %>\"><%# Eval(\"Info\") %></a> </ItemTemplate></ix:RepeaterPlus>\n");
-            File.WriteAllText(Path.Combine(dir, "Post.ascx"), "<%@ Control Language=\"C#\" Inherits=\"ixdavan.ForumPost\" %>\n"
-                + "<asp:Literal ID=\"ShowMode\" runat=\"server\" Visible=\"false\" Text=\"1\" />\n"
-                + "<asp:Literal ID=\"ForumPage\" runat=\"server\" Visible=\"false\" Text=\"forum\" /><asp:Literal ID=\"ThreadPage\" runat=\"server\" Visible=\"false\" Text=\"thread\" />\n"
-                + "<form runat=\"server\"><asp:TextBox ID=\"Post_Topic\" runat=\"server\" />\n"
-                + "<ix:HtmlEditor ID=\"Post_Body\" runat=\"server\" EditorMode=\"TEXT\"><asp:TextBox ID=\"Post_Body_Text\" runat=\"server\" TextMode=\"MultiLine\" /></ix:HtmlEditor>\n"
-                + "<asp:TextBox ID=\"VerifyNum\" runat=\"server\" Visible=\"false\" /><asp:Button ID=\"Post_Submit\" runat=\"server\" Text=\"发表\" /></form>\n");
-            File.WriteAllText(Path.Combine(dir, "Page.config"), "<?xml version=\"1.0\" encoding=\"utf-8\"?>\n<Pages><Page>"
-                + "<DefaultPage>show</DefaultPage><LicensePage>show</LicensePage><EoIPage>info</EoIPage><Head>Head</Head><Foot>Foot</Foot>"
-                + "<info>Info|0|x|1|Head|Foot|x</info><show>Show|0|x|0|Head|Foot|x</show><post>Post|0|x|0|Head|Foot|x</post></Page></Pages>\n");
-            AddSkin(b, "t12", "测试皮肤", "skins/t12/");
-        }
-
         static string AddSkin(Browser b, string name, string info, string path)
         {
             b.Get("Default.aspx?p=admin_addskin");
@@ -86,12 +57,11 @@ namespace ixdavan.Tests
         public void AnAnnouncementIsShownOnTheAnnouncementLine()
         {
             Browser b = Admin();
-            ShowSkin(b);
             string topic = NewName("公告");
             b.Get("Default.aspx?p=admin_addaffiche");
             Assert.Contains("公告已发布", b.Post("Default.aspx?p=admin_addaffiche", "Topic", topic, "Forum", "", "BodyText", "公告内容", "Submit", "发布公告"));
             Assert.Equal(new[] { "0" }, site.Sql("SELECT BoardID FROM torralin_Affiche WHERE Topic='" + topic + "'").ToArray());
-            Assert.Contains(topic + "</a>", b.Get("Default.aspx?_Skin=t12&p=show"));
+            Assert.Contains(topic + "</a>", b.Get("Default.aspx"));
 
             b.Get("Default.aspx?p=admin_addaffiche");
             Assert.Contains("请填写公告标题", b.Post("Default.aspx?p=admin_addaffiche", "Topic", "", "Forum", "", "BodyText", "内容", "Submit", "发布公告"));
@@ -101,11 +71,10 @@ namespace ixdavan.Tests
         public void AFriendLinkIsShownWithTheLinks()
         {
             Browser b = Admin();
-            ShowSkin(b);
             string word = NewName("友站");
             b.Get("Default.aspx?p=admin_addlink");
             Assert.Contains("友情链接已添加", b.Post("Default.aspx?p=admin_addlink", "Type", "0", "LinkWord", word, "Link", "http://" + word + ".example/", "Object", "朋友的网站", "Submit", "添加链接"));
-            Assert.Contains("<a href=\"http://" + word + ".example/\">" + word + "</a>", b.Get("Default.aspx?_Skin=t12&p=show"));
+            Assert.Contains("<a href=\"http://" + word + ".example/\" title=\"" + word + "\"", b.Get("Default.aspx"));
 
             b.Get("Default.aspx?p=admin_addlink");
             Assert.Contains("请填写网站地址", b.Post("Default.aspx?p=admin_addlink", "Type", "0", "LinkWord", word, "Link", "", "Object", "x", "Submit", "添加链接"));
@@ -142,13 +111,12 @@ namespace ixdavan.Tests
         public void ANewSkinIsInTheSkinListAndCanBeUsed()
         {
             Browser b = Admin();
-            ShowSkin(b);
             string name = NewName("s");
-            Assert.Contains("皮肤 " + name + " 已添加", AddSkin(b, name, name + "说明", "skins/t12/"));
-            Assert.Contains("<a href=\"?Skin=" + name + "\">" + name + "说明</a>", b.Get("Default.aspx?_Skin=t12&p=show"));
-            Assert.Contains("<a href=\"?Skin=" + name + "\">", b.Get("Default.aspx?_Skin=" + name));
+            Assert.Contains("皮肤 " + name + " 已添加", AddSkin(b, name, name + "说明", "skins/default/"));
+            Assert.Contains("<a href=\"?Skin=" + name + "\">" + name + "说明</a>", b.Get("Default.aspx"));
+            Assert.Contains("<a href=\"?Skin=" + name + "\" class=\"now\">", b.Get("Default.aspx?_Skin=" + name));
 
-            Assert.Contains("请填写皮肤名称", AddSkin(b, "", "说明", "skins/t12/"));
+            Assert.Contains("请填写皮肤名称", AddSkin(b, "", "说明", "skins/default/"));
         }
 
         [Fact]
@@ -170,7 +138,6 @@ namespace ixdavan.Tests
         public void ANewPostTableMadeCurrentTakesTheNextThread()
         {
             Browser b = Admin();
-            ShowSkin(b);
             string board = AddBoard(b, NewName("版面"));
             string table = NewName("bbs_"), before = site.Sql("SELECT Forum_Settings FROM torralin_Config")[0];
             b.Get("Default.aspx?p=admin_tablelist");
@@ -184,8 +151,8 @@ namespace ixdavan.Tests
                 Assert.Equal(before.Replace("|||torralin_bbs1|||", "|||" + table + "|||"), site.Sql("SELECT Forum_Settings FROM torralin_Config")[0]);
 
                 string topic = NewName("主题");
-                b.Get("Default.aspx?_Skin=t12&p=post&ForumID=" + board);
-                b.Post("Default.aspx?_Skin=t12&p=post&ForumID=" + board, "Post_Topic", topic, "Post_Body_Text", "正文", "Post_Submit", "发表");
+                b.Get("Default.aspx?p=post&ForumID=" + board);
+                b.Post("Default.aspx?p=post&ForumID=" + board, "Post_Topic", topic, "Post_Body_Text", "正文", "Post_Submit", "发表");
                 Assert.Equal(new[] { table }, site.Sql("SELECT PostTable FROM torralin_Thread WHERE Topic='" + topic + "'").ToArray());
                 Assert.Equal(new[] { "正文" }, site.Sql("SELECT Body FROM " + table + " WHERE Topic='" + topic + "'").ToArray());
             }
