@@ -1,18 +1,12 @@
 // Stand-in for the outside control FreeTextBoxControls.FreeTextBox (FreeTextBox, assembly FreeTextBox.dll),
-// used by src/old2/HtmlEditor.cs. It is a plain <textarea>: no rich editor, no script.
+// used by src/old2/HtmlEditor.cs. It is a plain <textarea> (stubs/TextAreaEditor.cs): no rich editor, no script.
 // ToolbarLayout and EnableHtmlMode are kept for HtmlEditor to set; a textarea has no use for them.
-using System;
-using System.Collections.Specialized;
-using System.Web;
-using System.Web.UI;
-
 namespace FreeTextBoxControls
 {
-	public class FreeTextBox : Control, IPostBackDataHandler
+	public class FreeTextBox : ixdavan.Stubs.TextAreaEditor
 	{
 		private string _toolbarlayout = "";
 		private bool _enablehtmlmode = true;
-		private string _text = "";
 
 		/// <summary>
 		/// 工具栏布局
@@ -37,29 +31,8 @@ namespace FreeTextBoxControls
 		/// </summary>
 		public string Text
 		{
-			get { return _text; }
-			set { _text = (value == null ? "" : value); }
-		}
-
-		public bool LoadPostData(string postDataKey, NameValueCollection postCollection)
-		{
-			string posted = postCollection[postDataKey];
-			if (posted == null || posted == _text) return false;
-			_text = posted;
-			return true;
-		}
-
-		public void RaisePostDataChangedEvent()
-		{
-		}
-
-		protected override void Render(HtmlTextWriter writer)
-		{
-			writer.AddAttribute(HtmlTextWriterAttribute.Name, this.UniqueID);
-			writer.AddAttribute(HtmlTextWriterAttribute.Id, this.ClientID);
-			writer.RenderBeginTag(HtmlTextWriterTag.Textarea);
-			writer.Write("\r\n" + HttpUtility.HtmlEncode(_text));
-			writer.RenderEndTag();
+			get { return EditorText; }
+			set { EditorText = value; }
 		}
 	}
 }
