@@ -40,9 +40,7 @@ namespace ixdavan.Tests
                 DateTime now = DateTime.Now;
                 site.Sql("INSERT INTO torralin_User(UserName,UserPassword,UserEmail,UserGroupID,birthday) VALUES('寿星丁','x','d@localhost',4,'"
                     + (now.Year - 30) + "," + now.Month + "," + now.Day + "')");
-                File.SetLastWriteTimeUtc(Path.Combine(site.Site, "web.config"), DateTime.UtcNow);
-                Thread.Sleep(2000);
-                for (int i = 0; i < 60 && !new Browser(site).Get("Default.aspx").Contains("控件分类"); i++) Thread.Sleep(1000);
+                site.Restart();
             }
         }
 

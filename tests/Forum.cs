@@ -73,6 +73,24 @@ namespace ixdavan.Tests
             return rows;
         }
 
+        /// <summary>Restarts the forum as a change of web.config does: Config, kCache and the other lists kept in
+        /// memory are read again from the database. Waits until the browser's session gets a new id.</summary>
+        public void Restart(Browser b = null)
+        {
+            if (b == null) b = new Browser(this);
+            b.Get("Default.aspx?p=info");
+            string sid = b.SessionID;
+            File.SetLastWriteTime(Path.Combine(Site, "web.config"), DateTime.Now);
+            for (int i = 0; i < 150 && b.SessionID == sid; i++) { System.Threading.Thread.Sleep(200); b.Get("Default.aspx?p=info"); }
+        }
+
+        /// <summary>A password as the forum stores it (upper-case md5 hex).</summary>
+        public static string Md5(string s)
+        {
+            using (var md5 = System.Security.Cryptography.MD5.Create())
+                return BitConverter.ToString(md5.ComputeHash(Encoding.UTF8.GetBytes(s))).Replace("-", "");
+        }
+
         public void Dispose()
         {
             try { Process.Start("kill", "-TERM " + server.Id).WaitForExit(); server.WaitForExit(10000); } catch { }
@@ -90,6 +108,11 @@ namespace ixdavan.Tests
         public string Page = "", Location = "";
 
         public Browser(ForumSite site) { this.site = site; }
+
+        public string SessionID
+        {
+            get { Cookie c = Cookies.GetCookies(new Uri(site.Url))["ASP.NET_SessionId"]; return c == null ? "" : c.Value; }
+        }
 
         public string Get(string path)
         {

@@ -18,12 +18,6 @@ namespace ixdavan.Tests
 
         static string NewName() { return "m" + Guid.NewGuid().ToString("N").Substring(0, 8); }
 
-        static string Md5(string s)
-        {
-            using (var md5 = System.Security.Cryptography.MD5.Create())
-                return BitConverter.ToString(md5.ComputeHash(Encoding.UTF8.GetBytes(s))).Replace("-", "");
-        }
-
         string User(string name, string column)
         {
             return site.Sql("SELECT " + column + " FROM torralin_User WHERE UserName='" + name + "'")[0];
@@ -52,16 +46,13 @@ namespace ixdavan.Tests
             return b;
         }
 
-        /// <summary>Sets field i of Forum_Settings and restarts the application so that Config reads it again
-        /// (the restart is seen when a logged-in session is lost).</summary>
+        /// <summary>Sets field i of Forum_Settings and restarts the application so that Config reads it again.</summary>
         void Setting(int i, string value)
         {
             string[] s = site.Sql("SELECT Forum_Settings FROM torralin_Config")[0].Split(new string[] { "|||" }, StringSplitOptions.None);
             s[i] = value;
             site.Sql("UPDATE torralin_Config SET Forum_Settings='" + string.Join("|||", s) + "'");
-            Browser b = Login("admin", "admin888", "0");
-            File.SetLastWriteTimeUtc(Path.Combine(site.Site, "web.config"), DateTime.UtcNow);
-            for (int n = 0; n < 120 && b.Get("Default.aspx").Contains("?Logout=0"); n++) Thread.Sleep(500);
+            site.Restart();
         }
 
         [Fact]
@@ -72,8 +63,8 @@ namespace ixdavan.Tests
             Browser b = Register(name, "secret1");
             Assert.Contains("注册成功", b.Page);
             Assert.Contains(name + " | <a href=\"?p=profile\">", b.Page);
-            Assert.Equal(Md5("secret1"), User(name, "UserPassword"));
-            Assert.Equal(Md5("blue"), User(name, "Answer"));
+            Assert.Equal(ForumSite.Md5("secret1"), User(name, "UserPassword"));
+            Assert.Equal(ForumSite.Md5("blue"), User(name, "Answer"));
             Assert.Equal((users + 1).ToString(), site.Sql("SELECT Forum_UserNum FROM torralin_Config")[0]);
             Assert.Equal(name, site.Sql("SELECT Forum_NewUser FROM torralin_Config")[0]);
 
@@ -153,7 +144,7 @@ namespace ixdavan.Tests
                 b.Post("Default.aspx?p=lostpass", "Panel_1_UserName", name, "Panel_1_Submit", "下一步");
                 b.Post("Default.aspx?p=lostpass", "Panel_2_Answer", "blue", "Panel_2_Submit", "下一步");
                 Assert.Contains("新密码已设置", b.Post("Default.aspx?p=lostpass", "Panel_3_UserPass", "newpass1", "Panel_3_UserPassConfirm", "newpass1", "Panel_3_Submit", "设置新密码"));
-                Assert.Equal(Md5("newpass1"), User(name, "UserPassword"));
+                Assert.Equal(ForumSite.Md5("newpass1"), User(name, "UserPassword"));
             }
             finally { Setting(17, "1"); }
         }
@@ -170,12 +161,12 @@ namespace ixdavan.Tests
                 b.Post("Default.aspx?p=lostpass", "Panel_1_UserName", name, "Panel_1_Submit", "下一步");
                 b.Post("Default.aspx?p=lostpass", "Panel_2_Answer", "blue", "Panel_2_Submit", "下一步");
                 Assert.Contains("确认码已发送到您的注册邮箱", b.Post("Default.aspx?p=lostpass", "Panel_3_UserPass", "mailed12", "Panel_3_UserPassConfirm", "mailed12", "Panel_3_Submit", "设置新密码"));
-                Assert.Equal(Md5("secret1"), User(name, "UserPassword"));
+                Assert.Equal(ForumSite.Md5("secret1"), User(name, "UserPassword"));
                 string code = Regex.Match(smtp.Find("确认码是"), "确认码是：(\\w+)").Groups[1].Value;
 
                 b.Get("Default.aspx?p=activecode");
                 Assert.Contains("激活成功", b.Post("Default.aspx?p=activecode", "UserName", name, "Code", code, "Submit", "提交"));
-                Assert.Equal(Md5("mailed12"), User(name, "UserPassword"));
+                Assert.Equal(ForumSite.Md5("mailed12"), User(name, "UserPassword"));
                 Assert.Contains("登录成功", Login(name, "mailed12", "0").Page);
             }
         }
@@ -191,8 +182,8 @@ namespace ixdavan.Tests
             b.Get("Default.aspx?p=profile");
             Assert.Contains("资料修改成功", b.Post("Default.aspx?p=profile", "User_Pass_Old", "secret1", "User_Pass", "changed1", "User_Pass_Confirm", "changed1",
                 "User_Question", "最喜欢的颜色", "User_Answer", "x", "User_Email", name + "@example.com", "User_QQ", "12345", "Panel_2_Submit", "保存"));
-            Assert.Equal(Md5("changed1"), User(name, "UserPassword"));
-            Assert.Equal(Md5("blue"), User(name, "Answer"));
+            Assert.Equal(ForumSite.Md5("changed1"), User(name, "UserPassword"));
+            Assert.Equal(ForumSite.Md5("blue"), User(name, "Answer"));
             Assert.Equal("12345", User(name, "Oicq"));
         }
 

@@ -25,7 +25,7 @@ namespace ixdavan.Tests
             int cls = Id("INSERT INTO torralin_Class(ClassTitle,Child,ClassMode,[Order]) VALUES('版务分类',2,0,20)");
             boardA = Id("INSERT INTO torralin_Board(ClassID,RootCID,BoardTitle,BoardInfo,BoardMaster,[Order]) VALUES(" + cls + "," + cls + ",'版务甲','','',1)");
             boardB = Id("INSERT INTO torralin_Board(ClassID,RootCID,BoardTitle,BoardInfo,BoardMaster,[Order]) VALUES(" + cls + "," + cls + ",'版务乙','','',2)");
-            author = Id("INSERT INTO torralin_User(UserName,UserPassword,UserEmail,UserGroupID) VALUES('版务作者','" + Md5("pass1234") + "','m10@localhost',4)");
+            author = Id("INSERT INTO torralin_User(UserName,UserPassword,UserEmail,UserGroupID) VALUES('版务作者','" + ForumSite.Md5("pass1234") + "','m10@localhost',4)");
             tEdit = AddThread(boardA, "待置顶的主题", 1, "");
             tRate = AddThread(boardA, "有评分的主题", 0, "版主乙$2020-01-01 10:00:00$3$0$0$好");
             tMove = AddThread(boardA, "待移动的主题", 1, "");
@@ -34,19 +34,13 @@ namespace ixdavan.Tests
             tDel1 = AddThread(boardA, "待删除的主题", 1, "");
             tDel2 = AddThread(boardA, "删除一个回复", 1, "");
             site.Sql("UPDATE torralin_User SET UserWealth=3 WHERE UserID=" + author);
-            Restart();
+            site.Restart();
             ready = site.Url;
         }
 
         int Id(string insert)
         {
             return int.Parse(site.Sql(insert + "; SELECT last_insert_rowid()")[0]);
-        }
-
-        static string Md5(string s)
-        {
-            using (var md5 = System.Security.Cryptography.MD5.Create())
-                return BitConverter.ToString(md5.ComputeHash(System.Text.Encoding.UTF8.GetBytes(s))).Replace("-", "");
         }
 
         /// <summary>A thread in torralin_Thread/ThreadIndex with its posts in torralin_bbs1; returns {ThreadID, topic post ID, reply IDs...}.</summary>
@@ -63,21 +57,6 @@ namespace ixdavan.Tests
             site.Sql("UPDATE torralin_Thread SET Flag='" + string.Join(",", Array.ConvertAll(ids, x => x.ToString()), 1, replies + 1) + "' WHERE ThreadID=" + t);
             site.Sql("UPDATE torralin_Board SET TopicNum=TopicNum+1,ReNum=ReNum+" + replies + ",TodayNum=TodayNum+" + (replies + 1) + " WHERE BoardID=" + board);
             return ids;
-        }
-
-        void Restart()
-        {
-            Browser b = new Browser(site);
-            b.Get("Default.aspx?p=info");
-            string sid = Session(b);
-            File.SetLastWriteTime(Path.Combine(site.Site, "web.config"), DateTime.Now);
-            for (int i = 0; i < 150 && Session(b) == sid; i++) { Thread.Sleep(200); b.Get("Default.aspx?p=info"); }
-        }
-
-        string Session(Browser b)
-        {
-            Cookie c = b.Cookies.GetCookies(new Uri(site.Url))["ASP.NET_SessionId"];
-            return c == null ? "" : c.Value;
         }
 
         Browser Login(string user, string pass)

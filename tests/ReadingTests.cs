@@ -18,13 +18,6 @@ namespace ixdavan.Tests
         static int seq;
         static int feedBoard, feedThread;
 
-        void Reload()
-        {
-            File.SetLastWriteTimeUtc(Path.Combine(site.Site, "web.config"), DateTime.UtcNow);
-            System.Threading.Thread.Sleep(2500);
-            new Browser(site).Get("Default.aspx");
-        }
-
         string Id(string sql) { return site.Sql(sql)[0]; }
 
         /// <summary>A board with its own member and <paramref name="threads"/> threads (one topic post each) plus one pinned thread.</summary>
@@ -71,7 +64,7 @@ namespace ixdavan.Tests
         {
             string name = "rd" + (++seq) + "list";
             int board = Board(name, 25);
-            Reload();
+            site.Restart();
             Browser b = new Browser(site);
             string page = b.Get("Default.aspx?p=forum&ForumID=" + board);
             MatchCollection topics = Regex.Matches(page, "ThreadID=\\d+\">(置顶|主题)" + name + "[^<]*<");
@@ -99,7 +92,7 @@ namespace ixdavan.Tests
             string[] settings = old.Split(new string[] { "|||" }, StringSplitOptions.None);
             settings[21] = "7$讨论区$" + board + "|8$公告区$" + board;
             site.Sql("UPDATE torralin_Config SET Forum_Settings='" + string.Join("|||", settings) + "'");
-            Reload();
+            site.Restart();
             try
             {
                 Browser b = new Browser(site);
@@ -113,7 +106,7 @@ namespace ixdavan.Tests
             finally
             {
                 site.Sql("UPDATE torralin_Config SET Forum_Settings='" + old + "'");
-                Reload();
+                site.Restart();
             }
         }
 
@@ -127,7 +120,7 @@ namespace ixdavan.Tests
             site.Sql("INSERT INTO torralin_Vote(id,vote,votedata,votetype,voters,timeout) VALUES(" + thread + ",'赞成|反对','3|1',0,4,'2099-01-01 00:00:00')");
             string file = Id("SELECT MAX(File_ID) FROM torralin_UpFile");
             string ua = GuestUA(26);
-            Reload();
+            site.Restart();
             try
             {
                 Browser b = new Browser(site);
@@ -152,7 +145,7 @@ namespace ixdavan.Tests
             finally
             {
                 site.Sql("UPDATE torralin_UserGroup SET UA='" + ua + "' WHERE UserGroupID=1");
-                Reload();
+                site.Restart();
             }
         }
 
@@ -163,7 +156,7 @@ namespace ixdavan.Tests
             int board = Board(name, 1);
             int thread = Replies(board, 3);
             string ua = GuestUA(16);
-            Reload();
+            site.Restart();
             try
             {
                 Browser b = new Browser(site);
@@ -182,7 +175,7 @@ namespace ixdavan.Tests
             finally
             {
                 site.Sql("UPDATE torralin_UserGroup SET UA='" + ua + "' WHERE UserGroupID=1");
-                Reload();
+                site.Restart();
             }
         }
 
@@ -220,7 +213,7 @@ namespace ixdavan.Tests
             if (feedBoard > 0) return;
             feedBoard = Board("rdfeed", 2);
             feedThread = Replies(feedBoard, 2);
-            Reload();
+            site.Restart();
         }
 
         [Fact]

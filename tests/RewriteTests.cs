@@ -33,11 +33,7 @@ namespace ixdavan.Tests
             site.Sql("INSERT INTO torralin_bbs1(BoardID,ParentID,RootID,Topic,Body,Author,AuthorID,AuthorIP,Flag,Score,PostBuyUser,Emot) VALUES(" + board + ",(SELECT MIN(ID) FROM torralin_bbs1 WHERE RootID=" + thread + ")," + thread + ",'回复rw','回复正文rw','admin',1,'127.0.0.1',1,'','','')");
             site.Sql("UPDATE torralin_Thread SET Flag=(SELECT group_concat(ID) FROM (SELECT ID FROM torralin_bbs1 WHERE RootID=" + thread + " ORDER BY ID)) WHERE ThreadID=" + thread);
             site.Sql("INSERT INTO torralin_ThreadIndex(ThreadID,BoardID) VALUES(" + thread + "," + board + ")");
-            Browser b = new Browser(site);
-            b.Get("Default.aspx?p=info");
-            string sid = b.Cookies.GetCookies(new Uri(site.Url))["ASP.NET_SessionId"].Value;
-            File.SetLastWriteTime(Path.Combine(site.Site, "web.config"), DateTime.Now);
-            for (int i = 0; i < 150 && b.Cookies.GetCookies(new Uri(site.Url))["ASP.NET_SessionId"].Value == sid; i++) { Thread.Sleep(200); b.Get("Default.aspx?p=info"); }
+            site.Restart();
         }
 
         static string[] Posts(string page)

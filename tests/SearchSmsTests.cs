@@ -17,7 +17,7 @@ namespace ixdavan.Tests
         /// <summary>A new member (group 4), logged in through the login page.</summary>
         Browser Member(string name)
         {
-            string md5 = BitConverter.ToString(MD5.Create().ComputeHash(Encoding.UTF8.GetBytes(name + "pw"))).Replace("-", "");
+            string md5 = ForumSite.Md5(name + "pw");
             site.Sql("INSERT INTO torralin_User(UserName,UserPassword,UserEmail,UserGroupID,addDate,lockuser) VALUES('" + name + "','" + md5 + "','" + name + "@localhost',4,datetime('now','localtime'),0)");
             return Login(name, name + "pw");
         }

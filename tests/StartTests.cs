@@ -18,20 +18,6 @@ namespace ixdavan.Tests
 
         // Config (torralin_Config), kCache (classes, boards, online list) and the locked IP list are read once and
         // kept in memory; as after a change of web.config, the restarted forum reads them from the database again.
-        void Restart(Browser b = null)
-        {
-            if (b == null) b = new Browser(site);
-            b.Get("Default.aspx?p=info");
-            string sid = SessionID(b);
-            File.SetLastWriteTime(Path.Combine(site.Site, "web.config"), DateTime.Now);
-            for (int i = 0; i < 150 && SessionID(b) == sid; i++) { Thread.Sleep(200); b.Get("Default.aspx?p=info"); }
-        }
-
-        string SessionID(Browser b)
-        {
-            Cookie c = b.Cookies.GetCookies(new Uri(site.Url))["ASP.NET_SessionId"];
-            return c == null ? "" : c.Value;
-        }
 
         // Forum_Settings field i (fields separated by |||)
         void SetSetting(int i, string value)
@@ -131,7 +117,7 @@ namespace ixdavan.Tests
             try
             {
                 SetSetting(10, "1");
-                Restart();
+                site.Restart();
                 string page = b.Get("Default.aspx");
                 Assert.Contains("论坛暂时关闭", page);
                 Assert.DoesNotContain("Powered by", page);
@@ -141,7 +127,7 @@ namespace ixdavan.Tests
                 SetSetting(10, "0");
                 // 127.0.0.1 is stored as a·256³+b·256²+c·256+d-1, as A_LockIP stores it
                 site.Sql("INSERT INTO torralin_LockIP(ip1,ip2,sip1,sip2) VALUES(2130706431,2130706433,'127.0.0.0','127.0.0.2')");
-                Restart();
+                site.Restart();
                 page = b.Get("Default.aspx?p=forum");
                 Assert.Contains("您的 IP 地址已被禁止访问本论坛", page);
                 Assert.DoesNotContain("Powered by", page);
@@ -150,7 +136,7 @@ namespace ixdavan.Tests
             {
                 SetSetting(10, "0");
                 site.Sql("DELETE FROM torralin_LockIP WHERE sip1='127.0.0.0'");
-                Restart();
+                site.Restart();
             }
             Assert.Contains("Powered by", b.Get("Default.aspx"));
         }
@@ -161,7 +147,7 @@ namespace ixdavan.Tests
             Browser first = new Browser(site);
             first.Get("Default.aspx");   // online before the record is reset: no new visitor while restarting
             site.Sql("UPDATE torralin_Config SET Maxonline_Num=0");
-            Restart(first);
+            site.Restart(first);
             Assert.Equal("1", site.Sql("SELECT Maxonline_Num FROM torralin_Config")[0]);
             Assert.Contains("在线 2 人", new Browser(site).Get("Default.aspx"));
             Assert.Equal("2", site.Sql("SELECT Maxonline_Num FROM torralin_Config")[0]);
@@ -196,7 +182,7 @@ namespace ixdavan.Tests
             AddBoard(cid, cid, "索引测试版面乙", 7, 8, 0);
             AddBoard(-board, cid, "索引测试子版面", 3, 0, 0);
             AddClass("索引测试另一分类", 0);
-            Restart();
+            site.Restart();
 
             Browser b = new Browser(site);
             string page = b.Get("Default.aspx");
@@ -222,7 +208,7 @@ namespace ixdavan.Tests
         {
             int cid = AddClass("显示测试分类", 0);
             AddBoard(cid, cid, "显示测试版面", 1, 2, 3);
-            Restart();
+            site.Restart();
 
             Browser b = new Browser(site);
             Assert.Matches(">显示测试版面</a>.*\\s*<td>1 / 2 / 3</td>", b.Get("Default.aspx"));
