@@ -2,6 +2,12 @@
 <script runat="server">
 ixdavan.BaseClasses.ForumControl fc = new ixdavan.BaseClasses.ForumControl();
 bool Manager { get { return fc.UserIsAdmin || fc.UserIsSuperModerator || fc.UserIsThisModerator; } }
+string Chart(ixdavan.Components.ThreadVote v)
+{
+	string data = "", body = "";
+	foreach (ixdavan.Components.ThreadVoteOption o in v.VoteOptions) { data += "|" + o.OptionNum; body += "|" + HttpUtility.HtmlDecode(o.OptionName); }
+	return "DrawImage.aspx?Type=0&amp;Width=400&amp;Height=300&amp;Data=" + data.Substring(1) + "&amp;Body=" + HttpUtility.UrlEncode(body.Substring(1));
+}
 </script>
 <ix:RepeaterPlus ID="ThreadVote" runat="server"><ItemTemplate>
 <div class="vote">
@@ -9,6 +15,7 @@ bool Manager { get { return fc.UserIsAdmin || fc.UserIsSuperModerator || fc.User
 <ix:RepeaterPlus runat="server" DataSource='<%# Eval("VoteOptions") %>'><ItemTemplate>
 <div><%# Eval("OptionName") %>：<%# Eval("OptionNum") %> 票（<%# Eval("OptionPercentStr") %>%）</div>
 </ItemTemplate></ix:RepeaterPlus>
+<img src="<%# Chart((ixdavan.Components.ThreadVote)Container.DataItem) %>" alt="投票结果" />
 <asp:PlaceHolder runat="server" Visible='<%# !(bool)Eval("IsExpired") && !(bool)Eval("Lock") && Convert.ToInt32(Eval("CurUserState")) == 0 %>'>
 <form method="post" action="">
 <input type="hidden" name="VoteID" value="<%# Eval("VoteID") %>" />
