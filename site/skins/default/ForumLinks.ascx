@@ -1,2 +1,2 @@
 <%@ Control Language="C#" %>
-<ix:RepeaterPlus ID="ForumLink" runat="server" HeaderContent="<div class=&quot;links&quot;>友情链接：" FooterContent="</div>"><ItemTemplate><a href="<%# Eval("Url") %>" title="<%# Eval("Info") %>" target="_blank"><%# Eval("Obj") %></a> </ItemTemplate></ix:RepeaterPlus>
+<ix:RepeaterPlus ID="ForumLink" runat="server" HeaderContent="<div class=&quot;links&quot;>友情链接：" FooterContent="</div>"><ItemTemplate><a href="<%# Eval("Url") %>" title="<%# (int)Eval("Type") == 1 ? Eval("Info") : Eval("Obj") %>" target="_blank"><%# (int)Eval("Type") == 1 ? "<img src=\"" + Eval("Obj") + "\" alt=\"" + Eval("Info") + "\" />" : Eval("Info") %></a> </ItemTemplate></ix:RepeaterPlus>

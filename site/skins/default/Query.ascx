@@ -25,6 +25,7 @@
 </asp:PlaceHolder>
 <asp:PlaceHolder ID="Query_Result" runat="server">
 <ix:QueryTemplate ID="Query_Template" runat="server" IsActive="false" Template="${skinpath}QueryResult.ascx" />
-<ix:PageComponent ID="Query_Page" runat="server" ControlTo="Query_Template" DataFormatString="{6}" FirstString="首页" PreviousString="上一页" NextString="下一页" LastString="末页" />
+<input type="hidden" name="Page" />
+<ix:PageComponent ID="Query_Page" runat="server" PageMode="Submit" ControlTo="Query_Template" DataFormatString="{6}" FirstString="首页" PreviousString="上一页" NextString="下一页" LastString="末页" />
 </asp:PlaceHolder>
 </form>

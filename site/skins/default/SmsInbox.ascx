@@ -1,7 +1,7 @@
 <%@ Control Language="C#" %>
 <p class="smsmenu"><a href="?p=sms">写短消息</a> | <a href="?p=smsinbox">收件箱</a> | <a href="?p=smsdraft">草稿箱</a> | <a href="?p=smssend">已发送</a> | <a href="?p=smsrecycle">回收站</a></p>
 <h2>收件箱</h2>
-<ix:UserInfo ID="Me" runat="server" DataFormatString="{0}" Access_OnlineUA="true" Visible="false" />
+<ix:UserInfo ID="Me" runat="server" DataFormatString="{0}" Access_OnlineUA="true" Access_UAErr="请先登录再使用短消息" Visible="false" />
 <ix:QueryTemplate ID="SmsUserReload" runat="server" ShowMode="ClearUC" />
 <ix:QueryTemplate ID="SmsCount" runat="server" Template="${skinpath}SmsCount.ascx" ValueOptital="Me" Sql="SELECT NewSms,sms FROM torralin_User WHERE UserName=@Me" PQuery="@Me$3$[0]" />
 <ix:QueryTemplate ID="SmsInboxList" runat="server" Template="${skinpath}SmsList.ascx" PageSize="20" ValueOptital="Me"

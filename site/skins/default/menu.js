@@ -24,6 +24,6 @@ function delayhidemenu() {
 function modify(info, name, smsPage, userPage, isMember, smsLink, profileLink) {
 	var s = info.split('[BR]').join('<br />');
 	if (isMember)
-		s += '<br /><a href="?p=' + smsPage + '&amp;UserName=' + name + '">' + smsLink + '</a> <a href="?p=' + userPage + '&amp;UserName=' + name + '">' + profileLink + '</a>';
+		s += '<br /><a href="?p=' + smsPage + '&amp;SendTo=' + name + '">' + smsLink + '</a> <a href="?p=' + userPage + '&amp;UserName=' + name + '">' + profileLink + '</a>';
 	return s;
 }
