@@ -1,6 +1,6 @@
 <%@ Control Language="C#" %>
 <%-- 嵌入页面 (host/Embed.aspx, DirPath 为 ../) 中显示的版面列表；没有页头页脚，版权信息在本页 --%>
-<ix:ForumGroups runat="server" Template="../${skinpath}ForumGroups.ascx"
+<ix:ForumGroups runat="server" Template="../${skinpath}HostedGroups.ascx"
 	ForumPic_New="../${skinpath}images/forum_new.gif" ForumPic_NoNew="../${skinpath}images/forum_nonew.gif" ForumPic_Lock="../${skinpath}images/forum_lock.gif"
 	ForumLastPic_New="../${skinpath}images/last_new.gif" ForumLastPic_NoNew="../${skinpath}images/last_nonew.gif"
 	TreeNode_Plus="../${skinpath}images/plus.gif" TreeNode_Nofollow="../${skinpath}images/nofollow.gif" />
