@@ -222,7 +222,7 @@ namespace ixdavan{
 			string[] files = System.IO.Directory.GetFiles(ht.MapPath(cms[15]),FileFilter);
 			for(int i=0;i<files.Length;i++){
 				string file = files[i];
-				int p = file.LastIndexOf("\\");
+				int p = file.LastIndexOf(System.IO.Path.DirectorySeparatorChar);
 				string fileName = file.Substring(p+1);
 				if(fileName.ToLower().IndexOf(".gif")==-1 && 
 					fileName.ToLower().IndexOf(".jpg")==-1 && fileName.ToLower().IndexOf(".png")==-1 && 
