@@ -783,7 +783,7 @@ namespace ixdavan.Utility
 				FactMoney = int.Parse(R_usemoney.Match(str).Groups["usemoney"].Value);
 
 				//当前页面文件名
-				char[] pathSplitter = {'\\'};
+				char[] pathSplitter = {'\\', '/'};
 				string[] StrP = System.Web.HttpContext.Current.Request.ServerVariables["PATH_TRANSLATED"].Split(pathSplitter);
 
 				str = System.String.Concat(new object[8]{
