@@ -39,7 +39,7 @@ namespace ixdavan.Utility
 					HttpContext current = HttpContext.Current;
 					HttpCookieCollection cookies = current.Response.Cookies;
 					string str2 = "__" + Config.Instance.Const_String[10];
-					HttpCookie cookie = cookies[str2 + str.ToString()];
+					HttpCookie cookie = cookies[str2];
 					DateTime now = DateTime.Now;
 					cookie.Expires = now.AddDays(-1.0);
 				}
