@@ -632,6 +632,7 @@ namespace ixdavan
                 FC.UserUnderwrite = Global.QueryFilter(User_Underwrite.Text.Trim(), true);
                 FC.UserQuestion = Global.QueryFilter(User_Question.Text.Trim(), false);
                 FC.UserAnswer = tPassOld;
+                FC.UserPass = tPass;
 
                 // 清除生日缓存
                 if (User_Birth_Month.SelectedValue == DateTime.Now.Month.ToString() && User_Birth_Day.SelectedValue == DateTime.Now.Day.ToString())
