@@ -27,10 +27,9 @@ namespace ixdavan.BaseClasses
 		{
 			base.OnInit(e);
 			
+			controlName=base.GetType().BaseType.Name;
 			if (RemoveUA.Text.Length==0 || !Boolean.Parse(RemoveUA.Text))
 				CheckUA();
-
-			controlName=base.GetType().BaseType.Name;
 		}
 
 		protected virtual void CheckUA()
