@@ -337,18 +337,19 @@ namespace ixdavan.Admin
 						new object[]{"@ThreadID",1,FC.ThreadID}
 					};
                 sql.query_none("UPDATE torralin_Thread SET Topic=@Topic,Author=@Author,AuthorID=@AuthorID,AuthorIP=@AuthorIP,Adddate=@Adddate,Emot=@Emot,TopMode=@TopMode,IsVote=@IsVote,IsLock=@IsLock,IsFav=@IsFav,Score=@Score WHERE ThreadID=@ThreadID", obj_info, "ixdavan_A_EditThreadUpdate");
+            }
 
                 bbsScoreModule scoreModule = new bbsScoreModule(FC.ForumID);
                 obj_info = new object[5][];
                 int favAdd = 0;
-                if (this.IsFav.SelectedValue == "0" && this.FC.ThreadIsFav)
+                if (this.FC.bbsParentID == 0 && this.IsFav.SelectedValue == "0" && this.FC.ThreadIsFav)
                 {
                     favAdd--;
                     obj_info[0] = new object[] { "@UserWealthAdd", 1, -scoreModule.Score.G_UserWealth };
                     obj_info[1] = new object[] { "@UserEPAdd", 1, -scoreModule.Score.G_UserEP };
                     obj_info[2] = new object[] { "@UserCPAdd", 1, -scoreModule.Score.G_UserCP };
                 }
-                else if (this.IsFav.SelectedValue == "1" && this.FC.ThreadIsFav == false)
+                else if (this.FC.bbsParentID == 0 && this.IsFav.SelectedValue == "1" && this.FC.ThreadIsFav == false)
                 {
                     favAdd++;
                     obj_info[0] = new object[] { "@UserWealthAdd", 1, scoreModule.Score.G_UserWealth };
@@ -388,6 +389,8 @@ namespace ixdavan.Admin
                     }
                 }
 
+            if (this.FC.bbsParentID == 0)
+            {
                 int topAdd = 0;
                 if (this.TopMode.SelectedValue != "0" && this.FC.ThreadTopMode == 0)
                 {
