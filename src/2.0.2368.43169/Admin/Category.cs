@@ -110,7 +110,7 @@ namespace ixdavan.Admin
     private void List_DeleteCommand(object source, DataGridCommandEventArgs e)
     {
       bbsCategoryModule m = new bbsCategoryModule();
-      if ( m.Delete(m[int.Parse(e.Item.Cells[2].Text)]) ) 
+      if ( m.Delete(m[int.Parse(e.Item.Cells[2].Text), int.Parse(e.Item.Cells[6].Text)]) ) 
       {
         List.EditItemIndex = -1;
         Show();

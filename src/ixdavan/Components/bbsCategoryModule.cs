@@ -70,7 +70,7 @@ namespace ixdavan.FunctionModules
 		public bool Update(Category c)
 		{
 			int ID = c.ID;
-			Category cAct = this[ID];
+			Category cAct = this[ID, c.ForumID];
 			if (cAct == null)
 				return false;
 			Config.Instance.Const_String[42] = Config.Instance.Const_String[42].Replace(cAct.ID + "$" + cAct.Name + "$" + cAct.ForumID, c.NewID + "$" + c.Name + "$" + c.ForumID);
@@ -89,7 +89,7 @@ namespace ixdavan.FunctionModules
 			Category cAct = null;
 			foreach (Category item in this._Items)
 			{
-				if (item.ID == c.ID)
+				if (item.ID == c.ID && item.ForumID == c.ForumID)
 				{
 					cAct = item;
 				}
