@@ -276,7 +276,8 @@ namespace ixdavan
 				int field = Convert.ToInt32(columnParams[i][4]);
 				if (columnParams[i][1].Length == 0 || columnParams[i][2].Length == 0)
 				{
-					c[field] = ((System.Web.UI.WebControls.TextBox)e.Item.Cells[Convert.ToInt32(columnParams[i][0])].Controls[0]).Text;
+					string text = ((System.Web.UI.WebControls.TextBox)e.Item.Cells[Convert.ToInt32(columnParams[i][0])].Controls[0]).Text;
+					c[field] = text == "&nbsp;" ? "" : text;
 				}
 				else
 				{
@@ -524,7 +525,7 @@ namespace ixdavan
 				}
 				if (sqlHelper.query_none(SQL_DELETE.Text.Trim(), c, SQL_DELETE_SP.Text.Trim()) > 0 && CACHE_Relation.Text.Trim().Length > 0)
 				{
-					ixdavan.Utility.kCache.Instance.deleteRow(ixdavan.Utility.kCache.Instance.getTableEnum(CACHE_Relation.Text.Trim()), false, string.Concat(CurrentView.Table.Columns[Convert.ToInt32(DataSource_PrimaryKeyIndex.Text.Trim())].ColumnName, "=", CurrentView[e.Item.ItemIndex][Convert.ToInt32(DataSource_PrimaryKeyIndex.Text.Trim())]));
+					ixdavan.Utility.kCache.Instance.deleteRow(ixdavan.Utility.kCache.Instance.getTableEnum(CACHE_Relation.Text.Trim()), null, string.Concat(CurrentView.Table.Columns[Convert.ToInt32(DataSource_PrimaryKeyIndex.Text.Trim())].ColumnName, "=", CurrentView[e.Item.ItemIndex][Convert.ToInt32(DataSource_PrimaryKeyIndex.Text.Trim())]));
 				}
 				CurrentView.Delete(e.Item.ItemIndex);
 			}
@@ -563,7 +564,7 @@ namespace ixdavan
 					{
 						foreach (string filter in filters)
 						{
-							ixdavan.Utility.kCache.Instance.deleteRow(ixdavan.Utility.kCache.Instance.getTableEnum(CACHE_Relation.Text.Trim()), false, filter);
+							ixdavan.Utility.kCache.Instance.deleteRow(ixdavan.Utility.kCache.Instance.getTableEnum(CACHE_Relation.Text.Trim()), null, filter);
 						}
 					}
 				}
