@@ -417,7 +417,7 @@ namespace ixdavan.DataProvider
 				Query_Template.IsPagination = true;
 				Query_Template.Sql = sqlFrom+"|"+sqlFields+"|"+SqlOrder+"|"+((Query_Order=="2")?"true":"false")+"|"+Sql;
 			}else{
-				Query_Template.Sql = "SELECT "+sqlFields+" FROM "+sqlFrom+((Sql=="")?"":" WHERE "+Sql)+" ORDER BY "+SqlOrder;
+				Query_Template.Sql = "SELECT "+sqlFields+" FROM "+sqlFrom+((Sql=="")?"":" WHERE "+Sql)+" ORDER BY "+SqlOrder+((Query_Order=="2")?" DESC":"");
 			}
 
 			//生成语句
