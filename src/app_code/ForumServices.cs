@@ -101,14 +101,14 @@ namespace ixdavan
                         res = "1";
                     break;
                 case "4":
-                    n = System.Convert.ToInt32(pi.query_single("SELECT COUNT(*) FROM torralin_Message WHERE IsSaveBox=1 AND IsSendBox=0 AND Incept=@Incept AND MessageID IN (" + SafeIdList(sms_id[1]) + ")"
-                        + " OR Sender=@Sender AND IsSendBox=0 AND IsSaveBox=1 AND MessageID IN (" + SafeIdList(sms_id[1]) + ")", new object[][] { 
+                    n = System.Convert.ToInt32(pi.query_single("SELECT COUNT(*) FROM torralin_Message WHERE (Incept=@Incept AND IsOutBox=0 AND IsSendBox=0 OR Sender=@Sender AND (IsOutBox=1 OR IsSendBox=1))"
+                        + " AND IsSaveBox=1 AND IsSendBox=0 AND MessageID IN (" + SafeIdList(sms_id[1]) + ")", new object[][] { 
                             new object[] { "@Sender", TextParam, uc.UserName }
                           , new object[] { "@Incept", TextParam, uc.UserName }
                           , new object[] { "@MessageID", TextParam, Utility.Global.QueryFilter(sms_id[1], false) }
                             }, "ixdavan_DeleteSmsSaveBoxCount")[0]);
-                    if (pi.query_none("DELETE FROM torralin_Message WHERE IsSaveBox=1 AND Incept=@Incept AND MessageID IN (" + SafeIdList(sms_id[1]) + ")"
-                        + " OR Sender=@Sender AND IsSaveBox=1 AND MessageID IN (" + SafeIdList(sms_id[1]) + ")", new object[][] { 
+                    if (pi.query_none("DELETE FROM torralin_Message WHERE (Incept=@Incept AND IsOutBox=0 AND IsSendBox=0 OR Sender=@Sender AND (IsOutBox=1 OR IsSendBox=1))"
+                        + " AND IsSaveBox=1 AND MessageID IN (" + SafeIdList(sms_id[1]) + ")", new object[][] { 
                             new object[] { "@Sender", TextParam, uc.UserName }
                           , new object[] { "@Incept", TextParam, uc.UserName }
                           , new object[] { "@MessageID", TextParam, Utility.Global.QueryFilter(sms_id[1], false) }
@@ -164,12 +164,12 @@ namespace ixdavan
                           , new object[] { "@MessageID", TextParam, "" } }, "ixdavan_DeleteSmsSendBox") > 0 ? "1" : "0";
                     break;
                 case "4":
-                    n = System.Convert.ToInt32(pi.query_single("SELECT COUNT(*) FROM torralin_Message WHERE IsSaveBox=1 AND IsSendBox=0 AND Incept=@Incept"
-                        + " OR Sender=@Sender AND IsSendBox=0 AND IsSaveBox=1", new object[][] { 
+                    n = System.Convert.ToInt32(pi.query_single("SELECT COUNT(*) FROM torralin_Message WHERE (Incept=@Incept AND IsOutBox=0 AND IsSendBox=0 OR Sender=@Sender AND (IsOutBox=1 OR IsSendBox=1))"
+                        + " AND IsSaveBox=1 AND IsSendBox=0", new object[][] { 
                             new object[] { "@Sender", TextParam, uc.UserName }
                           , new object[] { "@Incept", TextParam, uc.UserName }
                           , new object[] { "@MessageID", TextParam, "" } }, "ixdavan_DeleteSmsSaveBoxCount")[0]);
-                    if (pi.query_none("DELETE FROM torralin_Message WHERE IsSaveBox=1 AND Incept=@Incept OR Sender=@Sender AND IsSaveBox=1", new object[][] { 
+                    if (pi.query_none("DELETE FROM torralin_Message WHERE (Incept=@Incept AND IsOutBox=0 AND IsSendBox=0 OR Sender=@Sender AND (IsOutBox=1 OR IsSendBox=1)) AND IsSaveBox=1", new object[][] { 
                             new object[] { "@Sender", TextParam, uc.UserName }
                           , new object[] { "@Incept", TextParam, uc.UserName }
                           , new object[] { "@MessageID", TextParam, "" } }, "ixdavan_DeleteSmsSaveBox") > 0)
