@@ -14,22 +14,6 @@ namespace ixdavan.Tests
         readonly ForumSite site;
         public AdminTests(ForumSite site) { this.site = site; }
 
-        static Browser Member(ForumSite site, string user, string pass)
-        {
-            Browser b = new Browser(site);
-            b.Get("?p=login");
-            b.Post("?p=login", "Login_User", user, "Login_Pass", pass, "CookieDate", "0", "UserHide", "0", "Login_Submit", "登录");
-            return b;
-        }
-
-        static Browser Admin(ForumSite site)
-        {
-            Browser b = Member(site, "admin", "admin888");
-            b.Get("?p=admin_login");
-            b.Post("?p=admin_login", "Admin_Login_User", "admin", "Admin_Login_Pass", "admin888", "Admin_Login_Submit", "登录后台");
-            return b;
-        }
-
         /// <summary>Every text box and selected option of the last page, with the given changes.</summary>
         static string[] Form(Browser b, params string[] changes)
         {
@@ -63,10 +47,10 @@ namespace ixdavan.Tests
         public void AdminLoginOpensTheBackOfficeOnlyForAnAdminWithTheRightPassword()
         {
             site.Sql("INSERT INTO torralin_User (UserName, UserPassword, UserEmail, UserGroupID, UserTitle, TitlePic, Sex, homepage, face, face_Width, face_Height, addDate, birthday, TimeSpan, lockuser, Question, Answer, UserLastIP, UserThisIP, ActiveCode)"
-                + " VALUES ('member11', 'B4AF804009CB036A4CCDC33431EF9AC9', 'm11@localhost', 2, '', '', 1, '', '', 64, 64, datetime('now','localtime'), '', 8, 0, '', '', '', '', '')");
-            Assert.Contains("您不是管理员，不能登录管理后台", Member(site, "member11", "pass1234").Get("?p=admin_login"));
+                + " VALUES ('member11', '" + ForumSite.Md5("pass1234") + "', 'm11@localhost', 2, '', '', 1, '', '', 64, 64, datetime('now','localtime'), '', 8, 0, '', '', '', '', '')");
+            Assert.Contains("您不是管理员，不能登录管理后台", site.Member("member11", "pass1234").Get("?p=admin_login"));
 
-            Browser b = Member(site, "admin", "admin888");
+            Browser b = site.Member("admin", "admin888");
             Assert.Contains("您没有登录管理后台", b.Get("?p=admin"));
             b.Get("?p=admin_login");
             Assert.Contains("后台帐号或密码错误", b.Post("?p=admin_login", "Admin_Login_User", "admin", "Admin_Login_Pass", "wrong1", "Admin_Login_Submit", "登录后台"));
@@ -81,14 +65,14 @@ namespace ixdavan.Tests
         [Fact]
         public void AddAdminCreatesABackOfficeAccount()
         {
-            Browser b = Admin(site);
+            Browser b = site.Admin();
             b.Get("?p=admin_addadmin");
             Assert.Contains("两次输入的密码不一致", b.Post("?p=admin_addadmin", "Admin_Name", "boss", "Admin_UserName", "admin", "Admin_Pass", "secret1", "Admin_Pass_Confirm", "secret2", "Submit", "添加"));
             b.Get("?p=admin_addadmin");
             Assert.Contains("管理员 boss 添加成功", b.Post("?p=admin_addadmin", "Admin_Name", "boss", "Admin_UserName", "admin", "Admin_Pass", "secret1", "Admin_Pass_Confirm", "secret1", "Submit", "添加"));
             Assert.Equal("admin", site.Sql("SELECT UserName FROM torralin_Admin WHERE AdminUser='boss'")[0]);
 
-            Browser c = Member(site, "admin", "admin888");
+            Browser c = site.Member("admin", "admin888");
             c.Get("?p=admin_login");
             Assert.Contains("?p=admin_setting", c.Post("?p=admin_login", "Admin_Login_User", "boss", "Admin_Login_Pass", "secret1", "Admin_Login_Submit", "登录后台"));
         }
@@ -96,7 +80,7 @@ namespace ixdavan.Tests
         [Fact]
         public void ChangeAdminPasswordChecksTheOldOneAndStoresTheNewOne()
         {
-            Browser b = Admin(site);
+            Browser b = site.Admin();
             b.Get("?p=admin_chgpass");
             Assert.Contains("两次输入的新密码不一致", b.Post("?p=admin_chgpass", "Admin_Pass_Old", "admin888", "Admin_Pass", "newpass1", "Admin_Pass_Confirm", "newpass2", "Submit", "修改"));
             b.Get("?p=admin_chgpass");
@@ -109,7 +93,7 @@ namespace ixdavan.Tests
         [Fact]
         public void ForumSettingsAreShownSavedAndReloaded()
         {
-            Browser b = Admin(site);
+            Browser b = site.Admin();
             string skins = Path.Combine(site.Site, "skins/Skins.config");
             DateTime written = File.GetLastWriteTimeUtc(skins);
             string page = b.Get("?p=admin_setting");
@@ -128,7 +112,7 @@ namespace ixdavan.Tests
         [Fact]
         public void AddForumCreatesAClassABoardAndASubBoardSeenOnTheIndex()
         {
-            Browser b = Admin(site);
+            Browser b = site.Admin();
             b.Get("?p=admin_addforum");
             Assert.Contains("请输入名称", b.Post("?p=admin_addforum", "ParentCID", "", "Name", "", "Order", "1", "ClassMode", "0", "Submit", "添加"));
             string cls = AddForum(b, "", "后台分类");
@@ -146,7 +130,7 @@ namespace ixdavan.Tests
         [Fact]
         public void BoardAccessRuleKeepsGuestsOut()
         {
-            Browser b = Admin(site);
+            Browser b = site.Admin();
             string board = AddForum(b, AddForum(b, "", "权限分类"), "会员版面");
             b.Get("?p=admin_forumua&ForumID=" + board);
             b.Post("?p=admin_forumua&ForumID=" + board, "__EVENTTARGET", b.Name("AccessIsUA"), "AccessIsUA", "1");
@@ -160,7 +144,7 @@ namespace ixdavan.Tests
         [Fact]
         public void UserGroupPermissionsAreSavedAndEnforced()
         {
-            Browser b = Admin(site);
+            Browser b = site.Admin();
             string board = AddForum(b, AddForum(b, "", "组权限分类"), "组权限版面");
             b.Get("?p=admin_usergroupua&UserGroupID=1");
             Assert.Contains("上传大小必须是整数", b.Post("?p=admin_usergroupua&UserGroupID=1", Form(b, "UploadSize", "abc", "Submit", "保存")));
@@ -177,7 +161,7 @@ namespace ixdavan.Tests
         [Fact]
         public void PointRulesAreSavedPerBoardAndTheDefaultLoginPointsApply()
         {
-            Browser b = Admin(site);
+            Browser b = site.Admin();
             string board = AddForum(b, AddForum(b, "", "积分分类"), "积分版面");
             b.Get("?p=admin_score");
             string loginWealth = Regex.Match(b.Page, "value=\"(\\d+)\" name=\"[^\"]*L_UserWealth\"").Groups[1].Value;
@@ -185,7 +169,7 @@ namespace ixdavan.Tests
             b.Get("?p=admin_score");
             Assert.Contains("Default 的积分设置已保存", b.Post("?p=admin_score", Form(b, "L_UserWealth", "7", "Submit", "保存")));
             int wealth = int.Parse(site.Sql("SELECT UserWealth FROM torralin_User WHERE UserName='admin'")[0]);
-            Member(site, "admin", "admin888");
+            site.Member("admin", "admin888");
             Assert.Equal(wealth + 7, int.Parse(site.Sql("SELECT UserWealth FROM torralin_User WHERE UserName='admin'")[0]));
 
             b.Post("?p=admin_score", "__EVENTTARGET", b.Name("SForum"), "SForum", board);
@@ -201,7 +185,7 @@ namespace ixdavan.Tests
         [Fact]
         public void ThreadCategoriesAreAddedPerBoard()
         {
-            Browser b = Admin(site);
+            Browser b = site.Admin();
             string board = AddForum(b, AddForum(b, "", "分类测试分类"), "分类测试版面");
             b.Get("?p=admin_category");
             b.Post("?p=admin_category", "__EVENTTARGET", b.Name("SForum"), "SForum", board);

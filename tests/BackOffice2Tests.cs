@@ -15,16 +15,6 @@ namespace ixdavan.Tests
 
         static string NewName(string prefix) { return prefix + Guid.NewGuid().ToString("N").Substring(0, 8); }
 
-        Browser Admin()
-        {
-            Browser b = new Browser(site);
-            b.Get("Default.aspx?p=login");
-            b.Post("Default.aspx?p=login", "Login_User", "admin", "Login_Pass", "admin888", "CookieDate", "0", "Login_Submit", "登录");
-            b.Get("Default.aspx?p=admin_login");
-            b.Post("Default.aspx?p=admin_login", "Admin_Login_User", "admin", "Admin_Login_Pass", "admin888", "Admin_Login_Submit", "登录后台");
-            return b;
-        }
-
         /// <summary>The name of the button with this id in the grid row that shows the given text.</summary>
         static string RowButton(string page, string text, string id)
         {
@@ -56,7 +46,7 @@ namespace ixdavan.Tests
         [Fact]
         public void AnAnnouncementIsShownOnTheAnnouncementLine()
         {
-            Browser b = Admin();
+            Browser b = site.Admin();
             string topic = NewName("公告");
             b.Get("Default.aspx?p=admin_addaffiche");
             Assert.Contains("公告已发布", b.Post("Default.aspx?p=admin_addaffiche", "Topic", topic, "Forum", "", "BodyText", "公告内容", "Submit", "发布公告"));
@@ -70,7 +60,7 @@ namespace ixdavan.Tests
         [Fact]
         public void AFriendLinkIsShownWithTheLinks()
         {
-            Browser b = Admin();
+            Browser b = site.Admin();
             string word = NewName("友站");
             b.Get("Default.aspx?p=admin_addlink");
             Assert.Contains("友情链接已添加", b.Post("Default.aspx?p=admin_addlink", "Type", "0", "LinkWord", word, "Link", "http://" + word + ".example/", "Object", "朋友的网站", "Submit", "添加链接"));
@@ -83,7 +73,7 @@ namespace ixdavan.Tests
         [Fact]
         public void ALockedIPRangeIsRefusedByTheForumUntilItIsRemoved()
         {
-            Browser b = Admin();
+            Browser b = site.Admin();
             b.Get("Default.aspx?p=admin_lockip");
             Assert.Contains("起始 IP 格式不正确", b.Post("Default.aspx?p=admin_lockip", "IP_L", "127.0.0", "IP_R", "127.0.0.255", "Submit", "锁定"));
             try
@@ -110,7 +100,7 @@ namespace ixdavan.Tests
         [Fact]
         public void ANewSkinIsInTheSkinListAndCanBeUsed()
         {
-            Browser b = Admin();
+            Browser b = site.Admin();
             string name = NewName("s");
             Assert.Contains("皮肤 " + name + " 已添加", AddSkin(b, name, name + "说明", "skins/default/"));
             Assert.Contains("<a href=\"?Skin=" + name + "\">" + name + "说明</a>", b.Get("Default.aspx"));
@@ -122,7 +112,7 @@ namespace ixdavan.Tests
         [Fact]
         public void ANewCSSVariantBecomesTheSkinsDefaultStylesheet()
         {
-            Browser b = Admin();
+            Browser b = site.Admin();
             string skin = NewName("s"), css = NewName("c");
             AddSkin(b, skin, skin, "skins/default/");
             b.Get("Default.aspx?p=admin_addcss");
@@ -137,7 +127,7 @@ namespace ixdavan.Tests
         [Fact]
         public void ANewPostTableMadeCurrentTakesTheNextThread()
         {
-            Browser b = Admin();
+            Browser b = site.Admin();
             string board = AddBoard(b, NewName("版面"));
             string table = NewName("bbs_"), before = site.Sql("SELECT Forum_Settings FROM torralin_Config")[0];
             b.Get("Default.aspx?p=admin_tablelist");
@@ -170,7 +160,7 @@ namespace ixdavan.Tests
         [Fact]
         public void TheMaintenanceButtonsRebuildTheCachesAndRecountTheForum()
         {
-            Browser b = Admin();
+            Browser b = site.Admin();
             string title = NewName("版面");
             site.Sql("INSERT INTO torralin_Class(ClassTitle,Child,ClassMode,[Order]) VALUES('" + title + "类',0,0,91)");
             site.Sql("INSERT INTO torralin_Board(ClassID,RootCID,BoardTitle,BoardInfo,[Order]) VALUES((SELECT MAX(ClassID) FROM torralin_Class),(SELECT MAX(ClassID) FROM torralin_Class),'" + title + "','说明',1)");
@@ -192,7 +182,7 @@ namespace ixdavan.Tests
         [Fact]
         public void ATextFileOfTheSiteIsEdited()
         {
-            Browser b = Admin();
+            Browser b = site.Admin();
             string name = NewName("t") + ".txt";
             File.WriteAllText(Path.Combine(site.Site, "inc", name), "旧的内容");
             Assert.Contains("旧的内容", b.Get("Default.aspx?p=admin_file&FilePath=inc/" + name));
@@ -205,7 +195,7 @@ namespace ixdavan.Tests
         [Fact]
         public void AnAttachmentIsDeletedWithItsFile()
         {
-            Browser b = Admin();
+            Browser b = site.Admin();
             string name = NewName("a") + ".txt", file = Path.Combine(site.Site, "UploadFile", name);
             File.WriteAllText(file, "附件");
             string id = site.Sql("INSERT INTO torralin_UpFile(File_Name,File_Ext,File_Uploader,Real_Name,File_Size) VALUES('" + name + "','txt','admin','" + name + "',6); SELECT last_insert_rowid()")[0];
@@ -222,7 +212,7 @@ namespace ixdavan.Tests
         [Fact]
         public void TheFileManagerCreatesAndDeletesFoldersAndFiles()
         {
-            Browser b = Admin();
+            Browser b = site.Admin();
             string dir = NewName("d"), path = Path.Combine(site.Site, "UploadFile", dir);
             b.Get("Default.aspx?p=admin_filemanager");
             b.Post("Default.aspx?p=admin_filemanager", "dirnowvar", "UploadFile", "Tool_Dir", dir, "Tool_CreateDir", "创建目录");
@@ -244,8 +234,8 @@ namespace ixdavan.Tests
         public void AMemberLockedInTheMemberListCannotLogIn()
         {
             string name = NewName("m");
-            site.Sql("INSERT INTO torralin_User(UserName,UserPassword,UserEmail,UserGroupID,lockuser) VALUES('" + name + "','E52D98C459819A11775936D8DFBB7929','" + name + "@example.com',4,0)");
-            Browser b = Admin();
+            site.Sql("INSERT INTO torralin_User(UserName,UserPassword,UserEmail,UserGroupID,lockuser) VALUES('" + name + "','" + ForumSite.Md5("secret1") + "','" + name + "@example.com',4,0)");
+            Browser b = site.Admin();
             b.Get("Default.aspx?p=admin_users");
             b.Post("Default.aspx?p=admin_users", RowButton(b.Page, name, "Edit"), "编辑");
             string row = RowButton(b.Page, name, "Update");
@@ -256,9 +246,7 @@ namespace ixdavan.Tests
             Assert.Equal(new[] { "1" }, site.Sql("SELECT lockuser FROM torralin_User WHERE UserName='" + name + "'").ToArray());
             Assert.Matches(name + "</td><td>[^<]*</td><td>锁定</td>", b.Page);
 
-            Browser m = new Browser(site);
-            m.Get("Default.aspx?p=login");
-            Assert.Contains("您的帐号已被锁定", m.Post("Default.aspx?p=login", "Login_User", name, "Login_Pass", "secret1", "CookieDate", "0", "Login_Submit", "登录"));
+            Assert.Contains("您的帐号已被锁定", site.Member(name, "secret1").Page);
         }
     }
 }

@@ -84,6 +84,24 @@ namespace ixdavan.Tests
             for (int i = 0; i < 150 && b.SessionID == sid; i++) { System.Threading.Thread.Sleep(200); b.Get("Default.aspx?p=info"); }
         }
 
+        /// <summary>A new browser logged in as this member through the login page; the page's answer is in its Page.</summary>
+        public Browser Member(string name, string pass, string days = "0")
+        {
+            Browser b = new Browser(this);
+            b.Get("Default.aspx?p=login");
+            b.Post("Default.aspx?p=login", "Login_User", name, "Login_Pass", pass, "CookieDate", days, "Login_Submit", "登录");
+            return b;
+        }
+
+        /// <summary>A new browser logged in as the seeded admin, as a member and into the back office.</summary>
+        public Browser Admin()
+        {
+            Browser b = Member("admin", "admin888");
+            b.Get("Default.aspx?p=admin_login");
+            b.Post("Default.aspx?p=admin_login", "Admin_Login_User", "admin", "Admin_Login_Pass", "admin888", "Admin_Login_Submit", "登录后台");
+            return b;
+        }
+
         /// <summary>A password as the forum stores it (upper-case md5 hex).</summary>
         public static string Md5(string s)
         {

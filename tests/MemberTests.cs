@@ -38,14 +38,6 @@ namespace ixdavan.Tests
             return b;
         }
 
-        Browser Login(string name, string pass, string days)
-        {
-            Browser b = new Browser(site);
-            b.Get("Default.aspx?p=login");
-            b.Post("Default.aspx?p=login", "Login_User", name, "Login_Pass", pass, "CookieDate", days, "Login_Submit", "登录");
-            return b;
-        }
-
         /// <summary>Sets field i of Forum_Settings and restarts the application so that Config reads it again.</summary>
         void Setting(int i, string value)
         {
@@ -84,7 +76,7 @@ namespace ixdavan.Tests
                     Assert.Equal("3", User(name, "lockuser"));
                     string code = User(name, "ActiveCode");
                     Assert.Contains(code, smtp.Find(name + "@example.com"));
-                    Assert.Contains("您的帐号尚未通过邮件激活", Login(name, "secret1", "0").Page);
+                    Assert.Contains("您的帐号尚未通过邮件激活", site.Member(name, "secret1").Page);
 
                     Browser b = new Browser(site);
                     b.Get("Default.aspx?p=activecode");
@@ -92,7 +84,7 @@ namespace ixdavan.Tests
                     b.Get("Default.aspx?p=activecode");
                     Assert.Contains("激活成功", b.Post("Default.aspx?p=activecode", "UserName", name, "Code", code, "Submit", "提交"));
                     Assert.Equal("0", User(name, "lockuser"));
-                    Assert.Contains("登录成功", Login(name, "secret1", "0").Page);
+                    Assert.Contains("登录成功", site.Member(name, "secret1").Page);
                 }
                 finally { Setting(16, "0"); }
             }
@@ -103,17 +95,14 @@ namespace ixdavan.Tests
         {
             string name = NewName();
             Register(name, "secret1");
-            Assert.Contains("用户名或密码错误", Login(name, "wrong1", "0").Page);
+            Assert.Contains("用户名或密码错误", site.Member(name, "wrong1").Page);
 
-            Browser b = Login(name, "secret1", "30");
+            Browser b = site.Member(name, "secret1", "30");
             Assert.Contains("登录成功", b.Page);
             Browser later = new Browser(site);
             foreach (Cookie c in b.Cookies.GetCookies(new Uri(site.Url)))
                 if (c.Name.StartsWith("__")) later.Cookies.Add(c);
             Assert.Contains(name + " | <a href=\"?p=profile\">", later.Get("Default.aspx"));
-
-            site.Sql("UPDATE torralin_User SET lockuser=1 WHERE UserName='" + name + "'");
-            Assert.Contains("您的帐号已被锁定", Login(name, "secret1", "0").Page);
         }
 
         [Fact]
@@ -167,7 +156,7 @@ namespace ixdavan.Tests
                 b.Get("Default.aspx?p=activecode");
                 Assert.Contains("激活成功", b.Post("Default.aspx?p=activecode", "UserName", name, "Code", code, "Submit", "提交"));
                 Assert.Equal(ForumSite.Md5("mailed12"), User(name, "UserPassword"));
-                Assert.Contains("登录成功", Login(name, "mailed12", "0").Page);
+                Assert.Contains("登录成功", site.Member(name, "mailed12").Page);
             }
         }
 

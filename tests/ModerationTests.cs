@@ -59,15 +59,6 @@ namespace ixdavan.Tests
             return ids;
         }
 
-        Browser Login(string user, string pass)
-        {
-            Browser b = new Browser(site);
-            b.Get("Default.aspx?p=login");
-            b.Post("Default.aspx?p=login", "Login_User", user, "Login_Pass", pass, "CookieDate", "0", "UserHide", "0", "Login_Submit", "登录");
-            Assert.Contains("登录成功", b.Page);
-            return b;
-        }
-
         // the post in the query string: key "" (ForumControl reads QueryString[""])
         static string Post(string page, int board, int[] t, int post)
         {
@@ -79,7 +70,7 @@ namespace ixdavan.Tests
         [Fact]
         public void ModeratorPinsLocksAndRatesAThread()
         {
-            Browser b = Login("admin", "admin888");
+            Browser b = site.Member("admin", "admin888");
             string url = Post("bbsEdit", boardA, tEdit, tEdit[1]);
             b.Get(url);
             Assert.Contains("待置顶的主题", b.Page);
@@ -95,7 +86,7 @@ namespace ixdavan.Tests
         [Fact]
         public void AdminRemovesARating()
         {
-            Browser b = Login("admin", "admin888");
+            Browser b = site.Member("admin", "admin888");
             string url = Post("bbsEdit", boardA, tRate, tRate[1]);
             b.Get(url);
             Assert.Contains("版主乙 于 2020-01-01 10:00:00", b.Page);
@@ -111,8 +102,8 @@ namespace ixdavan.Tests
         public void ThreadViewLinksTheModerationPagesOnlyForModerators()
         {
             string edit = "?p=bbsEdit&amp;ForumID=" + boardA + "&amp;ThreadID=" + tRate[0] + "&amp;=" + tRate[1];
-            Assert.Contains(edit, Login("admin", "admin888").Get("Default.aspx?p=thread&ThreadID=" + tRate[0]));
-            string page = Login("版务作者", "pass1234").Get("Default.aspx?p=thread&ThreadID=" + tRate[0]);
+            Assert.Contains(edit, site.Member("admin", "admin888").Get("Default.aspx?p=thread&ThreadID=" + tRate[0]));
+            string page = site.Member("版务作者", "pass1234").Get("Default.aspx?p=thread&ThreadID=" + tRate[0]);
             Assert.DoesNotContain(edit, page);
             Assert.Contains("&amp;=" + tRate[1] + "&amp;Edit=1", page);
         }
@@ -120,7 +111,7 @@ namespace ixdavan.Tests
         [Fact]
         public void MemberWhoIsNotAModeratorCannotEdit()
         {
-            Browser b = Login("版务作者", "pass1234");
+            Browser b = site.Member("版务作者", "pass1234");
             b.Get(Post("bbsEdit", boardA, tEdit, tEdit[1]));
             Assert.DoesNotContain("$Topic\"", b.Page);
             Assert.Contains("-信息</title>", b.Page);
@@ -129,7 +120,7 @@ namespace ixdavan.Tests
         [Fact]
         public void ModeratorMovesAThreadToAnotherBoard()
         {
-            Browser b = Login("admin", "admin888");
+            Browser b = site.Member("admin", "admin888");
             string[] before = site.Sql("SELECT TopicNum||','||ReNum FROM torralin_Board WHERE BoardID IN (" + boardA + "," + boardB + ") ORDER BY BoardID").ToArray();
             string url = Post("bbsMove", boardA, tMove, tMove[1]);
             b.Get(url);
@@ -151,7 +142,7 @@ namespace ixdavan.Tests
         [Fact]
         public void MoveToTheSameBoardIsRefused()
         {
-            Browser b = Login("admin", "admin888");
+            Browser b = site.Member("admin", "admin888");
             string url = Post("bbsMove", boardA, tEdit, tEdit[1]);
             b.Get(url);
             b.Post(url, "TargetForum", boardA.ToString(), "Submit", "移动");
@@ -162,7 +153,7 @@ namespace ixdavan.Tests
         [Fact]
         public void ModeratorMovesSeveralThreadsAtOnce()
         {
-            Browser b = Login("admin", "admin888");
+            Browser b = site.Member("admin", "admin888");
             b.Get("Default.aspx?p=bbsMoveMore");
             b.Post("Default.aspx?p=bbsMoveMore", "MoveMeta", boardA + "," + tMore1[0] + "," + tMore1[1] + "$" + boardA + "," + tMore2[0] + "," + tMore2[2], "MoveTag", boardB.ToString());
             Assert.Contains("帖子 " + tMore1[1] + "," + tMore2[2] + " 已移动", b.Page);
@@ -172,7 +163,7 @@ namespace ixdavan.Tests
         [Fact]
         public void BadMoveMetaIsReported()
         {
-            Browser b = Login("admin", "admin888");
+            Browser b = site.Member("admin", "admin888");
             b.Get("Default.aspx?p=bbsMoveMore");
             b.Post("Default.aspx?p=bbsMoveMore", "MoveMeta", "版务甲", "MoveTag", boardB.ToString());
             Assert.Contains("帖子列表或目标版面格式错误", b.Page);
@@ -181,7 +172,7 @@ namespace ixdavan.Tests
         [Fact]
         public void ModeratorDeletesTwoPostsAtOnce()
         {
-            Browser b = Login("admin", "admin888");
+            Browser b = site.Member("admin", "admin888");
             string before = One("SELECT TopicNum||','||ReNum FROM torralin_Board WHERE BoardID=" + boardA);
             b.Get("Default.aspx?p=bbsDeleteMore");
             b.Post("Default.aspx?p=bbsDeleteMore", "DeleteMeta", boardA + "," + tDel1[0] + "," + tDel1[1] + "$" + boardA + "," + tDel2[0] + "," + tDel2[2]);

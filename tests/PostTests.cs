@@ -18,10 +18,8 @@ namespace ixdavan.Tests
         Browser Member(string name, int group = 4, int wealth = 0)
         {
             site.Sql("INSERT INTO torralin_User (UserName, UserPassword, UserEmail, UserGroupID, UserTitle, TitlePic, Sex, homepage, face, face_Width, face_Height, addDate, birthday, TimeSpan, lockuser, Question, Answer, UserLastIP, UserThisIP, ActiveCode, UserWealth) VALUES ('"
-                + name + "', '32250170A0DCA92D53EC9624F336CA24', '" + name + "@localhost', " + group + ", '', '', 1, '', '', 64, 64, datetime('now','localtime'), '', 8, 0, '', '', '127.0.0.1', '127.0.0.1', '', " + wealth + ")");
-            Browser b = new Browser(site);
-            b.Get("?p=login");
-            b.Post("?p=login", "Login_User", name, "Login_Pass", "pass123", "Login_Submit", "登录");
+                + name + "', '" + ForumSite.Md5("pass123") + "', '" + name + "@localhost', " + group + ", '', '', 1, '', '', 64, 64, datetime('now','localtime'), '', 8, 0, '', '', '127.0.0.1', '127.0.0.1', '', " + wealth + ")");
+            Browser b = site.Member(name, "pass123");
             Assert.Contains("登录成功", b.Page);
             return b;
         }

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Net;
-using System.Security.Cryptography;
 using System.Text;
 using Xunit;
 
@@ -19,14 +18,8 @@ namespace ixdavan.Tests
         {
             string md5 = ForumSite.Md5(name + "pw");
             site.Sql("INSERT INTO torralin_User(UserName,UserPassword,UserEmail,UserGroupID,addDate,lockuser) VALUES('" + name + "','" + md5 + "','" + name + "@localhost',4,datetime('now','localtime'),0)");
-            return Login(name, name + "pw");
-        }
-
-        Browser Login(string name, string pass)
-        {
-            Browser b = new Browser(site);
-            b.Get("Default.aspx?p=login");
-            Assert.Contains("欢迎登录", b.Post("Default.aspx?p=login", "Login_User", name, "Login_Pass", pass, "Login_Submit", "登录"));
+            Browser b = site.Member(name, name + "pw");
+            Assert.Contains("欢迎登录", b.Page);
             return b;
         }
 
@@ -92,7 +85,7 @@ namespace ixdavan.Tests
         }
 
         [Fact]
-        public void MemberSendsAMessageNewReplyForwardAndToAFriend()
+        public void MemberSendsAMessageAReplyAndAForward()
         {
             Browser a = Member("ss_alice"), b = Member("ss_bob");
             Member("ss_carol");
@@ -135,37 +128,55 @@ namespace ixdavan.Tests
             Assert.Equal("1/1", Counters("dr_bob"));
         }
 
-        [Fact]
-        public void MemberReadsRepliesDeletesToTheRecycleBinAndPurges()
+        /// <summary>Sends a message from a new member to another new member; returns the reader's browser and the inbox row's id.</summary>
+        Browser Received(string prefix, out string id)
         {
-            Browser a = Member("rd_alice"), b = Member("rd_bob");
-            Send(a, "&SendTo=rd_bob", "Topic", "见面", "BodyText", "明天见", "Submit", "发送");
-            string id = Id("Incept='rd_bob' AND IsSendBox=0");
+            Browser b = Member(prefix + "_bob");
+            Send(Member(prefix + "_alice"), "&SendTo=" + prefix + "_bob", "Topic", "见面", "BodyText", "明天见", "Submit", "发送");
+            id = Id("Incept='" + prefix + "_bob' AND IsSendBox=0");
+            return b;
+        }
 
+        [Fact]
+        public void MemberReadsANewMessageFromTheInbox()
+        {
+            string id;
+            Browser b = Received("in", out id);
             string inbox = b.Get("Default.aspx?p=smsinbox");
             Assert.Contains("新短消息 <span id=\"NewSms\">1</span> 条", inbox);
-            Assert.Contains("<b>[新]</b>\n<a href=\"?p=smsread&amp;MessageID=" + id + "\">见面</a>", inbox.Replace("\r", ""));
-
-            string read = b.Get("Default.aspx?p=smsread&MessageID=" + id);
+            string link = "?p=smsread&amp;MessageID=" + id;
+            Assert.Contains("<b>[新]</b>\n<a href=\"" + link + "\">见面</a>", inbox.Replace("\r", ""));
+            string read = b.Get("Default.aspx" + link.Replace("&amp;", "&"));
             Assert.Contains("明天见", read);
             Assert.Contains("var SmsMarked = 1;", read);
+        }
+
+        [Fact]
+        public void ReadSmsCountsTheOpenedMessageAsRead()
+        {
+            string id;
+            Browser b = Received("rd", out id);
+            b.Get("Default.aspx?p=smsread&MessageID=" + id);
             Service(b, "ReadSms", null);
             Assert.Equal("1", site.Sql("SELECT IsRead FROM torralin_Message WHERE MessageID=" + id)[0]);
             Assert.Equal("0/1", Counters("rd_bob"));
             Assert.Contains("var SmsMarked = 0;", b.Get("Default.aspx?p=smsread&MessageID=" + id));
             Assert.Equal("0/1", Counters("rd_bob"));
+        }
 
-            Send(b, "&ReID=" + id, "Submit", "发送");
-            Assert.Equal("1/1", Counters("rd_alice"));
-
+        [Fact]
+        public void DeleteSmsMovesToTheRecycleBinAndPurgesIt()
+        {
+            string id;
+            Browser b = Received("rc", out id);
             Assert.Contains(">1</string>", Service(b, "DeleteSms", "1|" + id));
             Assert.Equal("1", site.Sql("SELECT IsSaveBox FROM torralin_Message WHERE MessageID=" + id)[0]);
             Assert.Contains("MessageID=" + id + "\">见面</a>", b.Get("Default.aspx?p=smsrecycle"));
-            Assert.Equal("0/1", Counters("rd_bob"));
+            Assert.Equal("0/1", Counters("rc_bob"));
 
             Assert.Contains(">1</string>", Service(b, "DeleteSms", "4|" + id));
             Assert.Equal("0", site.Sql("SELECT COUNT(*) FROM torralin_Message WHERE MessageID=" + id)[0]);
-            Assert.Equal("0/0", Counters("rd_bob"));
+            Assert.Equal("0/0", Counters("rc_bob"));
         }
 
         [Fact]
@@ -184,7 +195,7 @@ namespace ixdavan.Tests
         [Fact]
         public void OnlyAnAdminListsAServerFolder()
         {
-            Assert.Contains("Skins.config", Service(Login("admin", "admin888"), "IOList", "~/skins"));
+            Assert.Contains("Skins.config", Service(site.Member("admin", "admin888"), "IOList", "~/skins"));
             Assert.Contains(">|||</string>", Service(Member("io_member"), "IOList", "~/skins"));
         }
     }

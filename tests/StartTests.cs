@@ -111,7 +111,7 @@ namespace ixdavan.Tests
         }
 
         [Fact]
-        public void ClosedForumAndLockedIpRangeShowTheErrorPage()
+        public void ClosedForumShowsTheErrorPage()
         {
             Browser b = new Browser(site);
             try
@@ -123,19 +123,10 @@ namespace ixdavan.Tests
                 Assert.DoesNotContain("Powered by", page);
                 // pages marked open when closed (Page.config field 3 = 1) still load
                 Assert.Contains("Powered by", b.Get("Default.aspx?p=info&Mode=Info"));
-
-                SetSetting(10, "0");
-                // 127.0.0.1 is stored as a·256³+b·256²+c·256+d-1, as A_LockIP stores it
-                site.Sql("INSERT INTO torralin_LockIP(ip1,ip2,sip1,sip2) VALUES(2130706431,2130706433,'127.0.0.0','127.0.0.2')");
-                site.Restart();
-                page = b.Get("Default.aspx?p=forum");
-                Assert.Contains("您的 IP 地址已被禁止访问本论坛", page);
-                Assert.DoesNotContain("Powered by", page);
             }
             finally
             {
                 SetSetting(10, "0");
-                site.Sql("DELETE FROM torralin_LockIP WHERE sip1='127.0.0.0'");
                 site.Restart();
             }
             Assert.Contains("Powered by", b.Get("Default.aspx"));
