@@ -195,6 +195,23 @@ namespace ixdavan.Tests
             Assert.Contains("分类 求助 添加成功", b.Post("?p=admin_category", "SForum", board, "Name", "求助", "Submit", "添加分类"));
             Assert.Contains("|1$求助$" + board, "|" + site.Sql("SELECT Forum_Settings FROM torralin_Config")[0].Split(new string[] { "|||" }, StringSplitOptions.None)[21]);
             Assert.Contains("<td>求助</td><td>1</td><td>分类测试版面</td>", b.Page);
+
+            // another board's category 1 is renamed in its list, then the first board's is deleted in its list
+            string other = AddForum(b, AddForum(b, "", "分类测试分类二"), "分类测试版面二");
+            b.Get("?p=admin_category");
+            b.Post("?p=admin_category", "__EVENTTARGET", b.Name("SForum"), "SForum", other);
+            b.Post("?p=admin_category", "SForum", other, "Name", "答疑", "Submit", "添加分类");
+            string link = @"__doPostBack\(&#39;([^&]*)&#39;,&#39;&#39;\)"">";
+            b.Post("?p=admin_category", "__EVENTTARGET", Regex.Match(b.Page, link + "编辑").Groups[1].Value, "SForum", other);
+            b.Post("?p=admin_category", "__EVENTTARGET", Regex.Match(b.Page, link + "更新").Groups[1].Value, "SForum", other,
+                Regex.Match(b.Page, "value=\"答疑\" name=\"([^\"]*)\"").Groups[1].Value, "提问");
+            Func<string> cats = () => "|" + site.Sql("SELECT Forum_Settings FROM torralin_Config")[0].Split(new string[] { "|||" }, StringSplitOptions.None)[21] + "|";
+            Assert.Contains("|1$求助$" + board + "|", cats());
+            Assert.Contains("|1$提问$" + other + "|", cats());
+            b.Post("?p=admin_category", "__EVENTTARGET", b.Name("SForum"), "SForum", board);
+            b.Post("?p=admin_category", "SForum", board, Regex.Match(b.Page, "name=\"([^\"]*DataGridTemplate_Delete)\"").Groups[1].Value, "删除");
+            Assert.Contains("|1$提问$" + other + "|", cats());
+            Assert.DoesNotContain("$" + board + "|", cats());
         }
     }
 }

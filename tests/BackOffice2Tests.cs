@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Net;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -247,6 +249,28 @@ namespace ixdavan.Tests
             Assert.Matches(name + "</td><td>[^<]*</td><td>锁定</td>", b.Page);
 
             Assert.Contains("您的帐号已被锁定", site.Member(name, "secret1").Page);
+        }
+
+        [Fact]
+        public void TheBoardListSavesAnEmptyCellAsEmptyAndADeletedBoardLeavesTheForum()
+        {
+            Browser b = site.Admin();
+            string title = NewName("版面");
+            string id = AddBoard(b, title);
+            Assert.Contains(">" + title + "</a>", b.Get("Default.aspx"));
+            b.Get("Default.aspx?p=admin_forums");
+            b.Post("Default.aspx?p=admin_forums", RowButton(b.Page, title, "Edit"), "编辑");
+            // the edit boxes as the browser sends them back (the moderator's is the empty cell)
+            List<string> f = new List<string>();
+            foreach (Match m in Regex.Matches(b.Page, "<input type=\"text\" value=\"([^\"]*)\" name=\"([^\"]*)\""))
+                f.AddRange(new[] { m.Groups[2].Value, WebUtility.HtmlDecode(m.Groups[1].Value) });
+            f.AddRange(new[] { Regex.Match(b.Page, "name=\"([^\"]*BoardsGrid[^\"]*\\$Update)\"").Groups[1].Value, "保存" });
+            b.Post("Default.aspx?p=admin_forums", f.ToArray());
+            Assert.Equal(new[] { "''" }, site.Sql("SELECT quote(BoardMaster) FROM torralin_Board WHERE BoardID=" + id).ToArray());
+
+            b.Post("Default.aspx?p=admin_forums", RowButton(b.Page, title, "DataGridTemplate_Delete"), "删除");
+            Assert.Empty(site.Sql("SELECT BoardID FROM torralin_Board WHERE BoardID=" + id));
+            Assert.DoesNotContain(">" + title + "</a>", b.Get("Default.aspx"));
         }
     }
 }

@@ -109,12 +109,18 @@ namespace ixdavan.Tests
         public void LogoutAndInvisibleToggleFromTheQueryString()
         {
             string name = NewName();
-            Browser b = Register(name, "secret1");
+            Register(name, "secret1");
+            Browser b = site.Member(name, "secret1", "30");
             Assert.Contains(name + "（隐身）", b.Get("Default.aspx?Logout=1"));
             Assert.Contains(name + " | ", b.Get("Default.aspx?Logout=1"));
-            string page = b.Get("Default.aspx?Logout=0");
+            string page = b.Get(Regex.Match(b.Page, "href=\"([^\"]*)\">退出").Groups[1].Value);
             Assert.Contains("?p=login", page);
             Assert.DoesNotContain(name, page);
+            // a remembered login ends too: a new session with the cookies left is a guest
+            Browser later = new Browser(site);
+            foreach (Cookie c in b.Cookies.GetCookies(new Uri(site.Url)))
+                if (c.Name.StartsWith("__")) later.Cookies.Add(c);
+            Assert.DoesNotContain(name, later.Get("Default.aspx"));
         }
 
         [Fact]
@@ -174,6 +180,10 @@ namespace ixdavan.Tests
             Assert.Equal(ForumSite.Md5("changed1"), User(name, "UserPassword"));
             Assert.Equal(ForumSite.Md5("blue"), User(name, "Answer"));
             Assert.Equal("12345", User(name, "Oicq"));
+            // a second save in the same session, without a new password, keeps the changed one
+            string answer = Regex.Match(b.Get("Default.aspx?p=profile"), "User_Answer\" value=\"([^\"]*)\"").Groups[1].Value;
+            Assert.Contains("资料修改成功", b.Post("Default.aspx?p=profile", "User_Question", "最喜欢的颜色", "User_Answer", answer, "User_Email", name + "@example.com", "User_Location", "杭州", "Panel_2_Submit", "保存"));
+            Assert.Equal("杭州|" + ForumSite.Md5("changed1"), User(name, "location || '|' || UserPassword"));
         }
 
         [Fact]

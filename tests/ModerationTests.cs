@@ -81,6 +81,11 @@ namespace ixdavan.Tests
             Assert.Contains(tEdit[0].ToString(), One("SELECT Flag FROM torralin_ThreadTop WHERE BoardID=" + boardA).Split(','));
             Assert.StartsWith("admin$", One("SELECT Score FROM torralin_bbs1 WHERE ID=" + tEdit[1]));
             Assert.Equal((wealth + 5).ToString(), One("SELECT UserWealth FROM torralin_User WHERE UserID=" + author));
+            // rating a reply counts for its author as well
+            url = Post("bbsEdit", boardA, tEdit, tEdit[2]);
+            b.Get(url);
+            Assert.Contains("帖子 " + tEdit[2] + " 已保存", b.Post(url, "Wealth", "5", "Memo", "也不错", "Submit", "保存"));
+            Assert.Equal((wealth + 10).ToString(), One("SELECT UserWealth FROM torralin_User WHERE UserID=" + author));
         }
 
         [Fact]
@@ -114,7 +119,7 @@ namespace ixdavan.Tests
             Browser b = site.Member("版务作者", "pass1234");
             b.Get(Post("bbsEdit", boardA, tEdit, tEdit[1]));
             Assert.DoesNotContain("$Topic\"", b.Page);
-            Assert.Contains("-信息</title>", b.Page);
+            Assert.Contains("您没有编辑该帖子的权限", b.Page);
         }
 
         [Fact]

@@ -197,7 +197,7 @@ namespace ixdavan.Tests
             int author = int.Parse(One("SELECT UserWealth FROM torralin_User WHERE UserName='post_m1'"));
             Browser b = Member("post_m2", 4, 10);
             int buyer = int.Parse(One("SELECT UserWealth FROM torralin_User WHERE UserName='post_m2'"));
-            b.Post("?p=index", "BuyID", post, "BuyIDTable", "torralin_bbs1");
+            b.Post(Regex.Match(b.Get("?p=thread&ThreadID=" + id), "<form action=\"([^\"]+)\" method=\"post\"><div><input type=\"hidden\" name=\"BuyID\"").Groups[1].Value);
             Assert.Equal("post_m2", One("SELECT PostBuyUser FROM torralin_bbs1 WHERE ID=" + post));
             Assert.Equal((buyer - 3).ToString(), One("SELECT UserWealth FROM torralin_User WHERE UserName='post_m2'"));
             Assert.Equal((author + 3).ToString(), One("SELECT UserWealth FROM torralin_User WHERE UserName='post_m1'"));

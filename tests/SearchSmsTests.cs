@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Net;
 using System.Text;
+using System.Text.RegularExpressions;
 using Xunit;
 
 namespace ixdavan.Tests
@@ -72,6 +73,12 @@ namespace ixdavan.Tests
             page = b.Get("Default.aspx?p=query&Query_Author=sq_poster");
             Assert.Contains("ThreadID=" + thread + "\">秋游</a>", page);
             Assert.Contains("搜索测试版", page);
+
+            // 降序 applies to the other sorts too: by post title, the reply 冬泳 comes after 秋游
+            site.Sql("INSERT INTO torralin_bbs1(BoardID,ParentID,RootID,Topic,Body,Author,AuthorID) VALUES(" + board + ",1," + thread + ",'冬泳','冷','sq_poster'," + author + ")");
+            b.Get("Default.aspx?p=query");
+            page = b.Post("Default.aspx?p=query", "Query_Author", "sq_poster", "Query_Sort", "2", "Query_Order", "2", "Query_Search", "搜索");
+            Assert.Matches(new Regex(">秋游</a>.*>冬泳</a>", RegexOptions.Singleline), page);
 
             b.Get("Default.aspx?p=query");
             Assert.Contains("请输入要搜索的关键字或作者", b.Post("Default.aspx?p=query", "Query_Search", "搜索"));
@@ -180,16 +187,22 @@ namespace ixdavan.Tests
         }
 
         [Fact]
-        public void MemberEmptiesTheSentBox()
+        public void MemberEmptiesTheSentBoxAndTheRecycleBin()
         {
-            Browser a = Member("em_alice");
-            Member("em_bob");
+            Browser a = Member("em_alice"), b = Member("em_bob");
             Send(a, "&SendTo=em_bob", "Topic", "一", "BodyText", "1", "Submit", "发送");
             Send(a, "&SendTo=em_bob", "Topic", "二", "BodyText", "2", "Submit", "发送");
             Assert.Contains(">1</string>", Service(a, "DeleteAllSms", "3"));
             Assert.Equal("0", site.Sql("SELECT COUNT(*) FROM torralin_Message WHERE Sender='em_alice' AND IsSendBox=1 AND IsSaveBox=0")[0]);
             Assert.Equal("2", site.Sql("SELECT COUNT(*) FROM torralin_Message WHERE Incept='em_bob' AND IsSendBox=0 AND IsSaveBox=0")[0]);
             Assert.Contains("没有短消息", a.Get("Default.aspx?p=smssend"));
+
+            // emptying one's recycle bin leaves the other member's recycled copies, and each counter follows its own
+            Assert.Contains(">1</string>", Service(b, "DeleteAllSms", "1"));
+            Assert.Contains(">1</string>", Service(a, "DeleteAllSms", "4"));
+            Assert.Equal("2", site.Sql("SELECT COUNT(*) FROM torralin_Message WHERE Incept='em_bob' AND IsSaveBox=1")[0]);
+            Assert.Contains(">1</string>", Service(b, "DeleteAllSms", "4"));
+            Assert.Equal("0/0", Counters("em_bob"));
         }
 
         [Fact]
