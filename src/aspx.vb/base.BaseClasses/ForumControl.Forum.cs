@@ -13,7 +13,8 @@ namespace ixdavan.BaseClasses
 				//版面权限UA:开放时间L|R,浏览,发帖,回复,投票,上传类型,允许用户组,审核模式,允许用户名,是否限制
 				string[] ua=r["UA"].ToString().Split(new char[]{','});
 				string[] time=ua[0].Split(new char[]{'|'});
-				int timeL=Convert.ToInt32(time[0]),timeR=Convert.ToInt32(time[1]),hour=DateTime.Now.Hour;
+				//开放时间"默认"(99999)即不限时间
+				int timeL=time[0]=="99999"?0:Convert.ToInt32(time[0]),timeR=time[1]=="99999"?24:Convert.ToInt32(time[1]),hour=DateTime.Now.Hour;
 				bool isClose=timeL<=timeR?(hour<timeL || hour>=timeR):(hour<timeL && hour>=timeR);
 				tableForumRow=new string[27];
 				tableForumRow[0]=r["BoardID"].ToString();
