@@ -90,7 +90,8 @@ namespace ixdavan.FunctionModules
 				{
 					Math.Max(dc.ForumThreadNum - topicNum, 0),
 					Math.Max(dc.ForumReplayNum - replyNum, 0),
-					Math.Max(dc.ForumTodayNum - todayNum, 0)
+					Math.Max(dc.ForumTodayNum - todayNum, 0),
+					Math.Max(dc.ForumTopNum - (isTopic && dc.ThreadTopMode != 0 ? 1 : 0), 0)
 				};
 
 			sql.BeginTrans();
@@ -115,14 +116,6 @@ namespace ixdavan.FunctionModules
 			{
 				sql.query_none("DELETE FROM torralin_UpFile WHERE File_bbsID IN (" + ids + ")", args, "ixdavan_UploadDeleteAction");
 			}
-
-			sql.query_none("UPDATE torralin_Board SET TopicNum=@TopicNum,ReNum=@ReNum,TodayNum=@TodayNum WHERE BoardID=@BoardID", new object[][]
-				{
-					new object[] { "@TopicNum", 1, boardNum[0] },
-					new object[] { "@ReNum", 1, boardNum[1] },
-					new object[] { "@TodayNum", 1, boardNum[2] },
-					new object[] { "@BoardID", 1, forumID }
-				}, "ixdavan_bbsDeleteBoardUpdate");
 
 			sql.query_none("UPDATE torralin_Config SET Forum_PostNum=@Forum_PostNum,Forum_ThreadNum=@Forum_ThreadNum,Forum_TodayNum=@Forum_TodayNum,Forum_UploadNum=@Forum_UploadNum", new object[][]
 				{
@@ -166,12 +159,16 @@ namespace ixdavan.FunctionModules
 			cfg.Const_Int[12] = forumNum[1];
 			cfg.Const_Int[14] = forumNum[2];
 			cfg.Const_Int[13] = forumNum[3];
-			kCache.Instance.updateRow(kCache.cacheTable.cacheBoard, "", "", new object[][]
+			updateBoard(sql, forumID, boardNum);
+			//置顶: 主题从各处的置顶中去掉
+			foreach (DataRow row in kCache.Instance.searchRows(null, kCache.cacheTable.cacheTop, "", "", 0, 0))
+			{
+				string flag = row["Flag"].ToString();
+				if (isTopic && removeID(ref flag, threadID.ToString()))
 				{
-					new object[] { "TopicNum", boardNum[0], kCache.columnType.Int32 },
-					new object[] { "ReNum", boardNum[1], kCache.columnType.Int32 },
-					new object[] { "TodayNum", boardNum[2], kCache.columnType.Int32 }
-				}, true, forumID);
+					setTop(sql, (int)row["BoardID"], flag);
+				}
+			}
 			if (authors[dc.UserID] != null)
 			{
 				int[] n = (int[])authors[dc.UserID];
@@ -186,9 +183,50 @@ namespace ixdavan.FunctionModules
 		}
 
 		/// <summary>
+		/// 把版面的主题数、回复数、今日帖数、置顶数写入数据库与缓存。
+		/// </summary>
+		internal static void updateBoard(Sql sql, int boardID, int[] num)
+		{
+			sql.query_none("UPDATE torralin_Board SET TopicNum=@TopicNum,ReNum=@ReNum,TodayNum=@TodayNum,TopNum=@TopNum WHERE BoardID=@BoardID", new object[][]
+				{
+					new object[] { "@TopicNum", 1, num[0] },
+					new object[] { "@ReNum", 1, num[1] },
+					new object[] { "@TodayNum", 1, num[2] },
+					new object[] { "@TopNum", 1, num[3] },
+					new object[] { "@BoardID", 1, boardID }
+				}, "ixdavan_bbsBoardUpdate");
+			kCache.Instance.updateRow(kCache.cacheTable.cacheBoard, "", "", new object[][]
+				{
+					new object[] { "TopicNum", num[0], kCache.columnType.Int32 },
+					new object[] { "ReNum", num[1], kCache.columnType.Int32 },
+					new object[] { "TodayNum", num[2], kCache.columnType.Int32 },
+					new object[] { "TopNum", num[3], kCache.columnType.Int32 }
+				}, true, boardID);
+		}
+
+		/// <summary>
+		/// 把版面的置顶主题列表写入数据库与缓存(版面还没有置顶记录时新建)。
+		/// </summary>
+		internal static void setTop(Sql sql, int boardID, string flag)
+		{
+			object[][] args = new object[][] { new object[] { "@Flag", 4, flag }, new object[] { "@BoardID", 1, boardID } };
+			kCache kcd = kCache.Instance;
+			if (kcd.updateRow(kCache.cacheTable.cacheTop, "", "", new object[][] { new object[] { "Flag", flag, kCache.columnType.String } }, true, boardID))
+			{
+				sql.query_none("UPDATE torralin_ThreadTop SET Flag=@Flag WHERE BoardID=@BoardID", args, "ixdavan_bbsTopUpdate");
+				return;
+			}
+			sql.query_none("INSERT INTO torralin_ThreadTop(Flag,BoardID) VALUES(@Flag,@BoardID)", args, "ixdavan_bbsTopInsert");
+			DataRow row = kcd[kCache.cacheTable.cacheTop].NewRow();
+			row["BoardID"] = boardID;
+			row["Flag"] = flag;
+			kcd.insertRow(kCache.cacheTable.cacheTop, row, false);
+		}
+
+		/// <summary>
 		/// 从逗号分隔的ID列表中去掉指定的ID，返回列表中是否有该ID。
 		/// </summary>
-		private static bool removeID(ref string list, string id)
+		internal static bool removeID(ref string list, string id)
 		{
 			bool found = false;
 			string s = "";

@@ -1,4 +1,5 @@
 using System;
+using System.Data;
 using ixdavan.BaseClasses;
 using ixdavan.Components;
 using ixdavan.Utility;
@@ -50,37 +51,25 @@ namespace ixdavan.FunctionModules
 				return bbsSingle.actionResult.ErrOther;
 			}
 
+			int topNum = dc.ThreadTopMode != 0 ? 1 : 0;
 			int[] boardNum = new int[]
 				{
 					Math.Max(dc.ForumThreadNum - 1, 0),
 					Math.Max(dc.ForumReplayNum - replyNum, 0),
-					Math.Max(dc.ForumTodayNum - todayNum, 0)
+					Math.Max(dc.ForumTodayNum - todayNum, 0),
+					Math.Max(dc.ForumTopNum - topNum, 0)
 				};
 			int[] tagNum = new int[]
 				{
 					tag.ForumThreadNum + 1,
 					tag.ForumReplayNum + replyNum,
-					tag.ForumTodayNum + todayNum
+					tag.ForumTodayNum + todayNum,
+					tag.ForumTopNum + topNum
 				};
 			sql.BeginTrans();
 			sql.query_none("UPDATE torralin_Thread SET BoardID=@BoardID WHERE ThreadID=@ThreadID", args, "ixdavan_bbsMoveThreadUpdate");
 			sql.query_none("UPDATE torralin_ThreadIndex SET BoardID=@BoardID WHERE ThreadID=@ThreadID", args, "ixdavan_bbsMoveIndexUpdate");
 			sql.query_none("UPDATE " + table + " SET BoardID=@BoardID WHERE RootID=@RootID", args, "ixdavan_bbsMovebbsUpdate");
-
-			sql.query_none("UPDATE torralin_Board SET TopicNum=@TopicNum,ReNum=@ReNum,TodayNum=@TodayNum WHERE BoardID=@BoardID", new object[][]
-				{
-					new object[] { "@TopicNum", 1, boardNum[0] },
-					new object[] { "@ReNum", 1, boardNum[1] },
-					new object[] { "@TodayNum", 1, boardNum[2] },
-					new object[] { "@BoardID", 1, forumID }
-				}, "ixdavan_bbsMoveBoardUpdate");
-			sql.query_none("UPDATE torralin_Board SET TopicNum=@TopicNum,ReNum=@ReNum,TodayNum=@TodayNum WHERE BoardID=@BoardID", new object[][]
-				{
-					new object[] { "@TopicNum", 1, tagNum[0] },
-					new object[] { "@ReNum", 1, tagNum[1] },
-					new object[] { "@TodayNum", 1, tagNum[2] },
-					new object[] { "@BoardID", 1, tagforum }
-				}, "ixdavan_bbsMoveBoardUpdate");
 
 			if (sql.IsErr)
 			{
@@ -89,20 +78,19 @@ namespace ixdavan.FunctionModules
 			}
 			sql.CommitTrans();
 
-			//更新缓存
+			bbsDeleteModule.updateBoard(sql, forumID, boardNum);
+			bbsDeleteModule.updateBoard(sql, tagforum, tagNum);
+			//本版的置顶随主题移到目标版面
 			kCache kcd = kCache.Instance;
-			kcd.updateRow(kCache.cacheTable.cacheBoard, "", "", new object[][]
-				{
-					new object[] { "TopicNum", boardNum[0], kCache.columnType.Int32 },
-					new object[] { "ReNum", boardNum[1], kCache.columnType.Int32 },
-					new object[] { "TodayNum", boardNum[2], kCache.columnType.Int32 }
-				}, true, forumID);
-			kcd.updateRow(kCache.cacheTable.cacheBoard, "", "", new object[][]
-				{
-					new object[] { "TopicNum", tagNum[0], kCache.columnType.Int32 },
-					new object[] { "ReNum", tagNum[1], kCache.columnType.Int32 },
-					new object[] { "TodayNum", tagNum[2], kCache.columnType.Int32 }
-				}, true, tagforum);
+			DataRow top = kcd.searchRow(kCache.cacheTable.cacheTop, forumID, "", "", false);
+			string flag = top == null ? "" : top["Flag"].ToString();
+			if (bbsDeleteModule.removeID(ref flag, threadID.ToString()))
+			{
+				bbsDeleteModule.setTop(sql, forumID, flag);
+				top = kcd.searchRow(kCache.cacheTable.cacheTop, tagforum, "", "", false);
+				flag = top == null ? "" : top["Flag"].ToString();
+				bbsDeleteModule.setTop(sql, tagforum, (flag.Length > 0 ? flag + "," : "") + threadID);
+			}
 			return bbsSingle.actionResult.Sucess;
 		}
 	}
