@@ -53,7 +53,8 @@ namespace ixdavan
                 string atts = kc.kbb_getAttachment(body);
                 if (atts.Length > 0) excludedFiles[item.ThreadID.ToString()] = atts;
                 body = kc.kbb_replaceAttachment(body, aBackupFileList);
-                if (Convert.ToInt32(r["lockuser"]) == (int)ThreadListsModule.Thread.ViewAble.Hide && !isManager)
+                bool hide = Convert.ToInt32(r["lockuser"]) == (int)ThreadListsModule.Thread.ViewAble.Hide && !isManager;
+                if (hide)
                 {
                     topic = this["AuthorHide_Title"];
                     body = this["AuthorHide_Body"];
@@ -99,7 +100,7 @@ namespace ixdavan
                 item.AuthorEP = Convert.ToInt32(r["UserEP"]);
                 item.AuthorCP = Convert.ToInt32(r["UserCP"]);
                 item.AuthorLocation = r["location"].ToString();
-                if (r["SignFlag"].ToString() == "1" && r["underwrite"].ToString().Length > 0)
+                if (!hide && r["SignFlag"].ToString() == "1" && r["underwrite"].ToString().Length > 0)
                 {
                     item.AuthorSign = t[18] + Global.ReplaceBadWord(kc.kbb_UBB(kc.kbb_UBB_Filter(r["underwrite"].ToString(), uc)));
                 }
@@ -119,12 +120,12 @@ namespace ixdavan
             ArrayList votes = new ArrayList();
             if (ThreadIsVote)
             {
-                string[] v = sql.query_single("SELECT voteid,vote,votedata,votetype,voters,timeout FROM torralin_Vote WHERE id=@ThreadID", new object[][] { new object[] { "@ThreadID", 1, ThreadID } }, "ixdavan_ThreadVote");
+                string[] v = sql.query_single("SELECT voteid,vote,votedata,votetype,voters,timeout,votetitle FROM torralin_Vote WHERE id=@ThreadID", new object[][] { new object[] { "@ThreadID", 1, ThreadID } }, "ixdavan_ThreadVote");
                 if (v.Length > 0)
                 {
                     ThreadVote vote = new ThreadVote();
                     vote.VoteID = int.Parse(v[0]);
-                    vote.VoteTitle = kc.kbb_HTML(ThreadTopic, false, false);
+                    vote.VoteTitle = kc.kbb_HTML(v[6], false, false);
                     vote.VoteType = (v[3] == "1") ? ThreadVote.voteType.Multi : ThreadVote.voteType.Single;
                     vote.Lock = ThreadIsLock;
                     vote.Voters = int.Parse(v[4]);
