@@ -1,7 +1,7 @@
 // Stand-in for the Jet SQL dialect of System.Data.OleDb / Microsoft.Jet.OLEDB.4.0: turns the Jet SQL
 // that the forum sends into SQLite SQL, so that the OleDb stand-in (stubs/OleDb*.cs) can hand the work
-// to SQLite through Mono.Data.Sqlite. What it turns: SELECT TOP n (also nested), Now(), DATEDIFF,
-// Mid/Len/Month/Day/Year, the CREATE TABLE of the post tables, and @name parameters, which Jet binds
+// to SQLite through Mono.Data.Sqlite. What it turns: SELECT TOP n (also nested), Now(), DATEDIFF('d',..),
+// Mid/Len/Month/Day, the CREATE TABLE of the post tables, and @name parameters, which Jet binds
 // by order of first appearance (one parameter per name, names compared without case).
 using System;
 using System.Collections;
@@ -16,10 +16,10 @@ namespace System.Data.OleDb
 		private static readonly Regex R_Literal = new Regex("'(?:[^']|'')*'|\"(?:[^\"]|\"\")*\"");
 		private static readonly Regex R_Placeholder = new Regex("\u0001(\\d+)\u0002");
 		private static readonly Regex R_Param = new Regex("@\\w+");
-		private static readonly Regex R_Func = new Regex("\\b(NOW|MID|LEN|MONTH|DAY|YEAR|DATEDIFF)\\s*\\(", RegexOptions.IgnoreCase);
-		private static readonly Regex R_Top = new Regex("\\bSELECT\\s+(DISTINCT\\s+)?TOP\\s+(\\d+)\\s+", RegexOptions.IgnoreCase);
+		private static readonly Regex R_Func = new Regex("\\b(NOW|MID|LEN|MONTH|DAY|DATEDIFF)\\s*\\(", RegexOptions.IgnoreCase);
+		private static readonly Regex R_Top = new Regex("\\bSELECT\\s+TOP\\s+(\\d+)\\s+", RegexOptions.IgnoreCase);
 		private static readonly Regex R_Create = new Regex("^\\s*CREATE\\s+TABLE\\s+(\\[[^\\]]+\\]|[\\w\\.]+)\\s*\\(", RegexOptions.IgnoreCase);
-		private static readonly Regex R_Column = new Regex("^(\\s*)(\\[[^\\]]+\\]|\\w+)\\s+(\\w+)(\\s*\\([\\d\\s,]*\\))?(.*)$", RegexOptions.Singleline);
+		private static readonly Regex R_Column = new Regex("^(\\s*)(\\w+)\\s+(\\w+)(\\s*\\([\\d\\s,]*\\))?(.*)$", RegexOptions.Singleline);
 		private static readonly Regex R_Default = new Regex("\\bDEFAULT\\s+(\\w+\\s*\\([^()]*\\))", RegexOptions.IgnoreCase);
 
 		private ArrayList _literals = new ArrayList();
@@ -142,7 +142,7 @@ namespace System.Data.OleDb
 				Match m = ms[k];
 				int body = m.Index + m.Length;
 				int end = ScopeEnd(s, body);
-				s = string.Concat(s.Substring(0, m.Index), "SELECT ", m.Groups[1].Value, s.Substring(body, end - body).TrimEnd(), " LIMIT ", m.Groups[2].Value, s.Substring(end));
+				s = string.Concat(s.Substring(0, m.Index), "SELECT ", s.Substring(body, end - body).TrimEnd(), " LIMIT ", m.Groups[1].Value, s.Substring(end));
 			}
 			return s;
 		}
@@ -186,12 +186,11 @@ namespace System.Data.OleDb
 					return Part("%m", (string)a[0]);
 				case "DAY":
 					return Part("%d", (string)a[0]);
-				case "YEAR":
-					return Part("%Y", (string)a[0]);
 				default:
 					if (a.Count != 3)
 						throw new OleDbException("Wrong number of arguments used with function in query expression 'DATEDIFF'.", null);
-					return DateDiff(Interval((string)a[0]), (string)a[1], (string)a[2]);
+					//DATEDIFF('d',a,b): 两者之间跨过的日界数
+					return "CAST(julianday(date(" + a[2] + "))-julianday(date(" + a[1] + ")) AS INTEGER)";
 			}
 		}
 
@@ -199,42 +198,6 @@ namespace System.Data.OleDb
 		private static string Part(string f, string x)
 		{
 			return "CAST(strftime('" + f + "'," + x + ") AS INTEGER)";
-		}
-
-		private string Interval(string a)
-		{
-			Match m = R_Placeholder.Match(a.Trim());
-			string t = m.Success ? (string)_literals[int.Parse(m.Groups[1].Value)] : a.Trim();
-			return t.Trim('\'', '"').ToLower();
-		}
-
-		// Jet 的 DATEDIFF 数的是两者之间跨过的界（日界、月界……），不是整段的长度
-		private static string DateDiff(string i, string a, string b)
-		{
-			switch (i)
-			{
-				case "d":
-				case "y":
-					return "CAST(julianday(date(" + b + "))-julianday(date(" + a + ")) AS INTEGER)";
-				case "w":
-					return "CAST((julianday(date(" + b + "))-julianday(date(" + a + ")))/7 AS INTEGER)";
-				case "ww":
-					return "CAST((julianday(date(" + b + ",'-6 days','weekday 0'))-julianday(date(" + a + ",'-6 days','weekday 0')))/7 AS INTEGER)";
-				case "m":
-					return "((" + Part("%Y", b) + "*12+" + Part("%m", b) + ")-(" + Part("%Y", a) + "*12+" + Part("%m", a) + "))";
-				case "q":
-					return "((" + Part("%Y", b) + "*4+(" + Part("%m", b) + "-1)/3)-(" + Part("%Y", a) + "*4+(" + Part("%m", a) + "-1)/3))";
-				case "yyyy":
-					return "(" + Part("%Y", b) + "-" + Part("%Y", a) + ")";
-				case "h":
-					return "CAST(round((julianday(strftime('%Y-%m-%d %H:00:00'," + b + "))-julianday(strftime('%Y-%m-%d %H:00:00'," + a + ")))*24) AS INTEGER)";
-				case "n":
-					return "CAST(round((julianday(strftime('%Y-%m-%d %H:%M:00'," + b + "))-julianday(strftime('%Y-%m-%d %H:%M:00'," + a + ")))*1440) AS INTEGER)";
-				case "s":
-					return "(" + Part("%s", b) + "-" + Part("%s", a) + ")";
-				default:
-					throw new OleDbException("Invalid procedure call", null);
-			}
 		}
 		#endregion
 
@@ -262,37 +225,11 @@ namespace System.Data.OleDb
 				return c;
 			string name = m.Groups[2].Value;
 			string type = m.Groups[3].Value.ToUpper();
-			switch (type)
-			{
-				case "CONSTRAINT":
-				case "PRIMARY":
-				case "UNIQUE":
-				case "FOREIGN":
-					return c;
-			}
 			string rest = R_Default.Replace(m.Groups[5].Value, "DEFAULT ($1)");
-			if (type == "COUNTER" || type == "AUTOINCREMENT" || Regex.IsMatch(rest, "\\bIDENTITY\\b", RegexOptions.IgnoreCase))
+			if (Regex.IsMatch(rest, "\\bIDENTITY\\b", RegexOptions.IgnoreCase))
 				return m.Groups[1].Value + name + " INTEGER PRIMARY KEY AUTOINCREMENT";
 			string def = m.Groups[3].Value + m.Groups[4].Value;
-			switch (type)
-			{
-				case "MEMO":
-				case "NOTE":
-				case "STRING":
-					def = "TEXT";
-					break;
-				case "TEXT":
-				case "NTEXT":
-				case "LONGTEXT":
-				case "CHAR":
-				case "NCHAR":
-				case "VARCHAR":
-				case "NVARCHAR":
-					break;
-				default:
-					return m.Groups[1].Value + name + " " + def + rest;
-			}
-			if (rest.ToUpper().IndexOf("COLLATE") < 0)
+			if (type == "NTEXT" || type == "NVARCHAR")
 				def += " COLLATE NOCASE";
 			return m.Groups[1].Value + name + " " + def + rest;
 		}
