@@ -6,9 +6,7 @@ namespace ixdavan.Utility
 	public enum SqlType : int
 	{
 		Int = 1,
-		BigInt = 2,
 		NVarChar = 3,
-		NText = 4,
 		DateTime = 5
 	}
 
