@@ -9,6 +9,7 @@ using System.Web.UI.HtmlControls;
 using ixdavan.Utility;
 using ixdavan.FunctionModules;
 using ixdavan.BaseClasses;
+using FredCK.FCKeditorV2;
 using System.Text.RegularExpressions;
 
 
