@@ -40,7 +40,7 @@ namespace ixdavan
 			}
 
 			DateTime now = DateTime.Now;
-			string nowText = now.ToString("yyyy-M-d H:mm:ss");
+			string nowText = Global.NowTimeCommon();
 
 			//主题(标题颜色)
 			string topic = Post_Topic.Text.Trim();

@@ -91,7 +91,7 @@ namespace ixdavan.Components
 		public void Update(string userName, int wealth, int ep, int cp, string memo)
 		{
 			RemoveByName(userName);
-			List.Add(new bbsScore(userName, DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"), wealth, ep, cp, memo));
+			List.Add(new bbsScore(userName, ixdavan.Utility.Global.NowTimeCommon(), wealth, ep, cp, memo));
 		}
 
 		public void RemoveByName(string userName)
