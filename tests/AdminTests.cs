@@ -134,8 +134,8 @@ namespace ixdavan.Tests
             string board = AddForum(b, AddForum(b, "", "权限分类"), "会员版面");
             b.Get("?p=admin_forumua&ForumID=" + board);
             b.Post("?p=admin_forumua&ForumID=" + board, "__EVENTTARGET", b.Name("AccessIsUA"), "AccessIsUA", "1");
-            Assert.Contains("版面 会员版面 的权限已保存", b.Post("?p=admin_forumua&ForumID=" + board, "AccessIsUA", "1", "AccessGID", "2", "Submit", "保存"));
-            Assert.Equal("0|24,1,1,1,1,gif|jpg|jpeg|png|bmp|zip|rar,2,0,,1", site.Sql("SELECT UA FROM torralin_Board WHERE BoardID=" + board)[0]);
+            Assert.Contains("版面 会员版面 的权限已保存", b.Post("?p=admin_forumua&ForumID=" + board, "AccessIsUA", "1", "AccessGID", "2", "AccessTimeL", "99999", "AccessTimeR", "99999", "Submit", "保存"));
+            Assert.Equal("99999|99999,1,1,1,1,gif|jpg|jpeg|png|bmp|zip|rar,2,0,,1", site.Sql("SELECT UA FROM torralin_Board WHERE BoardID=" + board)[0]);
 
             Assert.Contains("该版面只允许指定的用户组或用户访问", new Browser(site).Get("?p=forum&ForumID=" + board));
             Assert.DoesNotContain("该版面只允许指定的用户组或用户访问", b.Get("?p=forum&ForumID=" + board));

@@ -120,23 +120,40 @@ namespace ixdavan.Tests
         [Fact]
         public void ModeratorMovesAThreadToAnotherBoard()
         {
-            Browser b = site.Member("admin", "admin888");
-            string[] before = site.Sql("SELECT TopicNum||','||ReNum FROM torralin_Board WHERE BoardID IN (" + boardA + "," + boardB + ") ORDER BY BoardID").ToArray();
+            Browser b = Pin(tMove);
+            string[] before = Counts();
             string url = Post("bbsMove", boardA, tMove, tMove[1]);
             b.Get(url);
             b.Post(url, "TargetForum", boardB.ToString(), "Submit", "移动");
             Assert.Contains("已移动到", b.Page);
             Assert.Equal(boardB.ToString(), One("SELECT BoardID FROM torralin_Thread WHERE ThreadID=" + tMove[0]));
             Assert.Equal(new[] { boardB.ToString(), boardB.ToString() }, site.Sql("SELECT BoardID FROM torralin_bbs1 WHERE RootID=" + tMove[0]).ToArray());
-            string[] after = site.Sql("SELECT TopicNum||','||ReNum FROM torralin_Board WHERE BoardID IN (" + boardA + "," + boardB + ") ORDER BY BoardID").ToArray();
-            Assert.Equal(Shift(before[0], -1, -1), after[0]);
-            Assert.Equal(Shift(before[1], 1, 1), after[1]);
+            Assert.Equal(new[] { Shift(before[0], -1, -1, -1), Shift(before[1], 1, 1, 1) }, Counts());
+            // the pin goes with the thread: on top of the new board's list, gone from the old one's
+            Assert.Contains(">待移动的主题<", b.Get("Default.aspx?p=forum&ForumID=" + boardB));
+            Assert.DoesNotContain(">待移动的主题<", b.Get("Default.aspx?p=forum&ForumID=" + boardA));
         }
 
-        static string Shift(string counts, int topics, int replies)
+        /// <summary>The moderator pins the thread in its board (C1); returns the moderator's browser.</summary>
+        Browser Pin(int[] t)
+        {
+            Browser b = site.Member("admin", "admin888");
+            b.Get(Post("bbsEdit", boardA, t, t[1]));
+            Assert.Contains("已保存", b.Post(Post("bbsEdit", boardA, t, t[1]), "TopMode", "1", "Submit", "保存"));
+            return b;
+        }
+
+        /// <summary>TopicNum,ReNum,TopNum of board A and board B.</summary>
+        string[] Counts()
+        {
+            return site.Sql("SELECT TopicNum||','||ReNum||','||TopNum FROM torralin_Board WHERE BoardID IN (" + boardA + "," + boardB + ") ORDER BY BoardID").ToArray();
+        }
+
+        static string Shift(string counts, params int[] d)
         {
             string[] c = counts.Split(',');
-            return (int.Parse(c[0]) + topics) + "," + (int.Parse(c[1]) + replies);
+            for (int i = 0; i < d.Length; i++) c[i] = (int.Parse(c[i]) + d[i]).ToString();
+            return string.Join(",", c);
         }
 
         [Fact]
@@ -172,15 +189,16 @@ namespace ixdavan.Tests
         [Fact]
         public void ModeratorDeletesTwoPostsAtOnce()
         {
-            Browser b = site.Member("admin", "admin888");
-            string before = One("SELECT TopicNum||','||ReNum FROM torralin_Board WHERE BoardID=" + boardA);
+            Browser b = Pin(tDel1);
+            string before = Counts()[0];
             b.Get("Default.aspx?p=bbsDeleteMore");
             b.Post("Default.aspx?p=bbsDeleteMore", "DeleteMeta", boardA + "," + tDel1[0] + "," + tDel1[1] + "$" + boardA + "," + tDel2[0] + "," + tDel2[2]);
             Assert.Contains("帖子 " + tDel1[1] + "," + tDel2[2] + " 已删除", b.Page);
             Assert.Empty(site.Sql("SELECT ThreadID FROM torralin_Thread WHERE ThreadID=" + tDel1[0]));
             Assert.Empty(site.Sql("SELECT ID FROM torralin_bbs1 WHERE RootID=" + tDel1[0] + " OR ID=" + tDel2[2]));
             Assert.Equal(tDel2[1].ToString(), One("SELECT Flag FROM torralin_Thread WHERE ThreadID=" + tDel2[0]));
-            Assert.Equal(Shift(before, -1, -2), One("SELECT TopicNum||','||ReNum FROM torralin_Board WHERE BoardID=" + boardA));
+            Assert.Equal(Shift(before, -1, -2, -1), Counts()[0]);
+            Assert.DoesNotContain(tDel1[0].ToString(), One("SELECT Flag FROM torralin_ThreadTop WHERE BoardID=" + boardA).Split(','));
         }
     }
 }

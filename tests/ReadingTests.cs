@@ -117,7 +117,7 @@ namespace ixdavan.Tests
             int board = Board(name, 1);
             int thread = Replies(board, 11);
             site.Sql("UPDATE torralin_Thread SET IsVote=1 WHERE ThreadID=" + thread);
-            site.Sql("INSERT INTO torralin_Vote(id,vote,votedata,votetype,voters,timeout) VALUES(" + thread + ",'赞成|反对','3|1',0,4,'2099-01-01 00:00:00')");
+            site.Sql("INSERT INTO torralin_Vote(id,votetitle,vote,votedata,votetype,voters,timeout) VALUES(" + thread + ",'同意吗','赞成|反对','3|1',0,4,'2099-01-01 00:00:00')");
             string file = Id("SELECT MAX(File_ID) FROM torralin_UpFile");
             string ua = GuestUA(26);
             site.Restart();
@@ -134,11 +134,18 @@ namespace ixdavan.Tests
                 Assert.Contains("签名" + name, page);
                 Assert.Contains("admin 金钱 +5 经验 +1", page);
                 Assert.Contains("赞成：3 票（75%）", page);
+                Assert.Contains("<h3>投票：同意吗（", page);
                 Assert.Contains("第 1/2 页，共 12 篇", page);
                 page = b.Get("Default.aspx?p=thread&ThreadID=" + thread + "&Page=2");
                 Assert.Contains(">12 楼 ", page);
                 Assert.Contains("<a href=\"?ViewUpfile=" + file + "\">资料" + thread + ".zip</a>", page);
                 Assert.Equal("2", Id("SELECT Reads FROM torralin_Thread WHERE ThreadID=" + thread));
+
+                // a hidden (屏蔽) member: words and signature hidden
+                site.Sql("UPDATE torralin_User SET lockuser=2 WHERE UserName='" + name + "'");
+                page = b.Get("Default.aspx?p=thread&ThreadID=" + thread);
+                Assert.Contains("该用户的发言已被屏蔽", page);
+                Assert.DoesNotContain("签名" + name, page);
 
                 Assert.Contains("主题不存在或编号错误", b.Get("Default.aspx?p=thread&ThreadID=999999"));
             }
