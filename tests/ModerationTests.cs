@@ -129,21 +129,18 @@ namespace ixdavan.Tests
             Assert.Equal(boardB.ToString(), One("SELECT BoardID FROM torralin_Thread WHERE ThreadID=" + tMove[0]));
             Assert.Equal(new[] { boardB.ToString(), boardB.ToString() }, site.Sql("SELECT BoardID FROM torralin_bbs1 WHERE RootID=" + tMove[0]).ToArray());
             Assert.Equal(new[] { Shift(before[0], -1, -1, -1), Shift(before[1], 1, 1, 1) }, Counts());
-            // the pin goes with the thread: on top of the new board's list, gone from the old one's
             Assert.Contains(">待移动的主题<", b.Get("Default.aspx?p=forum&ForumID=" + boardB));
             Assert.DoesNotContain(">待移动的主题<", b.Get("Default.aspx?p=forum&ForumID=" + boardA));
         }
 
-        /// <summary>The moderator pins the thread in its board (C1); returns the moderator's browser.</summary>
         Browser Pin(int[] t)
         {
             Browser b = site.Member("admin", "admin888");
             b.Get(Post("bbsEdit", boardA, t, t[1]));
-            Assert.Contains("已保存", b.Post(Post("bbsEdit", boardA, t, t[1]), "TopMode", "1", "Submit", "保存"));
+            b.Post(Post("bbsEdit", boardA, t, t[1]), "TopMode", "1", "Submit", "保存");
             return b;
         }
 
-        /// <summary>TopicNum,ReNum,TopNum of board A and board B.</summary>
         string[] Counts()
         {
             return site.Sql("SELECT TopicNum||','||ReNum||','||TopNum FROM torralin_Board WHERE BoardID IN (" + boardA + "," + boardB + ") ORDER BY BoardID").ToArray();

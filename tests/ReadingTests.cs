@@ -141,7 +141,6 @@ namespace ixdavan.Tests
                 Assert.Contains("<a href=\"?ViewUpfile=" + file + "\">资料" + thread + ".zip</a>", page);
                 Assert.Equal("2", Id("SELECT Reads FROM torralin_Thread WHERE ThreadID=" + thread));
 
-                // a hidden (屏蔽) member: words and signature hidden
                 site.Sql("UPDATE torralin_User SET lockuser=2 WHERE UserName='" + name + "'");
                 page = b.Get("Default.aspx?p=thread&ThreadID=" + thread);
                 Assert.Contains("该用户的发言已被屏蔽", page);
