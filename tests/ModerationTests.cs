@@ -59,15 +59,6 @@ namespace ixdavan.Tests
             return ids;
         }
 
-        Browser Login(string user, string pass)
-        {
-            Browser b = new Browser(site);
-            b.Get("Default.aspx?p=login");
-            b.Post("Default.aspx?p=login", "Login_User", user, "Login_Pass", pass, "CookieDate", "0", "UserHide", "0", "Login_Submit", "登录");
-            Assert.Contains("登录成功", b.Page);
-            return b;
-        }
-
         // the post in the query string: key "" (ForumControl reads QueryString[""])
         static string Post(string page, int board, int[] t, int post)
         {
@@ -79,7 +70,7 @@ namespace ixdavan.Tests
         [Fact]
         public void ModeratorPinsLocksAndRatesAThread()
         {
-            Browser b = Login("admin", "admin888");
+            Browser b = site.Member("admin", "admin888");
             string url = Post("bbsEdit", boardA, tEdit, tEdit[1]);
             b.Get(url);
             Assert.Contains("待置顶的主题", b.Page);
@@ -90,12 +81,17 @@ namespace ixdavan.Tests
             Assert.Contains(tEdit[0].ToString(), One("SELECT Flag FROM torralin_ThreadTop WHERE BoardID=" + boardA).Split(','));
             Assert.StartsWith("admin$", One("SELECT Score FROM torralin_bbs1 WHERE ID=" + tEdit[1]));
             Assert.Equal((wealth + 5).ToString(), One("SELECT UserWealth FROM torralin_User WHERE UserID=" + author));
+            // rating a reply counts for its author as well
+            url = Post("bbsEdit", boardA, tEdit, tEdit[2]);
+            b.Get(url);
+            Assert.Contains("帖子 " + tEdit[2] + " 已保存", b.Post(url, "Wealth", "5", "Memo", "也不错", "Submit", "保存"));
+            Assert.Equal((wealth + 10).ToString(), One("SELECT UserWealth FROM torralin_User WHERE UserID=" + author));
         }
 
         [Fact]
         public void AdminRemovesARating()
         {
-            Browser b = Login("admin", "admin888");
+            Browser b = site.Member("admin", "admin888");
             string url = Post("bbsEdit", boardA, tRate, tRate[1]);
             b.Get(url);
             Assert.Contains("版主乙 于 2020-01-01 10:00:00", b.Page);
@@ -111,8 +107,8 @@ namespace ixdavan.Tests
         public void ThreadViewLinksTheModerationPagesOnlyForModerators()
         {
             string edit = "?p=bbsEdit&amp;ForumID=" + boardA + "&amp;ThreadID=" + tRate[0] + "&amp;=" + tRate[1];
-            Assert.Contains(edit, Login("admin", "admin888").Get("Default.aspx?p=thread&ThreadID=" + tRate[0]));
-            string page = Login("版务作者", "pass1234").Get("Default.aspx?p=thread&ThreadID=" + tRate[0]);
+            Assert.Contains(edit, site.Member("admin", "admin888").Get("Default.aspx?p=thread&ThreadID=" + tRate[0]));
+            string page = site.Member("版务作者", "pass1234").Get("Default.aspx?p=thread&ThreadID=" + tRate[0]);
             Assert.DoesNotContain(edit, page);
             Assert.Contains("&amp;=" + tRate[1] + "&amp;Edit=1", page);
         }
@@ -120,38 +116,52 @@ namespace ixdavan.Tests
         [Fact]
         public void MemberWhoIsNotAModeratorCannotEdit()
         {
-            Browser b = Login("版务作者", "pass1234");
+            Browser b = site.Member("版务作者", "pass1234");
             b.Get(Post("bbsEdit", boardA, tEdit, tEdit[1]));
             Assert.DoesNotContain("$Topic\"", b.Page);
-            Assert.Contains("-信息</title>", b.Page);
+            Assert.Contains("您没有编辑该帖子的权限", b.Page);
         }
 
         [Fact]
         public void ModeratorMovesAThreadToAnotherBoard()
         {
-            Browser b = Login("admin", "admin888");
-            string[] before = site.Sql("SELECT TopicNum||','||ReNum FROM torralin_Board WHERE BoardID IN (" + boardA + "," + boardB + ") ORDER BY BoardID").ToArray();
+            Browser b = Pin(tMove);
+            string[] before = Counts();
             string url = Post("bbsMove", boardA, tMove, tMove[1]);
             b.Get(url);
             b.Post(url, "TargetForum", boardB.ToString(), "Submit", "移动");
             Assert.Contains("已移动到", b.Page);
             Assert.Equal(boardB.ToString(), One("SELECT BoardID FROM torralin_Thread WHERE ThreadID=" + tMove[0]));
             Assert.Equal(new[] { boardB.ToString(), boardB.ToString() }, site.Sql("SELECT BoardID FROM torralin_bbs1 WHERE RootID=" + tMove[0]).ToArray());
-            string[] after = site.Sql("SELECT TopicNum||','||ReNum FROM torralin_Board WHERE BoardID IN (" + boardA + "," + boardB + ") ORDER BY BoardID").ToArray();
-            Assert.Equal(Shift(before[0], -1, -1), after[0]);
-            Assert.Equal(Shift(before[1], 1, 1), after[1]);
+            Assert.Equal(new[] { Shift(before[0], -1, -1, -1), Shift(before[1], 1, 1, 1) }, Counts());
+            Assert.Contains(">待移动的主题<", b.Get("Default.aspx?p=forum&ForumID=" + boardB));
+            Assert.DoesNotContain(">待移动的主题<", b.Get("Default.aspx?p=forum&ForumID=" + boardA));
         }
 
-        static string Shift(string counts, int topics, int replies)
+        Browser Pin(int[] t)
+        {
+            Browser b = site.Member("admin", "admin888");
+            b.Get(Post("bbsEdit", boardA, t, t[1]));
+            b.Post(Post("bbsEdit", boardA, t, t[1]), "TopMode", "1", "Submit", "保存");
+            return b;
+        }
+
+        string[] Counts()
+        {
+            return site.Sql("SELECT TopicNum||','||ReNum||','||TopNum FROM torralin_Board WHERE BoardID IN (" + boardA + "," + boardB + ") ORDER BY BoardID").ToArray();
+        }
+
+        static string Shift(string counts, params int[] d)
         {
             string[] c = counts.Split(',');
-            return (int.Parse(c[0]) + topics) + "," + (int.Parse(c[1]) + replies);
+            for (int i = 0; i < d.Length; i++) c[i] = (int.Parse(c[i]) + d[i]).ToString();
+            return string.Join(",", c);
         }
 
         [Fact]
         public void MoveToTheSameBoardIsRefused()
         {
-            Browser b = Login("admin", "admin888");
+            Browser b = site.Member("admin", "admin888");
             string url = Post("bbsMove", boardA, tEdit, tEdit[1]);
             b.Get(url);
             b.Post(url, "TargetForum", boardA.ToString(), "Submit", "移动");
@@ -162,7 +172,7 @@ namespace ixdavan.Tests
         [Fact]
         public void ModeratorMovesSeveralThreadsAtOnce()
         {
-            Browser b = Login("admin", "admin888");
+            Browser b = site.Member("admin", "admin888");
             b.Get("Default.aspx?p=bbsMoveMore");
             b.Post("Default.aspx?p=bbsMoveMore", "MoveMeta", boardA + "," + tMore1[0] + "," + tMore1[1] + "$" + boardA + "," + tMore2[0] + "," + tMore2[2], "MoveTag", boardB.ToString());
             Assert.Contains("帖子 " + tMore1[1] + "," + tMore2[2] + " 已移动", b.Page);
@@ -172,7 +182,7 @@ namespace ixdavan.Tests
         [Fact]
         public void BadMoveMetaIsReported()
         {
-            Browser b = Login("admin", "admin888");
+            Browser b = site.Member("admin", "admin888");
             b.Get("Default.aspx?p=bbsMoveMore");
             b.Post("Default.aspx?p=bbsMoveMore", "MoveMeta", "版务甲", "MoveTag", boardB.ToString());
             Assert.Contains("帖子列表或目标版面格式错误", b.Page);
@@ -181,15 +191,16 @@ namespace ixdavan.Tests
         [Fact]
         public void ModeratorDeletesTwoPostsAtOnce()
         {
-            Browser b = Login("admin", "admin888");
-            string before = One("SELECT TopicNum||','||ReNum FROM torralin_Board WHERE BoardID=" + boardA);
+            Browser b = Pin(tDel1);
+            string before = Counts()[0];
             b.Get("Default.aspx?p=bbsDeleteMore");
             b.Post("Default.aspx?p=bbsDeleteMore", "DeleteMeta", boardA + "," + tDel1[0] + "," + tDel1[1] + "$" + boardA + "," + tDel2[0] + "," + tDel2[2]);
             Assert.Contains("帖子 " + tDel1[1] + "," + tDel2[2] + " 已删除", b.Page);
             Assert.Empty(site.Sql("SELECT ThreadID FROM torralin_Thread WHERE ThreadID=" + tDel1[0]));
             Assert.Empty(site.Sql("SELECT ID FROM torralin_bbs1 WHERE RootID=" + tDel1[0] + " OR ID=" + tDel2[2]));
             Assert.Equal(tDel2[1].ToString(), One("SELECT Flag FROM torralin_Thread WHERE ThreadID=" + tDel2[0]));
-            Assert.Equal(Shift(before, -1, -2), One("SELECT TopicNum||','||ReNum FROM torralin_Board WHERE BoardID=" + boardA));
+            Assert.Equal(Shift(before, -1, -2, -1), Counts()[0]);
+            Assert.DoesNotContain(tDel1[0].ToString(), One("SELECT Flag FROM torralin_ThreadTop WHERE BoardID=" + boardA).Split(','));
         }
     }
 }

@@ -18,10 +18,8 @@ namespace ixdavan.Tests
         Browser Member(string name, int group = 4, int wealth = 0)
         {
             site.Sql("INSERT INTO torralin_User (UserName, UserPassword, UserEmail, UserGroupID, UserTitle, TitlePic, Sex, homepage, face, face_Width, face_Height, addDate, birthday, TimeSpan, lockuser, Question, Answer, UserLastIP, UserThisIP, ActiveCode, UserWealth) VALUES ('"
-                + name + "', '32250170A0DCA92D53EC9624F336CA24', '" + name + "@localhost', " + group + ", '', '', 1, '', '', 64, 64, datetime('now','localtime'), '', 8, 0, '', '', '127.0.0.1', '127.0.0.1', '', " + wealth + ")");
-            Browser b = new Browser(site);
-            b.Get("?p=login");
-            b.Post("?p=login", "Login_User", name, "Login_Pass", "pass123", "Login_Submit", "登录");
+                + name + "', '" + ForumSite.Md5("pass123") + "', '" + name + "@localhost', " + group + ", '', '', 1, '', '', 64, 64, datetime('now','localtime'), '', 8, 0, '', '', '127.0.0.1', '127.0.0.1', '', " + wealth + ")");
+            Browser b = site.Member(name, "pass123");
             Assert.Contains("登录成功", b.Page);
             return b;
         }
@@ -199,7 +197,7 @@ namespace ixdavan.Tests
             int author = int.Parse(One("SELECT UserWealth FROM torralin_User WHERE UserName='post_m1'"));
             Browser b = Member("post_m2", 4, 10);
             int buyer = int.Parse(One("SELECT UserWealth FROM torralin_User WHERE UserName='post_m2'"));
-            b.Post("?p=index", "BuyID", post, "BuyIDTable", "torralin_bbs1");
+            b.Post(Regex.Match(b.Get("?p=thread&ThreadID=" + id), "<form action=\"([^\"]+)\" method=\"post\"><div><input type=\"hidden\" name=\"BuyID\"").Groups[1].Value);
             Assert.Equal("post_m2", One("SELECT PostBuyUser FROM torralin_bbs1 WHERE ID=" + post));
             Assert.Equal((buyer - 3).ToString(), One("SELECT UserWealth FROM torralin_User WHERE UserName='post_m2'"));
             Assert.Equal((author + 3).ToString(), One("SELECT UserWealth FROM torralin_User WHERE UserName='post_m1'"));

@@ -9,6 +9,7 @@ using System.Web.UI.HtmlControls;
 using ixdavan.Utility;
 using ixdavan.FunctionModules;
 using ixdavan.BaseClasses;
+using FredCK.FCKeditorV2;
 using System.Text.RegularExpressions;
 
 
@@ -632,6 +633,7 @@ namespace ixdavan
                 FC.UserUnderwrite = Global.QueryFilter(User_Underwrite.Text.Trim(), true);
                 FC.UserQuestion = Global.QueryFilter(User_Question.Text.Trim(), false);
                 FC.UserAnswer = tPassOld;
+                FC.UserPass = tPass;
 
                 // 清除生日缓存
                 if (User_Birth_Month.SelectedValue == DateTime.Now.Month.ToString() && User_Birth_Day.SelectedValue == DateTime.Now.Day.ToString())
