@@ -48,11 +48,13 @@ namespace ixdavan.Tests
         {
             site.Sql("INSERT INTO torralin_User (UserName, UserPassword, UserEmail, UserGroupID, UserTitle, TitlePic, Sex, homepage, face, face_Width, face_Height, addDate, birthday, TimeSpan, lockuser, Question, Answer, UserLastIP, UserThisIP, ActiveCode)"
                 + " VALUES ('member11', '" + ForumSite.Md5("pass1234") + "', 'm11@localhost', 2, '', '', 1, '', '', 64, 64, datetime('now','localtime'), '', 8, 0, '', '', '', '', '')");
-            Assert.Contains("您不是管理员，不能登录管理后台", site.Member("member11", "pass1234").Get("?p=admin_login"));
+            Browser m = site.Member("member11", "pass1234");
+            Assert.DoesNotContain(">管理后台</a>", m.Get("Default.aspx"));
+            Assert.Contains("您不是管理员，不能登录管理后台", m.Get("?p=admin_login"));
 
             Browser b = site.Member("admin", "admin888");
             Assert.Contains("您没有登录管理后台", b.Get("?p=admin"));
-            b.Get("?p=admin_login");
+            b.Get(b.Link("管理后台"));
             Assert.Contains("后台帐号或密码错误", b.Post("?p=admin_login", "Admin_Login_User", "admin", "Admin_Login_Pass", "wrong1", "Admin_Login_Submit", "登录后台"));
             b.Get("?p=admin_login");
             Assert.Contains("?p=admin_setting", b.Post("?p=admin_login", "Admin_Login_User", "admin", "Admin_Login_Pass", "admin888", "Admin_Login_Submit", "登录后台"));

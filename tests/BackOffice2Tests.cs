@@ -66,7 +66,7 @@ namespace ixdavan.Tests
             string word = NewName("友站");
             b.Get("Default.aspx?p=admin_addlink");
             Assert.Contains("友情链接已添加", b.Post("Default.aspx?p=admin_addlink", "Type", "0", "LinkWord", word, "Link", "http://" + word + ".example/", "Object", "朋友的网站", "Submit", "添加链接"));
-            Assert.Contains("<a href=\"http://" + word + ".example/\" title=\"" + word + "\"", b.Get("Default.aspx"));
+            Assert.Contains("<a href=\"http://" + word + ".example/\" title=\"朋友的网站\" target=\"_blank\">" + word + "</a>", b.Get("Default.aspx"));
 
             b.Get("Default.aspx?p=admin_addlink");
             Assert.Contains("请填写网站地址", b.Post("Default.aspx?p=admin_addlink", "Type", "0", "LinkWord", word, "Link", "", "Object", "x", "Submit", "添加链接"));

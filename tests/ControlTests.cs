@@ -36,7 +36,7 @@ namespace ixdavan.Tests
                 siteAfficheId = site.Sql("SELECT MAX(AfficheID) FROM torralin_Affiche")[0];
                 site.Sql("INSERT INTO torralin_Affiche(BoardID,Topic,Body,UserName) VALUES(" + boardId + ",'版面公告乙','公告正文乙','admin')");
                 boardAfficheId = site.Sql("SELECT MAX(AfficheID) FROM torralin_Affiche")[0];
-                site.Sql("INSERT INTO torralin_bbsLink(Type,[Object],Link,LinkWord) VALUES(0,'友站丙','http://link.example/','友站说明')");
+                site.Sql("INSERT INTO torralin_bbsLink(Type,[Object],Link,LinkWord) VALUES(0,'友站说明','http://link.example/','友站丙'),(1,'http://link.example/logo.gif','http://pic.example/','图片友站')");
                 DateTime now = DateTime.Now;
                 site.Sql("INSERT INTO torralin_User(UserName,UserPassword,UserEmail,UserGroupID,birthday) VALUES('寿星丁','x','d@localhost',4,'"
                     + (now.Year - 30) + "," + now.Month + "," + now.Day + "')");
@@ -143,6 +143,7 @@ namespace ixdavan.Tests
         {
             string page = new Browser(site).Get("Default.aspx");
             Assert.Contains("<a href=\"http://link.example/\" title=\"友站说明\" target=\"_blank\">友站丙</a>", page);
+            Assert.Contains("<img src=\"http://link.example/logo.gif\" alt=\"图片友站\" /></a>", page);
         }
 
         [Fact]

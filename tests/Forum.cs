@@ -160,6 +160,14 @@ namespace ixdavan.Tests
             return m.Success ? m.Groups[1].Value : id;
         }
 
+        /// <summary>The address of the last page's link with this text.</summary>
+        public string Link(string text)
+        {
+            Match m = Regex.Match(Page, "href=\"([^\"]*)\"[^>]*>" + Regex.Escape(text) + "</a>");
+            Assert.True(m.Success, "no link " + text);
+            return WebUtility.HtmlDecode(m.Groups[1].Value);
+        }
+
         string Send(string path, string body)
         {
             for (int hop = 0; ; hop++)

@@ -182,8 +182,11 @@ namespace ixdavan.Tests
             Assert.Equal("12345", User(name, "Oicq"));
             // a second save in the same session, without a new password, keeps the changed one
             string answer = Regex.Match(b.Get("Default.aspx?p=profile"), "User_Answer\" value=\"([^\"]*)\"").Groups[1].Value;
-            Assert.Contains("资料修改成功", b.Post("Default.aspx?p=profile", "User_Question", "最喜欢的颜色", "User_Answer", answer, "User_Email", name + "@example.com", "User_Location", "杭州", "Panel_2_Submit", "保存"));
+            string face = Regex.Match(b.Page, "<option value=\"(images/face/[^\"]*)\"").Groups[1].Value;
+            Assert.Contains("资料修改成功", b.Post("Default.aspx?p=profile", "User_Question", "最喜欢的颜色", "User_Answer", answer, "User_Email", name + "@example.com", "User_Location", "杭州", "User_Face_Url", face, "Panel_2_Submit", "保存"));
             Assert.Equal("杭州|" + ForumSite.Md5("changed1"), User(name, "location || '|' || UserPassword"));
+            // the avatar preview is resolved from the site root
+            Assert.Contains("User_Face\" width=\"64\" height=\"64\" src=\"" + face + "\"", b.Get("Default.aspx?p=profile"));
         }
 
         [Fact]

@@ -67,6 +67,18 @@ namespace ixdavan.Tests
 
         string One(string sql) { return site.Sql(sql)[0]; }
 
+        /// <summary>The value of the thread's tick box on the board page.</summary>
+        static string Tick(string page, int[] t)
+        {
+            return Regex.Match(page, "name=\"Meta\" value=\"(\\d+," + t[0] + ",\\d+)\"").Groups[1].Value;
+        }
+
+        /// <summary>The action of the board page's form that sends the ticked threads to the page.</summary>
+        static string Action(string page, string p)
+        {
+            return Regex.Match(page, "<form method=\"post\" action=\"(\\?p=" + p + ")\"").Groups[1].Value;
+        }
+
         [Fact]
         public void ModeratorPinsLocksAndRatesAThread()
         {
@@ -111,6 +123,8 @@ namespace ixdavan.Tests
             string page = site.Member("版务作者", "pass1234").Get("Default.aspx?p=thread&ThreadID=" + tRate[0]);
             Assert.DoesNotContain(edit, page);
             Assert.Contains("&amp;=" + tRate[1] + "&amp;Edit=1", page);
+            Assert.Contains("name=\"Meta\"", site.Member("admin", "admin888").Get("Default.aspx?p=forum&ForumID=" + boardA));
+            Assert.DoesNotContain("name=\"Meta\"", site.Member("版务作者", "pass1234").Get("Default.aspx?p=forum&ForumID=" + boardA));
         }
 
         [Fact]
@@ -173,9 +187,10 @@ namespace ixdavan.Tests
         public void ModeratorMovesSeveralThreadsAtOnce()
         {
             Browser b = site.Member("admin", "admin888");
-            b.Get("Default.aspx?p=bbsMoveMore");
-            b.Post("Default.aspx?p=bbsMoveMore", "MoveMeta", boardA + "," + tMore1[0] + "," + tMore1[1] + "$" + boardA + "," + tMore2[0] + "," + tMore2[2], "MoveTag", boardB.ToString());
-            Assert.Contains("帖子 " + tMore1[1] + "," + tMore2[2] + " 已移动", b.Page);
+            b.Get("Default.aspx?p=forum&ForumID=" + boardA);
+            Assert.Contains("<option value=\"" + boardB + "\">版务乙</option>", b.Page);
+            b.Post(Action(b.Page, "bbsMoveMore"), "MoveMeta", Tick(b.Page, tMore1) + "$" + Tick(b.Page, tMore2), "MoveTag", boardB.ToString());
+            Assert.Contains("帖子 " + tMore1[1] + "," + tMore2[1] + " 已移动", b.Page);
             Assert.Equal(new[] { boardB.ToString(), boardB.ToString() }, site.Sql("SELECT BoardID FROM torralin_ThreadIndex WHERE ThreadID IN (" + tMore1[0] + "," + tMore2[0] + ")").ToArray());
         }
 
@@ -189,13 +204,14 @@ namespace ixdavan.Tests
         }
 
         [Fact]
-        public void ModeratorDeletesTwoPostsAtOnce()
+        public void ModeratorDeletesATickedThreadAndAReply()
         {
             Browser b = Pin(tDel1);
             string before = Counts()[0];
-            b.Get("Default.aspx?p=bbsDeleteMore");
-            b.Post("Default.aspx?p=bbsDeleteMore", "DeleteMeta", boardA + "," + tDel1[0] + "," + tDel1[1] + "$" + boardA + "," + tDel2[0] + "," + tDel2[2]);
-            Assert.Contains("帖子 " + tDel1[1] + "," + tDel2[2] + " 已删除", b.Page);
+            b.Get("Default.aspx?p=forum&ForumID=" + boardA);
+            Assert.Contains("帖子 " + tDel1[1] + " 已删除", b.Post(Action(b.Page, "bbsDeleteMore"), "DeleteMeta", Tick(b.Page, tDel1)));
+            b.Get("Default.aspx?p=thread&ThreadID=" + tDel2[0]);
+            Assert.Contains("帖子 " + tDel2[2] + " 已删除", b.Get(WebUtility.HtmlDecode(Regex.Match(b.Page, "href=\"([^\"]*DeleteMeta=[\\d,]*," + tDel2[2] + ")\"").Groups[1].Value)));
             Assert.Empty(site.Sql("SELECT ThreadID FROM torralin_Thread WHERE ThreadID=" + tDel1[0]));
             Assert.Empty(site.Sql("SELECT ID FROM torralin_bbs1 WHERE RootID=" + tDel1[0] + " OR ID=" + tDel2[2]));
             Assert.Equal(tDel2[1].ToString(), One("SELECT Flag FROM torralin_Thread WHERE ThreadID=" + tDel2[0]));

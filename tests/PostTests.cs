@@ -26,10 +26,20 @@ namespace ixdavan.Tests
 
         string One(string sql) { return site.Sql(sql)[0]; }
 
+        /// <summary>Opens the post form through its link on the board page; returns its address.</summary>
+        string Form(Browser b, string link)
+        {
+            b.Get("?p=forum&ForumID=1");
+            string url = b.Link(link);
+            b.Get(url);
+            return url;
+        }
+
+        /// <summary>A new thread on board 1 with the form's first mood.</summary>
         string NewThread(Browser b, string topic, string body)
         {
-            b.Get("?p=post&ForumID=1");
-            b.Post("?p=post&ForumID=1", "Post_Topic", topic, "Post_Body_Text", body, "Post_Flag_Replay", "0", "Post_Submit", "发表");
+            string post = Form(b, "发表主题");
+            b.Post(post, "Post_Topic", topic, "Post_Body_Text", body, "Post_Emot", Regex.Match(b.Page, "Post_Emot\" value=\"([^\"]*)\"").Groups[1].Value, "Post_Flag_Replay", "0", "Post_Submit", "发表");
             return One("SELECT ThreadID FROM torralin_Thread WHERE Topic='" + topic + "'");
         }
 
@@ -74,6 +84,7 @@ namespace ixdavan.Tests
             Assert.Equal((threads + 1).ToString(), One("SELECT Forum_ThreadNum FROM torralin_Config"));
             Assert.Equal("1", One("SELECT Article FROM torralin_User WHERE UserName='post_t1'"));
             Assert.StartsWith("post_t1$", One("SELECT LastPost FROM torralin_Board WHERE BoardID=1"));
+            Assert.Equal("images/emot/face1.gif", One("SELECT Emot FROM torralin_Thread WHERE ThreadID=" + id));
             b.Get("?p=post&ThreadID=" + id);
             Assert.Contains("新主题一", b.Page);
         }
@@ -82,11 +93,11 @@ namespace ixdavan.Tests
         public void MemberStartsAPoll()
         {
             Browser b = Member("post_v1");
-            b.Get("?p=post&ForumID=1&Vote=1");
-            b.Post("?p=post&ForumID=1&Vote=1", "Post_Topic", "投票一", "Post_Body_Text", "请投票", "Post_Vote_Topic", "喜欢哪个",
+            b.Post(Form(b, "发起投票"), "Post_Topic", "投票一", "Post_Body_Text", "请投票", "Post_Vote_Topic", "喜欢哪个",
                 "Post_Vote_Body", "苹果\r\n香蕉", "Post_Vote_Type", "0", "Post_Vote_Timeout", "0", "Post_Flag_Replay", "0", "Post_Submit", "发表");
             string id = One("SELECT ThreadID FROM torralin_Thread WHERE Topic='投票一' AND IsVote=1");
             Assert.Equal("苹果|香蕉 0|0 喜欢哪个", One("SELECT vote || ' ' || votedata || ' ' || votetitle FROM torralin_Vote WHERE id=" + id));
+            Assert.Contains("thread_vote.gif\" alt=\"\" /></td><td><a href=\"?p=thread&amp;ThreadID=" + id + "\">", b.Get("?p=forum&ForumID=1"));
         }
 
         [Fact]
@@ -144,8 +155,7 @@ namespace ixdavan.Tests
         public void MemberDeletesAnAttachmentWhileEditing()
         {
             Browser b = Member("post_d1");
-            b.Get("?p=post&ForumID=1");
-            PostFile(b, "?p=post&ForumID=1", "Post_File", "a.zip", Encoding.ASCII.GetBytes("PK zip"),
+            PostFile(b, Form(b, "发表主题"), "Post_File", "a.zip", Encoding.ASCII.GetBytes("PK zip"),
                 "Post_Topic", "附件主题", "Post_Body_Text", "有附件", "Post_Flag_Replay", "0", "Post_Submit", "发表");
             string id = One("SELECT ThreadID FROM torralin_Thread WHERE Topic='附件主题'");
             string post = One("SELECT ID FROM torralin_bbs1 WHERE RootID=" + id);
@@ -162,8 +172,7 @@ namespace ixdavan.Tests
         public void MemberDownloadsAnAttachmentAndItIsCounted()
         {
             Browser b = Member("post_w1");
-            b.Get("?p=post&ForumID=1");
-            PostFile(b, "?p=post&ForumID=1", "Post_File", "notes.zip", Encoding.ASCII.GetBytes("PK notes"),
+            PostFile(b, Form(b, "发表主题"), "Post_File", "notes.zip", Encoding.ASCII.GetBytes("PK notes"),
                 "Post_Topic", "下载主题", "Post_Body_Text", "请下载", "Post_Flag_Replay", "0", "Post_Submit", "发表");
             string file = One("SELECT File_ID FROM torralin_UpFile WHERE Real_Name='notes.zip'");
             Assert.Equal("PK notes", Member("post_w2").Get("?ViewUpfile=" + file));
@@ -174,8 +183,7 @@ namespace ixdavan.Tests
         public void MemberVotesInAPollAndTheChartIsDrawn()
         {
             Browser a = Member("post_p1");
-            a.Get("?p=post&ForumID=1&Vote=1");
-            a.Post("?p=post&ForumID=1&Vote=1", "Post_Topic", "投票二", "Post_Body_Text", "请投票", "Post_Vote_Topic", "选一个",
+            a.Post(Form(a, "发起投票"), "Post_Topic", "投票二", "Post_Body_Text", "请投票", "Post_Vote_Topic", "选一个",
                 "Post_Vote_Body", "红\r\n绿\r\n蓝", "Post_Vote_Type", "0", "Post_Vote_Timeout", "7", "Post_Flag_Replay", "0", "Post_Submit", "发表");
             string thread = One("SELECT ThreadID FROM torralin_Thread WHERE Topic='投票二'");
             string vote = One("SELECT voteid FROM torralin_Vote WHERE id=" + thread);
@@ -184,8 +192,8 @@ namespace ixdavan.Tests
             Assert.Equal("0|0|1 1", One("SELECT votedata || ' ' || voters FROM torralin_Vote WHERE voteid=" + vote));
             Assert.Equal("1", One("SELECT VoteTotal FROM torralin_Thread WHERE ThreadID=" + thread));
             Assert.Equal("2", One("SELECT VoteOption FROM torralin_VoteUser WHERE VoteID=" + vote));
-            string png = b.Get("DrawImage.aspx?Type=1&Width=300&Height=200&Data=0|0|1&Body=" + Uri.EscapeDataString("红|绿|蓝") + "&Topic=x");
-            Assert.StartsWith("PNG", png.Substring(1, 3));
+            string chart = Regex.Match(b.Get("?p=thread&ThreadID=" + thread), "<img src=\"(DrawImage.aspx\\?Type=0&amp;[^\"]*&amp;Data=0\\|0\\|1&amp;[^\"]*)\"").Groups[1].Value;
+            Assert.StartsWith("PNG", b.Get(WebUtility.HtmlDecode(chart)).Substring(1, 3));
         }
 
         [Fact]
@@ -207,8 +215,7 @@ namespace ixdavan.Tests
         public void AThreadWithoutTopicIsRefused()
         {
             Browser b = Member("post_x1");
-            b.Get("?p=post&ForumID=1");
-            b.Post("?p=post&ForumID=1", "Post_Topic", "", "Post_Body_Text", "没有主题", "Post_Flag_Replay", "0", "Post_Submit", "发表");
+            b.Post(Form(b, "发表主题"), "Post_Topic", "", "Post_Body_Text", "没有主题", "Post_Flag_Replay", "0", "Post_Submit", "发表");
             Assert.Contains("主题不能为空", b.Page);
             Assert.Equal("0", One("SELECT COUNT(*) FROM torralin_bbs1 WHERE Body='没有主题'"));
         }
@@ -218,7 +225,7 @@ namespace ixdavan.Tests
         {
             Browser b = Member("post_x2", 6);
             NewThread(b, "限时一", "内容");
-            b.Get("?p=post&ForumID=1");
+            Form(b, "发表主题");
             Assert.Contains("两次发帖至少要间隔 60 秒", b.Page);
         }
 
@@ -226,8 +233,7 @@ namespace ixdavan.Tests
         public void AGuestCannotVote()
         {
             Browser a = Member("post_x3");
-            a.Get("?p=post&ForumID=1&Vote=1");
-            a.Post("?p=post&ForumID=1&Vote=1", "Post_Topic", "投票三", "Post_Body_Text", "请投票", "Post_Vote_Topic", "选",
+            a.Post(Form(a, "发起投票"), "Post_Topic", "投票三", "Post_Body_Text", "请投票", "Post_Vote_Topic", "选",
                 "Post_Vote_Body", "甲\r\n乙", "Post_Vote_Type", "0", "Post_Vote_Timeout", "0", "Post_Flag_Replay", "0", "Post_Submit", "发表");
             string vote = One("SELECT v.voteid FROM torralin_Vote v INNER JOIN torralin_Thread t ON v.id=t.ThreadID WHERE t.Topic='投票三'");
             Browser guest = new Browser(site);

@@ -140,6 +140,8 @@ namespace ixdavan.Tests
                 Assert.Contains(">12 楼 ", page);
                 Assert.Contains("<a href=\"?ViewUpfile=" + file + "\">资料" + thread + ".zip</a>", page);
                 Assert.Equal("2", Id("SELECT Reads FROM torralin_Thread WHERE ThreadID=" + thread));
+                Assert.Contains("<h3>置顶" + name + "</h3>", b.Get(b.Link("下一主题")));
+                Assert.Contains("<h3>主题" + name + "-1</h3>", b.Get(b.Link("上一主题")));
 
                 site.Sql("UPDATE torralin_User SET lockuser=2 WHERE UserName='" + name + "'");
                 page = b.Get("Default.aspx?p=thread&ThreadID=" + thread);

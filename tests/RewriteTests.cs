@@ -67,6 +67,11 @@ namespace ixdavan.Tests
             string page = b.Get("forum-" + board + ".aspx");
             Assert.Contains("href=\"thread-" + thread + ".aspx\">主题rw</a>", page);
             Assert.Contains("href=\"user-1.aspx\">admin</a>", page);
+            // the views' own ?… links resolve as a browser resolves them: against the page's base address, or the page itself
+            Uri at = new Uri(site.Url + "forum-" + board + ".aspx");
+            Match bs = Regex.Match(page, "<base href=\"([^\"]*)\"");
+            if (bs.Success) at = new Uri(at, bs.Groups[1].Value);
+            Assert.Contains("Login_User", b.Get(new Uri(at, b.Link("登录")).ToString()));
         }
 
         [Fact]
@@ -92,6 +97,7 @@ namespace ixdavan.Tests
             Assert.Contains("<h1>本站首页</h1>", page);
             Assert.Contains(">版面rw</a>", page);
             Assert.Contains("src=\"../skins/default/images/forum_nonew.gif\"", page);
+            Assert.Contains(">主题rw</a>", b.Get(new Uri(new Uri(site.Url + "host/Embed.aspx"), b.Link("版面rw")).ToString()));
             Assert.Contains("Powered by", page);
             // the page id is fixed by PageParam
             page = b.Get("host/Embed.aspx?p=login");

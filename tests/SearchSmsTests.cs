@@ -65,9 +65,15 @@ namespace ixdavan.Tests
             site.Sql("INSERT INTO torralin_ThreadIndex(ThreadID,BoardID) VALUES(" + thread + "," + board + ")");
             site.Sql("INSERT INTO torralin_bbs1(BoardID,ParentID,RootID,Topic,Body,Author,AuthorID) VALUES(" + board + ",0," + thread + ",'秋游','一起去看银杏叶','sq_poster'," + author + ")");
 
-            b.Get("Default.aspx?p=query");
-            string page = b.Post("Default.aspx?p=query", "Query_Keyword", "银杏", "Query_Btype", "2", "Query_Search", "搜索");
-            Assert.Contains("共找到 1 篇帖子", page);
+            // 20 more hits by admin make two pages; the pager posts the search back with the page number (its __submit script)
+            site.Sql("WITH RECURSIVE n(i) AS (SELECT 1 UNION ALL SELECT i+1 FROM n WHERE i<20) INSERT INTO torralin_bbs1(BoardID,ParentID,RootID,Topic,Body,Author,AuthorID) SELECT " + board + ",1," + thread + ",'回帖','银杏'||i,'admin',1 FROM n");
+            b.Get("Default.aspx");
+            string query = b.Link("搜索");
+            b.Get(query);
+            string page = b.Post(query, "Query_Keyword", "银杏", "Query_Btype", "2", "Query_Search", "搜索");
+            Assert.Contains("共找到 21 篇帖子，第 1 / 2 页", page);
+            page += b.Post(query, "Page", Regex.Match(page, "__submit\\((\\d+)\\);\" title=\"\\d+\">下一页").Groups[1].Value);
+            Assert.Contains("共找到 21 篇帖子，第 2 / 2 页", page);
             Assert.Contains("ThreadID=" + thread + "\">秋游</a>", page);
 
             page = b.Get("Default.aspx?p=query&Query_Author=sq_poster");
@@ -149,13 +155,15 @@ namespace ixdavan.Tests
         {
             string id;
             Browser b = Received("in", out id);
-            string inbox = b.Get("Default.aspx?p=smsinbox");
+            b.Get("Default.aspx");
+            string inbox = b.Get(b.Link("短消息"));
             Assert.Contains("新短消息 <span id=\"NewSms\">1</span> 条", inbox);
             string link = "?p=smsread&amp;MessageID=" + id;
             Assert.Contains("<b>[新]</b>\n<a href=\"" + link + "\">见面</a>", inbox.Replace("\r", ""));
             string read = b.Get("Default.aspx" + link.Replace("&amp;", "&"));
             Assert.Contains("明天见", read);
             Assert.Contains("var SmsMarked = 1;", read);
+            Assert.Contains("请先登录再使用短消息", new Browser(site).Get("Default.aspx?p=smsinbox"));
         }
 
         [Fact]
