@@ -43,6 +43,14 @@ namespace ixdavan.Tests
             return One("SELECT ThreadID FROM torralin_Thread WHERE Topic='" + topic + "'");
         }
 
+        /// <summary>A new poll on board 1 through the board page's poll link; returns its ThreadID.</summary>
+        string NewPoll(Browser b, string topic, string title, string options, string timeout)
+        {
+            b.Post(Form(b, "发起投票"), "Post_Topic", topic, "Post_Body_Text", "请投票", "Post_Vote_Topic", title,
+                "Post_Vote_Body", options, "Post_Vote_Type", "0", "Post_Vote_Timeout", timeout, "Post_Flag_Replay", "0", "Post_Submit", "发表");
+            return One("SELECT ThreadID FROM torralin_Thread WHERE Topic='" + topic + "' AND IsVote=1");
+        }
+
         /// <summary>Posts the last page's server form as multipart/form-data with one file; returns the response body.</summary>
         string PostFile(Browser b, string url, string fileField, string fileName, byte[] data, params string[] fields)
         {
@@ -93,9 +101,7 @@ namespace ixdavan.Tests
         public void MemberStartsAPoll()
         {
             Browser b = Member("post_v1");
-            b.Post(Form(b, "发起投票"), "Post_Topic", "投票一", "Post_Body_Text", "请投票", "Post_Vote_Topic", "喜欢哪个",
-                "Post_Vote_Body", "苹果\r\n香蕉", "Post_Vote_Type", "0", "Post_Vote_Timeout", "0", "Post_Flag_Replay", "0", "Post_Submit", "发表");
-            string id = One("SELECT ThreadID FROM torralin_Thread WHERE Topic='投票一' AND IsVote=1");
+            string id = NewPoll(b, "投票一", "喜欢哪个", "苹果\r\n香蕉", "0");
             Assert.Equal("苹果|香蕉 0|0 喜欢哪个", One("SELECT vote || ' ' || votedata || ' ' || votetitle FROM torralin_Vote WHERE id=" + id));
             Assert.Contains("thread_vote.gif\" alt=\"\" /></td><td><a href=\"?p=thread&amp;ThreadID=" + id + "\">", b.Get("?p=forum&ForumID=1"));
         }
@@ -183,9 +189,7 @@ namespace ixdavan.Tests
         public void MemberVotesInAPollAndTheChartIsDrawn()
         {
             Browser a = Member("post_p1");
-            a.Post(Form(a, "发起投票"), "Post_Topic", "投票二", "Post_Body_Text", "请投票", "Post_Vote_Topic", "选一个",
-                "Post_Vote_Body", "红\r\n绿\r\n蓝", "Post_Vote_Type", "0", "Post_Vote_Timeout", "7", "Post_Flag_Replay", "0", "Post_Submit", "发表");
-            string thread = One("SELECT ThreadID FROM torralin_Thread WHERE Topic='投票二'");
+            string thread = NewPoll(a, "投票二", "选一个", "红\r\n绿\r\n蓝", "7");
             string vote = One("SELECT voteid FROM torralin_Vote WHERE id=" + thread);
             Browser b = Member("post_p2");
             b.Post("?p=index", "VoteID", vote, "VoteData", "2");
@@ -233,9 +237,7 @@ namespace ixdavan.Tests
         public void AGuestCannotVote()
         {
             Browser a = Member("post_x3");
-            a.Post(Form(a, "发起投票"), "Post_Topic", "投票三", "Post_Body_Text", "请投票", "Post_Vote_Topic", "选",
-                "Post_Vote_Body", "甲\r\n乙", "Post_Vote_Type", "0", "Post_Vote_Timeout", "0", "Post_Flag_Replay", "0", "Post_Submit", "发表");
-            string vote = One("SELECT v.voteid FROM torralin_Vote v INNER JOIN torralin_Thread t ON v.id=t.ThreadID WHERE t.Topic='投票三'");
+            string vote = One("SELECT voteid FROM torralin_Vote WHERE id=" + NewPoll(a, "投票三", "选", "甲\r\n乙", "0"));
             Browser guest = new Browser(site);
             guest.Get("?p=index");
             guest.Post("?p=index", "VoteID", vote, "VoteData", "0");
