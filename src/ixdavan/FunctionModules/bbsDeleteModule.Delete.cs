@@ -161,12 +161,15 @@ namespace ixdavan.FunctionModules
 			cfg.Const_Int[13] = forumNum[3];
 			updateBoard(sql, forumID, boardNum);
 			//置顶: 主题从各处的置顶中去掉
-			foreach (DataRow row in kCache.Instance.searchRows(null, kCache.cacheTable.cacheTop, "", "", 0, 0))
+			if (isTopic)
 			{
-				string flag = row["Flag"].ToString();
-				if (isTopic && removeID(ref flag, threadID.ToString()))
+				foreach (DataRow row in kCache.Instance.searchRows(null, kCache.cacheTable.cacheTop, "", "", 0, 0))
 				{
-					setTop(sql, (int)row["BoardID"], flag);
+					string flag = row["Flag"].ToString();
+					if (removeID(ref flag, threadID.ToString()))
+					{
+						setTop(sql, (int)row["BoardID"], flag);
+					}
 				}
 			}
 			if (authors[dc.UserID] != null)
