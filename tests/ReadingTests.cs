@@ -273,6 +273,12 @@ namespace ixdavan.Tests
             string page = new Browser(site).Get("Default.aspx?p=qihoo&ThreadID=" + feedThread);
             Assert.Contains("<LastTid>" + Id("SELECT MAX(ThreadID) FROM torralin_Thread") + "</LastTid>", page);
             Assert.Contains("<BBSName><![CDATA[ixdavan论坛]]></BBSName>", page);
+            Assert.Contains("<Access>true</Access>", page);
+            Assert.Contains("<Author><![CDATA[rdfeed]]></Author>", page);
+            Assert.Contains("<Subject><![CDATA[主题rdfeed-1]]></Subject>", page);
+            Assert.Contains("<Author><![CDATA[admin]]></Author>", page);
+            Assert.Contains("<Subject><![CDATA[回复2]]></Subject>", page);
+            Assert.Contains("<Access>false</Access>", new Browser(site).Get("Default.aspx?p=qihoo&ThreadID=0"));
         }
     }
 }
