@@ -28,28 +28,13 @@ namespace ixdavan
 				string Title, Body;
 				Title = Body = string.Empty;
 				DataRow rows;
-				UserControls _UC;
 				for (int i = 0; i < rs.Rows.Count; i++)
 				{
 					rows = rs.Rows[i];
-					_UC = new UserControls((int)rows["UserGroupID"], null);
 					{
-						string head1 = kBB.kbb_UBB(kBB.kbb_UBB_Filter(rows[1].ToString(), _UC));
-						Title = ReplaceBadWord(head1);
-						string head2 = kBB.kbb_UBB(kBB.kbb_UBB_Filter(rows[2].ToString(), _UC));
-						Body = ReplaceBadWord(kBB.kbb_UBB_Body(head2, ThreadID, dbEngine, rows[3].ToString(), ForumID, rows[27].ToString(), ThreadPostTable, (int)rows[0]));
-						if ((int)rows[31] == (int)Thread.ViewAble.Hide && !(UserIsAdmin || UserIsThisModerator || UserIsSuperModerator))
-						{
-							Title = this["AuthorHide_Title"];
-							Body = this["AuthorHide_Body"];
-						}
-						if (!((int)rows[32] == 0 || (UserIsAdmin || UserIsThisModerator || UserIsSuperModerator)))
-						{
-							Title = this["AuditTitle"];
-							Body = this["AuditBody"];
-						}
-						Title = kBB.kbb_UnHTML(Title);
-						Body = kBB.kbb_UnHTML(Body, true, false);
+						string[] text = getText(this, rows, dbEngine, kBB);
+						Title = text[0];
+						Body = text[1];
 						StringBuilder String = outputText;
 						string[] ttps = {
 							 "\r\n",

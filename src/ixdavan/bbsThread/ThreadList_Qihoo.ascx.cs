@@ -43,20 +43,8 @@ namespace ixdavan
             kCode kBB = new kCode();
             foreach (System.Data.DataRow rows in ThreadListsModule.getData(this).Rows)
             {
-                UserControls _UC = new UserControls((int)rows["UserGroupID"], null);
-                string Title = Global.ReplaceBadWord(kBB.kbb_UBB(kBB.kbb_UBB_Filter(rows[1].ToString(), _UC)));
-                string Body = Global.ReplaceBadWord(kBB.kbb_UBB_Body(kBB.kbb_UBB(kBB.kbb_UBB_Filter(rows[2].ToString(), _UC)), ThreadID, dbEngine, rows[3].ToString(), ForumID, rows[27].ToString(), ThreadPostTable, (int)rows[0]));
-                if ((int)rows[31] == (int)ThreadListsModule.Thread.ViewAble.Hide && !(UserIsAdmin || UserIsThisModerator || UserIsSuperModerator))
-                {
-                    Title = this["AuthorHide_Title"];
-                    Body = this["AuthorHide_Body"];
-                }
-                if (!((int)rows[32] == 0 || (UserIsAdmin || UserIsThisModerator || UserIsSuperModerator)))
-                {
-                    Title = this["AuditTitle"];
-                    Body = this["AuditBody"];
-                }
-                sbb.Append("\r\n      <Post>\r\n        <Author><![CDATA[" + rows["Author"] + "]]></Author>\r\n        <PostTime>" + ((DateTime)rows["Adddate"] - DateTime.Parse("1970-1-1 0:0:0")).TotalSeconds + "</PostTime>\r\n        <Subject><![CDATA[" + kBB.kbb_UnHTML(Title) + "]]></Subject>\r\n        <Body><![CDATA[" + kBB.kbb_UnHTML(Body, true, false) + "]]></Body>\r\n      </Post>");
+                string[] text = ThreadListsModule.getText(this, rows, dbEngine, kBB);
+                sbb.Append("\r\n      <Post>\r\n        <Author><![CDATA[" + rows["Author"] + "]]></Author>\r\n        <PostTime>" + ((DateTime)rows["Adddate"] - DateTime.Parse("1970-1-1 0:0:0")).TotalSeconds + "</PostTime>\r\n        <Subject><![CDATA[" + text[0] + "]]></Subject>\r\n        <Body><![CDATA[" + text[1] + "]]></Body>\r\n      </Post>");
             }
         }
         protected override void OnUnload(EventArgs e)
