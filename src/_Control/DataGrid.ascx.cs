@@ -166,15 +166,17 @@ namespace ixdavan
 				for (int i = 0; i < b.Length; i++)
 				{
 					string c = ixdavan.Utility.Global.GetCtlValue(this.Page, b[i]);
-					SQL.Text = SQL.Text.Replace(string.Concat("[", i, "]"), c);
+					//语句中的值按 Jet 字符串转义（单引号成对），参数串中的值原样作为参数值
+					string q = c.Replace("'", "''");
+					SQL.Text = SQL.Text.Replace(string.Concat("[", i, "]"), q);
 					SQL_Params.Text = SQL_Params.Text.Replace(string.Concat("[", i, "]"), c);
-					SQL_UPDATE.Text = SQL_UPDATE.Text.Replace(string.Concat("[", i, "]"), c);
+					SQL_UPDATE.Text = SQL_UPDATE.Text.Replace(string.Concat("[", i, "]"), q);
 					SQL_UPDATE_Params.Text = SQL_UPDATE_Params.Text.Replace(string.Concat("[", i, "]"), c);
-					SQL_DELETE.Text = SQL_DELETE.Text.Replace(string.Concat("[", i, "]"), c);
+					SQL_DELETE.Text = SQL_DELETE.Text.Replace(string.Concat("[", i, "]"), q);
 					SQL_DELETE_Params.Text = SQL_DELETE_Params.Text.Replace(string.Concat("[", i, "]"), c);
-					SQL_DropDownList.Text = SQL_DropDownList.Text.Replace(string.Concat("[", i, "]"), c);
+					SQL_DropDownList.Text = SQL_DropDownList.Text.Replace(string.Concat("[", i, "]"), q);
 					SQL_DropDownList_Params.Text = SQL_DropDownList_Params.Text.Replace(string.Concat("[", i, "]"), c);
-					SQL_DELETE_Checked.Text = SQL_DELETE_Checked.Text.Replace(string.Concat("[", i, "]"), c);
+					SQL_DELETE_Checked.Text = SQL_DELETE_Checked.Text.Replace(string.Concat("[", i, "]"), q);
 				}
 			}
 		}

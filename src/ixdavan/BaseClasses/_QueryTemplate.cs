@@ -294,11 +294,13 @@ namespace ixdavan
 			{
 				string tmp;
 				tmp = Global.GetCtlValue(Page, QL_Value2[i]);
-				_PC[0] = _PC[0].Replace("[" + i + "]", tmp);
-				_PC[1] = _PC[1].Replace("[" + i + "]", tmp);
+				// 語法與快取篩選條件中的值按字串轉義（單引號成對），其餘字串中的值原樣帶入
+				string quoted = tmp.Replace("'", "''");
+				_PC[0] = _PC[0].Replace("[" + i + "]", quoted);
+				_PC[1] = _PC[1].Replace("[" + i + "]", quoted);
 				_PC[5] = _PC[5].Replace("[" + i + "]", tmp);
 				_PC[7] = _PC[7].Replace("[" + i + "]", tmp);
-				_PC[12] = _PC[12].Replace("[" + i + "]", tmp);
+				_PC[12] = _PC[12].Replace("[" + i + "]", quoted);
 				_PC[13] = _PC[13].Replace("[" + i + "]", tmp);
 				_PC[14] = _PC[14].Replace("[" + i + "]", tmp);
 				_PC[3] = _PC[3].Replace(QL_Value2[i], "");
