@@ -224,12 +224,18 @@ namespace ixdavan.Tests
             Assert.True(File.Exists(Path.Combine(path, "n.txt.bak")));
             b.Post("Default.aspx?p=admin_filemanager", "filenowvar", "UploadFile/" + dir + "/n.txt", "Tool_DeleteFile", "删除当前文件");
             Assert.Equal(new[] { Path.Combine(path, "n.txt.bak") }, Directory.GetFiles(path));
+            // a folder name with a quote stays a string in the page's script
+            b.Post("Default.aspx?p=admin_filemanager", "dirnowvar", "UploadFile/" + dir, "Tool_Dir", "Tom's", "Tool_CreateDir", "创建目录");
+            Assert.Contains("document.getElementById('dirnowvar').value = 'UploadFile/" + dir + "/Tom\\u0027s';",
+                b.Post("Default.aspx?p=admin_filemanager", "dirnowvar", "UploadFile/" + dir + "/Tom's", "Tool_NewFile", "t.txt", "Tool_CreateFile", "创建文件"));
             // the jobs also run from the address, as the folder tree calls them
             Assert.Contains("document.getElementById('dirnow').innerHTML = 'UploadFile';", b.Get("Default.aspx?p=admin_filemanager&job=deletedir&dirnowvar=UploadFile/" + dir));
             Assert.False(Directory.Exists(path));
 
             b.Get("Default.aspx?p=admin_filemanager");
             Assert.Contains("alert('请填写目录名')", b.Post("Default.aspx?p=admin_filemanager", "dirnowvar", "UploadFile", "Tool_Dir", "", "Tool_CreateDir", "创建目录"));
+            b.Get("Default.aspx?p=admin_filemanager");
+            Assert.Contains("joberror('Tom\\u0027s')", b.Post("Default.aspx?p=admin_filemanager&job=Tom's", "dirnowvar", "UploadFile", "Tool_Dir", "", "Tool_CreateDir", "创建目录"));
         }
 
         [Fact]

@@ -371,24 +371,24 @@ try{
 //dir
 document.getElementById('dirnow').innerHTML = '";
 
-				jsString[1] =strDIR ;
+				jsString[1] =HttpUtility.JavaScriptStringEncode(HttpUtility.HtmlEncode(strDIR)) ;
 
 
 				jsString[2] = @"';
 document.getElementById('dirnowvar').value = '";
 			
-				jsString[3] =strDIR ;
+				jsString[3] =HttpUtility.JavaScriptStringEncode(strDIR) ;
 
 				jsString[4] = @"';
 //file
 document.getElementById('filenow').innerHTML = '";
 
-				jsString[5] =strFILE ;
+				jsString[5] =HttpUtility.JavaScriptStringEncode(HttpUtility.HtmlEncode(strFILE)) ;
 
 				jsString[6] = @"';
 document.getElementById('filenowvar').value = '";
 			
-				jsString[7] =strFILE ;
+				jsString[7] =HttpUtility.JavaScriptStringEncode(strFILE) ;
 
 
 				jsString[8] = @"';
@@ -408,13 +408,13 @@ document.getElementById('filenowvar').value = '";
 try{
 joberror(";
 				jsString[1] = 
-					(Request.QueryString["job"] != null && Request.QueryString["job"].Length>0 ) ? "'"+ Request.QueryString["job"]+"'":"";
+					(Request.QueryString["job"] != null && Request.QueryString["job"].Length>0 ) ? "'"+ HttpUtility.JavaScriptStringEncode(Request.QueryString["job"])+"'":"";
 				jsString[2] = @");
 }catch(e){}
 try{
 parent.joberror(";
 				jsString[3] = 
-					(Request.QueryString["job"] != null && Request.QueryString["job"].Length>0 ) ? "'"+ Request.QueryString["job"]+"'":"";
+					(Request.QueryString["job"] != null && Request.QueryString["job"].Length>0 ) ? "'"+ HttpUtility.JavaScriptStringEncode(Request.QueryString["job"])+"'":"";
 				jsString[4] = @");
 }catch(e){}
 //-->
@@ -430,13 +430,13 @@ parent.joberror(";
 try{
 joberror(";
 				jsString[1] = 
-					(Request.QueryString["job"] != null && Request.QueryString["job"].Length>0 ) ? "'"+ Request.QueryString["job"]+"'":"";
+					(Request.QueryString["job"] != null && Request.QueryString["job"].Length>0 ) ? "'"+ HttpUtility.JavaScriptStringEncode(Request.QueryString["job"])+"'":"";
 				jsString[2] = @");
 }catch(e){}
 try{
 parent.joberror(";
 				jsString[3] = 
-					(Request.QueryString["job"] != null && Request.QueryString["job"].Length>0 ) ? "'"+ Request.QueryString["job"]+"'":"";
+					(Request.QueryString["job"] != null && Request.QueryString["job"].Length>0 ) ? "'"+ HttpUtility.JavaScriptStringEncode(Request.QueryString["job"])+"'":"";
 				jsString[4] = @");
 }catch(e){}
 ";
@@ -460,7 +460,7 @@ parent.joberror(";
 			{
 				Response.Write(@"
 try{
-jobfinish(escape('"+ strDIR+"/"+ @"'));
+jobfinish(escape('"+ HttpUtility.JavaScriptStringEncode(strDIR)+"/"+ @"'));
 }catch(e){}
 ");
 
@@ -472,7 +472,7 @@ jobfinish(escape('"+ strDIR+"/"+ @"'));
 <script language=""javascript"">
 <!--
 try{
-parent.contents.RefreshNode(parent.contents.document.getElementById(escape('"+ strDIR+"/"+ @"')));
+parent.contents.RefreshNode(parent.contents.document.getElementById(escape('"+ HttpUtility.JavaScriptStringEncode(strDIR)+"/"+ @"')));
 }catch(e){}
 //-->
 </script>
