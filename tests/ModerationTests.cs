@@ -15,7 +15,7 @@ namespace ixdavan.Tests
         static string ready;
         static int boardA, boardB, author;
         // threads: edit, rating, move, move several (2), delete (thread + a reply of another)
-        static int[] tEdit, tRate, tMove, tMore1, tMore2, tDel1, tDel2;
+        static int[] tEdit, tRate, tMove, tMore1, tMore2, tDel1, tDel2, tTop;
 
         public ModerationTests(ForumSite site)
         {
@@ -23,9 +23,13 @@ namespace ixdavan.Tests
             if (ready == site.Url) return;
             // boards are kept in memory (kCache): add them, and the threads whose counts they hold, then restart the forum
             int cls = Id("INSERT INTO torralin_Class(ClassTitle,Child,ClassMode,[Order]) VALUES('版务分类',2,0,20)");
-            boardA = Id("INSERT INTO torralin_Board(ClassID,RootCID,BoardTitle,BoardInfo,BoardMaster,[Order]) VALUES(" + cls + "," + cls + ",'版务甲','','',1)");
+            boardA = Id("INSERT INTO torralin_Board(ClassID,RootCID,BoardTitle,BoardInfo,BoardMaster,[Order]) VALUES(" + cls + "," + cls + ",'版务甲','','版务版主',1)");
             boardB = Id("INSERT INTO torralin_Board(ClassID,RootCID,BoardTitle,BoardInfo,BoardMaster,[Order]) VALUES(" + cls + "," + cls + ",'版务乙','','',2)");
             author = Id("INSERT INTO torralin_User(UserName,UserPassword,UserEmail,UserGroupID) VALUES('版务作者','" + ForumSite.Md5("pass1234") + "','m10@localhost',4)");
+            // a moderator of board A only: a group with the moderator right (UA field 21) and not admin or super moderator
+            int mods = Id("INSERT INTO torralin_UserGroup(ParentGID,UserTitle,MinArticle,TitlePic,MiniPic,MiniTitle,MiniStyle,UA,[Order]) VALUES(0,'版主',0,'','','版主','{0}',"
+                + "'1,1,1,1,1,1,1,1,0,1,0,5,20,gif|jpg,500,1,1,1,0,0,0,1,1,1,0,100,1,1,1,0,1,20,50,1,0,0,0,0,1,1,1,1,1,1,1',7)");
+            site.Sql("INSERT INTO torralin_User(UserName,UserPassword,UserEmail,UserGroupID) VALUES('版务版主','" + ForumSite.Md5("pass1234") + "','m10b@localhost'," + mods + ")");
             tEdit = AddThread(boardA, "待置顶的主题", 1, "");
             tRate = AddThread(boardA, "有评分的主题", 0, "版主乙$2020-01-01 10:00:00$3$0$0$好");
             tMove = AddThread(boardA, "待移动的主题", 1, "");
@@ -33,6 +37,8 @@ namespace ixdavan.Tests
             tMore2 = AddThread(boardA, "批量移动二", 2, "");
             tDel1 = AddThread(boardA, "待删除的主题", 1, "");
             tDel2 = AddThread(boardA, "删除一个回复", 1, "");
+            tTop = AddThread(boardA, "全站置顶的主题", 0, "");
+            site.Sql("UPDATE torralin_Thread SET TopMode=3 WHERE ThreadID=" + tTop[0]);
             site.Sql("UPDATE torralin_User SET UserWealth=3 WHERE UserID=" + author);
             site.Restart();
             ready = site.Url;
@@ -98,6 +104,13 @@ namespace ixdavan.Tests
             b.Get(url);
             Assert.Contains("帖子 " + tEdit[2] + " 已保存", b.Post(url, "Wealth", "5", "Memo", "也不错", "Submit", "保存"));
             Assert.Equal((wealth + 10).ToString(), One("SELECT UserWealth FROM torralin_User WHERE UserID=" + author));
+            // the board's own moderator edits a thread pinned over the whole forum: the pin stays
+            b = site.Member("版务版主", "pass1234");
+            url = Post("bbsEdit", boardA, tTop, tTop[1]);
+            b.Get(url);
+            Assert.Contains("帖子 " + tTop[1] + " 已保存", b.Post(url, "Topic", "全站置顶的主题（改）", "Submit", "保存"));
+            Assert.Equal("全站置顶的主题（改）", One("SELECT Topic FROM torralin_Thread WHERE ThreadID=" + tTop[0]));
+            Assert.Equal("3", One("SELECT TopMode FROM torralin_Thread WHERE ThreadID=" + tTop[0]));
         }
 
         [Fact]

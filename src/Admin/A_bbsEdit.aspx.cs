@@ -193,7 +193,7 @@ namespace ixdavan.Admin
                 ArrayList removelist = new ArrayList();
                 foreach (ListItem li in TopMode.Items)
                 {
-                    if (li.Value == "2" || li.Value == "3") { removelist.Add(li); }
+                    if ((li.Value == "2" || li.Value == "3") && li.Value != FC.ThreadTopMode.ToString()) { removelist.Add(li); }
                 }
                 foreach (ListItem li in removelist)
                     TopMode.Items.Remove(li);
