@@ -154,9 +154,15 @@ namespace ixdavan.Tests
             Assert.Contains("用户组 游客 的权限已保存", b.Post("?p=admin_usergroupua&UserGroupID=1", Form(b, "AllowViewBoard", "0", "Submit", "保存")));
             Assert.StartsWith("1,1,0,", site.Sql("SELECT UA FROM torralin_UserGroup WHERE UserGroupID=1")[0]);
             Assert.Contains("您没有浏览该版面的权限", new Browser(site).Get("?p=forum&ForumID=" + board));
+            // upload types typed with commas keep the other permissions in their places
+            b.Get("?p=admin_usergroupua&UserGroupID=1");
+            b.Post("?p=admin_usergroupua&UserGroupID=1", Form(b, "UploadType", "gif,jpg", "Submit", "保存"));
+            string[] ua = site.Sql("SELECT UA FROM torralin_UserGroup WHERE UserGroupID=1")[0].Split(',');
+            Assert.Equal(45, ua.Length);
+            Assert.Equal("gif|jpg", ua[13]);
 
             b.Get("?p=admin_usergroupua&UserGroupID=1");
-            b.Post("?p=admin_usergroupua&UserGroupID=1", Form(b, "AllowViewBoard", "1", "Submit", "保存"));
+            b.Post("?p=admin_usergroupua&UserGroupID=1", Form(b, "AllowViewBoard", "1", "UploadType", "", "Submit", "保存"));
             Assert.DoesNotContain("您没有浏览该版面的权限", new Browser(site).Get("?p=forum&ForumID=" + board));
         }
 

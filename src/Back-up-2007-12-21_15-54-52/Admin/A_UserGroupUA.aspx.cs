@@ -214,7 +214,7 @@ namespace ixdavan.Admin
 			arrUA[23] = ",";
 			arrUA[24]= UploadDayCount.Text.Trim();	
 			arrUA[25] = ",";		
-			arrUA[26] = UploadType.Text.Trim();
+			arrUA[26] = UploadType.Text.Trim().Replace(",", "|");
 			arrUA[27] = ",";
 			arrUA[28] = UploadSize.Text.Trim();
 			arrUA[29] = ",";
