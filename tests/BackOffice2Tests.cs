@@ -176,9 +176,17 @@ namespace ixdavan.Tests
             Assert.Equal(new[] { "1" }, site.Sql("SELECT Child FROM torralin_Class WHERE ClassTitle='" + title + "类'").ToArray());
 
             site.Sql("UPDATE torralin_Config SET Forum_UserNum=0");
+            // a thread of the board posted today with a reply of yesterday
+            string bid = site.Sql("SELECT BoardID FROM torralin_Board WHERE BoardTitle='" + title + "'")[0];
+            string t = site.Sql("INSERT INTO torralin_Thread(BoardID,Topic,PostTable,Author,AuthorID,AuthorIP,LastPost,Score,Emot,Recount) VALUES(" + bid + ",'" + title + "','torralin_bbs1','admin',1,'127.0.0.1','','','',1); SELECT last_insert_rowid()")[0];
+            site.Sql("INSERT INTO torralin_ThreadIndex(ThreadID,BoardID,Category,IsHide) VALUES(" + t + "," + bid + ",0,0)");
+            string p1 = site.Sql("INSERT INTO torralin_bbs1(BoardID,ParentID,RootID,Topic,Body,Author,AuthorID,AuthorIP,Emot,PostBuyUser,Score) VALUES(" + bid + ",0," + t + ",'" + title + "','今天','admin',1,'127.0.0.1','','',''); SELECT last_insert_rowid()")[0];
+            string p2 = site.Sql("INSERT INTO torralin_bbs1(BoardID,ParentID,RootID,Topic,Body,Author,AuthorID,AuthorIP,Emot,PostBuyUser,Score,Adddate) VALUES(" + bid + "," + p1 + "," + t + ",'','昨天','admin',1,'127.0.0.1','','','',datetime('now','localtime','-1 day')); SELECT last_insert_rowid()")[0];
+            site.Sql("UPDATE torralin_Thread SET Flag='" + p1 + "," + p2 + "' WHERE ThreadID=" + t);
             b.Get("Default.aspx?p=admin_key");
             b.Post("Default.aspx?p=admin_key", "BTN_ResetConst", "重新统计论坛数据");
             Assert.Equal(site.Sql("SELECT COUNT(*) FROM torralin_User"), site.Sql("SELECT Forum_UserNum FROM torralin_Config"));
+            Assert.Equal(site.Sql("SELECT COUNT(*) FROM torralin_bbs1 WHERE date(Adddate)=date('now','localtime','-1 day')"), site.Sql("SELECT Forum_YesterdayNum FROM torralin_Config"));
         }
 
         [Fact]

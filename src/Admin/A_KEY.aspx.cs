@@ -295,7 +295,7 @@ namespace ixdavan.Admin {
 			if(result.Length > 0) {
 				topNum = int.Parse(result[0]);
 			}
-			int yesterdayNum = -todayNum;
+			int yesterdayNum = 0;
 			foreach(DataRow table in tableList.Rows) {
 				result = this.sql.query_single("SELECT COUNT(*) FROM " + table["Table_Name"].ToString() + " WHERE " + this.sql.DBHelper.DATEDIFF("d", "=1", "Adddate", ""), new object[][] {
 					new object[] {
