@@ -37,12 +37,13 @@ namespace ixdavan.Admin
             string errMsg = "";
             string staticIP_L = this.IP_L.Text.ToString();
             char[] junith = new char[1];
+            System.Net.IPAddress ip;
             junith = new char[1]{'.'} ;
-            if( staticIP_L.Split( junith ).Length != 4 )
+            if( staticIP_L.Split( junith ).Length != 4 || !System.Net.IPAddress.TryParse( staticIP_L.Trim(), out ip ) )
                 errMsg += "<><><>" + this[ "IPStart_FormatErr" ];
             string staticIP_R = this.IP_R.Text.ToString();
             junith = new char[1]{'.'} ;
-            if( staticIP_R.Split( junith ).Length != 4 )
+            if( staticIP_R.Split( junith ).Length != 4 || !System.Net.IPAddress.TryParse( staticIP_R.Trim(), out ip ) )
                 errMsg += "<><><>" + this[ "IPEnd_FormatErr" ];
             if( errMsg.Length > 0 )
                 Global._ERR_Page( errMsg );
