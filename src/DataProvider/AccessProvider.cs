@@ -189,7 +189,7 @@ namespace ixdavan.DataProvider
 
 			//设置有效页
 			if(RecordCount > 0){
-				if((pc.ThisPage-1)*PageSize <= RecordCount){
+				if((pc.ThisPage-1)*PageSize < RecordCount){
 					//生成结果集
 					string Sql = "SELECT b.ID,b.Topic,b.Body,b.Author,b.AuthorIP,b.Adddate,u.Oicq,u.icq,u.msn,u.aim,u.yim,u.homepage,u.UserEmail,u.usertitle,u.face,u.addDate AS uAdddate,u.Article,u.reann,u.UserWealth,u.UserEP,u.UserCP,u.Sex,u.face_Width,u.face_Height,u.TitlePic,b.Emot,u.location,b.PostBuyUser,b.AuthorID,u.underwrite,b.SignFlag,u.lockuser,b.AuditFlag,b.Score,u.UserGroupID FROM "+pc.ThreadPostTable+" b INNER JOIN torralin_User u ON b.AuthorID=u.UserID WHERE b.ID IN ("+strFlag+")";
 
@@ -234,7 +234,7 @@ namespace ixdavan.DataProvider
 			ThisPage = pc.ThisPage;
 		
 			//设置有效页
-			if(RecordCount <= 0 || (ThisPage-1)*PageSize > RecordCount){
+			if(RecordCount <= 0 || (ThisPage-1)*PageSize >= RecordCount){
 				return dbtable;
 			}
 
@@ -292,8 +292,9 @@ namespace ixdavan.DataProvider
 			{
 				Sql+= (Sql.Length==0?"":" AND ")+"b.BoardID="+ForumID;
 			}
-			if(Query_Date!="")
-				Sql+= (Sql.Length==0?"":" AND ")+(new Access()).DBHelper.DATEDIFF("d","<"+Query_Date,"b.Adddate","");
+			int QueryDays;
+			if(int.TryParse(Query_Date,out QueryDays))
+				Sql+= (Sql.Length==0?"":" AND ")+(new Access()).DBHelper.DATEDIFF("d","<"+QueryDays,"b.Adddate","");
 			
 			switch(Query_Mode)
 			{
