@@ -74,6 +74,10 @@ namespace ixdavan.DataProvider
 			DataView dv=null;
 			if (dt_t!=null && dt_t.Rows.Count>0)
 			{
+				if (!listNormal)
+				{
+					dt = dt_t.Clone();
+				}
 				dv = dt_t.DefaultView;
 				if(ShowCategory>0)
 				{
@@ -158,7 +162,7 @@ namespace ixdavan.DataProvider
 				pCount = (pTotal - pTotal % pSize) / pSize + 1;
 			}
 			
-			if (pTotal > 0 && (pc.ThisPage - 1) * pSize <= pTotal)
+			if (pTotal > 0 && (pc.ThisPage - 1) * pSize < pTotal)
 			{				
 				string[] s = pc.ThreadFlag.Split(',');
 				string sql_s = "";
@@ -217,7 +221,7 @@ namespace ixdavan.DataProvider
 			}
 			string sql = "SELECT f.* FROM torralin_UpFile AS f INNER JOIN " + pc.ThreadPostTable + " AS b ON f.File_bbsID=b.ID WHERE b.ID IN (";
 			int pPos=0;
-			if (pTotal > 0 && (pc.ThisPage - 1) * pSize <= pTotal)
+			if (pTotal > 0 && (pc.ThisPage - 1) * pSize < pTotal)
 			{
 				string[] s = pc.ThreadFlag.Split(',');
 				string strIDs = "";
@@ -296,7 +300,7 @@ namespace ixdavan.DataProvider
 			int queryDays;
 			if (int.TryParse(Query_Date,out queryDays))
 			{
-				str+=((str.Length>0)?" AND ":"")+new Access().DBHelper.DATEDIFF("d","<"+queryDays,"b.Adddate","");
+				str+=((str.Length>0)?" AND ":"")+new SqlClient().DBHelper.DATEDIFF("d","<"+queryDays,"b.Adddate","");
 			}
 			if (Query_Mode!="0")
 			{
