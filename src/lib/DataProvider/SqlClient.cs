@@ -204,6 +204,8 @@ namespace ixdavan.DataProvider
 
                     if (!this.IsThis)
                         System.Web.HttpContext.Current.Items.Remove("DbConnection");
+                    else
+                        _Connection = null;
                 }
             }
         }
@@ -335,6 +337,8 @@ namespace ixdavan.DataProvider
             }
             catch (Exception E)
             {
+                if (reader != null)
+                    reader.Close();
                 arr = new string[0];
                 if (this.RedirectPageErr.Length > 0)
                     RollBackTrans_Redirect();
@@ -543,6 +547,8 @@ namespace ixdavan.DataProvider
             }
             catch (Exception E)
             {
+                if (sdr != null)
+                    sdr.Close();
                 dt = new DataTable();
                 if (this.RedirectPageErr.Length > 0)
                     RollBackTrans_Redirect();
@@ -711,6 +717,8 @@ namespace ixdavan.DataProvider
             }
             catch (Exception E)
             {
+                if (sdr != null)
+                    sdr.Close();
                 dt = new DataTable();
                 if (this.RedirectPageErr.Length > 0)
                     RollBackTrans_Redirect();

@@ -113,6 +113,8 @@ namespace ixdavan.DataProvider
                     DBC.Dispose();
                     if (!IsThis)
                         System.Web.HttpContext.Current.Items.Remove("DbConnection");
+                    else
+                        _DBC = null;
                 }
             }
         }
@@ -185,6 +187,8 @@ namespace ixdavan.DataProvider
             }
             catch (Exception e)
             {
+                if (dR != null)
+                    dR.Close();
                 ret = new string[0];
                 if (RedirectPageErr.Length > 0)
                 {
@@ -346,6 +350,8 @@ namespace ixdavan.DataProvider
             }
             catch (Exception e)
             {
+                if (dR != null)
+                    dR.Close();
                 dt = new DataTable();
                 if (RedirectPageErr.Length > 0)
                 {
@@ -467,6 +473,8 @@ namespace ixdavan.DataProvider
             }
             catch (Exception e)
             {
+                if (dR != null)
+                    dR.Close();
                 dt = new DataTable();
                 if (RedirectPageErr.Length > 0)
                 {

@@ -218,6 +218,9 @@ namespace ixdavan.DataProvider
                         if (IsThis == false)
                             //删除链接信息
                             HttpContext.Current.Items.Remove("DbConnection");
+                        else
+                            //独立链接已摧毁，下次重新实例化
+                            conn = null;
                         break;
                 }
             }
@@ -351,6 +354,8 @@ namespace ixdavan.DataProvider
             }
             catch (Exception e)
             {
+                //关闭READER
+                if (dr != null) dr.Close();
                 //错误时
                 b = new string[0] { };
                 //判断参数空
@@ -569,6 +574,8 @@ namespace ixdavan.DataProvider
             }
             catch (Exception e)
             {
+                //关闭READER
+                if (dr != null) dr.Close();
                 //表置为新表
                 t = new DataTable();
                 //判断参数空
@@ -748,6 +755,8 @@ namespace ixdavan.DataProvider
             }
             catch (Exception e)
             {
+                //关闭READER
+                if (dr != null) dr.Close();
                 //重置表
                 t = new DataTable();
                 //判断参数空
