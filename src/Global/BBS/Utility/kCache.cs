@@ -273,14 +273,16 @@ namespace ixdavan.Utility
                 {
                     for (int i = 0; i < setValue.Length; i++)
                     {
+                        //类型名(Int32、Int64、String、DateTime)对应 TypeCode，其它按字符串
+                        TypeCode typeCode;
+                        if (!Enum.TryParse(setValue[i][2].ToString(), out typeCode)) { typeCode = TypeCode.String; }
                         if (IsColumnName)
                         {
-                            TypeCode typeCode = Convert.GetTypeCode(setValue[i][2].ToString());
                             dr[setValue[i][0].ToString()] = Convert.ChangeType(setValue[i][1], typeCode);
                         }
                         else
                         {
-                            dr[(int)(setValue[i][0])] = Convert.ChangeType(setValue[i][1], Convert.GetTypeCode((setValue[i][2]).ToString()));
+                            dr[(int)(setValue[i][0])] = Convert.ChangeType(setValue[i][1], typeCode);
                         }
                     }
 
@@ -410,7 +412,7 @@ namespace ixdavan.Utility
                     return returnDt;
                 }
             }
-            catch { this.Initialize(); }
+            catch { LockCookie lc = this.rwl.UpgradeToWriterLock(-1); try { this.Initialize(); } finally { this.rwl.DowngradeFromWriterLock(ref lc); } }
             finally { this.rwl.ReleaseReaderLock(); }
 
             return new DataTable();
@@ -438,7 +440,7 @@ namespace ixdavan.Utility
 
                 foreach (DataRow dr in result) { return dr; }
             }
-            catch { this.Initialize(); }
+            catch { LockCookie lc = this.rwl.UpgradeToWriterLock(-1); try { this.Initialize(); } finally { this.rwl.DowngradeFromWriterLock(ref lc); } }
             finally { this.rwl.ReleaseReaderLock(); }
 
             return null;
@@ -486,7 +488,7 @@ namespace ixdavan.Utility
                     return result;
                 }
             }
-            catch { this.Initialize(); }
+            catch { LockCookie lc = this.rwl.UpgradeToWriterLock(-1); try { this.Initialize(); } finally { this.rwl.DowngradeFromWriterLock(ref lc); } }
             finally { this.rwl.ReleaseReaderLock(); }
             return new DataRow[0];
         }
@@ -521,7 +523,7 @@ namespace ixdavan.Utility
                     total = result;
                 }
             }
-            catch { this.Initialize(); }
+            catch { LockCookie lc = this.rwl.UpgradeToWriterLock(-1); try { this.Initialize(); } finally { this.rwl.DowngradeFromWriterLock(ref lc); } }
             finally { this.rwl.ReleaseReaderLock(); }
 
             return total;
@@ -536,18 +538,22 @@ namespace ixdavan.Utility
 
             try
             {
-                DataView dv = this[table].DefaultView;
+                //每次用表的副本建视图，不改共用的 DefaultView，释放锁后也不受其它线程改动
+                DataView dv = new DataView(this[table].Copy());
 
                 int startIndex = 0, endIndex = 0;
                 if (pageSize > 0 && page > 0)
                 {
-                    int result = dv.Count;
+                    //按本次条件取未删除的行，以主键排序分页
+                    DataRow[] rs = this[table].Select(exchgFilter(filterExpression, ""), this[table].Columns[0].ColumnName);
+                    int result = rs.Length;
 
                     startIndex = pageSize * (page - 1);
                     endIndex = pageSize * page > result ? result : pageSize * page;
+                    if (endIndex <= startIndex) { return new DataView(); }
 
-                    object[] something = new object[] { " AND ",this[table].Columns[0].ColumnName,">=",this[table].Rows[startIndex][0],
-                                                              " AND ",this[table].Columns[0].ColumnName,"<=",this[table].Rows[endIndex-1][0]};
+                    object[] something = new object[] { " AND ",this[table].Columns[0].ColumnName,">=",rs[startIndex][0],
+                                                              " AND ",this[table].Columns[0].ColumnName,"<=",rs[endIndex-1][0]};
                     dv.RowFilter = exchgFilter(filterExpression, string.Concat(something));
                 }
                 else
@@ -559,7 +565,7 @@ namespace ixdavan.Utility
 
                 return dv;
             }
-            catch { this.Initialize(); }
+            catch { LockCookie lc = this.rwl.UpgradeToWriterLock(-1); try { this.Initialize(); } finally { this.rwl.DowngradeFromWriterLock(ref lc); } }
             finally { this.rwl.ReleaseReaderLock(); }
             return new DataView();
         }
