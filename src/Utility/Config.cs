@@ -87,14 +87,15 @@ namespace ixdavan.Utility
 			DataSet ds = new DataSet(); 
 			CacheName = Const_String[10] + "_Skin";
 			String XMLPath;
-			if( HttpContext.Current.Cache[CacheName] == null )
+			DataSet cached = (DataSet)HttpContext.Current.Cache[CacheName];
+			if( cached == null )
 			{
 				XMLPath = HttpContext.Current.Server.MapPath(ForumConfigurationSettings.Instance().skinconfig_path);
 				ds.ReadXml(XMLPath);
 				HttpContext.Current.Cache.Insert(CacheName, ds, new CacheDependency(XMLPath));
 			}
 			else
-				ds = (DataSet)HttpContext.Current.Cache[CacheName];
+				ds = cached;
 
 			Const_String[11] = ds.Tables[0].Rows[0]["DefaultSkin"].ToString();
 			Const_String[30] = ds.Tables[0].Rows[0]["AdminSkin"].ToString();

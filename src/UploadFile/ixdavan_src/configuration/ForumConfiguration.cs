@@ -49,6 +49,7 @@ namespace ixdavan.Configuration
 		public DbType db_type
 		{
 			get{ return this._dbType; }
+			set{ this._dbType = value; }
 		}
 		/// <summary>
 		/// the connect string for MS sql server
