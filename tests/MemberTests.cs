@@ -199,8 +199,9 @@ namespace ixdavan.Tests
                 b.Get("Default.aspx?p=sendmail");
                 Assert.Contains("请输入收件人邮件", b.Post("Default.aspx?p=sendmail", "Send_To", "", "Send_BodyText", "x", "Send_Submit", "发送"));
                 b.Get("Default.aspx?p=sendmail&To=friend@example.com");
-                Assert.Contains("alert('邮件已发送')", b.Post("Default.aspx?p=sendmail", "Send_From", name + "@example.com", "Send_FromName", name,
+                Assert.Contains("alert('邮件已发送')", b.Post("Default.aspx?p=sendmail", "Send_From", "boss@example.com", "Send_FromName", "Boss",
                     "Send_ToName", "Friend", "Send_Subject", "hello", "Send_BodyText", "body of " + name, "Send_Submit", "发送"));
+                // the sender is the member's own name and registered address, whatever the form says
                 string mail = smtp.Find("body of " + name);
                 Assert.Contains("From: \"" + name + "\" <" + name + "@example.com>", mail);
                 Assert.Contains("<friend@example.com>", mail);
@@ -223,13 +224,13 @@ namespace ixdavan.Tests
         }
 
         [Fact]
-        public void ServiceSendMailSendsOneMailFromTheGivenAddress()
+        public void ServiceSendMailSendsOneMailFromTheMembersAddress()
         {
             using (SmtpSink smtp = new SmtpSink())
             {
                 string name = NewName();
                 Browser b = Register(name, "secret1");
-                Assert.Equal("1", Soap(b, site, "SendMail", name + "@example.com|" + name + "|to@example.com|To|subject|service body " + name));
+                Assert.Equal("1", Soap(b, site, "SendMail", "boss@example.com|Boss|to@example.com|To|subject|service body " + name));
                 Assert.Contains("From: \"" + name + "\" <" + name + "@example.com>", smtp.Find("service body " + name));
             }
         }

@@ -198,7 +198,7 @@ namespace ixdavan
                 MailSender s = new MailSender(Utility.Config.Instance.Const_String[9]);
                 foreach (string mailto in Mailer[2].Split(','))
                 {
-                    s.send(Mailer[0], Mailer[1], mailto, Mailer[3], Mailer[4], Mailer[5]);
+                    s.send(uc.UserEmail, uc.UserName, mailto, Mailer[3], Mailer[4], Mailer[5]);
                 }
                 res = "1";
             }

@@ -49,8 +49,9 @@ namespace ixdavan
 				Utility.MailSender MailSender = new Utility.MailSender(Utility.Config.Instance.Const_String[9]);
 				MailSender.To = new string[]{Send_To.Text.Trim()};
 				MailSender.ToName = Send_ToName.Text.Trim();
-					MailSender.From = Send_From.Text.Trim();
-					MailSender.FromName = Send_FromName.Text.Trim();
+					MailSender.From = FC.UserEmail;
+					MailSender.FromName = FC.UserName;
+				MailSender.ReplyTo = Send_ReplayTo.Text.Trim();
 				MailSender.Subject = Send_Subject.Text.Trim();
 				MailSender.Body = Send_Body.Text.Trim();
 				MailSender.send();

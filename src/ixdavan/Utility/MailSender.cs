@@ -15,6 +15,7 @@ namespace ixdavan.Utility
 		private string _toname = "";
 		private string _from = "";
 		private string _fromname = "";
+		private string _replyto = "";
 		private string _subject = "";
 		private string _body = "";
 
@@ -74,6 +75,15 @@ namespace ixdavan.Utility
 		}
 
 		/// <summary>
+		/// 回复地址 (空时不设)
+		/// </summary>
+		public string ReplyTo
+		{
+			get { return _replyto; }
+			set { _replyto = value; }
+		}
+
+		/// <summary>
 		/// 标题
 		/// </summary>
 		public string Subject
@@ -117,6 +127,10 @@ namespace ixdavan.Utility
 				foreach (string address in _to)
 				{
 					message.To.Add(new MailAddress(address, _toname, Encoding.UTF8));
+				}
+				if (_replyto.Length > 0)
+				{
+					message.ReplyToList.Add(new MailAddress(_replyto));
 				}
 				message.Subject = _subject;
 				message.SubjectEncoding = Encoding.UTF8;
