@@ -134,6 +134,10 @@ namespace ixdavan.Tests
                 Browser b = new Browser(site);
                 b.Get("Default.aspx?p=lostpass");
                 Assert.Contains("最喜欢的颜色", b.Post("Default.aspx?p=lostpass", "Panel_1_UserName", name, "Panel_1_Submit", "下一步"));
+                // the page's view state holds neither the answer's hash nor the e-mail address
+                string state = Encoding.UTF8.GetString(Convert.FromBase64String(Regex.Match(b.Page, "__VIEWSTATE\" value=\"([^\"]*)\"").Groups[1].Value));
+                Assert.DoesNotContain(ForumSite.Md5("blue"), state);
+                Assert.DoesNotContain(name + "@example.com", state);
                 Assert.Contains("问题答案错误", b.Post("Default.aspx?p=lostpass", "Panel_2_Answer", "red", "Panel_2_Submit", "下一步"));
                 b.Get("Default.aspx?p=lostpass");
                 b.Post("Default.aspx?p=lostpass", "Panel_1_UserName", name, "Panel_1_Submit", "下一步");

@@ -69,7 +69,7 @@ namespace ixdavan {
             string[] UserInfo = nr.query_single("SELECT UserID,Question,Answer,UserEmail FROM torralin_User WHERE UserName=@UserName", objValues, "ixdavan_LPUser");
             if (UserInfo.Length > 0) {
                 Panel_2_Question.Text = UserInfo[1];
-                ViewState["User"] = UserInfo;
+                Session["LostPass_User"] = UserInfo;
                 this.Panel_1.Visible = false;
                 this.Panel_2.Visible = true;
             } else {
@@ -104,7 +104,8 @@ namespace ixdavan {
         }
         private void FormVerify_Panel_2(object sender, EventArgs e) {
             FormVerifyPanel_2();
-            string[] UserInfo = (string[])ViewState["User"];
+            string[] UserInfo = (string[])Session["LostPass_User"];
+            if (UserInfo == null) Global._ERR_Page("<><><>" + this["Profile_NullErr"]);
 
             if (UserInfo[2] == FormsAuthentication.HashPasswordForStoringInConfigFile(Panel_2_Answer.Text.Trim(), "md5")) {
                 this.Panel_2.Visible = false;
@@ -151,7 +152,8 @@ namespace ixdavan {
         }
         private void FormVerify_Panel_3(object sender, EventArgs e) {
             FormVerifyPanel_3();
-            string[] UserInfo = (string[])ViewState["User"];
+            string[] UserInfo = (string[])Session["LostPass_User"];
+            if (UserInfo == null) Global._ERR_Page("<><><>" + this["Profile_NullErr"]);
             if (Config.Instance.Const_Int[23] == 1) {
                 //生成临时查询码及过期时间
                 string cacheCode = Global.GetRandomString(10, false);
