@@ -76,6 +76,8 @@ namespace ixdavan.Tests
                     Assert.Equal("3", User(name, "lockuser"));
                     string code = User(name, "ActiveCode");
                     Assert.Contains(code, smtp.Find(name + "@example.com"));
+                    // the welcome mail does not carry the password
+                    Assert.Contains("密码：******", smtp.Find("用户名：" + name));
                     Assert.Contains("您的帐号尚未通过邮件激活", site.Member(name, "secret1").Page);
 
                     Browser b = new Browser(site);

@@ -306,7 +306,7 @@ namespace ixdavan
                         User_Email.Text.Trim(),
                         User_Name.Text.Trim(),
                         this["RegMail_Title"].Trim().Replace("{0}", Config.Instance.Const_String[3]),
-                        this["RegMail_Content"].Trim().Replace("{0}", User_Name.Text.Trim()).Replace("{1}", User_Pass.Text.Trim()).Replace("{2}", Config.Instance.Const_String[3]));
+                        this["RegMail_Content"].Trim().Replace("{0}", User_Name.Text.Trim()).Replace("{1}", "******").Replace("{2}", Config.Instance.Const_String[3]));
                     return "<><><>" + this["RegMail_Sucess"];
                 }
                 catch
@@ -364,7 +364,7 @@ namespace ixdavan
                         User_Email.Text.Trim(),
                         User_Name.Text.Trim(),
                         this["UpdateMail_Title"].Trim().Replace("{0}", Config.Instance.Const_String[3]),
-                        this["UpdateMail_Content"].Trim().Replace("{0}", User_Name.Text.Trim()).Replace("{1}", User_Pass.Text.Trim()));
+                        this["UpdateMail_Content"].Trim().Replace("{0}", User_Name.Text.Trim()).Replace("{1}", "******"));
                     return string.Format("<><><>{0}", this["UpdateMail_Sucess"]);
                 }
                 catch
@@ -382,7 +382,7 @@ namespace ixdavan
             {
                 string mailIDs = String.Empty;
                 string sTitle = this["RegSms_Title"].Trim().Replace("{0}", Config.Instance.Const_String[3]);
-                string sContent = this["RegSms_Content"].Trim().Replace("{0}", User_Name.Text.Trim()).Replace("{1}", User_Pass.Text.Trim()).Replace("{2}", Config.Instance.Const_String[3]);
+                string sContent = this["RegSms_Content"].Trim().Replace("{0}", User_Name.Text.Trim()).Replace("{1}", "******").Replace("{2}", Config.Instance.Const_String[3]);
                 int sStatus = 0;
                 string tableName = User_Name.Text;
 
@@ -398,7 +398,7 @@ namespace ixdavan
                 string mailIDs = String.Empty;
                 string sTitle = this["UpdateSms_Title"].Trim().Replace("{0}", Config.Instance.Const_String[3]);
                 string sContent = this["UpdateSms_Content"].Trim().Replace("{0}", User_Name.Text.Trim())
-                    .Replace("{1}", User_Pass.Text.Trim())
+                    .Replace("{1}", "******")
                     .Replace("{2}", Config.Instance.Const_String[3]);
                 int sStatus = 0;
                 string tableName = User_Name.Text;
