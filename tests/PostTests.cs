@@ -101,8 +101,9 @@ namespace ixdavan.Tests
         public void MemberStartsAPoll()
         {
             Browser b = Member("post_v1");
-            string id = NewPoll(b, "投票一", "喜欢哪个", "苹果\r\n香蕉", "0");
-            Assert.Equal("苹果|香蕉 0|0 喜欢哪个", One("SELECT vote || ' ' || votedata || ' ' || votetitle FROM torralin_Vote WHERE id=" + id));
+            // a blank line between options and a space inside one are kept apart and kept
+            string id = NewPoll(b, "投票一", "喜欢哪个", "青 苹果\r\n\r\n香蕉", "0");
+            Assert.Equal("青 苹果|香蕉 0|0 喜欢哪个", One("SELECT vote || ' ' || votedata || ' ' || votetitle FROM torralin_Vote WHERE id=" + id));
             Assert.Contains("thread_vote.gif\" alt=\"\" /></td><td><a href=\"?p=thread&amp;ThreadID=" + id + "\">", b.Get("?p=forum&ForumID=1"));
         }
 

@@ -480,7 +480,7 @@ namespace ixdavan
 			if (isVote)
 			{
 				string[] s_Temp;
-				string s_Temp2 = Post_Vote_Body.Text.Trim().Replace(" ","").Replace("\r\n\r\n","").Replace("\r\n","|");
+				string s_Temp2 = Post_Vote_Body.Text.Trim().Replace("\r\n","|");
 				s_Temp = s_Temp2.Split(new char[1]{'|'});
 
 				V_Setting = "";
@@ -491,9 +491,9 @@ namespace ixdavan
 				{
 					if (stmp_Len < Config.Instance.Const_Int[6])
 					{
-						if(stmp.Length>0) 
+						if(stmp.Trim().Length>0) 
 						{
-							V_Setting = V_Setting + stmp + "|";
+							V_Setting = V_Setting + stmp.Trim() + "|";
 							V_Content = V_Content + "0|";
 							stmp_Len++;
 						}
