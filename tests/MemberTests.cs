@@ -76,6 +76,8 @@ namespace ixdavan.Tests
                     Assert.Equal("3", User(name, "lockuser"));
                     string code = User(name, "ActiveCode");
                     Assert.Contains(code, smtp.Find(name + "@example.com"));
+                    // the welcome mail does not carry the password
+                    Assert.Contains("密码：******", smtp.Find("用户名：" + name));
                     Assert.Contains("您的帐号尚未通过邮件激活", site.Member(name, "secret1").Page);
 
                     Browser b = new Browser(site);
@@ -134,6 +136,10 @@ namespace ixdavan.Tests
                 Browser b = new Browser(site);
                 b.Get("Default.aspx?p=lostpass");
                 Assert.Contains("最喜欢的颜色", b.Post("Default.aspx?p=lostpass", "Panel_1_UserName", name, "Panel_1_Submit", "下一步"));
+                // the page's view state holds neither the answer's hash nor the e-mail address
+                string state = Encoding.UTF8.GetString(Convert.FromBase64String(Regex.Match(b.Page, "__VIEWSTATE\" value=\"([^\"]*)\"").Groups[1].Value));
+                Assert.DoesNotContain(ForumSite.Md5("blue"), state);
+                Assert.DoesNotContain(name + "@example.com", state);
                 Assert.Contains("问题答案错误", b.Post("Default.aspx?p=lostpass", "Panel_2_Answer", "red", "Panel_2_Submit", "下一步"));
                 b.Get("Default.aspx?p=lostpass");
                 b.Post("Default.aspx?p=lostpass", "Panel_1_UserName", name, "Panel_1_Submit", "下一步");
@@ -199,8 +205,9 @@ namespace ixdavan.Tests
                 b.Get("Default.aspx?p=sendmail");
                 Assert.Contains("请输入收件人邮件", b.Post("Default.aspx?p=sendmail", "Send_To", "", "Send_BodyText", "x", "Send_Submit", "发送"));
                 b.Get("Default.aspx?p=sendmail&To=friend@example.com");
-                Assert.Contains("alert('邮件已发送')", b.Post("Default.aspx?p=sendmail", "Send_From", name + "@example.com", "Send_FromName", name,
+                Assert.Contains("alert('邮件已发送')", b.Post("Default.aspx?p=sendmail", "Send_From", "boss@example.com", "Send_FromName", "Boss",
                     "Send_ToName", "Friend", "Send_Subject", "hello", "Send_BodyText", "body of " + name, "Send_Submit", "发送"));
+                // the sender is the member's own name and registered address, whatever the form says
                 string mail = smtp.Find("body of " + name);
                 Assert.Contains("From: \"" + name + "\" <" + name + "@example.com>", mail);
                 Assert.Contains("<friend@example.com>", mail);
@@ -223,13 +230,13 @@ namespace ixdavan.Tests
         }
 
         [Fact]
-        public void ServiceSendMailSendsOneMailFromTheGivenAddress()
+        public void ServiceSendMailSendsOneMailFromTheMembersAddress()
         {
             using (SmtpSink smtp = new SmtpSink())
             {
                 string name = NewName();
                 Browser b = Register(name, "secret1");
-                Assert.Equal("1", Soap(b, site, "SendMail", name + "@example.com|" + name + "|to@example.com|To|subject|service body " + name));
+                Assert.Equal("1", Soap(b, site, "SendMail", "boss@example.com|Boss|to@example.com|To|subject|service body " + name));
                 Assert.Contains("From: \"" + name + "\" <" + name + "@example.com>", smtp.Find("service body " + name));
             }
         }
