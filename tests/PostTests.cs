@@ -95,6 +95,29 @@ namespace ixdavan.Tests
             Assert.Equal("images/emot/face1.gif", One("SELECT Emot FROM torralin_Thread WHERE ThreadID=" + id));
             b.Get("?p=post&ThreadID=" + id);
             Assert.Contains("新主题一", b.Page);
+
+            // 保存远程图片 on: an image on the forum's own host is not fetched, and a post that saves none counts no upload
+            string old = One("SELECT Forum_Settings FROM torralin_Config");
+            string[] settings = old.Split(new string[] { "|||" }, StringSplitOptions.None);
+            settings[18] = "1|example.com";
+            site.Sql("UPDATE torralin_Config SET Forum_Settings='" + string.Join("|||", settings) + "'");
+            site.Restart();
+            try
+            {
+                site.Sql("UPDATE torralin_User SET TodayUpload=18 WHERE UserName='post_t1'");
+                b = site.Member("post_t1", "pass123");
+                string post = Form(b, "发表主题");
+                b.Post(post, "Post_Topic", "远程图片", "Post_Body_Text", "[img]" + site.Url + "images/emot/face1.gif[/img]", "Post_Emot", Regex.Match(b.Page, "Post_Emot\" value=\"([^\"]*)\"").Groups[1].Value,
+                    "Post_Flag_Replay", "0", "Post_Flag_UpBodyFile", "on", "Post_Submit", "发表");
+                Assert.Equal("[img]" + site.Url + "images/emot/face1.gif[/img]", One("SELECT Body FROM torralin_bbs1 WHERE Topic='远程图片'"));
+                Assert.Equal("0", One("SELECT COUNT(*) FROM torralin_UpFile WHERE Real_Name='face1.gif'"));
+                Assert.Equal("18", One("SELECT TodayUpload FROM torralin_User WHERE UserName='post_t1'"));
+            }
+            finally
+            {
+                site.Sql("UPDATE torralin_Config SET Forum_Settings='" + old + "'");
+                site.Restart();
+            }
         }
 
         [Fact]

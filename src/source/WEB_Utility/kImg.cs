@@ -268,6 +268,32 @@ namespace ixdavan.Utility
         }
         #endregion
 		
+        /// <summary>
+        /// 远程图片的主机是否为公网地址（本机、内网、链路本地等地址不取）
+        /// </summary>
+        /// <param name="Url">图片地址</param>
+        private static bool IsPublicHost(string Url)
+        {
+            Uri uri;
+            if (!Uri.TryCreate(Url, UriKind.Absolute, out uri)) return false;
+            try
+            {
+                foreach (IPAddress ip in Dns.GetHostAddresses(uri.DnsSafeHost))
+                {
+                    byte[] b = (ip.IsIPv4MappedToIPv6 ? ip.MapToIPv4() : ip).GetAddressBytes();
+                    if (b.Length == 4 ? (b[0] == 0 || b[0] == 10 || b[0] == 127 || b[0] >= 224 || (b[0] == 100 && (b[1] & 0xC0) == 64) ||
+                            (b[0] == 169 && b[1] == 254) || (b[0] == 172 && (b[1] & 0xF0) == 16) || (b[0] == 192 && b[1] == 168))
+                        : (IPAddress.IsLoopback(ip) || ip.Equals(IPAddress.IPv6Any) || ip.IsIPv6LinkLocal || ip.IsIPv6SiteLocal || ip.IsIPv6Multicast || (b[0] & 0xFE) == 0xFC))
+                        return false;
+                }
+            }
+            catch
+            {
+                return false;
+            }
+            return true;
+        }
+
 		/// <summary>
         /// 保存远程图片文件至本地
 		/// </summary>
@@ -295,6 +321,7 @@ namespace ixdavan.Utility
             //本次还能上传的数量
             int canUpload = forumControl.UserUploadDayCount - forumControl.UserTodayUpload;
             if (canUpload > forumControl.UserUploadOnceCount) canUpload = forumControl.UserUploadOnceCount;
+            int startUpload = canUpload; //开始时还能上传的数量，保存的数量为它减去 canUpload
 
             MatchCollection mcone;
             MatchCollection mctwo;
@@ -326,7 +353,7 @@ namespace ixdavan.Utility
                         break;
                     }
                 }
-                if (iseared)
+                if (iseared || !IsPublicHost(Url))
                 {
                     lto++;
                     continue;
@@ -344,7 +371,10 @@ namespace ixdavan.Utility
                     Stream receiveStream;
                     request = (HttpWebRequest)WebRequest.Create(Url);
                     request.ContentType = "image/" + f1Ext;
-                    result = (HttpWebResponse)request.GetResponse();
+                    request.AllowAutoRedirect = false; //转向的地址未经检查，不跟随
+                    try { result = (HttpWebResponse)request.GetResponse(); }
+                    catch (WebException) { lto++; continue; } //取不到的图片保留原链接
+                    if (result.StatusCode != HttpStatusCode.OK) { result.Close(); lto++; continue; }
                     receiveStream = result.GetResponseStream();
                     BinaryReader br = new BinaryReader(receiveStream);
                     byte[] bt = new byte[256];
@@ -401,9 +431,10 @@ namespace ixdavan.Utility
             new object[]{"@File_Info",3,""},
                             }, "ixdavan_UploadAddFile");
 
-                    string[] obj = query.query_single("SELECT TOP 1 File_ID FROM torralin_UpFile WHERE File_UploaderID=@File_UploaderID ORDER BY File_ID DESC", "ixdavan_UploadFileID", 
+                    string[] obj = query.query_single("SELECT TOP 1 File_ID FROM torralin_UpFile WHERE File_UploaderID=@File_UploaderID AND File_Name=@File_Name ORDER BY File_ID DESC", "ixdavan_UploadFileID", 
                           new object[][] {
                             new object[]{"@File_UploaderID",1,forumControl.UserID},
+                            new object[]{"@File_Name",3,fname},
                           }
                           );
                     Src = Src.Replace(mctwo[lto].ToString(), "[attach1]" + obj[0] + "[/attach1]");
@@ -436,7 +467,7 @@ namespace ixdavan.Utility
                         break;
                     }
                 }
-                if (iseared)
+                if (iseared || !IsPublicHost(Url))
                 {
                     lto++;
                     continue;
@@ -454,7 +485,10 @@ namespace ixdavan.Utility
                     Stream receiveStream;
                     request = (HttpWebRequest)WebRequest.Create(Url);
                     request.ContentType = "image/" + f1Ext;
-                    result = (HttpWebResponse)request.GetResponse();
+                    request.AllowAutoRedirect = false; //转向的地址未经检查，不跟随
+                    try { result = (HttpWebResponse)request.GetResponse(); }
+                    catch (WebException) { lto++; continue; } //取不到的图片保留原链接
+                    if (result.StatusCode != HttpStatusCode.OK) { result.Close(); lto++; continue; }
                     receiveStream = result.GetResponseStream();
                     BinaryReader br = new BinaryReader(receiveStream);
                     byte[] bt = new byte[256];
@@ -518,22 +552,22 @@ namespace ixdavan.Utility
                 lto++;
             }
 
-            if (canUpload == forumControl.UserUploadOnceCount) return R_B;
+            if (canUpload == startUpload) return R_B;
 
             int[] myConst = Config.Instance.Const_Int;
             query.query_none("UPDATE torralin_User SET TodayUpload=@TodayUpload WHERE UserID=@UserID",
                 new object[][] {
-                    new object[]{"@TodayUpload",1, forumControl.UserTodayUpload + (forumControl.UserUploadOnceCount - canUpload)},
+                    new object[]{"@TodayUpload",1, forumControl.UserTodayUpload + (startUpload - canUpload)},
                     new object[]{"@UserID",1, forumControl.UserID},
                 }, "ixdavan_UploadUpdateUser");
-            forumControl.UserTodayUpload = forumControl.UserTodayUpload + (forumControl.UserUploadOnceCount - canUpload);
+            forumControl.UserTodayUpload = forumControl.UserTodayUpload + (startUpload - canUpload);
 
             query.query_none("UPDATE torralin_Config SET Forum_UploadNum=@Forum_UploadNum",
                 new object[][] {
-                 new object[]{"@Forum_UploadNum", 1, myConst[13] + (forumControl.UserUploadOnceCount - canUpload)},
+                 new object[]{"@Forum_UploadNum", 1, myConst[13] + (startUpload - canUpload)},
                 }, "ixdavan_UploadUpdateConst");
 
-            myConst[13] = myConst[13] + (forumControl.UserUploadOnceCount - canUpload);
+            myConst[13] = myConst[13] + (startUpload - canUpload);
 
             return R_B;
         }
