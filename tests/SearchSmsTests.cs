@@ -121,6 +121,10 @@ namespace ixdavan.Tests
             Assert.Contains("收件人不存在", Send(a, "", "SmsTo", "ss_nobody", "Topic", "t", "BodyText", "b", "Submit", "发送"));
             Assert.Contains("请输入内容", Send(a, "&SendTo=ss_bob", "Topic", "t", "BodyText", "", "Submit", "发送"));
             Assert.Equal("1/1", Counters("ss_bob"));
+
+            // a word beginning with "on" and a later "=" are plain text, kept as written
+            Send(a, "&SendTo=ss_carol", "Topic", "见面", "BodyText", "明天 online 见，房间=301", "Submit", "发送");
+            Assert.Equal("2", site.Sql("SELECT COUNT(*) FROM torralin_Message WHERE Sender='ss_alice' AND Incept='ss_carol' AND Body='明天 online 见，房间=301'")[0]);
         }
 
         [Fact]

@@ -46,9 +46,8 @@ namespace ixdavan.Utility
 				temp2+="月";
 				temp3 = str[1];
 				temp3+="日";
-				str1[2] = str1[2].Replace("PM", "下午");
-				str1[2] = str1[2].Replace("AM", "上午");
-				string[] str2 = {temp1, temp2, temp3, " ", str1[2], " ", str1[1]};
+				string ampm = str1.Length > 2 ? str1[2].Replace("PM", "下午").Replace("AM", "上午") + " " : ""; //24小时制没有上午/下午
+				string[] str2 = {temp1, temp2, temp3, " ", ampm, str1[1]};
 				result = String.Concat(str2);
 			}
 			return result;
@@ -322,7 +321,7 @@ namespace ixdavan.Utility
 				string ip1="",ip2="",ip3="",ip4="";
 				query.DBClose();
 				query.AcDb = AcDb.IP;
-				if(IsInteger(sip.Substring(0, 2)))
+				if(IsInteger(sip.Substring(0, 1)))
 				{
 					if(sip=="127.0.0.1")
 						sip="192.168.0.1";
@@ -774,11 +773,11 @@ namespace ixdavan.Utility
 		#endregion
 
 		#region ====替换script标签====
-		private static readonly Regex scriptRegex = new Regex(@"<script[\s\S]+</script *>", RegexOptions.IgnoreCase | RegexOptions.Compiled);
+		private static readonly Regex scriptRegex = new Regex(@"<script[\s\S]*?(</script *>|$)", RegexOptions.IgnoreCase | RegexOptions.Compiled);
 		private static readonly Regex hrefRegex = new Regex(@" href *= *[\s\S]*script *:", RegexOptions.IgnoreCase | RegexOptions.Compiled);
-		private static readonly Regex onEventRegex = new Regex(@" on[\s\S]*=", RegexOptions.IgnoreCase | RegexOptions.Compiled);
-		private static readonly Regex iframeRegex = new Regex(@"<iframe[\s\S]+</iframe *>", RegexOptions.IgnoreCase | RegexOptions.Compiled);
-		private static readonly Regex framesetRegex = new Regex(@"<frameset[\s\S]+</frameset *>", RegexOptions.IgnoreCase | RegexOptions.Compiled);
+		private static readonly Regex onEventRegex = new Regex(@"[\s/""']on\w+\s*=", RegexOptions.IgnoreCase | RegexOptions.Compiled);
+		private static readonly Regex iframeRegex = new Regex(@"<iframe[\s\S]*?(</iframe *>|$)", RegexOptions.IgnoreCase | RegexOptions.Compiled);
+		private static readonly Regex framesetRegex = new Regex(@"<frameset[\s\S]*?(</frameset *>|$)", RegexOptions.IgnoreCase | RegexOptions.Compiled);
 		public static string FilterScript(string html)
 		{
 			html = scriptRegex.Replace(html, "");
@@ -864,7 +863,7 @@ namespace ixdavan.Utility
 				if(wordCount != 0 && _replacements.Length != 0 && _badwords.Length == _replacements.Length)
 				{
 					for(int i = 0; i < _badwords.Length; ++i)
-						if(str.IndexOf(_badwords[i]) != -1)
+						if(_badwords[i].Length > 0 && str.IndexOf(_badwords[i]) != -1)
 							return false; // illegal word
 				}
 			}
