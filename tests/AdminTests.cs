@@ -214,6 +214,25 @@ namespace ixdavan.Tests
             b.Post("?p=admin_category", "SForum", board, Regex.Match(b.Page, "name=\"([^\"]*DataGridTemplate_Delete)\"").Groups[1].Value, "删除");
             Assert.Contains("|1$提问$" + other + "|", cats());
             Assert.DoesNotContain("$" + board + "|", cats());
+
+            // categories 1 and 11, 2 and 12 of one name: deleting 1 and renaming 2 leave 11 and 12 as they are
+            b.Post("?p=admin_category", "__EVENTTARGET", b.Name("SForum"), "SForum", board);
+            for (int i = 0; i < 4; i++)
+                b.Post("?p=admin_category", "SForum", board, "Name", "求助", "Submit", "添加分类");
+            Action<int, string, string> edit = (row, id, name) =>
+            {
+                b.Post("?p=admin_category", "__EVENTTARGET", Regex.Matches(b.Page, link + "编辑")[row].Groups[1].Value, "SForum", board);
+                MatchCollection box = Regex.Matches(b.Page, "value=\"[^\"]*\" name=\"([^\"]*\\$List\\$[^\"]*)\"");
+                b.Post("?p=admin_category", "__EVENTTARGET", Regex.Match(b.Page, link + "更新").Groups[1].Value, "SForum", board,
+                    box[0].Groups[1].Value, name, box[1].Groups[1].Value, id);
+            };
+            edit(2, "11", "求助");
+            edit(3, "12", "求助");
+            b.Post("?p=admin_category", "SForum", board, Regex.Match(b.Page, "name=\"([^\"]*DataGridTemplate_Delete)\"").Groups[1].Value, "删除");
+            Assert.Contains("|11$求助$" + board + "|", cats());
+            edit(0, "2", "答疑");
+            Assert.Contains("|12$求助$" + board + "|", cats());
+            Assert.Contains("|2$答疑$" + board + "|", cats());
         }
     }
 }

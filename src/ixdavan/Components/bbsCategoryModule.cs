@@ -73,7 +73,7 @@ namespace ixdavan.FunctionModules
 			Category cAct = this[ID, c.ForumID];
 			if (cAct == null)
 				return false;
-			Config.Instance.Const_String[42] = Config.Instance.Const_String[42].Replace(cAct.ID + "$" + cAct.Name + "$" + cAct.ForumID, c.NewID + "$" + c.Name + "$" + c.ForumID);
+			Config.Instance.Const_String[42] = ("|" + Config.Instance.Const_String[42] + "|").Replace("|" + cAct.ID + "$" + cAct.Name + "$" + cAct.ForumID + "|", "|" + c.NewID + "$" + c.Name + "$" + c.ForumID + "|").Trim('|');
 			object[][] Param_Array_ = new object[1][] { new object[3] { "@Forum_Settings", 4, GetSettingsString() } };
 			int ret = Utility.SqlProvider.createInstance().query_none("UPDATE torralin_Config SET Forum_Settings=@Forum_Settings", Param_Array_, "ixdavan_A_ChgTableConst");
 			if (ret > 0)
@@ -96,7 +96,7 @@ namespace ixdavan.FunctionModules
 			}
 			if (cAct == null)
 				return false;
-			Config.Instance.Const_String[42] = Config.Instance.Const_String[42].Replace(cAct.ID + "$" + cAct.Name + "$" + cAct.ForumID, "");
+			Config.Instance.Const_String[42] = ("|" + Config.Instance.Const_String[42] + "|").Replace("|" + cAct.ID + "$" + cAct.Name + "$" + cAct.ForumID + "|", "|");
 			Config.Instance.Const_String[42] = Config.Instance.Const_String[42].Replace("||", "|");
 			if (Config.Instance.Const_String[42].StartsWith("|"))
 				Config.Instance.Const_String[42] = Config.Instance.Const_String[42].Remove(0, 1);
