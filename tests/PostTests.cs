@@ -178,6 +178,11 @@ namespace ixdavan.Tests
             Assert.Equal(One("SELECT ID FROM torralin_bbs1 WHERE RootID=" + id), One("SELECT File_bbsID FROM torralin_UpFile WHERE File_ID=" + file));
             Assert.Equal("images/ext/png.gif", One("SELECT FilePic FROM torralin_Thread WHERE ThreadID=" + id));
             Assert.Equal("1", One("SELECT TodayUpload FROM torralin_User WHERE UserName='post_u1'"));
+
+            // a .jpg that is no picture is kept as a file, counted and reported like any other
+            b.Get("Upload.aspx?up_type=1&ForumID=1");
+            Assert.Contains("UpClientJS(1,", PostFile(b, "Upload.aspx?up_type=1&ForumID=1", "up_file", "photo.jpg", Encoding.ASCII.GetBytes("not a picture"), "up_thumbnailSize", "100", "up_submit", "上传"));
+            Assert.Equal("2", One("SELECT TodayUpload FROM torralin_User WHERE UserName='post_u1'"));
         }
 
         [Fact]

@@ -361,35 +361,42 @@ namespace ixdavan.FunctionModules
                 bool isImg = Global.CheckImg(ext, true); //是否支持文件缩略图
                 if (isImg)
                 {
-                    //生成小图
-                    if (Up_ThumbnailSize.Length > 0)
+                    try
                     {
-                        string fileSavePath = Path + this.Up_Folder + "/" + filepath;
-                        int th = Convert.ToInt32(Up_ThumbnailSize);
-                        kImg.GetThumbnail(fileSavePath, th, Path + this.Up_Folder + "/" + filepath);
-                    }
+                        //生成小图
+                        if (Up_ThumbnailSize.Length > 0)
+                        {
+                            string fileSavePath = Path + this.Up_Folder + "/" + filepath;
+                            int th = Convert.ToInt32(Up_ThumbnailSize);
+                            kImg.GetThumbnail(fileSavePath, th, Path + this.Up_Folder + "/" + filepath);
+                        }
 
-                    //水印设置
-                    string[] markSet = Config.Instance.Const_String[33].Split(new char[] { '|' });
-                    if (markSet[0] == "1" && System.IO.File.Exists(System.Web.HttpContext.Current.Server.MapPath(Path + markSet[1])))
-                    {
-                        kImg.ImageMark(Path + this.Up_Folder + "/" + filepath, Path + markSet[1], (kImg.kImgAlign)Convert.ToInt32(markSet[2]));
-                    }
+                        //水印设置
+                        string[] markSet = Config.Instance.Const_String[33].Split(new char[] { '|' });
+                        if (markSet[0] == "1" && System.IO.File.Exists(System.Web.HttpContext.Current.Server.MapPath(Path + markSet[1])))
+                        {
+                            kImg.ImageMark(Path + this.Up_Folder + "/" + filepath, Path + markSet[1], (kImg.kImgAlign)Convert.ToInt32(markSet[2]));
+                        }
 
-                    //获取上传的图片文件大小
-                    using (System.Drawing.Image image = System.Drawing.Image.FromFile(HttpContext.Current.Server.MapPath(Path + this.Up_Folder + "/" + filepath)))
+                        //获取上传的图片文件大小
+                        using (System.Drawing.Image image = System.Drawing.Image.FromFile(HttpContext.Current.Server.MapPath(Path + this.Up_Folder + "/" + filepath)))
+                        {
+                            ImgWidth = image.Width;
+                            ImgHeight = image.Height;
+                        }
+                    }
+                    catch
                     {
-                        ImgWidth = image.Width;
-                        ImgHeight = image.Height;
+                        //文件不是可以读取的图片：不生成小图、不加水印，宽高记为0
                     }
                 }
 
-                //获取更新了文件之后的文件编号
-                //此方法并不一定成功，当网络繁忙时，会产生冲突
-                object[][] sqlParam_ = new object[1][];
+                //获取更新了文件之后的文件编号（文件名唯一，同一用户同时上传也不会取错）
+                object[][] sqlParam_ = new object[2][];
                 sqlParam_[0] = new object[] { "@File_UploaderID", 1, _fc.UserID };
+                sqlParam_[1] = new object[] { "@File_Name", 3, filepath };
 
-                file_id = int.Parse(_query.query_single("SELECT TOP 1 File_ID FROM torralin_UpFile WHERE File_UploaderID=@File_UploaderID ORDER BY File_ID DESC", sqlParam_, "ixdavan_UploadFileID")[0]);
+                file_id = int.Parse(_query.query_single("SELECT TOP 1 File_ID FROM torralin_UpFile WHERE File_UploaderID=@File_UploaderID AND File_Name=@File_Name ORDER BY File_ID DESC", sqlParam_, "ixdavan_UploadFileID")[0]);
 
                 //更改用户当天上传数
                 object[][] userParam = new object[2][];
@@ -398,11 +405,10 @@ namespace ixdavan.FunctionModules
                 _query.query_none("UPDATE torralin_User SET TodayUpload=@TodayUpload WHERE UserID=@UserID", userParam, "ixdavan_UploadUpdateUser");
                 _fc.UserTodayUpload = _fc.UserTodayUpload + 1;
 
-                //更改论坛上传总数
-                object[][] constParam = new object[1][];
-                constParam[0] = new object[] { "@Forum_UploadNum", 1, Config.Instance.Const_Int[13] + 1 };
-                _query.query_none("UPDATE torralin_Config SET Forum_UploadNum=@Forum_UploadNum", constParam, "ixdavan_UploadUpdateConst");
-                Config.Instance.Const_Int[13] = Config.Instance.Const_Int[13] + 1;
+                //更改论坛上传总数（各自加一，同时上传也不丢失计数）
+                object[][] constParam = new object[0][];
+                _query.query_none("UPDATE torralin_Config SET Forum_UploadNum=Forum_UploadNum+1", constParam, "ixdavan_UploadUpdateConst");
+                System.Threading.Interlocked.Increment(ref Config.Instance.Const_Int[13]);
 
                 kCookie.WriteCookie("UploadCount", "1", true, true);
 
