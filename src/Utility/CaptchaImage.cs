@@ -153,7 +153,7 @@ namespace ixdavan.Utility
 			// Set the font family name
 			try
 			{
-				Font font = new Font( this.familyName, 12F);
+				Font font = new Font( familyName, 12F);
 				this.familyName = familyName;
 				font.Dispose();
 			}

@@ -124,8 +124,8 @@ namespace ixdavan.Utility
 				message.BodyEncoding = Encoding.UTF8;
 				message.IsBodyHtml = true;
 
-				SmtpClient client = new SmtpClient(_host, _port);
-				client.Send(message);
+				using (SmtpClient client = new SmtpClient(_host, _port))
+					client.Send(message);
 			}
 			finally
 			{
