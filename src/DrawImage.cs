@@ -57,7 +57,7 @@ namespace ixdavan
             {
                 width = Convert.ToInt32(current.Request.QueryString["Width"]);
             }
-            if (((current.Request.QueryString["Height"] != null) && Global.IsInteger(current.Request.QueryString["Height"])) && (Convert.ToInt32(current.Request.QueryString["Height"]) > 0))
+            if ((((current.Request.QueryString["Height"] != null) && Global.IsInteger(current.Request.QueryString["Height"])) && (Convert.ToInt32(current.Request.QueryString["Height"]) > 0)) && (Convert.ToInt32(current.Request.QueryString["Height"]) <= 500))
             {
                 height = Convert.ToInt32(current.Request.QueryString["Height"]);
             }

@@ -107,6 +107,9 @@ namespace ixdavan.Tests
             Assert.Contains("皮肤 " + name + " 已添加", AddSkin(b, name, name + "说明", "skins/default/"));
             Assert.Contains("<a href=\"?Skin=" + name + "\">" + name + "说明</a>", b.Get("Default.aspx"));
             Assert.Contains("<a href=\"?Skin=" + name + "\" class=\"now\">", b.Get("Default.aspx?_Skin=" + name));
+            // a skin whose folder has no Page.config yet says so
+            AddSkin(b, name + "x", name + "x说明", "skins/" + name + "x/");
+            Assert.Contains("Initialize PageConfiguration Error!!!", b.Get("Default.aspx?_Skin=" + name + "x"));
 
             Assert.Contains("请填写皮肤名称", AddSkin(b, "", "说明", "skins/default/"));
         }

@@ -76,8 +76,14 @@ namespace ixdavan.Tests
         {
             new Browser(site).Get("Default.aspx?p=forum&ForumID=" + listId);
             new Browser(site).Get("Default.aspx?p=forum&ForumID=" + listId);
+            Browser ie = new Browser(site) { UserAgent = "Mozilla/4.0 (compatible; MSIE <b>6.0</b>; Windows NT 5.1)" };
+            ie.Get("Default.aspx?p=login");
+            ie.Post("Default.aspx?p=login", "Login_User", "admin", "Login_Pass", "admin888", "CookieDate", "0", "Login_Submit", "登录");
             string page = new Browser(site).Get("Default.aspx");
             Assert.Equal(2, Regex.Matches(page, "所在位置：在线版甲-浏览主题列表").Count);
+            // the browser's name is text in the member's pop-up menu, also after the attribute is read
+            string menu = WebUtility.HtmlDecode(Regex.Match(page, "onmouseover=\"(showmenu\\(event,modify\\('[^\"]*Internet Explorer[^\"]*)\"").Groups[1].Value);
+            Assert.Contains("浏览器：Microsoft Internet Explorer &lt;b&gt;6.0&lt;/b&gt;[BR]", menu);
         }
 
         [Fact]

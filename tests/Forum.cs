@@ -123,7 +123,7 @@ namespace ixdavan.Tests
     {
         readonly ForumSite site;
         public readonly CookieContainer Cookies = new CookieContainer();
-        public string Page = "", Location = "";
+        public string Page = "", Location = "", UserAgent;
 
         public Browser(ForumSite site) { this.site = site; }
 
@@ -176,6 +176,7 @@ namespace ixdavan.Tests
                 req.CookieContainer = Cookies;
                 req.AllowAutoRedirect = false;
                 req.Referer = site.Url;
+                req.UserAgent = UserAgent;
                 if (body != null)
                 {
                     req.Method = "POST";

@@ -248,17 +248,21 @@ namespace ixdavan.Tests
         [Fact]
         public void CaptchaImageIsAJpegOfTheAskedSize()
         {
-            HttpWebRequest req = (HttpWebRequest)WebRequest.Create(site.Url + "DrawImage.aspx?Type=2&Width=80&Height=24&Len=4");
-            using (HttpWebResponse res = (HttpWebResponse)req.GetResponse())
+            // a height above 500 (the width's limit too) gives the default height, 50
+            foreach (int[] height in new[] { new[] { 24, 24 }, new[] { 600, 50 } })
             {
-                Assert.Equal("image/jpeg", res.ContentType);
-                MemoryStream jpeg = new MemoryStream();
-                res.GetResponseStream().CopyTo(jpeg);
-                byte[] j = jpeg.ToArray();
-                int sof = 2;
-                while (j[sof + 1] != 0xC0) sof += 2 + (j[sof + 2] << 8 | j[sof + 3]);
-                Assert.Equal(24, j[sof + 5] << 8 | j[sof + 6]);
-                Assert.Equal(80, j[sof + 7] << 8 | j[sof + 8]);
+                HttpWebRequest req = (HttpWebRequest)WebRequest.Create(site.Url + "DrawImage.aspx?Type=2&Width=80&Height=" + height[0] + "&Len=4");
+                using (HttpWebResponse res = (HttpWebResponse)req.GetResponse())
+                {
+                    Assert.Equal("image/jpeg", res.ContentType);
+                    MemoryStream jpeg = new MemoryStream();
+                    res.GetResponseStream().CopyTo(jpeg);
+                    byte[] j = jpeg.ToArray();
+                    int sof = 2;
+                    while (j[sof + 1] != 0xC0) sof += 2 + (j[sof + 2] << 8 | j[sof + 3]);
+                    Assert.Equal(height[1], j[sof + 5] << 8 | j[sof + 6]);
+                    Assert.Equal(80, j[sof + 7] << 8 | j[sof + 8]);
+                }
             }
         }
     }

@@ -198,6 +198,12 @@ namespace ixdavan.Tests
             Assert.Equal("2", One("SELECT VoteOption FROM torralin_VoteUser WHERE VoteID=" + vote));
             string chart = Regex.Match(b.Get("?p=thread&ThreadID=" + thread), "<img src=\"(DrawImage.aspx\\?Type=0&amp;[^\"]*&amp;Data=0\\|0\\|1&amp;[^\"]*)\"").Groups[1].Value;
             Assert.StartsWith("PNG", b.Get(WebUtility.HtmlDecode(chart)).Substring(1, 3));
+            // a second vote of the same member is refused and counts nothing; an option ticked twice counts once
+            b.Post("?p=index", "VoteID", vote, "VoteData", "2");
+            Assert.Contains("已经投过票了", b.Page);
+            Assert.Equal("0|0|1 1", One("SELECT votedata || ' ' || voters FROM torralin_Vote WHERE voteid=" + vote));
+            Member("post_p3").Post("?p=index", "VoteID", vote, "VoteData", "1,1");
+            Assert.Equal("0|1|1 2", One("SELECT votedata || ' ' || voters FROM torralin_Vote WHERE voteid=" + vote));
         }
 
         [Fact]

@@ -179,6 +179,11 @@ namespace ixdavan.Tests
                 Assert.Contains(">回复3</a> - <a href=\"?p=user&amp;UserName=" + name + "\">", page);
                 Assert.Contains(">回复2</a>", page);
                 Assert.Contains("Link.href=Link.href.replace('Hide=On','Hide=Off')", page);
+                // a tree picture with an apostrophe and a label with markup stay inside their attribute and script strings
+                page = b.Get("Default.aspx" + link.Replace("TreeNodePic=", "TreeNodePic=it%27s%2f").Replace("TreeNodeString1=", "TreeNodeString1=%3cb%3e收起%3c%2fb%3e"));
+                Assert.Contains("<img src=\"it&#39;s/skins/default/images/", page);
+                Assert.Contains("Tree.src='it\\u0027s/skins/default/images/", page);
+                Assert.Contains("Tree.alt='\\u003cb\\u003e收起\\u003c/b\\u003e'", page);
             }
             finally
             {

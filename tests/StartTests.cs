@@ -56,6 +56,8 @@ namespace ixdavan.Tests
             page = b.Get("Default.aspx?p=nosuchpage");
             Assert.Contains("<h2>页面加载错误</h2>", page);
             Assert.DoesNotContain("Powered by", page);
+            // the page id is shown as text in the error
+            Assert.Contains("&lt;b&gt;nosuchpage&lt;/b&gt;", b.Get("Default.aspx?p=%3cb%3enosuchpage%3c/b%3e"));
         }
 
         [Fact]
@@ -173,6 +175,7 @@ namespace ixdavan.Tests
             AddBoard(cid, cid, "索引测试版面乙", 7, 8, 0);
             AddBoard(-board, cid, "索引测试子版面", 3, 0, 0);
             AddClass("索引测试另一分类", 0);
+            site.Sql("UPDATE torralin_Board SET BoardMaster='版主&甲' WHERE BoardID=" + board);
             site.Restart();
 
             Browser b = new Browser(site);
@@ -183,6 +186,7 @@ namespace ixdavan.Tests
             Assert.Matches(">索引测试版面乙</a>.*\\s*<td>7 / 8 / 0</td>", page);
             Assert.Contains("forum_new.gif", page);
             Assert.Contains("子版面", page);   // in the board's pop-up menu
+            Assert.Contains(">版主&amp;甲</a>", page);
 
             page = b.Get("Default.aspx?p=forum&ClassID=" + cid);
             Assert.Contains("<title>ixdavan论坛-索引测试分类-论坛</title>", page);

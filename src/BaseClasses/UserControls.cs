@@ -1381,7 +1381,7 @@ namespace ixdavan.BaseClasses
 		}
 
 		/// <summary>
-		/// 用户可以修改个人资料吗
+		/// 用户可以修改个人资料吗(已登录的会员可以, 同修改资料页)
 		/// </summary>
 		public bool UserAllowUpdate
 		{
@@ -1389,7 +1389,7 @@ namespace ixdavan.BaseClasses
 			{
 				if(this.validInstance(45))
 				{
-					if(c_user[47]=="1")
+					if(this.UserID>0)
 						return true;
 				}
 				return false;

@@ -59,7 +59,7 @@ namespace ixdavan
             }
             else if (Utility.Config.DB_TYPE == DbType.Access)
             {
-                where = " WHERE Instr(birthday,',')<>-1 ";
+                where = " WHERE Instr(birthday,',')<>0 ";
                 where += "AND MID(MID(birthday, Instr(birthday,',')+1, LEN(birthday)-Instr(birthday,',')),1,Instr(MID(birthday, Instr(birthday,',')+1, LEN(birthday)-Instr(birthday,',')),',')-1)=MONTH(Now()) ";
                 where += "AND MID(MID(birthday, Instr(birthday,',')+1, LEN(birthday)-Instr(birthday,',')), Instr(MID(birthday, Instr(birthday,',')+1, LEN(birthday)-Instr(birthday,',')),',')+1, LEN(MID(birthday, Instr(birthday,',')+1, LEN(birthday)-Instr(birthday,',')))-Instr(MID(birthday, Instr(birthday,',')+1, LEN(birthday)-Instr(birthday,',')),','))=DAY(Now())";
 

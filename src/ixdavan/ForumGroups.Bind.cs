@@ -101,12 +101,12 @@ namespace ixdavan
                     {
                         continue;
                     }
-                    masters = masters + ((masters.Length > 0) ? " " : "") + "<a href=\"" + ForumUrlManager.getNavigateUrl("?p=" + this.mv[7] + "&amp;UserName=" + HttpUtility.UrlEncode(names[j])) + "\"" + ((this.mv[12].Length > 0) ? (" class=\"" + this.mv[12] + "\"") : "") + ">" + names[j] + "</a>";
+                    masters = masters + ((masters.Length > 0) ? " " : "") + "<a href=\"" + ForumUrlManager.getNavigateUrl("?p=" + this.mv[7] + "&amp;UserName=" + HttpUtility.UrlEncode(names[j])) + "\"" + ((this.mv[12].Length > 0) ? (" class=\"" + this.mv[12] + "\"") : "") + ">" + HttpUtility.HtmlEncode(names[j]) + "</a>";
                 }
                 row["ForumMaster"] = masters;
 
                 string author = row["ForumLastAuthor"].ToString();
-                row["ForumLastAuthorLink"] = (author.Length == 0) ? "" : ("<a href=\"" + ForumUrlManager.getNavigateUrl("?p=" + this.mv[7] + "&amp;UserName=" + HttpUtility.UrlEncode(author)) + "\"" + ((this.mv[13].Length > 0) ? (" class=\"" + this.mv[13] + "\"") : "") + ">" + author + "</a>");
+                row["ForumLastAuthorLink"] = (author.Length == 0) ? "" : ("<a href=\"" + ForumUrlManager.getNavigateUrl("?p=" + this.mv[7] + "&amp;UserName=" + HttpUtility.UrlEncode(author)) + "\"" + ((this.mv[13].Length > 0) ? (" class=\"" + this.mv[13] + "\"") : "") + ">" + HttpUtility.HtmlEncode(author) + "</a>");
             }
             return boards;
         }

@@ -121,7 +121,7 @@ namespace ixdavan
                             string[] textArray4 = new string[] { str, "<a href=\"", navigateUrl, "\">", this.ForumStr, dr["BoardTitle"].ToString(), "</a><br />" };
                             str = string.Concat(textArray4);
                         }
-                        str = str + this.na(myclass, 1, (int)dr["BoardID"], isManager, ref child, child);
+                        str = str + this.na(myclass, 1, (int)dr["BoardID"], isManager, ref child, child - 1);
                     }
                 }
             }
@@ -152,7 +152,7 @@ namespace ixdavan
                         string[] textArray6 = new string[] { str, "<a href=\"", navigateUrl, "\">", this.ForumStr, dr["BoardTitle"].ToString(), "</a><br />" };
                         str = string.Concat(textArray6);
                     }
-                    str = str + this.na(myclass, 1, (int)dr["BoardID"], isManager, ref child, child);
+                    str = str + this.na(myclass, 1, (int)dr["BoardID"], isManager, ref child, child - 1);
                 }
             }
             if (isManager)

@@ -80,11 +80,13 @@ namespace ixdavan {
 
 		protected override void OnItemCreated(RepeaterItemEventArgs e){
 			base.OnItemCreated(e);
+			//页眉、页脚、分隔项不参与分组与计数
+			if(e.Item.ItemType!=ListItemType.Item && e.Item.ItemType!=ListItemType.AlternatingItem) return;
 
 			int i;
 			bool b;
 
-			for(i=0;i<ARepItems.Length;i++){
+			for(i=0;i<ARepItems.Length && e.Item.DataItem!=null;i++){	//由视图状态重建的项没有数据
 				string[] Fields = (string[])ARepItems[i][0];
 				string[] Values = (string[])ARepItems[i][1];
 				string[] Modes = (string[])ARepItems[i][2];

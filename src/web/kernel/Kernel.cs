@@ -125,7 +125,7 @@ namespace ixdavan
 						__DeclareRetry = true;
 						for (int i=0;i<_ReplaySet.Length;i++)
 						{
-							ReplayBody = ReplayBody+Indent+"<img src=\""+TreeNodePic+"\" align=\"absmiddle\" border=\"0\" alt=\"\" /><a href=\"?p="+ThreadPage+"&amp;"+Global.Forum_URL(int.Parse(_ReplaySet[i][0]),LoadReplay,int.Parse(_ReplaySet[i][1]),Flag,"Page",TableUse)+"\" target=\"_parent\">"+_Code.kbb_HTML(_ReplaySet[i][2],false,false)+"</a> - <a href=\"?p="+UserPage+"&amp;UserName="+_ReplaySet[i][3]+"\">"+_ReplaySet[i][3]+"</a> <em>("+_ReplaySet[i][4]+")</em>";
+							ReplayBody = ReplayBody+Indent+"<img src=\""+HttpUtility.HtmlAttributeEncode(TreeNodePic)+"\" align=\"absmiddle\" border=\"0\" alt=\"\" /><a href=\"?p="+HttpUtility.UrlEncode(ThreadPage)+"&amp;"+Global.Forum_URL(int.Parse(_ReplaySet[i][0]),LoadReplay,int.Parse(_ReplaySet[i][1]),Flag,"Page",TableUse)+"\" target=\"_parent\">"+_Code.kbb_HTML(_ReplaySet[i][2],false,false)+"</a> - <a href=\"?p="+HttpUtility.UrlEncode(UserPage)+"&amp;UserName="+HttpUtility.UrlEncode(_ReplaySet[i][3])+"\">"+HttpUtility.HtmlEncode(_ReplaySet[i][3])+"</a> <em>("+_ReplaySet[i][4]+")</em>";
 							if (i!=_ReplaySet.Length-1) ReplayBody = ReplayBody+"<><><>";
 						}
 
@@ -168,14 +168,14 @@ namespace ixdavan
 					"Tr.style.display='';\r\n"+
 					"Td.style.display='block';\r\n"+
 					"parent.__doListReply('"+ReplayBody.Replace("'","\\'")+"','trtd"+LoadReplay+"');\r\n"+
-					"Tree.src='"+TreeNodePic+"';\r\n"+
-					"Tree.alt='"+TreeNodeString1+"';\r\n"+
+					"Tree.src='"+HttpUtility.JavaScriptStringEncode(TreeNodePic)+"';\r\n"+
+					"Tree.alt='"+HttpUtility.JavaScriptStringEncode(TreeNodeString1)+"';\r\n"+
 					"Link.href=Link.href.replace('Hide=On','Hide=Off');\r\n"+
 					"}else{\r\n"+
 					"Tr.style.display='none';\r\n"+
 					"Td.style.display='none';\r\n"+
-					"Tree.src='"+TreeNodePic1+"';\r\n"+
-					"Tree.alt='"+TreeNodeString+"';\r\n"+
+					"Tree.src='"+HttpUtility.JavaScriptStringEncode(TreeNodePic1)+"';\r\n"+
+					"Tree.alt='"+HttpUtility.JavaScriptStringEncode(TreeNodeString)+"';\r\n"+
 					"Link.href=Link.href.replace('Hide=Off','Hide=On');\r\n"+
 					"}\r\n//-->\r\n</script>");
 			}
@@ -241,7 +241,8 @@ namespace ixdavan
 
 		private void _Vote(int VoteID,string VoteData)
 		{
-			if (_Forum.UserAllowVoteInPoll)
+			//已经投过票的用户不能再投
+			if (_Forum.UserAllowVoteInPoll && torralin_sql.query_single("SELECT COUNT(*) FROM torralin_VoteUser WHERE VoteID=@VoteID AND UserID=@UserID",new object[][]{new object[]{"@VoteID",1,VoteID},new object[]{"@UserID",1,kSession.getValue(kSession.cacheSession.U_UserID).ToString()}},"ixdavan_VoteUserCount")[0]=="0")
 			{
 				VoteData = VoteData.Replace(",","|");
 				string[] VoteOptions = VoteData.Split('|');
@@ -274,6 +275,7 @@ namespace ixdavan
 				string[] _VoteData = GetThreadID[0].Split('|');
 				for (int i=0;i<VoteOptions.Length;i++)
 				{
+					if (Array.IndexOf(VoteOptions,VoteOptions[i])!=i) continue;//重复的选项只计一次
 					_VoteData[int.Parse(VoteOptions[i])] = Convert.ToString(int.Parse(_VoteData[int.Parse(VoteOptions[i])])+1);
 				}
 				VoteData = "";

@@ -122,6 +122,7 @@ namespace ixdavan
 			if (skinTable==null)
 			{
 				_doWriteTemplate("Init Error","Initialize PageConfiguration Error!!!");
+				return;
 			}
 			Global_PageInfo[3] = skinTable.Rows[0]["LicensePage"].ToString();
 			kItem.setValue(kItem.cacheItem.Page_EoI,skinTable.Rows[0]["EoIPage"].ToString());
@@ -173,7 +174,7 @@ namespace ixdavan
 			}
 			catch (Exception ee)
 			{
-				_doWriteTemplate(kLang.Instance["Kernel","LoadPageErr_Title"],ee.ToString().Replace("\r\n","<br />"));
+				_doWriteTemplate(kLang.Instance["Kernel","LoadPageErr_Title"],HttpUtility.HtmlEncode(ee.ToString()).Replace("\r\n","<br />"));
 			}
 		}
 
