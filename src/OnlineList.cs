@@ -176,7 +176,7 @@ namespace ixdavan
                     }
                     if (showMode == 3)
                     {
-                        html = html + "<td width=\"" + (100 / rowSize) + "%\" colspan=\"+k+\" style=\"font-family: Tahoma; font-size: 12px; line-height: 15px;\">&nbsp;";
+                        html = html + "<td width=\"" + (100 / Math.Max(rowSize, 1)) + "%\" colspan=\"1\" style=\"font-family: Tahoma; font-size: 12px; line-height: 15px;\">&nbsp;";
                     }
                     if ((miniPic.Length > 0) && showMiniPic)
                     {
@@ -229,7 +229,7 @@ namespace ixdavan
                 {
                     for (int k = 0; k < (rowSize - column); k++)
                     {
-                        html = html + "<td width=\"" + (100 / rowSize) + "%\" colspan=\"+(k+i)+\" style=\"font-family: Tahoma; font-size: 12px; line-height: 15px;\">&nbsp;&nbsp;</td>";
+                        html = html + "<td width=\"" + (100 / rowSize) + "%\" colspan=\"1\" style=\"font-family: Tahoma; font-size: 12px; line-height: 15px;\">&nbsp;&nbsp;</td>";
                     }
                 }
             }

@@ -30,7 +30,7 @@ namespace ixdavan
                     cacheKey,
                     loadBirths(),
                     null,
-                    DateTime.Now.AddHours(12),
+                    DateTime.Today.AddDays(1),
                     System.Web.Caching.Cache.NoSlidingExpiration);
             }
 

@@ -125,10 +125,10 @@ namespace ixdavan{
                     string ai = this.Items[i].Value;
                     if (ClassID < 0)
                     {
-                        if (ai.IndexOf("ClassID=" + (-ClassID)) != -1) { this.SelectedIndex = i; break; }
+                        if (ai.EndsWith("ClassID=" + (-ClassID))) { this.SelectedIndex = i; break; }
                         continue;
                     }
-                    if (ClassID > 0 && ai.IndexOf("ForumID=" + ClassID) != -1) { this.SelectedIndex = i; break; }
+                    if (ClassID > 0 && ai.EndsWith("ForumID=" + ClassID)) { this.SelectedIndex = i; break; }
                 }
             }
         }

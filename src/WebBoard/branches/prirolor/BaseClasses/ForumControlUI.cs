@@ -147,7 +147,7 @@ namespace ixdavan.BaseClasses
 		}
         public string Access_UAErr {
             get {
-                return GetField(1, "");
+                return GetField(1, "您所在的用户组无法进行此操作,请登陆或联系论坛管理员.");
             }
             set {
                 SetField(1, value);
@@ -323,20 +323,22 @@ namespace ixdavan.BaseClasses
 			{
                 string cacheDataName = Config.Instance.Const_String[10] + "_uaConfig";
 
-                if (HttpContext.Current.Cache[cacheDataName] == null)
+                DataTable uaTable = (DataTable)HttpContext.Current.Cache[cacheDataName];
+                if (uaTable == null)
                 {
                     DataSet xmlData = new DataSet();
                     string path = HttpContext.Current.Server.MapPath(
                         ForumConfigurationSettings.Instance().uaconfig_path);
                     xmlData.ReadXml(path);
-                    HttpContext.Current.Cache.Insert(cacheDataName, xmlData.Tables[0], new CacheDependency(path));
+                    uaTable = xmlData.Tables[0];
+                    HttpContext.Current.Cache.Insert(cacheDataName, uaTable, new CacheDependency(path));
                 }
 
                 #region Check Access_UAXmlKey
 
 				bool uaOnline = false;
 
-                DataRow[] dr = ((DataTable)HttpContext.Current.Cache[cacheDataName]).Select(
+                DataRow[] dr = uaTable.Select(
                     "Key='" + Access_UAXmlKey.Replace("'", "''") + "'");
                 if (dr.Length > 0) 
 				{
