@@ -176,7 +176,7 @@ namespace ixdavan
                     }
                     if (showMode == 3)
                     {
-                        html = html + "<td width=\"" + (100 / rowSize) + "%\" colspan=\"+k+\" style=\"font-family: Tahoma; font-size: 12px; line-height: 15px;\">&nbsp;";
+                        html = html + "<td width=\"" + (100 / Math.Max(rowSize, 1)) + "%\" colspan=\"1\" style=\"font-family: Tahoma; font-size: 12px; line-height: 15px;\">&nbsp;";
                     }
                     if ((miniPic.Length > 0) && showMiniPic)
                     {
@@ -187,17 +187,9 @@ namespace ixdavan
                         string[] strArray7 = new string[] {
                             html,
                             "<a onmouseover=\"showmenu(event,modify('",
-                            forumText,
-                            osText,
-                            browserText,
-                            firstTimeText,
-                            activeTimeText,
-                            ipText,
-                            addressText,
-                            this["OnlineList_UserAnalyzeString"],
-                            displayName,
+                            HttpUtility.HtmlAttributeEncode(HttpUtility.JavaScriptStringEncode(string.Concat(new string[] { forumText, osText, browserText, firstTimeText, activeTimeText, ipText, addressText, this["OnlineList_UserAnalyzeString"], displayName }))),
                             "','",
-                            HttpUtility.UrlEncode(userName),
+                            HttpUtility.HtmlAttributeEncode(HttpUtility.JavaScriptStringEncode(HttpUtility.UrlEncode(userName))),
                             "','",
                             smsPage,
                             "','",
@@ -237,7 +229,7 @@ namespace ixdavan
                 {
                     for (int k = 0; k < (rowSize - column); k++)
                     {
-                        html = html + "<td width=\"" + (100 / rowSize) + "%\" colspan=\"+(k+i)+\" style=\"font-family: Tahoma; font-size: 12px; line-height: 15px;\">&nbsp;&nbsp;</td>";
+                        html = html + "<td width=\"" + (100 / rowSize) + "%\" colspan=\"1\" style=\"font-family: Tahoma; font-size: 12px; line-height: 15px;\">&nbsp;&nbsp;</td>";
                     }
                 }
             }
