@@ -101,13 +101,13 @@ namespace ixdavan.Tests
             string page = b.Get("?p=admin_setting");
             Assert.Contains("value=\"ixdavan论坛\"", page);
             Assert.Contains("value=\"127.0.0.1:2525\"", page);
-            Assert.Contains("论坛设置已保存", b.Post("?p=admin_setting", Form(b, "Name", "改名论坛", "Submit", "保存设置")));
+            Assert.Contains("论坛设置已保存", b.Post("?p=admin_setting", Form(b, "Name", "改名论坛", "DownIMG_NoDomain", "", "Submit", "保存设置")));
             Assert.StartsWith("images/logo.gif|||Default.aspx|||改名论坛|||", site.Sql("SELECT Forum_Info FROM torralin_Config")[0]);
             Assert.Contains("<a href=\"?\">改名论坛</a>", b.Get("?"));
             Assert.NotEqual(written, File.GetLastWriteTimeUtc(skins));
 
             b.Get("?p=admin_setting");
-            b.Post("?p=admin_setting", Form(b, "Name", "ixdavan论坛", "Submit", "保存设置"));
+            b.Post("?p=admin_setting", Form(b, "Name", "ixdavan论坛", "DownIMG_NoDomain", "127.0.0.1", "Submit", "保存设置"));
             Assert.Contains("<a href=\"?\">ixdavan论坛</a>", b.Get("?"));
         }
 

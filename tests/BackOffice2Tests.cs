@@ -288,6 +288,13 @@ namespace ixdavan.Tests
             b.Post("Default.aspx?p=admin_forums", RowButton(b.Page, title, "DataGridTemplate_Delete"), "删除");
             Assert.Empty(site.Sql("SELECT BoardID FROM torralin_Board WHERE BoardID=" + id));
             Assert.DoesNotContain(">" + title + "</a>", b.Get("Default.aspx"));
+
+            // a board added after it links to the number the database gave it
+            string next = NewName("版面");
+            b.Get("Default.aspx?p=admin_addforum");
+            b.Post("Default.aspx?p=admin_addforum", "ParentCID", "1", "Name", next, "InfoText", "说明", "Order", "1", "ClassMode", "0", "Submit", "添加");
+            string nextId = site.Sql("SELECT BoardID FROM torralin_Board WHERE BoardTitle='" + next + "'")[0];
+            Assert.Contains("ForumID=" + nextId + "\">" + next + "</a>", b.Get("Default.aspx"));
         }
     }
 }

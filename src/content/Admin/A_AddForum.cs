@@ -91,7 +91,7 @@ namespace ixdavan.Admin
                 classRow["Order"] = int.Parse(this.Order.Text.Trim());
                 classRow["ClassMode"] = int.Parse(this.ClassMode.SelectedValue);
 
-                kCache.Instance.insertRow(kCache.cacheTable.cacheClass, classRow, true);
+                kCache.Instance.insertRow(kCache.cacheTable.cacheClass, classRow, false);
 
                 this.ParentCID.ReBind();
 
@@ -195,7 +195,7 @@ namespace ixdavan.Admin
             boardRow["RootCID"] = int.Parse(rootCID);
             boardRow["TopNum"] = 0;
 
-            kCache.Instance.insertRow(kCache.cacheTable.cacheBoard, boardRow, true);
+            kCache.Instance.insertRow(kCache.cacheTable.cacheBoard, boardRow, false);
 
             this.ParentCID.ReBind();
 
