@@ -35,7 +35,7 @@ namespace ixdavan.Tests
         }
 
         /// <summary>Adds a class (parent "") or a board (parent = ClassID, or -BoardID for a sub-board); returns its id
-        /// as the form's list then offers it (the forum's cache numbers new rows itself).</summary>
+        /// as the form's list then offers it.</summary>
         static string AddForum(Browser b, string parent, string name)
         {
             b.Get("?p=admin_addforum");
