@@ -49,6 +49,14 @@ namespace ixdavan.Utility
             this.initializeAffiche();
         }
 
+        //持有读锁时初始化：先升级为写锁，免得与其它读者同时重建
+        private void InitializeFromReader()
+        {
+            LockCookie lc = this.rwl.UpgradeToWriterLock(-1);
+            try { this.Initialize(); }
+            finally { this.rwl.DowngradeFromWriterLock(ref lc); }
+        }
+
         /// <summary>
         /// 初始化主题缓存
         /// </summary>
@@ -412,7 +420,7 @@ namespace ixdavan.Utility
                     return returnDt;
                 }
             }
-            catch { LockCookie lc = this.rwl.UpgradeToWriterLock(-1); try { this.Initialize(); } finally { this.rwl.DowngradeFromWriterLock(ref lc); } }
+            catch { this.InitializeFromReader(); }
             finally { this.rwl.ReleaseReaderLock(); }
 
             return new DataTable();
@@ -440,7 +448,7 @@ namespace ixdavan.Utility
 
                 foreach (DataRow dr in result) { return dr; }
             }
-            catch { LockCookie lc = this.rwl.UpgradeToWriterLock(-1); try { this.Initialize(); } finally { this.rwl.DowngradeFromWriterLock(ref lc); } }
+            catch { this.InitializeFromReader(); }
             finally { this.rwl.ReleaseReaderLock(); }
 
             return null;
@@ -488,7 +496,7 @@ namespace ixdavan.Utility
                     return result;
                 }
             }
-            catch { LockCookie lc = this.rwl.UpgradeToWriterLock(-1); try { this.Initialize(); } finally { this.rwl.DowngradeFromWriterLock(ref lc); } }
+            catch { this.InitializeFromReader(); }
             finally { this.rwl.ReleaseReaderLock(); }
             return new DataRow[0];
         }
@@ -523,7 +531,7 @@ namespace ixdavan.Utility
                     total = result;
                 }
             }
-            catch { LockCookie lc = this.rwl.UpgradeToWriterLock(-1); try { this.Initialize(); } finally { this.rwl.DowngradeFromWriterLock(ref lc); } }
+            catch { this.InitializeFromReader(); }
             finally { this.rwl.ReleaseReaderLock(); }
 
             return total;
@@ -565,7 +573,7 @@ namespace ixdavan.Utility
 
                 return dv;
             }
-            catch { LockCookie lc = this.rwl.UpgradeToWriterLock(-1); try { this.Initialize(); } finally { this.rwl.DowngradeFromWriterLock(ref lc); } }
+            catch { this.InitializeFromReader(); }
             finally { this.rwl.ReleaseReaderLock(); }
             return new DataView();
         }
