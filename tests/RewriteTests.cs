@@ -81,7 +81,7 @@ namespace ixdavan.Tests
             string compiled = Path.Combine(site.Site, "skins/default/_compiled");
             if (Directory.Exists(compiled)) Directory.Delete(compiled, true);
             string page = new Browser(site).Get("Default.aspx?p=thread&ThreadID=" + thread);
-            // ${path} (codetr) in the header, ${Section,Key} (structTranslator) in the thread view
+            // ${path} (SystemCodeTranslator) in the header, ${Section,Key} (LanguageTranslator) in the thread view
             Assert.Contains("href=\"skins/default/css/style.css\"", page);
             string view = File.ReadAllText(Directory.GetFiles(compiled, "ThreadLists_*.ascx").Single());
             Assert.Contains("本帖有附件，您没有下载附件的权限", view);

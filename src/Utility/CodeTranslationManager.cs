@@ -10,8 +10,8 @@ namespace ixdavan.Utility
         static CodeTranslationManager()
         {
             translators=new Hashtable();
-            AddCodeTranslator("SystemCodeTranslator", new codetr());
-            AddCodeTranslator("LanguageTranslator", new structTranslator());
+            AddCodeTranslator("SystemCodeTranslator", new SystemCodeTranslator());
+            AddCodeTranslator("LanguageTranslator", new LanguageTranslator());
             ForumConfigurationSettings fcs = ForumConfigurationSettings.Instance();
             foreach(CodeTranslator ct in fcs.codetranslators)
             {

@@ -2,7 +2,7 @@ using System;
 
 namespace ixdavan.Utility
 {
-	internal class codetr:ICodeTranslator
+	internal class SystemCodeTranslator:ICodeTranslator
 	{
 		public void Translating(ref string input)
 		{

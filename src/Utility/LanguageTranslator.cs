@@ -3,7 +3,7 @@ using System.Text.RegularExpressions;
 
 namespace ixdavan.Utility
 {
-	internal class structTranslator:ICodeTranslator
+	internal class LanguageTranslator:ICodeTranslator
 	{
 		public void Translating(ref string input)
 		{
