@@ -4,36 +4,36 @@ namespace ixdavan
 
 	public class AddControlEventArgs
 	{
-		private Control it;
+		private Control ctl;
 
 		public AddControlEventArgs(Control Ctl)
 		{
-			it = Ctl;
+			ctl = Ctl;
 		}
 
 		public Control Ctl
 		{
 			get
 			{
-				return it;
+				return ctl;
 			}
 		}
 	}
 
 	public class LoadControlEventArgs
 	{
-		private string ir;
+		private string ctl;
 
 		public LoadControlEventArgs(string Ctl)
 		{
-			ir = Ctl;
+			ctl = Ctl;
 		}
 
 		public string Ctl
 		{
 			get
 			{
-				return ir;
+				return ctl;
 			}
 		}
 	}

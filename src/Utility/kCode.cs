@@ -895,7 +895,7 @@ namespace ixdavan.Utility
 			//验证标签中参数内容值
 			foreach (Match mt in R_action.Matches(str))
 			{
-				string str2 = mt.Groups["text"].ToString();
+				string text = mt.Groups["text"].ToString();
 				char[] aTypes = mt.Groups["type"].ToString().ToCharArray();
 
 				//依次执行各操作
@@ -905,65 +905,65 @@ namespace ixdavan.Utility
 					{
 						//清除UBB
 						case 'a' :
-							str2 = this.kbb_UnUBB(str2);
+							text = this.kbb_UnUBB(text);
 							break;
 						//清除HTML
 						case 'b' :
-							str2 = this.kbb_UnHTML(str2);
+							text = this.kbb_UnHTML(text);
 							break;
 						//转换UBB
 						case 'c' :
-							str2 = this.kbb_UBB(str2);
+							text = this.kbb_UBB(text);
 							break;
 						//清除论坛扩展标记
 						case 'd' :
-							str2 = this.kbb_UnUBB_Body(str2);
+							text = this.kbb_UnUBB_Body(text);
 							break;
 						//转换论坛扩展标记
 						case 'e' :
-							str2 = this.kbb_UBB_Body(str2,fc.ThreadID,query,fc.bbsAuthor,fc.ForumID,fc.bbsPostBuyUser,fc.ThreadPostTable,fc.bbsID);
+							text = this.kbb_UBB_Body(text,fc.ThreadID,query,fc.bbsAuthor,fc.ForumID,fc.bbsPostBuyUser,fc.ThreadPostTable,fc.bbsID);
 							break;
 						//HTML编码
 						case 'f' :
-							str2 = System.Web.HttpUtility.HtmlEncode(str2);
+							text = System.Web.HttpUtility.HtmlEncode(text);
 							break;
 						//字符串长度
 						case 'g' :
-							str2 = str2.Length.ToString();
+							text = text.Length.ToString();
 							break;
 						//转为大写
 						case 'h' :
-							str2 = str2.ToUpper();
+							text = text.ToUpper();
 							break;
 						//转为小写
 						case 'i' :
-							str2 = str2.ToLower();
+							text = text.ToLower();
 							break;
 						//字符串替换，未替换时使用默认值
 						case 'j' :
 						{
 							char[] t = {' '};
-							string[] value = str2.Split(t);
+							string[] value = text.Split(t);
 							string replaced = value[0].Replace(value[1], value[2]);
 							if (replaced == value[0] && value.Length == 4)
 							{
-								str2 = value[3];
+								text = value[3];
 							}
 							else
 							{
-								str2 = replaced;
+								text = replaced;
 							}
 							break;
 						}
 						//取负数
 						case 'k' :
-							str2 = (-int.Parse(str2)).ToString();
+							text = (-int.Parse(text)).ToString();
 							break;
 						//整数四则运算
 						case 'l' :
 						{
 							char[] t = {' '};
-							string[] value = str2.Split(t);
+							string[] value = text.Split(t);
 							int result = 0;
 
 							for (int a = 0;a < value.Length;a += 2)
@@ -991,14 +991,14 @@ namespace ixdavan.Utility
 								}
 							}
 
-							str2 = result.ToString();
+							text = result.ToString();
 							break;
 						}
 						//浮点四则运算
 						case 'm' :
 						{
 							char[] t = {' '};
-							string[] value = str2.Split(t);
+							string[] value = text.Split(t);
 							float result = 0;
 
 							for (int a = 0;a < value.Length;a += 2)
@@ -1026,12 +1026,12 @@ namespace ixdavan.Utility
 								}
 							}
 
-							str2 = result.ToString();
+							text = result.ToString();
 							break;
 						}
 						//取页面控件值
 						case 'n' :
-							str2 = Global.GetCtlValue(p,str2);
+							text = Global.GetCtlValue(p,text);
 							break;
 						default :
 							break;
@@ -1039,7 +1039,7 @@ namespace ixdavan.Utility
 				}
 
 				//返回值结果
-				str = str.Replace(mt.ToString(),str2);
+				str = str.Replace(mt.ToString(),text);
 			}
 
 			return str;

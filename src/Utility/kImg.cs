@@ -118,7 +118,7 @@ namespace ixdavan.Utility
         /// </summary>
         /// <param name="img"></param>
         /// <returns></returns>
-        private static int jg(System.Drawing.Image img)
+        private static int GetFrameCount(System.Drawing.Image img)
         {
             return img.GetFrameCount(new FrameDimension(img.FrameDimensionsList[0]));
         }
@@ -158,7 +158,7 @@ namespace ixdavan.Utility
             if (!k) { return; }
             System.Drawing.Image im = System.Drawing.Image.FromFile(HttpContext.Current.Server.MapPath(imgLoc));
             //动画GIF不加水印
-            if (ImgType == "gif" && jg(im) > 1)
+            if (ImgType == "gif" && GetFrameCount(im) > 1)
             {
                 im.Dispose();
                 return;
