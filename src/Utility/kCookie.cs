@@ -36,12 +36,7 @@ namespace ixdavan.Utility
 			{
 				foreach (string str in GetUserAuthCookie())
 				{
-					HttpContext current = HttpContext.Current;
-					HttpCookieCollection cookies = current.Response.Cookies;
-					string str2 = "__" + Config.Instance.Const_String[10];
-					HttpCookie cookie = cookies[str2];
-					DateTime now = DateTime.Now;
-					cookie.Expires = now.AddDays(-1.0);
+					HttpContext.Current.Response.Cookies["__" + Config.Instance.Const_String[10]].Expires = DateTime.Now.AddDays(-1.0);
 				}
 			}
 		}
@@ -51,15 +46,11 @@ namespace ixdavan.Utility
 		/// </summary>
 		public static void SetUserAuthCookie(string userName, string roleStr, int day)
 		{
-			FormsAuthenticationTicket ticket1 = new FormsAuthenticationTicket(1, userName, DateTime.Now, DateTime.Now.AddDays((double) day), false, roleStr);
-			string str = FormsAuthentication.Encrypt(ticket1);
-			HttpContext.Current.Response.Cookies["__" + Config.Instance.Const_String[10]].Value = str;
-			HttpCookieCollection cookies = HttpContext.Current.Response.Cookies;
-			string str2 = "__" + Config.Instance.Const_String[10];
-			cookies[str2].Path = "/";
+			FormsAuthenticationTicket ticket = new FormsAuthenticationTicket(1, userName, DateTime.Now, DateTime.Now.AddDays(day), false, roleStr);
 			HttpCookie cookie = HttpContext.Current.Response.Cookies["__" + Config.Instance.Const_String[10]];
-			DateTime now = DateTime.Now;
-			cookie.Expires = now.AddDays((double) day);
+			cookie.Value = FormsAuthentication.Encrypt(ticket);
+			cookie.Path = "/";
+			cookie.Expires = DateTime.Now.AddDays(day);
 		}
 
 		/// <summary>
@@ -69,13 +60,13 @@ namespace ixdavan.Utility
 		{
 			try
 			{
-				FormsAuthenticationTicket ticket1 = FormsAuthentication.Decrypt(HttpContext.Current.Request.Cookies["__" + Config.Instance.Const_String[10]].Value);
-				ArrayList list1 = new ArrayList();
-				foreach (string str in ticket1.UserData.Split(new char[] { '|' }))
+				FormsAuthenticationTicket ticket = FormsAuthentication.Decrypt(HttpContext.Current.Request.Cookies["__" + Config.Instance.Const_String[10]].Value);
+				ArrayList list = new ArrayList();
+				foreach (string str in ticket.UserData.Split(new char[] { '|' }))
 				{
-					list1.Add(str);
+					list.Add(str);
 				}
-				return (string[]) list1.ToArray(typeof(string));
+				return (string[]) list.ToArray(typeof(string));
 			}
 			catch
 			{
@@ -90,23 +81,16 @@ namespace ixdavan.Utility
 		{
 			try
 			{
-				HttpCookieCollection cookies = HttpContext.Current.Request.Cookies;
-				string str2 = "__" + Config.Instance.Const_String[10];
-				HttpCookie cookie = cookies[str2];
-				FormsAuthenticationTicket ticket1 = FormsAuthentication.Decrypt(cookie.Value);
-				ArrayList list1 = new ArrayList();
-				foreach (string str in ticket1.UserData.Split(new char[] { '|' }))
+				HttpCookie cookie = HttpContext.Current.Request.Cookies["__" + Config.Instance.Const_String[10]];
+				FormsAuthenticationTicket ticket = FormsAuthentication.Decrypt(cookie.Value);
+				ArrayList list = new ArrayList();
+				foreach (string str in ticket.UserData.Split(new char[] { '|' }))
 				{
-					list1.Add(str);
+					list.Add(str);
 				}
-				string[] strArray1 = (string[]) list1.ToArray(typeof(string));
-				strArray1[index] = _value;
-				string[] strArray2 = strArray1;
-				string str3 = strArray2[0];
-				string text1 = "|";
-				string[] arrayArgs = strArray1;
-				string userData = string.Join(text1, arrayArgs);
-				SetUserAuthCookie(str3, userData, Convert.ToInt32(strArray1[5]));
+				string[] userData = (string[]) list.ToArray(typeof(string));
+				userData[index] = _value;
+				SetUserAuthCookie(userData[0], string.Join("|", userData), Convert.ToInt32(userData[5]));
 			}
 			catch
 			{
@@ -115,32 +99,30 @@ namespace ixdavan.Utility
 
 		public static void WriteCookie(string Item, string Value, bool ItemSelfAdd, bool ItemSelfAddInt)
 		{
-			HttpCookieCollection cookies = HttpContext.Current.Request.Cookies;
-			HttpCookie cookie = cookies[Config.Instance.Const_String[10]];
+			HttpCookie cookie = HttpContext.Current.Request.Cookies[Config.Instance.Const_String[10]];
 			if (Value.Length == 0)
 			{
 				cookie.Values.Remove(Item);
 			}
 			else
 			{
-				string str;
-				string item = Item;
+				string newValue;
 				if ((cookie[Item] != null) && ItemSelfAdd)
 				{
 					if (ItemSelfAddInt)
 					{
-						str = Convert.ToString((int) (Convert.ToInt32(cookie[Item]) + Convert.ToInt32(Value)));
+						newValue = Convert.ToString(Convert.ToInt32(cookie[Item]) + Convert.ToInt32(Value));
 					}
 					else
 					{
-						str = cookie[Item] + Value;
+						newValue = cookie[Item] + Value;
 					}
 				}
 				else
 				{
-					str = Value;
+					newValue = Value;
 				}
-				cookie[item] = str;
+				cookie[Item] = newValue;
 			}
 			cookie.Expires = DateTime.Now.AddYears(1);
 			HttpContext.Current.Response.Cookies.Add(cookie);
