@@ -47,8 +47,7 @@ namespace ixdavan.Utility
 				temp3 = str[1];
 				temp3+="日";
 				string ampm = str1.Length > 2 ? str1[2].Replace("PM", "下午").Replace("AM", "上午") + " " : ""; //24小时制没有上午/下午
-				string[] str2 = {temp1, temp2, temp3, " ", ampm, str1[1]};
-				result = String.Concat(str2);
+				result = String.Concat(temp1, temp2, temp3, " ", ampm, str1[1]);
 			}
 			return result;
 		}
@@ -423,19 +422,7 @@ namespace ixdavan.Utility
 				Result[1] = UpdateUserGroup(int.Parse(Result[0]), int.Parse(Result[1]), int.Parse(Result[2])).ToString();
 				if(CookieDate>0)
 				{
-					string[] UTRs2 = new string[11];
-					UTRs2[0] = User;
-					UTRs2[1]="|";
-					UTRs2[2] = Result[0];
-					UTRs2[3]="|";
-					UTRs2[4] = System.Web.Security.FormsAuthentication.HashPasswordForStoringInConfigFile(Pass, "md5");
-					UTRs2[5]="|";
-					UTRs2[6] = Result[1];
-					UTRs2[7]="|";
-					UTRs2[8]=UserHide.ToString();
-					UTRs2[9]="|";
-					UTRs2[10]=CookieDate.ToString();
-					UTR = String.Concat(UTRs2);
+					UTR = User + "|" + Result[0] + "|" + System.Web.Security.FormsAuthentication.HashPasswordForStoringInConfigFile(Pass, "md5") + "|" + Result[1] + "|" + UserHide + "|" + CookieDate;
 					kCookie.SetUserAuthCookie(User, UTR, CookieDate);
 				}
 				//是否登录成功并保存数据？
@@ -830,7 +817,7 @@ namespace ixdavan.Utility
 			foreach(string filter in filters)
 				for(int j=0; j<src.Length; j ++)
 					if(src[j][0].IndexOf(filter) != -1)
-						resStr+="<><><>"+((string[][])src)[j][1].Replace("{0}",filter);
+						resStr+="<><><>"+src[j][1].Replace("{0}",filter);
 			return resStr;
 		}
 		#endregion
@@ -1121,11 +1108,9 @@ namespace ixdavan.Utility
 			if(HttpContext.Current.Request.UrlReferrer!=null)
 			{
 				string t = HttpContext.Current.Request.UrlReferrer.ToString();
-				bool c = false;
-				if(t.StartsWith(GetHandlerUrl(c)))
+				if(t.StartsWith(GetHandlerUrl(false)))
 				{
-					HttpRequest req = HttpContext.Current.Request;
-					RedirectPage(req.UrlReferrer.ToString());
+					RedirectPage(t);
 				}
 				else
 					RedirectPage("?");
