@@ -41,15 +41,10 @@ namespace ixdavan.FunctionModules
                 string[] scorestr = Config.Instance.Const_String;
                 string[] tempstr;
                 string[] tempstr1;
-                char[] c;
-                c = new char[1];
-                c[0] = '|';
-                tempstr1 = scorestr[0].Split(c);
+                tempstr1 = scorestr[0].Split('|');
                 foreach(string strtemp in tempstr1)
                 {
-                    c = new char[1];
-                    c[0] = '$';
-                    tempstr = strtemp.Split(c);
+                    tempstr = strtemp.Split('$');
                     if(tempstr[18] == boardID.ToString())
                     {
                         _score.AR_UserCP = int.Parse(tempstr[15]);

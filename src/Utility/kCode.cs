@@ -786,12 +786,11 @@ namespace ixdavan.Utility
 				char[] pathSplitter = {'\\', '/'};
 				string[] StrP = System.Web.HttpContext.Current.Request.ServerVariables["PATH_TRANSLATED"].Split(pathSplitter);
 
-				str = System.String.Concat(new object[8]{
-															"<form action=\"",StrP[StrP.Length - 1],
-															"\" method=\"post\"><div><input type=\"hidden\" name=\"BuyID\" value=\"",
-															bbsID,"\" /><input type=\"hidden\" name=\"BuyIDTable\" value=\"",PostTable,
-															"\" /></div>",
-															str });
+				str = "<form action=\"" + StrP[StrP.Length - 1] +
+															"\" method=\"post\"><div><input type=\"hidden\" name=\"BuyID\" value=\"" +
+															bbsID + "\" /><input type=\"hidden\" name=\"BuyIDTable\" value=\"" + PostTable +
+															"\" /></div>" +
+															str;
 
 				//用户未登录
 				if (uc.UserID == 0)

@@ -80,7 +80,7 @@ namespace ixdavan.Utility
             //按比例计算缩放后的高度
             nheight = nwidth / 4 * 3; //4:3的缩图
 
-            if ((double)img.Width / (double)img.Height >= 1.3333334f) //宽图按宽度缩放，否则按高度缩放
+            if ((double)img.Width / img.Height >= 1.3333334f) //宽图按宽度缩放，否则按高度缩放
             {
                 nheight = img.Height * nwidth / img.Width;
             }
@@ -165,10 +165,9 @@ namespace ixdavan.Utility
             }
             int sw = im.Width;
             int sh = im.Height;
-            System.Drawing.Image im2 = im;
 
             Bitmap cPhoto;
-            cPhoto = new Bitmap(im2, sw, sh);
+            cPhoto = new Bitmap(im, sw, sh);
             cPhoto.SetResolution(72f, 72f);
             Graphics gWaterMark;
 
@@ -251,11 +250,10 @@ namespace ixdavan.Utility
             //存文件
             ImageCodecInfo ep;
             ep = GetEncoderInfo("image/jpeg");
-            string t = ImgType;
-            if (t == null || t == "jpg") ep = GetEncoderInfo("image/jpeg");
-            else if (t == "gif") ep = GetEncoderInfo("image/gif");
-            else if (t == "png") ep = GetEncoderInfo("image/png");
-            else if (t == "bmp") ep = GetEncoderInfo("image/bmp");
+            if (ImgType == null || ImgType == "jpg") ep = GetEncoderInfo("image/jpeg");
+            else if (ImgType == "gif") ep = GetEncoderInfo("image/gif");
+            else if (ImgType == "png") ep = GetEncoderInfo("image/png");
+            else if (ImgType == "bmp") ep = GetEncoderInfo("image/bmp");
 
             System.Drawing.Imaging.Encoder e = System.Drawing.Imaging.Encoder.Quality;
             EncoderParameter p = new EncoderParameter(e, 90L);
