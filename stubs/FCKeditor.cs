@@ -1,5 +1,5 @@
 // Stand-in for the outside control FredCK.FCKeditorV2.FCKeditor (FCKeditor.Net, assembly FredCK.FCKeditorV2.dll),
-// used by src/old2/HtmlEditor.cs. It is a plain <textarea> (stubs/TextAreaEditor.cs): no rich editor, no script.
+// used by src/HtmlEditor.cs. It is a plain <textarea> (stubs/TextAreaEditor.cs): no rich editor, no script.
 // Config and ToolbarSet are kept for HtmlEditor to set; a textarea has no use for them.
 using System.Collections;
 

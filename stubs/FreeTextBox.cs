@@ -1,5 +1,5 @@
 // Stand-in for the outside control FreeTextBoxControls.FreeTextBox (FreeTextBox, assembly FreeTextBox.dll),
-// used by src/old2/HtmlEditor.cs. It is a plain <textarea> (stubs/TextAreaEditor.cs): no rich editor, no script.
+// used by src/HtmlEditor.cs. It is a plain <textarea> (stubs/TextAreaEditor.cs): no rich editor, no script.
 // ToolbarLayout and EnableHtmlMode are kept for HtmlEditor to set; a textarea has no use for them.
 namespace FreeTextBoxControls
 {

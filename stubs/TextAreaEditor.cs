@@ -1,5 +1,5 @@
 // Shared part of the three editor stand-ins in stubs/ (FCKeditor.cs, FreeTextBox.cs, WYSIWYGEditor.cs),
-// which replace outside rich-text editor controls used by src/old2/HtmlEditor.cs:
+// which replace outside rich-text editor controls used by src/HtmlEditor.cs:
 // a plain <textarea> that renders its text and takes the posted text back.
 using System.Collections.Specialized;
 using System.Web;

@@ -1,5 +1,5 @@
 // Stand-in for the outside control InnovaStudio.WYSIWYGEditor (InnovaStudio WYSIWYG Editor for ASP.NET, assembly WYSIWYGEditor.dll),
-// used by src/old2/HtmlEditor.cs. It is a plain <textarea> (stubs/TextAreaEditor.cs): no rich editor, no script.
+// used by src/HtmlEditor.cs. It is a plain <textarea> (stubs/TextAreaEditor.cs): no rich editor, no script.
 // ButtonFeatures is kept for HtmlEditor to set; a textarea has no use for it.
 namespace InnovaStudio
 {
