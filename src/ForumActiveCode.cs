@@ -50,10 +50,10 @@ namespace ixdavan
         private void OnSubmitButtonClick(object sender, EventArgs e)
         {
             this.Page_Verify();
-            Sql sQL = SqlProvider.createInstance();
+            Sql sql = SqlProvider.createInstance();
                 object[][] obj2 = new object[1][];
                 obj2[0] = new object[] { "@UserName", 3, Global.QueryFilter(this.UserName.Text.Trim(), false) };
-                string[] strArray = sQL.query_single("SELECT ActiveCode,ActiveExpires,UserID,ActivePwd FROM torralin_User WHERE UserName=@UserName", obj2, "ixdavan_AC");
+                string[] strArray = sql.query_single("SELECT ActiveCode,ActiveExpires,UserID,ActivePwd FROM torralin_User WHERE UserName=@UserName", obj2, "ixdavan_AC");
                 if (strArray.Length <= 0)
                 {
                     Global._ERR_Page("<><><>" + base["Profile_NullErr"]);
@@ -86,7 +86,7 @@ namespace ixdavan
 							obj3[1] = new object[] { "@UserPassword", 3, strArray[3] };
 							obj3[2] = new object[] { "@UserID", 1, strArray[2] };
 							obj3[3] = new object[] { "@ActivePwd", 3, string.Empty };
-							num = sQL.query_none("UPDATE torralin_User SET ActiveCode=@ActiveCode,UserPassword=@UserPassword,ActivePwd=@ActivePwd WHERE UserID=@UserID", obj3, "ixdavan_ACLostPass");
+							num = sql.query_none("UPDATE torralin_User SET ActiveCode=@ActiveCode,UserPassword=@UserPassword,ActivePwd=@ActivePwd WHERE UserID=@UserID", obj3, "ixdavan_ACLostPass");
 						}
 						else
 						{
@@ -94,7 +94,7 @@ namespace ixdavan
 							obj5[0] = new object[] { "@ActiveCode", 3, string.Empty };
 							obj5[1] = new object[] { "@lockuser", 1, 0 };
 							obj5[2] = new object[] { "@UserID", 1, strArray[2] };
-							num = sQL.query_none("UPDATE torralin_User SET ActiveCode=@ActiveCode,lockuser=@lockuser WHERE UserID=@UserID", obj5, "ixdavan_ACReg");
+							num = sql.query_none("UPDATE torralin_User SET ActiveCode=@ActiveCode,lockuser=@lockuser WHERE UserID=@UserID", obj5, "ixdavan_ACReg");
 						}
 					if (num > 0)
                         {

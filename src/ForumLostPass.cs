@@ -31,7 +31,7 @@ namespace ixdavan {
 
         protected Literal UserActiveMail = new Literal();
 
-        private Sql nr = SqlProvider.createInstance();
+        private Sql sql = SqlProvider.createInstance();
 
         protected override void OnInit(EventArgs e) {
             base.OnInit(e);
@@ -66,7 +66,7 @@ namespace ixdavan {
             objValues[0][0] = "@UserName";
             objValues[0][1] = 3;
             objValues[0][2] = Global.QueryFilter(Panel_1_UserName.Text.Trim(), false);
-            string[] UserInfo = nr.query_single("SELECT UserID,Question,Answer,UserEmail FROM torralin_User WHERE UserName=@UserName", objValues, "ixdavan_LPUser");
+            string[] UserInfo = sql.query_single("SELECT UserID,Question,Answer,UserEmail FROM torralin_User WHERE UserName=@UserName", objValues, "ixdavan_LPUser");
             if (UserInfo.Length > 0) {
                 Panel_2_Question.Text = UserInfo[1];
                 Session["LostPass_User"] = UserInfo;
@@ -185,7 +185,7 @@ namespace ixdavan {
                     objValues[3][0] = "@UserID";
                     objValues[3][1] = 1;
                     objValues[3][2] = UserInfo[0];
-                    if (nr.query_none("UPDATE torralin_User SET ActivePwd=@ActivePwd,ActiveCode=@ActiveCode,ActiveExpires=@ActiveExpires WHERE UserID=@UserID", objValues, "ixdavan_LPUserActiveCode") <= 0) {
+                    if (sql.query_none("UPDATE torralin_User SET ActivePwd=@ActivePwd,ActiveCode=@ActiveCode,ActiveExpires=@ActiveExpires WHERE UserID=@UserID", objValues, "ixdavan_LPUserActiveCode") <= 0) {
                         Global._ERR_Page("<><><>" + this["Update_Err"]);
                     }
                 } catch {
@@ -203,7 +203,7 @@ namespace ixdavan {
                 objValues2[1][1] = 3;
                 objValues2[1][2] = FormsAuthentication.HashPasswordForStoringInConfigFile(Panel_3_UserPassConfirm.Text.Trim(), "md5");
 
-                if (nr.query_none("UPDATE torralin_User SET UserPassword=@UserPassword WHERE UserID=@UserID", objValues2, "ixdavan_LPUserActivePass") <= 0) {
+                if (sql.query_none("UPDATE torralin_User SET UserPassword=@UserPassword WHERE UserID=@UserID", objValues2, "ixdavan_LPUserActivePass") <= 0) {
                     Global._ERR_Page("<><><>" + this["Update_Err"]);
                 }
             }

@@ -64,7 +64,7 @@ namespace ixdavan
 
         protected Literal ShowMode = new Literal();
 
-        Sql ow = SqlProvider.createInstance();
+        Sql sql = SqlProvider.createInstance();
 
         #region 事件部分
         /// <summary>
@@ -386,7 +386,7 @@ namespace ixdavan
                 int sStatus = 0;
                 string tableName = User_Name.Text;
 
-                SmsModule.SendSms(mailIDs, tableName, sTitle, sContent, sStatus, true, ow);
+                SmsModule.SendSms(mailIDs, tableName, sTitle, sContent, sStatus, true, sql);
             }
             return "";
         }
@@ -403,7 +403,7 @@ namespace ixdavan
                 int sStatus = 0;
                 string tableName = User_Name.Text;
 
-                SmsModule.SendSms(mailIDs, tableName, sTitle, sContent, sStatus, true, ow);
+                SmsModule.SendSms(mailIDs, tableName, sTitle, sContent, sStatus, true, sql);
             }
             return "";
         }
@@ -473,7 +473,7 @@ namespace ixdavan
             newValue1[28] = new object[] { "@UserEP", (int)SqlType.Int, bbsScore.Score.R_UserEP };
             newValue1[29] = new object[] { "@UserCP", (int)SqlType.Int, bbsScore.Score.R_UserCP };
 
-            if (ow.query_none(sqlCmd1, newValue1, "ixdavan_Reg") <= 0)
+            if (sql.query_none(sqlCmd1, newValue1, "ixdavan_Reg") <= 0)
             {
                 Global._ERR_Page("<><><>" + this["Reg_AddErr"]);
                 return;
@@ -483,14 +483,14 @@ namespace ixdavan
             string cmdUpdate1 = "UPDATE torralin_Config SET Forum_UserNum=Forum_UserNum+1,Forum_NewUser=@Forum_NewUser";
             object[][] newValue2 = new object[1][];
             newValue2[0] = new object[] { "@Forum_NewUser", (int)SqlType.NVarChar, Global.QueryFilter(User_Name.Text.Trim(), false) };
-            ow.query_none(cmdUpdate1, newValue2, "ixdavan_RegUpdateConst");
+            sql.query_none(cmdUpdate1, newValue2, "ixdavan_RegUpdateConst");
 
             Config.Instance.Const_Int[16] = Config.Instance.Const_Int[16] + 1;
             Config.Instance.Const_String[28] = Global.QueryFilter(User_Name.Text.Trim(), false);
 
             Global.SaveData(Global.QueryFilter(User_Name.Text.Trim(), false),
                 Global.QueryFilter(User_Pass.Text.Trim(), false),
-                0, 0, ow, Config.Instance.Const_Int[22] != 1);
+                0, 0, sql, Config.Instance.Const_Int[22] != 1);
 
             // 清除生日缓存
             if (User_Birth_Month.SelectedValue == DateTime.Now.Month.ToString() && User_Birth_Day.SelectedValue == DateTime.Now.Day.ToString())
@@ -584,7 +584,7 @@ namespace ixdavan
 
             _parameters[21] = new object[] { "@UserID", (int)SqlType.Int, FC.UserID };
 
-            int _i = ow.query_none(strUpdateSql, _parameters, "ixdavan_UserUpdate");
+            int _i = sql.query_none(strUpdateSql, _parameters, "ixdavan_UserUpdate");
 
             if (_i > 0)
             {
@@ -647,7 +647,7 @@ namespace ixdavan
                     _fileParameters[0] = new object[] { "@File_bbsID", (int)SqlType.Int, -1 };
                     _fileParameters[1] = new object[] { "@File_ID", (int)SqlType.NVarChar, UploadFileID.Value };
                     _fileParameters[2] = new object[] { "@Type", (int)SqlType.Int, 2 };
-                    ow.query_none("UPDATE torralin_UpFile SET File_bbsID=@File_bbsID WHERE File_ID=@File_ID", _fileParameters, "ixdavan_PostFileUpdate");
+                    sql.query_none("UPDATE torralin_UpFile SET File_bbsID=@File_bbsID WHERE File_ID=@File_ID", _fileParameters, "ixdavan_PostFileUpdate");
                 }
 
                 string[] results = new string[5];
@@ -794,7 +794,7 @@ namespace ixdavan
             pGotValues[0] = new object[] { "@UserName", (int)SqlType.NVarChar, (flag == false) ? "" : Global.QueryFilter(User_Name.Text.Trim(), false) };
             pGotValues[1] = new object[] { "@UserEmail", (int)SqlType.NVarChar, Global.QueryFilter(User_Email.Text.Trim(), false) };
 
-            string[] _tEmail = ow.query_single(_cmd3, pGotValues, "ixdavan_ChkEmail");
+            string[] _tEmail = sql.query_single(_cmd3, pGotValues, "ixdavan_ChkEmail");
             if (_tEmail.Length > 0)
             {
                 if (User_Email.Text.Trim() == _tEmail[1])
@@ -820,7 +820,7 @@ namespace ixdavan
             string _ResultErr = "";
             object[][] pGotValues = new object[1][];
             pGotValues[0] = new object[] { "@UserID", (int)SqlType.Int, FC.UserID };
-            string[] res = ow.query_single("SELECT UserPassword FROM torralin_User WHERE UserID=@UserID", pGotValues, "ixdavan_ChkPass");
+            string[] res = sql.query_single("SELECT UserPassword FROM torralin_User WHERE UserID=@UserID", pGotValues, "ixdavan_ChkPass");
 
             if (res.Length == 0 ||
                 res[0] != FormsAuthentication.HashPasswordForStoringInConfigFile(Global.QueryFilter(User_Pass_Old.Text.Trim(), false), "md5"))

@@ -18,11 +18,11 @@ namespace ixdavan
         private const int TextParam = 3;
         private const int IntParam = 1;
 
-        Sql pi = SqlProvider.createInstance();
+        Sql sql = SqlProvider.createInstance();
         protected override void Dispose(bool disposing)
         {
             base.Dispose(disposing);
-            pi.DBClose();
+            sql.DBClose();
         }
         [WebMethod(Description = "Check User Exist", EnableSession = true)]
         public string ChkUser(string Str)
@@ -34,7 +34,7 @@ namespace ixdavan
             s = "3";
             if (chk[0].Length == 0 || chk[1].Length == 0 || !kCode.R_checkmail.IsMatch(chk[1]))
                 return "0";
-            string[] res = pi.query_single("SELECT UserName,UserEmail FROM torralin_User WHERE UserName=@UserName OR UserEmail=@UserEmail"
+            string[] res = sql.query_single("SELECT UserName,UserEmail FROM torralin_User WHERE UserName=@UserName OR UserEmail=@UserEmail"
                 , new object[][] {
                     new object[] { "@UserName", TextParam, chk[0] }
                   , new object[] { "@UserEmail", TextParam, chk[1] } }, "ixdavan_ChkEmail");
@@ -65,19 +65,19 @@ namespace ixdavan
             switch (sms_id[0])
             {
                 case "1":
-                    if (pi.query_none("UPDATE torralin_Message SET IsSaveBox=1 WHERE IsSaveBox=0 AND IsOutBox=0 AND IsSendBox=0 AND Incept=@Incept"
+                    if (sql.query_none("UPDATE torralin_Message SET IsSaveBox=1 WHERE IsSaveBox=0 AND IsOutBox=0 AND IsSendBox=0 AND Incept=@Incept"
                         + " AND MessageID IN (" + SafeIdList(sms_id[1]) + ")", new object[][] { 
                              new object[] { "@Incept", TextParam, uc.UserName }
                            , new object[] { "@MessageID", TextParam, Utility.Global.QueryFilter(sms_id[1], false) }
                             }, "ixdavan_DeleteSms") > 0)
                     {
-                        n = uc.UserNewSms - System.Convert.ToInt32(pi.query_single("SELECT COUNT(*) FROM torralin_Message WHERE IsRead=0 AND IsSaveBox=1 AND IsOutBox=0 AND IsSendBox=0 AND"
+                        n = uc.UserNewSms - System.Convert.ToInt32(sql.query_single("SELECT COUNT(*) FROM torralin_Message WHERE IsRead=0 AND IsSaveBox=1 AND IsOutBox=0 AND IsSendBox=0 AND"
                               + " Incept=@Incept AND MessageID IN (" + SafeIdList(sms_id[1]) + ")", new object[][] { 
                                new object[] { "@Incept", TextParam, uc.UserName }
                              , new object[] { "@MessageID", TextParam, Utility.Global.QueryFilter(sms_id[1], false) }
                              }, "ixdavan_DeleteSmsCount")[0]);
                         if (n < 0) n = 0;
-                        pi.query_none("UPDATE torralin_User SET NewSms=@NewSms WHERE UserID=@UserID", new object[][] { 
+                        sql.query_none("UPDATE torralin_User SET NewSms=@NewSms WHERE UserID=@UserID", new object[][] { 
                               new object[] { "@UserID", IntParam, uc.UserID }
                            ,  new object[] { "@NewSms", IntParam, n } }, "ixdavan_DeleteSmsUpdateUser");
                         uc.UserNewSms = n;
@@ -85,7 +85,7 @@ namespace ixdavan
                     }
                     break;
                 case "2":
-                    if (pi.query_none("UPDATE torralin_Message SET IsSaveBox=1 WHERE IsOutBox=1 AND IsSendBox=0 AND IsSaveBox=0"
+                    if (sql.query_none("UPDATE torralin_Message SET IsSaveBox=1 WHERE IsOutBox=1 AND IsSendBox=0 AND IsSaveBox=0"
                         + " AND Sender=@Sender AND MessageID IN (" + SafeIdList(sms_id[1]) + ")", new object[][] { 
                              new object[] { "@Sender", TextParam, uc.UserName }
                            , new object[] { "@MessageID", TextParam, Utility.Global.QueryFilter(sms_id[1], false) }
@@ -93,7 +93,7 @@ namespace ixdavan
                         res = "1";
                     break;
                 case "3":
-                    if (pi.query_none("UPDATE torralin_Message SET IsSaveBox=1 WHERE IsSendBox=1 AND IsOutBox=0 AND IsSaveBox=0"
+                    if (sql.query_none("UPDATE torralin_Message SET IsSaveBox=1 WHERE IsSendBox=1 AND IsOutBox=0 AND IsSaveBox=0"
                         + " AND Sender=@Sender AND MessageID IN (" + SafeIdList(sms_id[1]) + ")", new object[][] { 
                              new object[] { "@Sender", TextParam, uc.UserName }
                            , new object[] { "@MessageID", TextParam, Utility.Global.QueryFilter(sms_id[1], false) }
@@ -101,20 +101,20 @@ namespace ixdavan
                         res = "1";
                     break;
                 case "4":
-                    n = System.Convert.ToInt32(pi.query_single("SELECT COUNT(*) FROM torralin_Message WHERE (Incept=@Incept AND IsOutBox=0 AND IsSendBox=0 OR Sender=@Sender AND (IsOutBox=1 OR IsSendBox=1))"
+                    n = System.Convert.ToInt32(sql.query_single("SELECT COUNT(*) FROM torralin_Message WHERE (Incept=@Incept AND IsOutBox=0 AND IsSendBox=0 OR Sender=@Sender AND (IsOutBox=1 OR IsSendBox=1))"
                         + " AND IsSaveBox=1 AND IsSendBox=0 AND MessageID IN (" + SafeIdList(sms_id[1]) + ")", new object[][] { 
                             new object[] { "@Sender", TextParam, uc.UserName }
                           , new object[] { "@Incept", TextParam, uc.UserName }
                           , new object[] { "@MessageID", TextParam, Utility.Global.QueryFilter(sms_id[1], false) }
                             }, "ixdavan_DeleteSmsSaveBoxCount")[0]);
-                    if (pi.query_none("DELETE FROM torralin_Message WHERE (Incept=@Incept AND IsOutBox=0 AND IsSendBox=0 OR Sender=@Sender AND (IsOutBox=1 OR IsSendBox=1))"
+                    if (sql.query_none("DELETE FROM torralin_Message WHERE (Incept=@Incept AND IsOutBox=0 AND IsSendBox=0 OR Sender=@Sender AND (IsOutBox=1 OR IsSendBox=1))"
                         + " AND IsSaveBox=1 AND MessageID IN (" + SafeIdList(sms_id[1]) + ")", new object[][] { 
                             new object[] { "@Sender", TextParam, uc.UserName }
                           , new object[] { "@Incept", TextParam, uc.UserName }
                           , new object[] { "@MessageID", TextParam, Utility.Global.QueryFilter(sms_id[1], false) }
                             }, "ixdavan_DeleteSmsSaveBox") > 0)
                     {
-                        pi.query_none("UPDATE torralin_User SET sms=@sms WHERE UserID=@UserID", new object[][] { 
+                        sql.query_none("UPDATE torralin_User SET sms=@sms WHERE UserID=@UserID", new object[][] { 
                                new object[] { "@UserID", IntParam, uc.UserID }
                              , new object[] { "@sms", IntParam, (uc.UserSms - n < 0 ? 0 : uc.UserSms - n) } }, "ixdavan_DeleteSmsSaveBoxUpdateUser");
                         uc.UserSms = (uc.UserSms - n < 0 ? 0 : uc.UserSms - n);
@@ -134,47 +134,47 @@ namespace ixdavan
             switch (Str)
             {
                 case "1":
-                    res = pi.query_none("UPDATE torralin_Message SET IsSaveBox=1 WHERE IsSaveBox=0 AND IsOutBox=0 AND IsSendBox=0"
+                    res = sql.query_none("UPDATE torralin_Message SET IsSaveBox=1 WHERE IsSaveBox=0 AND IsOutBox=0 AND IsSendBox=0"
                         + " AND Incept=@Incept", new object[][] { 
                             new object[] { "@Incept", TextParam, uc.UserName }
                           , new object[] { "@MessageID", TextParam, "" } }, "ixdavan_DeleteSms") > 0 ? "1" : "0";
                     if (res == "1")
                     {
-                        n = uc.UserNewSms - System.Convert.ToInt32(pi.query_single("SELECT COUNT(*) FROM torralin_Message WHERE IsRead=0 AND IsSaveBox=1 AND IsOutBox=0 AND IsSendBox=0 AND Incept=@Incept"
+                        n = uc.UserNewSms - System.Convert.ToInt32(sql.query_single("SELECT COUNT(*) FROM torralin_Message WHERE IsRead=0 AND IsSaveBox=1 AND IsOutBox=0 AND IsSendBox=0 AND Incept=@Incept"
                             , new object[][] { 
                                 new object[] { "@Incept", TextParam, uc.UserName }
                               , new object[] { "@MessageID", TextParam, "" } }, "ixdavan_DeleteSmsCount")[0]);
                         if (n < 0) n = 0;
-                        pi.query_none("UPDATE torralin_User SET NewSms=@NewSms WHERE UserID=@UserID", new object[][] { 
+                        sql.query_none("UPDATE torralin_User SET NewSms=@NewSms WHERE UserID=@UserID", new object[][] { 
                             new object[] { "@UserID", IntParam, uc.UserID }
                           , new object[] { "@NewSms", IntParam, n } }, "ixdavan_DeleteSmsUpdateUser");
                         uc.UserNewSms = n;
                     }
                     break;
                 case "2":
-                    res = pi.query_none("UPDATE torralin_Message SET IsSaveBox=1 WHERE IsOutBox=1 AND IsSendBox=0 AND IsSaveBox=0"
+                    res = sql.query_none("UPDATE torralin_Message SET IsSaveBox=1 WHERE IsOutBox=1 AND IsSendBox=0 AND IsSaveBox=0"
                         + " AND Sender=@Sender", new object[][] { 
                             new object[] { "@Sender", TextParam, uc.UserName }
                           , new object[] { "@MessageID", TextParam, "" } }, "ixdavan_DeleteSmsOutBox") > 0 ? "1" : "0";
                     break;
                 case "3":
-                    res = pi.query_none("UPDATE torralin_Message SET IsSaveBox=1 WHERE IsSendBox=1 AND IsOutBox=0 AND IsSaveBox=0"
+                    res = sql.query_none("UPDATE torralin_Message SET IsSaveBox=1 WHERE IsSendBox=1 AND IsOutBox=0 AND IsSaveBox=0"
                         + " AND Sender=@Sender", new object[][] { 
                             new object[] { "@Sender", TextParam, uc.UserName }
                           , new object[] { "@MessageID", TextParam, "" } }, "ixdavan_DeleteSmsSendBox") > 0 ? "1" : "0";
                     break;
                 case "4":
-                    n = System.Convert.ToInt32(pi.query_single("SELECT COUNT(*) FROM torralin_Message WHERE (Incept=@Incept AND IsOutBox=0 AND IsSendBox=0 OR Sender=@Sender AND (IsOutBox=1 OR IsSendBox=1))"
+                    n = System.Convert.ToInt32(sql.query_single("SELECT COUNT(*) FROM torralin_Message WHERE (Incept=@Incept AND IsOutBox=0 AND IsSendBox=0 OR Sender=@Sender AND (IsOutBox=1 OR IsSendBox=1))"
                         + " AND IsSaveBox=1 AND IsSendBox=0", new object[][] { 
                             new object[] { "@Sender", TextParam, uc.UserName }
                           , new object[] { "@Incept", TextParam, uc.UserName }
                           , new object[] { "@MessageID", TextParam, "" } }, "ixdavan_DeleteSmsSaveBoxCount")[0]);
-                    if (pi.query_none("DELETE FROM torralin_Message WHERE (Incept=@Incept AND IsOutBox=0 AND IsSendBox=0 OR Sender=@Sender AND (IsOutBox=1 OR IsSendBox=1)) AND IsSaveBox=1", new object[][] { 
+                    if (sql.query_none("DELETE FROM torralin_Message WHERE (Incept=@Incept AND IsOutBox=0 AND IsSendBox=0 OR Sender=@Sender AND (IsOutBox=1 OR IsSendBox=1)) AND IsSaveBox=1", new object[][] { 
                             new object[] { "@Sender", TextParam, uc.UserName }
                           , new object[] { "@Incept", TextParam, uc.UserName }
                           , new object[] { "@MessageID", TextParam, "" } }, "ixdavan_DeleteSmsSaveBox") > 0)
                     {
-                        pi.query_none("UPDATE torralin_User SET sms=@sms WHERE UserID=@UserID", new object[][] { 
+                        sql.query_none("UPDATE torralin_User SET sms=@sms WHERE UserID=@UserID", new object[][] { 
                              new object[] { "@UserID", IntParam, uc.UserID }
                            , new object[] { "@sms", IntParam, (uc.UserSms - n < 0 ? 0 : uc.UserSms - n) } }, "ixdavan_DeleteSmsSaveBoxUpdateUser");
                         uc.UserSms = (uc.UserSms - n < 0 ? 0 : uc.UserSms - n);

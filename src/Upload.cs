@@ -17,7 +17,7 @@ namespace ixdavan
 	/// </summary>
 	public class Upload : System.Web.UI.Page
 	{
-		Sql ri = SqlProvider.createInstance();
+		Sql sql = SqlProvider.createInstance();
 
 		protected DropDownList up_filter = new DropDownList();
 		protected HtmlInputFile up_file = new HtmlInputFile();
@@ -62,8 +62,8 @@ namespace ixdavan
 				Object[][] runSql;
 				runSql = new Object[ 1 ][];
 				runSql[0] = new Object[3] {"@File_UploaderID", 1, UserControl.UserID};
-                string dbUpFiles = ri.DBHelper.DATEDIFF("d", ">1", "File_Adddate", "");
-                string[][] t_M_getFiles = ri.query_multiline("SELECT File_Name,File_ID,File_BoardID FROM torralin_UpFile WHERE File_bbsID=0 AND File_UploaderID=@File_UploaderID AND " + dbUpFiles, runSql, "ixdavan_UploadDeleteFile");
+                string dbUpFiles = sql.DBHelper.DATEDIFF("d", ">1", "File_Adddate", "");
+                string[][] t_M_getFiles = sql.query_multiline("SELECT File_Name,File_ID,File_BoardID FROM torralin_UpFile WHERE File_bbsID=0 AND File_UploaderID=@File_UploaderID AND " + dbUpFiles, runSql, "ixdavan_UploadDeleteFile");
 				int i;
 				for ( i = 0; i < t_M_getFiles.Length; i++ )
 				{
@@ -76,7 +76,7 @@ namespace ixdavan
 					{
 						runSql = new Object[ 1 ][];
 						runSql[0] = new Object[3] {"@File_ID", 1, t_M_getFiles[i][1]};
-						ri.query_none("DELETE FROM torralin_UpFile WHERE File_ID=@File_ID", runSql, "ixdavan_UploadDeleteAction");
+						sql.query_none("DELETE FROM torralin_UpFile WHERE File_ID=@File_ID", runSql, "ixdavan_UploadDeleteAction");
 					}
 				}
 			}
@@ -86,7 +86,7 @@ namespace ixdavan
 		{
 			base.OnUnload (e);
 
-			ri.DBClose();
+			sql.DBClose();
 		}
 
 		#region 获得允许上传的类型
@@ -233,7 +233,7 @@ namespace ixdavan
                 UserControl.UserUploadSize,
                 PagePath          ,
                 UserControl       ,
-                ri                ,
+                sql                ,
                 up_thumbnailSize.SelectedValue,
                 0);
             fum.OnUploaded += new UploadEventHandler(fum_OnUploaded);
