@@ -329,8 +329,7 @@ namespace ixdavan
             {
                 try
                 {
-                    string[] tString = Config.Instance.Const_String;
-                    MailSender sendmail = new MailSender(tString[9]);
+                    MailSender sendmail = new MailSender(Config.Instance.Const_String[9]);
                     sendmail.send(Config.Instance.Const_String[13],
                         Config.Instance.Const_String[3],
                         User_Email.Text.Trim(),
@@ -380,13 +379,13 @@ namespace ixdavan
         {
             if (Config.Instance.Const_Int[29] == 1)
             {
-                string mailIDs = String.Empty;
+                string sender = String.Empty;
                 string sTitle = this["RegSms_Title"].Trim().Replace("{0}", Config.Instance.Const_String[3]);
                 string sContent = this["RegSms_Content"].Trim().Replace("{0}", User_Name.Text.Trim()).Replace("{1}", "******").Replace("{2}", Config.Instance.Const_String[3]);
-                int sStatus = 0;
-                string tableName = User_Name.Text;
+                int draftID = 0;
+                string incept = User_Name.Text;
 
-                SmsModule.SendSms(mailIDs, tableName, sTitle, sContent, sStatus, true, sql);
+                SmsModule.SendSms(sender, incept, sTitle, sContent, draftID, true, sql);
             }
             return "";
         }
@@ -395,15 +394,15 @@ namespace ixdavan
         {
             if (Config.Instance.Const_Int[31] == 1)
             {
-                string mailIDs = String.Empty;
+                string sender = String.Empty;
                 string sTitle = this["UpdateSms_Title"].Trim().Replace("{0}", Config.Instance.Const_String[3]);
                 string sContent = this["UpdateSms_Content"].Trim().Replace("{0}", User_Name.Text.Trim())
                     .Replace("{1}", "******")
                     .Replace("{2}", Config.Instance.Const_String[3]);
-                int sStatus = 0;
-                string tableName = User_Name.Text;
+                int draftID = 0;
+                string incept = User_Name.Text;
 
-                SmsModule.SendSms(mailIDs, tableName, sTitle, sContent, sStatus, true, sql);
+                SmsModule.SendSms(sender, incept, sTitle, sContent, draftID, true, sql);
             }
             return "";
         }
@@ -439,14 +438,14 @@ namespace ixdavan
             newValue1[6] = new object[] { "@face_Width", (int)SqlType.Int, (User_Face_Width.Text.Trim().Length > 0 && Global.IsInteger(User_Face_Width.Text.Trim()) && Convert.ToInt32(User_Face_Width.Text.Trim()) <= 120) ? Convert.ToInt32(User_Face_Width.Text.Trim()) : 64 };
             newValue1[7] = new object[] { "@face_Height", (int)SqlType.Int, (User_Face_Height.Text.Trim().Length > 0 && Global.IsInteger(User_Face_Height.Text.Trim()) && Convert.ToInt32(User_Face_Height.Text.Trim()) <= 120) ? Convert.ToInt32(User_Face_Height.Text.Trim()) : 64 };
 
-            string[] tGift = new string[5];
-            tGift[0] = User_Birth_Year.SelectedValue;
-            tGift[1] = ",";
-            tGift[2] = User_Birth_Month.SelectedValue;
-            tGift[3] = ",";
-            tGift[4] = User_Birth_Day.SelectedValue;
+            string[] tBirthday = new string[5];
+            tBirthday[0] = User_Birth_Year.SelectedValue;
+            tBirthday[1] = ",";
+            tBirthday[2] = User_Birth_Month.SelectedValue;
+            tBirthday[3] = ",";
+            tBirthday[4] = User_Birth_Day.SelectedValue;
 
-            newValue1[8] = new object[] { "@birthday", (int)SqlType.NVarChar, Global.QueryFilter(string.Concat(tGift), false) };
+            newValue1[8] = new object[] { "@birthday", (int)SqlType.NVarChar, Global.QueryFilter(string.Concat(tBirthday), false) };
             newValue1[9] = new object[] { "@Question", (int)SqlType.NVarChar, Global.QueryFilter(User_Question.Text.Trim(), true) };
 
             newValue1[10] = new object[] { "@Answer", (int)SqlType.NVarChar, FormsAuthentication.HashPasswordForStoringInConfigFile(Global.QueryFilter(User_Answer.Text.Trim(), false), "md5") };
@@ -507,8 +506,7 @@ namespace ixdavan
             results[4] = RegMail();
             results[5] = SmsMail();
 
-            string ResultPower = string.Join("", results);
-            Global._INFO_Page(ResultPower);
+            Global._INFO_Page(string.Join("", results));
         }
 
         /// <summary>
@@ -522,7 +520,7 @@ namespace ixdavan
     + "UserPassword=@UserPassword WHERE UserID=@UserID";
             object[][] _parameters = new object[22][];
 
-            string tPassOld = (User_ChgPassA_Flag.Checked) ?
+            string tAnswer = (User_ChgPassA_Flag.Checked) ?
                FormsAuthentication.HashPasswordForStoringInConfigFile(Global.QueryFilter(User_Answer.Text.Trim(), false), "md5") : FC.UserAnswer;
 
             string tPass = (User_Pass_Old.Text.Trim().Length > 0) ?
@@ -535,12 +533,12 @@ namespace ixdavan
             _parameters[4] = new object[] { "@homepage", (int)SqlType.NVarChar, Global.QueryFilter(User_WWW.Text.Trim(), false) };
             _parameters[5] = new object[] { "@face", (int)SqlType.NVarChar, Global.QueryFilter(User_Face_Url.Text.Trim(), false) };
 
-            string[] tGift = new string[5];
-            tGift[0] = User_Birth_Year.SelectedValue;
-            tGift[1] = ",";
-            tGift[2] = User_Birth_Month.SelectedValue;
-            tGift[3] = ",";
-            tGift[4] = User_Birth_Day.SelectedValue;
+            string[] tBirthday = new string[5];
+            tBirthday[0] = User_Birth_Year.SelectedValue;
+            tBirthday[1] = ",";
+            tBirthday[2] = User_Birth_Month.SelectedValue;
+            tBirthday[3] = ",";
+            tBirthday[4] = User_Birth_Day.SelectedValue;
 
             int _tWidth = 0;
 
@@ -567,7 +565,7 @@ namespace ixdavan
             _parameters[6] = new object[] { "@face_Width", (int)SqlType.Int, _tWidth };
             _parameters[7] = new object[] { "@face_Height", (int)SqlType.Int, _tHeight };
 
-            _parameters[8] = new object[] { "@birthday", (int)SqlType.NVarChar, Global.QueryFilter(string.Concat(tGift), false) };
+            _parameters[8] = new object[] { "@birthday", (int)SqlType.NVarChar, Global.QueryFilter(string.Concat(tBirthday), false) };
             _parameters[9] = new object[] { "@Oicq", (int)SqlType.NVarChar, Global.QueryFilter(User_QQ.Text.Trim(), false) };
             _parameters[10] = new object[] { "@icq", (int)SqlType.NVarChar, Global.QueryFilter(User_Icq.Text.Trim(), false) };
             _parameters[11] = new object[] { "@msn", (int)SqlType.NVarChar, Global.QueryFilter(User_Msn.Text.Trim(), false) };
@@ -579,7 +577,7 @@ namespace ixdavan
             _parameters[17] = new object[] { "@underwrite", (int)SqlType.NVarChar, Global.QueryFilter(User_Underwrite.Text.Trim(), true) };
             _parameters[18] = new object[] { "@Question", (int)SqlType.NVarChar, Global.QueryFilter(User_Question.Text.Trim(), false) };
 
-            _parameters[19] = new object[] { "@Answer", (int)SqlType.NVarChar, tPassOld };
+            _parameters[19] = new object[] { "@Answer", (int)SqlType.NVarChar, tAnswer };
             _parameters[20] = new object[] { "@UserPassword", (int)SqlType.NVarChar, tPass };
 
             _parameters[21] = new object[] { "@UserID", (int)SqlType.Int, FC.UserID };
@@ -621,7 +619,7 @@ namespace ixdavan
                 FC.UserFace = Global.QueryFilter(User_Face_Url.Text.Trim(), false);
                 FC.UserFaceWidth = _tWidth;
                 FC.UserFaceHeight = _tHeight;
-                FC.UserBirthday = Global.QueryFilter(string.Concat(tGift), false);
+                FC.UserBirthday = Global.QueryFilter(string.Concat(tBirthday), false);
                 FC.UserQQ = Global.QueryFilter(User_QQ.Text.Trim(), false);
                 FC.UserIcq = Global.QueryFilter(User_Icq.Text.Trim(), false);
                 FC.UserMsn = Global.QueryFilter(User_Msn.Text.Trim(), false);
@@ -632,7 +630,7 @@ namespace ixdavan
                 FC.UserInterest = Global.QueryFilter(User_Interest.Text.Trim(), true);
                 FC.UserUnderwrite = Global.QueryFilter(User_Underwrite.Text.Trim(), true);
                 FC.UserQuestion = Global.QueryFilter(User_Question.Text.Trim(), false);
-                FC.UserAnswer = tPassOld;
+                FC.UserAnswer = tAnswer;
                 FC.UserPass = tPass;
 
                 // 清除生日缓存
