@@ -62,20 +62,20 @@ namespace ixdavan
 				Object[][] runSql;
 				runSql = new Object[ 1 ][];
 				runSql[0] = new Object[3] {"@File_UploaderID", 1, UserControl.UserID};
-                string dbUpFiles = sql.DBHelper.DATEDIFF("d", ">1", "File_Adddate", "");
-                string[][] t_M_getFiles = sql.query_multiline("SELECT File_Name,File_ID,File_BoardID FROM torralin_UpFile WHERE File_bbsID=0 AND File_UploaderID=@File_UploaderID AND " + dbUpFiles, runSql, "ixdavan_UploadDeleteFile");
+                string olderThanOneDay = sql.DBHelper.DATEDIFF("d", ">1", "File_Adddate", "");
+                string[][] oldFiles = sql.query_multiline("SELECT File_Name,File_ID,File_BoardID FROM torralin_UpFile WHERE File_bbsID=0 AND File_UploaderID=@File_UploaderID AND " + olderThanOneDay, runSql, "ixdavan_UploadDeleteFile");
 				int i;
-				for ( i = 0; i < t_M_getFiles.Length; i++ )
+				for ( i = 0; i < oldFiles.Length; i++ )
 				{
 					string filepath;
-					if ( int.Parse(t_M_getFiles[i][2]) > 0 )
+					if ( int.Parse(oldFiles[i][2]) > 0 )
 						filepath = Config.Instance.Const_String[7];
 					else
 						filepath = Config.Instance.Const_String[8];
-					if ( Global.DeleteFile(PagePath + filepath + "/" + t_M_getFiles[i][0]) )
+					if ( Global.DeleteFile(PagePath + filepath + "/" + oldFiles[i][0]) )
 					{
 						runSql = new Object[ 1 ][];
-						runSql[0] = new Object[3] {"@File_ID", 1, t_M_getFiles[i][1]};
+						runSql[0] = new Object[3] {"@File_ID", 1, oldFiles[i][1]};
 						sql.query_none("DELETE FROM torralin_UpFile WHERE File_ID=@File_ID", runSql, "ixdavan_UploadDeleteAction");
 					}
 				}
@@ -204,9 +204,8 @@ namespace ixdavan
 				}
 				#endregion
 
-				ListItemCollection a = up_filter.Items;
-				a.Insert(a.Count, kLang.Instance["Upload", PagePath, "DropDownList_OnceCount"].Replace("{0}", i_this_can_upload.ToString()));
-				a.Insert(a.Count, kLang.Instance["Upload", PagePath, "DropDownList_DayCount"].Replace("{0}", i_can_upload.ToString()));
+				up_filter.Items.Insert(up_filter.Items.Count, kLang.Instance["Upload", PagePath, "DropDownList_OnceCount"].Replace("{0}", i_this_can_upload.ToString()));
+				up_filter.Items.Insert(up_filter.Items.Count, kLang.Instance["Upload", PagePath, "DropDownList_DayCount"].Replace("{0}", i_can_upload.ToString()));
 
 				ViewState["upload_count"] = i_can_upload;
 				ViewState["this_upload_count"] = i_this_can_upload;
@@ -222,13 +221,13 @@ namespace ixdavan
 		/// <param name="upType">0:还没有用户明列为贵宾 1:为初始上传页面的表单 2:已经可以贵宾会员的表单</param>
 		private void upfile(int upType)
 		{
-            int i_this_used = (int)ViewState["upload_count"];
-            int i_this_user = (int)ViewState["this_upload_count"];
+            int i_can_upload = (int)ViewState["upload_count"];
+            int i_this_can_upload = (int)ViewState["this_upload_count"];
             FileUploadModule fum = new FileUploadModule(
                 Request.Files          ,
                 upType          ,
-                i_this_used      ,
-                i_this_user      ,
+                i_can_upload      ,
+                i_this_can_upload      ,
                 getPostType()         ,
                 UserControl.UserUploadSize,
                 PagePath          ,
