@@ -20,30 +20,30 @@ namespace ixdavan
 
         private void Page_Verify()
         {
-            string str = "";
+            string err = "";
             if (this.UserName.Text.Trim().Length == 0)
             {
-                str = str + "<><><>" + base["UserName_NullErr"];
+                err = err + "<><><>" + base["UserName_NullErr"];
             }
             if (this.Code.Text.Trim().Length == 0)
             {
-                str = str + "<><><>" + base["Code_NullErr"];
+                err = err + "<><><>" + base["Code_NullErr"];
             }
             if (this.VerifyNum.Visible)
             {
                 if (kSession.getValue(kSession.cacheSession.VCode) == null)
                 {
-                    str = str + "<><><>" + base["VerifyNum_EqualErr"];
+                    err = err + "<><><>" + base["VerifyNum_EqualErr"];
                 }
                 else if (this.VerifyNum.Text.Trim() != kSession.getValue(kSession.cacheSession.VCode).ToString())
                 {
-                    str = str + "<><><>" + base["VerifyNum_EqualErr"];
+                    err = err + "<><><>" + base["VerifyNum_EqualErr"];
                 }
                 kSession.setValue(kSession.cacheSession.VCode, null);
             }
-            if (str.Length > 0)
+            if (err.Length > 0)
             {
-                Global._ERR_Page(str);
+                Global._ERR_Page(err);
             }
         }
 
@@ -51,52 +51,48 @@ namespace ixdavan
         {
             this.Page_Verify();
             Sql sql = SqlProvider.createInstance();
-                object[][] obj2 = new object[1][];
-                obj2[0] = new object[] { "@UserName", 3, Global.QueryFilter(this.UserName.Text.Trim(), false) };
-                string[] strArray = sql.query_single("SELECT ActiveCode,ActiveExpires,UserID,ActivePwd FROM torralin_User WHERE UserName=@UserName", obj2, "ixdavan_AC");
-                if (strArray.Length <= 0)
+                object[][] parameters = new object[1][];
+                parameters[0] = new object[] { "@UserName", 3, Global.QueryFilter(this.UserName.Text.Trim(), false) };
+                string[] user = sql.query_single("SELECT ActiveCode,ActiveExpires,UserID,ActivePwd FROM torralin_User WHERE UserName=@UserName", parameters, "ixdavan_AC");
+                if (user.Length <= 0)
                 {
                     Global._ERR_Page("<><><>" + base["Profile_NullErr"]);
                 }
                 else
                 {
-                    if (strArray[0].Length == 0)
+                    if (user[0].Length == 0)
                     {
                         Global._ERR_Page("<><><>" + base["ActivedErr"]);
                         return;
                     }
-                    string str = strArray[0];
-                    string str2 = Code.Text;
-                    if (str == str2)
+                    if (user[0] == Code.Text)
                     {
-                        if (strArray[1].Length > 0)
+                        if (user[1].Length > 0)
                         {
-                            DateTime time = Convert.ToDateTime(strArray[1]);
-                            if (time < DateTime.Now)
+                            if (Convert.ToDateTime(user[1]) < DateTime.Now)
                             {
                                 Global._ERR_Page("<><><>" + base["Code_ExpiresErr"]);
                             }
                         }
-                        int num = 0;
-						string str3 = strArray[3];
-						if (str3.Length > 0)
+                        int updated = 0;
+						if (user[3].Length > 0)
 						{
-							object[][] obj3 = new object[4][];
-							obj3[0] = new object[] { "@ActiveCode", 3, string.Empty };
-							obj3[1] = new object[] { "@UserPassword", 3, strArray[3] };
-							obj3[2] = new object[] { "@UserID", 1, strArray[2] };
-							obj3[3] = new object[] { "@ActivePwd", 3, string.Empty };
-							num = sql.query_none("UPDATE torralin_User SET ActiveCode=@ActiveCode,UserPassword=@UserPassword,ActivePwd=@ActivePwd WHERE UserID=@UserID", obj3, "ixdavan_ACLostPass");
+							object[][] passParameters = new object[4][];
+							passParameters[0] = new object[] { "@ActiveCode", 3, string.Empty };
+							passParameters[1] = new object[] { "@UserPassword", 3, user[3] };
+							passParameters[2] = new object[] { "@UserID", 1, user[2] };
+							passParameters[3] = new object[] { "@ActivePwd", 3, string.Empty };
+							updated = sql.query_none("UPDATE torralin_User SET ActiveCode=@ActiveCode,UserPassword=@UserPassword,ActivePwd=@ActivePwd WHERE UserID=@UserID", passParameters, "ixdavan_ACLostPass");
 						}
 						else
 						{
-							object[][] obj5 = new object[3][];
-							obj5[0] = new object[] { "@ActiveCode", 3, string.Empty };
-							obj5[1] = new object[] { "@lockuser", 1, 0 };
-							obj5[2] = new object[] { "@UserID", 1, strArray[2] };
-							num = sql.query_none("UPDATE torralin_User SET ActiveCode=@ActiveCode,lockuser=@lockuser WHERE UserID=@UserID", obj5, "ixdavan_ACReg");
+							object[][] activeParameters = new object[3][];
+							activeParameters[0] = new object[] { "@ActiveCode", 3, string.Empty };
+							activeParameters[1] = new object[] { "@lockuser", 1, 0 };
+							activeParameters[2] = new object[] { "@UserID", 1, user[2] };
+							updated = sql.query_none("UPDATE torralin_User SET ActiveCode=@ActiveCode,lockuser=@lockuser WHERE UserID=@UserID", activeParameters, "ixdavan_ACReg");
 						}
-					if (num > 0)
+					if (updated > 0)
                         {
                             Global._INFO_Page(base["ActiveAction_SucessTitle"] + "<><><>" + base["ActiveAction_SucessBody"]);
                         }
