@@ -35,9 +35,9 @@ namespace ixdavan {
 
         protected override void OnInit(EventArgs e) {
             base.OnInit(e);
-            Panel_1_Submit.Click += new EventHandler(FormVerify_Panel_1);
-            Panel_2_Submit.Click += new EventHandler(FormVerify_Panel_2);
-            Panel_3_Submit.Click += new EventHandler(FormVerify_Panel_3);
+            Panel_1_Submit.Click += new EventHandler(Panel_1_Submit_Click);
+            Panel_2_Submit.Click += new EventHandler(Panel_2_Submit_Click);
+            Panel_3_Submit.Click += new EventHandler(Panel_3_Submit_Click);
         }
 
         #region
@@ -57,7 +57,7 @@ namespace ixdavan {
                 Global._ERR_Page(strError);
             }
         }
-        private void FormVerify_Panel_1(object sender, EventArgs e) {
+        private void Panel_1_Submit_Click(object sender, EventArgs e) {
             FormVerifyPanel_1();
 
             object[][] objValues = new object[1][];
@@ -66,10 +66,10 @@ namespace ixdavan {
             objValues[0][0] = "@UserName";
             objValues[0][1] = 3;
             objValues[0][2] = Global.QueryFilter(Panel_1_UserName.Text.Trim(), false);
-            string[] UserInfo = sql.query_single("SELECT UserID,Question,Answer,UserEmail FROM torralin_User WHERE UserName=@UserName", objValues, "ixdavan_LPUser");
-            if (UserInfo.Length > 0) {
-                Panel_2_Question.Text = UserInfo[1];
-                Session["LostPass_User"] = UserInfo;
+            string[] userInfo = sql.query_single("SELECT UserID,Question,Answer,UserEmail FROM torralin_User WHERE UserName=@UserName", objValues, "ixdavan_LPUser");
+            if (userInfo.Length > 0) {
+                Panel_2_Question.Text = userInfo[1];
+                Session["LostPass_User"] = userInfo;
                 this.Panel_1.Visible = false;
                 this.Panel_2.Visible = true;
             } else {
@@ -90,8 +90,7 @@ namespace ixdavan {
                 if (kSession.getValue(kSession.cacheSession.VCode) == null) {
                     strError += "<><><>" + this["VerifyNum_EqualErr"];
                 } else {
-                    string strCode = Panel_2_VerifyNum.Text;
-                    if (strCode.Trim() != kSession.getValue(kSession.cacheSession.VCode).ToString()) {
+                    if (Panel_2_VerifyNum.Text.Trim() != kSession.getValue(kSession.cacheSession.VCode).ToString()) {
                         strError += "<><><>" + this["VerifyNum_EqualErr"];
                     }
                 }
@@ -102,16 +101,16 @@ namespace ixdavan {
                 Global._ERR_Page(strError);
             }
         }
-        private void FormVerify_Panel_2(object sender, EventArgs e) {
+        private void Panel_2_Submit_Click(object sender, EventArgs e) {
             FormVerifyPanel_2();
-            string[] UserInfo = (string[])Session["LostPass_User"];
-            if (UserInfo == null) Global._ERR_Page("<><><>" + this["Profile_NullErr"]);
+            string[] userInfo = (string[])Session["LostPass_User"];
+            if (userInfo == null) Global._ERR_Page("<><><>" + this["Profile_NullErr"]);
 
-            if (UserInfo[2] == FormsAuthentication.HashPasswordForStoringInConfigFile(Panel_2_Answer.Text.Trim(), "md5")) {
+            if (userInfo[2] == FormsAuthentication.HashPasswordForStoringInConfigFile(Panel_2_Answer.Text.Trim(), "md5")) {
                 this.Panel_2.Visible = false;
                 this.Panel_3.Visible = true;
-                Panel_3_Question.Text = UserInfo[1];
-                Panel_3_Answer.Text = UserInfo[2];
+                Panel_3_Question.Text = userInfo[1];
+                Panel_3_Answer.Text = userInfo[2];
             } else {
                 Global._ERR_Page("<><><>" + this["Answer_EqualErr"]);
             }
@@ -150,17 +149,17 @@ namespace ixdavan {
                 Global._ERR_Page(strError);
             }
         }
-        private void FormVerify_Panel_3(object sender, EventArgs e) {
+        private void Panel_3_Submit_Click(object sender, EventArgs e) {
             FormVerifyPanel_3();
-            string[] UserInfo = (string[])Session["LostPass_User"];
-            if (UserInfo == null) Global._ERR_Page("<><><>" + this["Profile_NullErr"]);
+            string[] userInfo = (string[])Session["LostPass_User"];
+            if (userInfo == null) Global._ERR_Page("<><><>" + this["Profile_NullErr"]);
             if (Config.Instance.Const_Int[23] == 1) {
                 //生成临时查询码及过期时间
                 string cacheCode = Global.GetRandomString(10, false);
                 try {
                     MailSender mSender = new MailSender(Config.Instance.Const_String[9]);
                     string[] strConfig = Config.Instance.Const_String;
-                    string strMailTo = UserInfo[3];
+                    string strMailTo = userInfo[3];
                     DateTime expireDate = DateTime.Now; expireDate = expireDate.AddDays(7);
                     string strTitle = this["ActiveMail_Title"].Trim().Replace("{0}", Config.Instance.Const_String[3]);
                     string strBody = this["ActiveMail_Content"].Trim().Replace("{0}", Panel_1_UserName.Text.Trim()).Replace("{1}", cacheCode).Replace("{2}", expireDate.ToString()).Replace("{3}",Global.GetHandlerUrl()).Replace("{4}",Config.Instance.Const_String[3]);
@@ -184,7 +183,7 @@ namespace ixdavan {
                     objValues[3] = new object[3];
                     objValues[3][0] = "@UserID";
                     objValues[3][1] = 1;
-                    objValues[3][2] = UserInfo[0];
+                    objValues[3][2] = userInfo[0];
                     if (sql.query_none("UPDATE torralin_User SET ActivePwd=@ActivePwd,ActiveCode=@ActiveCode,ActiveExpires=@ActiveExpires WHERE UserID=@UserID", objValues, "ixdavan_LPUserActiveCode") <= 0) {
                         Global._ERR_Page("<><><>" + this["Update_Err"]);
                     }
@@ -196,7 +195,7 @@ namespace ixdavan {
                 objValues2[0] = new object[3];
                 objValues2[0][0] = "@UserID";
                 objValues2[0][1] = 1;
-                objValues2[0][2] = UserInfo[0];
+                objValues2[0][2] = userInfo[0];
 
                 objValues2[1] = new object[3];
                 objValues2[1][0] = "@UserPassword";
