@@ -228,9 +228,7 @@ namespace ixdavan
             catch 
             {
             }
-            string str1 = string.Join("|", 
-                dirs);
-            return str1+"|||"+string.Join("|", files);
+            return string.Join("|", dirs)+"|||"+string.Join("|", files);
         }
         private static string SafeIdList(string ids)
         {
