@@ -11,7 +11,7 @@ namespace ixdavan
         /// 以用户资料替换格式串中的 {0}..{39}, 顺序同 GetProfileData
         /// (0 UserName, 1 UserEmail, 2 usertitle ... 35 UserID ... 39 TitlePic)
         /// </summary>
-        private void rv(ref string format, string[] profile)
+        private void ReplaceProfileValues(ref string format, string[] profile)
         {
             format = R_profile.Replace(format, delegate(Match m)
             {

@@ -186,7 +186,7 @@ namespace ixdavan
 
         public void InitVars()
         {
-            this.rv(ref this.formatString, this.GetProfileData());
+            this.ReplaceProfileValues(ref this.formatString, this.GetProfileData());
             this.doFormatString(ref this.formatString);
         }
 
