@@ -11,8 +11,6 @@ using ixdavan.Components;
 
 namespace ixdavan
 {
-    using fc=ixdavan.Utility.kCode;
-    
     public class HtmlEditor : ForumControlUI
     {
         public enum EMode
@@ -45,7 +43,7 @@ namespace ixdavan
                     if(b.Browser=="IE" && (b.MajorVersion>=6 || (b.MajorVersion==5 && b.MinorVersion>=.5)) && b.Win32)
                         return true;
 
-                    Match m=fc.R_gecko.Match(Page.Request.UserAgent);
+                    Match m=kCode.R_gecko.Match(Page.Request.UserAgent);
                     if(m.Success)
                         return int.Parse(m.Value,CultureInfo.InvariantCulture)>=20030210;
 
@@ -61,7 +59,7 @@ namespace ixdavan
             return objRep;
         }
 
-        private string[] arr=new string[]{"FreeTextBoxControls.FreeTextBox", "FredCK.FCKeditorV2.FCKeditor", "InnovaStudio.WYSIWYGEditor", "System.Web.UI.WebControls.TextBox"};
+        private string[] editorTypes=new string[]{"FreeTextBoxControls.FreeTextBox", "FredCK.FCKeditorV2.FCKeditor", "InnovaStudio.WYSIWYGEditor", "System.Web.UI.WebControls.TextBox"};
 
         /// <summary>
         /// 初始化编辑器
@@ -72,7 +70,7 @@ namespace ixdavan
             {
                 string stype = myc.GetType().ToString();
 
-                if (stype != arr[Convert.ToInt32(_mode)])
+                if (stype != editorTypes[Convert.ToInt32(_mode)])
                 {
                     myc.Visible = false;
                     continue;
@@ -240,7 +238,7 @@ namespace ixdavan
         }
         public void AppendHtml(string str)
         {
-            if(!this._ishtml ||fc.R_script.IsMatch(str))
+            if(!this._ishtml ||kCode.R_script.IsMatch(str))
             {
                 this._text +=str;
             }
