@@ -127,17 +127,16 @@ namespace ixdavan
 				pars[0]=new object[3]{"@Incept",3,FC.UserName};
 				pars[1]=new object[3]{"@MessageID",1,request.QueryString["FwID"]};
 				
-				DataTable dt_save=db.query_multiline_DataTable("SELECT Sender,Topic,Body,Adddate FROM torralin_Message WHERE Incept=@Incept AND IsOutBox=0 AND IsSendBox=0 AND IsSaveBox=0 AND MessageID=@MessageID",pars,"ixdavan_SMSFw");
-				if( dt_save.Rows.Count > 0 )
+				DataTable dt_fw=db.query_multiline_DataTable("SELECT Sender,Topic,Body,Adddate FROM torralin_Message WHERE Incept=@Incept AND IsOutBox=0 AND IsSendBox=0 AND IsSaveBox=0 AND MessageID=@MessageID",pars,"ixdavan_SMSFw");
+				if( dt_fw.Rows.Count > 0 )
 				{
-					Topic.Text="Fw: " + dt_save.Rows[0][1].ToString();
-					Body.Text=dt_save.Rows[0][2].ToString();
+					Topic.Text="Fw: " + dt_fw.Rows[0][1].ToString();
+					Body.Text=dt_fw.Rows[0][2].ToString();
 					
-					HtmlEditor e=Body;
 					Body.Text=kCode.R_quote.Replace( Body.Text , "" );
 					Body.Text=kCode.R_quote1.Replace( Body.Text , "" );
 
-					e.Text="[quote=" + dt_save.Rows[0][0].ToString() + ","  + dt_save.Rows[0][3].ToString() + "]" + new kCode().kbb_UBB( Body.Text ) + "[/quote]";
+					Body.Text="[quote=" + dt_fw.Rows[0][0].ToString() + ","  + dt_fw.Rows[0][3].ToString() + "]" + new kCode().kbb_UBB( Body.Text ) + "[/quote]";
 				}
 			}
 		}
