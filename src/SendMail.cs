@@ -101,8 +101,7 @@ namespace ixdavan
 				}
 			}
 			if(HttpContext.Current.Request.Form["ReplayTo"]!=null){
-				string ss = HttpContext.Current.Request.Form["ReplayTo"];
-				if(ss.Trim().Length>0){
+				if(HttpContext.Current.Request.Form["ReplayTo"].Trim().Length>0){
 					Send_ReplayTo.Text = HttpContext.Current.Request.Form["ReplayTo"];
 				}
 			}
