@@ -42,7 +42,7 @@ namespace ixdavan {
 
             if (Query_IgnoreUA.Text!="1" && !FC.UserAllowQuery)
             {
-                ixdavan.Utility.Global._ERR_Page("<><><>" + this["UAErr"].ToString());
+                ixdavan.Utility.Global._ERR_Page("<><><>" + this["UAErr"]);
             }
             Query_Form.Visible=true;
             Query_Result.Visible=false;
@@ -68,7 +68,7 @@ namespace ixdavan {
             {
                 string[][] _d=new string [1][];
                 {
-                    _d[0]=new string[] {Query_Keyword.Text.Trim(), this["Keyword_UnAllowedErr"].ToString()};
+                    _d[0]=new string[] {Query_Keyword.Text.Trim(), this["Keyword_UnAllowedErr"]};
                 }
                 string temp=ixdavan.Utility.Global.FilterString(_d);
                 if (temp.Length>0)
@@ -81,7 +81,7 @@ namespace ixdavan {
             {
                 string[][] _d=new string [1][];
                 {
-                    _d[0]=new string[] {Query_Author.Text.Trim(), this["Keyword_UnAllowedErr"].ToString()};
+                    _d[0]=new string[] {Query_Author.Text.Trim(), this["Keyword_UnAllowedErr"]};
                 }
                 string temp=ixdavan.Utility.Global.FilterString(_d);
                 if (temp.Length>0)
@@ -94,7 +94,7 @@ namespace ixdavan {
         private void check_length()
         {
             if (Query_Keyword.Text.Trim().Length==0 && Query_Author.Text.Trim().Length==0)
-                ixdavan.Utility.Global._ERR_Page("<><><>"+this["Keyword_LenErr"].ToString());
+                ixdavan.Utility.Global._ERR_Page("<><><>"+this["Keyword_LenErr"]);
         }
         
         
@@ -108,27 +108,27 @@ namespace ixdavan {
             this.Query_Result.Visible=true;
             
             //准备查询的参数.
-            string _btype=((System.Web.UI.WebControls.ListControl)Query_Btype).SelectedValue;
-            string forum_id=((System.Web.UI.WebControls.ListControl)Query_Forum).SelectedValue;
-            string _date=((System.Web.UI.WebControls.ListControl)Query_Date).SelectedValue;
-            string mode=((System.Web.UI.WebControls.ListControl)Query_Mode).SelectedValue;
-            string isfav=((System.Web.UI.WebControls.ListControl)Query_IsFav).SelectedValue;
-            string ishot=((System.Web.UI.WebControls.ListControl)Query_IsHot).SelectedValue;
-            string islock=((System.Web.UI.WebControls.ListControl)Query_IsLock).SelectedValue;
-            string isvote=((System.Web.UI.WebControls.ListControl)Query_IsVote).SelectedValue;
-            string topmode=((System.Web.UI.WebControls.ListControl)Query_TopMode).SelectedValue;
-            string isRead=((System.Web.UI.WebControls.ListControl)Query_IsRead).SelectedValue;
-            string isReply=((System.Web.UI.WebControls.ListControl)Query_IsReply).SelectedValue;
-            string sort=((System.Web.UI.WebControls.ListControl)Query_Sort).SelectedValue;
-            string order=((System.Web.UI.WebControls.ListControl)Query_Order).SelectedValue;
+            string _btype=Query_Btype.SelectedValue;
+            string forum_id=Query_Forum.SelectedValue;
+            string _date=Query_Date.SelectedValue;
+            string mode=Query_Mode.SelectedValue;
+            string isfav=Query_IsFav.SelectedValue;
+            string ishot=Query_IsHot.SelectedValue;
+            string islock=Query_IsLock.SelectedValue;
+            string isvote=Query_IsVote.SelectedValue;
+            string topmode=Query_TopMode.SelectedValue;
+            string isRead=Query_IsRead.SelectedValue;
+            string isReply=Query_IsReply.SelectedValue;
+            string sort=Query_Sort.SelectedValue;
+            string order=Query_Order.SelectedValue;
             //调用数据查询
-            if(!DataProviderFactory.getDataProvider().forumQuery(Query_Template, ((System.Web.UI.WebControls.ListControl)Query_TableName).SelectedValue, Query_Author.Text, Query_Keyword.Text, _btype, forum_id, _date, mode, isfav, ishot, islock, isvote, topmode, isRead, isReply, sort, order))
+            if(!DataProviderFactory.getDataProvider().forumQuery(Query_Template, Query_TableName.SelectedValue, Query_Author.Text, Query_Keyword.Text, _btype, forum_id, _date, mode, isfav, ishot, islock, isvote, topmode, isRead, isReply, sort, order))
             {
-                ixdavan.Utility.Global._ERR_Page("<><><>"+this["noSelect"].ToString());
+                ixdavan.Utility.Global._ERR_Page("<><><>"+this["noSelect"]);
             }
             if (Query_Keyword.Text.Length<2)
             {
-                this.Query_Nav.ShowString= this["NormalString"].ToString();
+                this.Query_Nav.ShowString= this["NormalString"];
                 return;
             }
 
