@@ -65,8 +65,8 @@ namespace ixdavan
 				Params[0] = new object[3] { "@Table", 3, FC.ThreadPostTable };
 				Params[1] = new object[3] { "@ID", 1, flag[flag.Length - 1] };
 
-				string[] Newsrs = db.query_single("SELECT Flag FROM " + FC.ThreadPostTable + " WHERE ID=@ID", "ixdavan_PostbbsFlag", Params);
-				nextFloor = Convert.ToInt32(Newsrs[0]) + 1;
+				string[] lastFlag = db.query_single("SELECT Flag FROM " + FC.ThreadPostTable + " WHERE ID=@ID", "ixdavan_PostbbsFlag", Params);
+				nextFloor = Convert.ToInt32(lastFlag[0]) + 1;
 
 				if (topicPostID != FC.bbsID) 
 				{
@@ -389,14 +389,14 @@ namespace ixdavan
 		{
 			string mb_err = "";
 
-			string tid = Post_Topic.Text.Trim();
-			if (tid.Trim().Length==0) 
+			string topic = Post_Topic.Text.Trim();
+			if (topic.Trim().Length==0) 
 			{
 				mb_err = mb_err + "<><><>" + this["Topic_NullErr"];
 			}
 				
-			string bid = Post_Body.Text.Trim();
-			if (bid.Trim().Length==0) 
+			string body = Post_Body.Text.Trim();
+			if (body.Trim().Length==0) 
 			{
 				mb_err = mb_err + "<><><>" + this["Body_NullErr"];
 			}
@@ -479,23 +479,21 @@ namespace ixdavan
 		{
 			if (isVote)
 			{
-				string[] s_Temp;
-				string s_Temp2 = Post_Vote_Body.Text.Trim().Replace("\r\n","|");
-				s_Temp = s_Temp2.Split(new char[1]{'|'});
+				string[] voteItems = Post_Vote_Body.Text.Trim().Replace("\r\n","|").Split(new char[1]{'|'});
 
 				V_Setting = "";
 				V_Content = "";
 
-				int stmp_Len = 0;
-				foreach (string stmp in s_Temp)
+				int itemCount = 0;
+				foreach (string item in voteItems)
 				{
-					if (stmp_Len < Config.Instance.Const_Int[6])
+					if (itemCount < Config.Instance.Const_Int[6])
 					{
-						if(stmp.Trim().Length>0) 
+						if(item.Trim().Length>0) 
 						{
-							V_Setting = V_Setting + stmp.Trim() + "|";
+							V_Setting = V_Setting + item.Trim() + "|";
 							V_Content = V_Content + "0|";
-							stmp_Len++;
+							itemCount++;
 						}
 					}
 				}
