@@ -16,7 +16,7 @@ namespace ixdavan {
     protected System.Web.UI.WebControls.TextBox VerifyNum = new TextBox();
 
     protected System.Web.UI.WebControls.Button Login_Submit = new Button();
-    private Sql sqlhander=SqlProvider.createInstance(); 
+    private Sql sql=SqlProvider.createInstance(); 
     protected System.Web.UI.WebControls.DropDownList CookieDate=new DropDownList();
     protected System.Web.UI.WebControls.DropDownList UserHide= new DropDownList();
     protected System.Web.UI.WebControls.Literal UrlReferrer=new Literal();
@@ -33,7 +33,7 @@ namespace ixdavan {
     }
     private void checkUserLogin() {
       string ERR_Text = "";
-      switch (Global.ChkLogin(Global.QueryFilter(Login_User.Text.Trim() , false) , Global.QueryFilter(Login_Pass.Text.Trim() , false) , sqlhander)) {
+      switch (Global.ChkLogin(Global.QueryFilter(Login_User.Text.Trim() , false) , Global.QueryFilter(Login_Pass.Text.Trim() , false) , sql)) {
         case 0:
           //帳號密碼錯誤
           ERR_Text = ERR_Text + "<><><>" + this["LoginErr_Err"] ;
@@ -81,7 +81,7 @@ namespace ixdavan {
       string szData="";
       Global.SaveData(
         Login_User.Text , 
-        Login_Pass.Text , Convert.ToInt32(CookieDate.SelectedValue), Convert.ToInt32(UserHide.SelectedValue), sqlhander , true );
+        Login_Pass.Text , Convert.ToInt32(CookieDate.SelectedValue), Convert.ToInt32(UserHide.SelectedValue), sql , true );
       szData=this["LoginSucess_Body"] + "<meta http-equiv=\"refresh\" content=\"2; URL=" + HttpUtility.HtmlAttributeEncode(UrlReferrer.Text) + "\">";
       string[] args=new string[5];       
        args[0]=this["LoginSucess_Title"].Replace("{0}" , Config.Instance.Const_String[3]);
