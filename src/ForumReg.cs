@@ -783,16 +783,16 @@ namespace ixdavan
         {
             string _ResultErr = "";
 
-            object[][] pGotValues = new object[2][];
+            object[][] parameters = new object[2][];
 
-            string _cmd3 = "SELECT UserName,UserEmail FROM torralin_User WHERE " +
+            string sqlText = "SELECT UserName,UserEmail FROM torralin_User WHERE " +
                 ((flag) ? "UserName=@UserName OR " : "") +
                 "UserEmail=@UserEmail";
 
-            pGotValues[0] = new object[] { "@UserName", (int)SqlType.NVarChar, (flag == false) ? "" : Global.QueryFilter(User_Name.Text.Trim(), false) };
-            pGotValues[1] = new object[] { "@UserEmail", (int)SqlType.NVarChar, Global.QueryFilter(User_Email.Text.Trim(), false) };
+            parameters[0] = new object[] { "@UserName", (int)SqlType.NVarChar, (flag == false) ? "" : Global.QueryFilter(User_Name.Text.Trim(), false) };
+            parameters[1] = new object[] { "@UserEmail", (int)SqlType.NVarChar, Global.QueryFilter(User_Email.Text.Trim(), false) };
 
-            string[] _tEmail = sql.query_single(_cmd3, pGotValues, "ixdavan_ChkEmail");
+            string[] _tEmail = sql.query_single(sqlText, parameters, "ixdavan_ChkEmail");
             if (_tEmail.Length > 0)
             {
                 if (User_Email.Text.Trim() == _tEmail[1])
@@ -816,9 +816,9 @@ namespace ixdavan
         private void CheckOldPass()
         {
             string _ResultErr = "";
-            object[][] pGotValues = new object[1][];
-            pGotValues[0] = new object[] { "@UserID", (int)SqlType.Int, FC.UserID };
-            string[] res = sql.query_single("SELECT UserPassword FROM torralin_User WHERE UserID=@UserID", pGotValues, "ixdavan_ChkPass");
+            object[][] parameters = new object[1][];
+            parameters[0] = new object[] { "@UserID", (int)SqlType.Int, FC.UserID };
+            string[] res = sql.query_single("SELECT UserPassword FROM torralin_User WHERE UserID=@UserID", parameters, "ixdavan_ChkPass");
 
             if (res.Length == 0 ||
                 res[0] != FormsAuthentication.HashPasswordForStoringInConfigFile(Global.QueryFilter(User_Pass_Old.Text.Trim(), false), "md5"))
