@@ -56,15 +56,14 @@ namespace ixdavan
 		{
 			get
 			{
-				System.Data.DataView c;
+				System.Data.DataView view;
 				if (XML_Path.Text.Trim().Length > 0 && XML_Table.Text.Trim().Length > 0)
 				{
-					System.Data.DataTable e = dataSet.Tables[XML_Table.Text.Trim()];
-					c = e.DefaultView;
+					view = dataSet.Tables[XML_Table.Text.Trim()].DefaultView;
 				}
 				else
 				{
-					c = dataSet.Tables[0].DefaultView;
+					view = dataSet.Tables[0].DefaultView;
 				}
 				if (this.ViewState["SortIndex"] == null)
 				{
@@ -76,13 +75,13 @@ namespace ixdavan
 				}
 				if (this.ViewState["SortField"].ToString().Length > 0)
 				{
-					c.Sort = this.ViewState["SortField"].ToString() + " " + this.ViewState["SortIndex"].ToString();
+					view.Sort = this.ViewState["SortField"].ToString() + " " + this.ViewState["SortIndex"].ToString();
 				}
 				if (DataSource_Filter.Text.Trim().Length > 0)
 				{
-					c.RowFilter = DataSource_Filter.Text;
+					view.RowFilter = DataSource_Filter.Text;
 				}
-				return c;
+				return view;
 			}
 		}
 		protected override void OnInit(EventArgs e)
@@ -113,39 +112,38 @@ namespace ixdavan
 			base.OnPreRender(e);
 			LoadData();
 		}
-		private void RunPlugin(string[] b, object c, object e)
+		private void RunPlugin(string[] plugin, object sender, object e)
 		{
-			object p = GetType().InvokeMember(b[0], BindingFlags.InvokeMethod, null, this, new object[] { c, e });
-			if (p == null) return;
-			if ((bool)p)
+			object result = GetType().InvokeMember(plugin[0], BindingFlags.InvokeMethod, null, this, new object[] { sender, e });
+			if (result == null) return;
+			if ((bool)result)
 			{
-				if (b[1].Length > 0)
+				if (plugin[1].Length > 0)
 				{
-					ixdavan.Utility.Global._INFO_Page(string.Concat("<><><>", b[1]));
+					ixdavan.Utility.Global._INFO_Page(string.Concat("<><><>", plugin[1]));
 				}
 			}
-			else if (b[2].Length > 0)
+			else if (plugin[2].Length > 0)
 			{
-				ixdavan.Utility.Global._ERR_Page(string.Concat("<><><>", b[2]));
+				ixdavan.Utility.Global._ERR_Page(string.Concat("<><><>", plugin[2]));
 			}
 		}
 		private void Get_ParamsQuery()
 		{
 			if (DataGrid_Params.Text.Trim().Length > 0)
 			{
-				Literal p = DataGrid_Params;
-				string[] b, c;
-				b = p.Text.Trim().Split('|');
-				columnParams = new string[b.Length][];
-				for (int i = 0; i < b.Length; i++)
+				string[] columns, fields;
+				columns = DataGrid_Params.Text.Trim().Split('|');
+				columnParams = new string[columns.Length][];
+				for (int i = 0; i < columns.Length; i++)
 				{
-					c = b[i].Split('$');
+					fields = columns[i].Split('$');
 					columnParams[i] = new string[5];
-					columnParams[i][0] = c[0];
-					columnParams[i][1] = c[1];
-					columnParams[i][2] = c[2];
-					columnParams[i][3] = c[3];
-					columnParams[i][4] = c[4];
+					columnParams[i][0] = fields[0];
+					columnParams[i][1] = fields[1];
+					columnParams[i][2] = fields[2];
+					columnParams[i][3] = fields[3];
+					columnParams[i][4] = fields[4];
 				}
 			}
 		}
@@ -162,75 +160,74 @@ namespace ixdavan
 			SQL_DropDownList_Params.Text = SQL_DropDownList_Params.Text.Replace("[Table]", ixdavan.Utility.Config.Instance.Const_String[24]);
 			if (Value_Optital.Text.Trim().Length > 0)
 			{
-				string[] b = Value_Optital.Text.Trim().Split('|');
-				for (int i = 0; i < b.Length; i++)
+				string[] controls = Value_Optital.Text.Trim().Split('|');
+				for (int i = 0; i < controls.Length; i++)
 				{
-					string c = ixdavan.Utility.Global.GetCtlValue(this.Page, b[i]);
+					string value = ixdavan.Utility.Global.GetCtlValue(this.Page, controls[i]);
 					//语句中的值按 Jet 字符串转义（单引号成对），参数串中的值原样作为参数值
-					string q = c.Replace("'", "''");
+					string q = value.Replace("'", "''");
 					SQL.Text = SQL.Text.Replace(string.Concat("[", i, "]"), q);
-					SQL_Params.Text = SQL_Params.Text.Replace(string.Concat("[", i, "]"), c);
+					SQL_Params.Text = SQL_Params.Text.Replace(string.Concat("[", i, "]"), value);
 					SQL_UPDATE.Text = SQL_UPDATE.Text.Replace(string.Concat("[", i, "]"), q);
-					SQL_UPDATE_Params.Text = SQL_UPDATE_Params.Text.Replace(string.Concat("[", i, "]"), c);
+					SQL_UPDATE_Params.Text = SQL_UPDATE_Params.Text.Replace(string.Concat("[", i, "]"), value);
 					SQL_DELETE.Text = SQL_DELETE.Text.Replace(string.Concat("[", i, "]"), q);
-					SQL_DELETE_Params.Text = SQL_DELETE_Params.Text.Replace(string.Concat("[", i, "]"), c);
+					SQL_DELETE_Params.Text = SQL_DELETE_Params.Text.Replace(string.Concat("[", i, "]"), value);
 					SQL_DropDownList.Text = SQL_DropDownList.Text.Replace(string.Concat("[", i, "]"), q);
-					SQL_DropDownList_Params.Text = SQL_DropDownList_Params.Text.Replace(string.Concat("[", i, "]"), c);
+					SQL_DropDownList_Params.Text = SQL_DropDownList_Params.Text.Replace(string.Concat("[", i, "]"), value);
 					SQL_DELETE_Checked.Text = SQL_DELETE_Checked.Text.Replace(string.Concat("[", i, "]"), q);
 				}
 			}
 		}
-		private object[][] GetParams(string b)
+		private object[][] GetParams(string text)
 		{
-			string[] c;
-			object[][] e;
-			if (b.Length <= 0)
+			string[] items;
+			object[][] parms;
+			if (text.Length <= 0)
 			{
-				c = new string[0];
+				items = new string[0];
 			}
 			else
 			{
-				c = b.Split('|');
+				items = text.Split('|');
 			}
-			e = new object[c.Length][];
-			for (int p = 0; p < c.Length; p++)
+			parms = new object[items.Length][];
+			for (int i = 0; i < items.Length; i++)
 			{
-				string[] r;
-				r = c[p].Split('$');
-				e[p] = new object[3];
-				e[p][0] = r[0];
-				e[p][1] = Convert.ToInt32(r[1]);
-				e[p][2] = r[2];
+				string[] fields = items[i].Split('$');
+				parms[i] = new object[3];
+				parms[i][0] = fields[0];
+				parms[i][1] = Convert.ToInt32(fields[1]);
+				parms[i][2] = fields[2];
 			}
-			return e;
+			return parms;
 		}
 		private void DataBindInfo()
 		{
-			int b = 1;
+			int page = 1;
 			if (HttpContext.Current.Request.QueryString[PageMeta.Text.Trim()] != null)
 			{
 				if (ixdavan.Utility.Global.IsInteger(HttpContext.Current.Request.QueryString[PageMeta.Text.Trim()]))
 				{
-					b = Convert.ToInt32(HttpContext.Current.Request.QueryString[PageMeta.Text.Trim()]);
+					page = Convert.ToInt32(HttpContext.Current.Request.QueryString[PageMeta.Text.Trim()]);
 				}
 			}
 			else if (HttpContext.Current.Request.Form[PageMeta.Text.Trim()] != null)
 			{
-				b = ixdavan.Utility.Global.IsInteger(HttpContext.Current.Request.Form[PageMeta.Text.Trim()]) ? Convert.ToInt32(HttpContext.Current.Request.Form[PageMeta.Text.Trim()]) : 1;
+				page = ixdavan.Utility.Global.IsInteger(HttpContext.Current.Request.Form[PageMeta.Text.Trim()]) ? Convert.ToInt32(HttpContext.Current.Request.Form[PageMeta.Text.Trim()]) : 1;
 			}
-			if (b < 1) b = 1;
+			if (page < 1) page = 1;
 
 			if (XML_Path.Text.Trim().Length > 0)
 			{
 				dataSet.ReadXml(HttpContext.Current.Server.MapPath(XML_Path.Text.Trim()), XmlReadMode.Auto);
 				return;
 			}
-			dataSet.Tables.Add(sqlHelper.query_multiline_DataTable(SQL.Text.Trim(), b, Convert.ToInt32(PageSize.Text.Trim()), 0, 0, GetParams(SQL_Params.Text.Trim()), SQL_SP.Text.Trim()));
+			dataSet.Tables.Add(sqlHelper.query_multiline_DataTable(SQL.Text.Trim(), page, Convert.ToInt32(PageSize.Text.Trim()), 0, 0, GetParams(SQL_Params.Text.Trim()), SQL_SP.Text.Trim()));
 		}
 		private void DataBindHandler()
 		{
-			( DataGridTemplate).DataSource = CurrentView;
-			( DataGridTemplate).DataBind();
+			DataGridTemplate.DataSource = CurrentView;
+			DataGridTemplate.DataBind();
 			isBound = true;
 		}
 		private Control FindCellControl(DataGridItem item, int index)
@@ -260,7 +257,7 @@ namespace ixdavan
 		}
 		private void Item_Cancel(object sender, DataGridCommandEventArgs e)
 		{
-			( DataGridTemplate).EditItemIndex = -1;
+			DataGridTemplate.EditItemIndex = -1;
 			LoadData();
 		}
 		private void Item_Update(object sender, DataGridCommandEventArgs e)
@@ -269,9 +266,8 @@ namespace ixdavan
 			Get_ParamsQuery();
 			DataBindInfo();
 
-			( DataGridTemplate).EditItemIndex = -1;
-			System.Data.DataRowView c;
-			c = (System.Data.DataRowView)CurrentView[e.Item.ItemIndex];
+			DataGridTemplate.EditItemIndex = -1;
+			DataRowView row = CurrentView[e.Item.ItemIndex];
 			for (int i = 0; i < columnParams.Length; i++)
 			{
 				if (Convert.ToBoolean(columnParams[i][3])) continue;
@@ -279,53 +275,53 @@ namespace ixdavan
 				if (columnParams[i][1].Length == 0 || columnParams[i][2].Length == 0)
 				{
 					string text = ((System.Web.UI.WebControls.TextBox)e.Item.Cells[Convert.ToInt32(columnParams[i][0])].Controls[0]).Text;
-					c[field] = text == "&nbsp;" ? "" : text;
+					row[field] = text == "&nbsp;" ? "" : text;
 				}
 				else
 				{
 					switch (columnParams[i][2])
 					{
 						case "1":
-							c[field] = ((System.Web.UI.WebControls.CheckBox)FindCellControl(e.Item, i)).Checked ? 1 : 0;
+							row[field] = ((System.Web.UI.WebControls.CheckBox)FindCellControl(e.Item, i)).Checked ? 1 : 0;
 							break;
 						case "2":
 						case "7":
 						case "8":
-							c[field] = ((DropDownList)FindCellControl(e.Item, i)).SelectedValue;
+							row[field] = ((DropDownList)FindCellControl(e.Item, i)).SelectedValue;
 							break;
 						case "3":
-							c[field] = ((System.Web.UI.WebControls.TextBox)FindCellControl(e.Item, i)).Text;
+							row[field] = ((System.Web.UI.WebControls.TextBox)FindCellControl(e.Item, i)).Text;
 							break;
 						case "4":
-							if (c[field].ToString() != ((System.Web.UI.WebControls.TextBox)FindCellControl(e.Item, i)).Text)
+							if (row[field].ToString() != ((System.Web.UI.WebControls.TextBox)FindCellControl(e.Item, i)).Text)
 							{
-								c[field] = FormsAuthentication.HashPasswordForStoringInConfigFile(((System.Web.UI.WebControls.TextBox)FindCellControl(e.Item, i)).Text, "sha1");
+								row[field] = FormsAuthentication.HashPasswordForStoringInConfigFile(((System.Web.UI.WebControls.TextBox)FindCellControl(e.Item, i)).Text, "sha1");
 							}
 							break;
 						case "5":
-							if (c[field].ToString() != ((System.Web.UI.WebControls.TextBox)FindCellControl(e.Item, i)).Text)
+							if (row[field].ToString() != ((System.Web.UI.WebControls.TextBox)FindCellControl(e.Item, i)).Text)
 							{
-								c[field] = FormsAuthentication.HashPasswordForStoringInConfigFile(((System.Web.UI.WebControls.TextBox)FindCellControl(e.Item, i)).Text, "md5");
+								row[field] = FormsAuthentication.HashPasswordForStoringInConfigFile(((System.Web.UI.WebControls.TextBox)FindCellControl(e.Item, i)).Text, "md5");
 							}
 							break;
 						case "6":
-							c[field] = ((ForumBrowser)FindCellControl(e.Item, i)).SelectedValue;
+							row[field] = ((ForumBrowser)FindCellControl(e.Item, i)).SelectedValue;
 							break;
 						case "9":
-							c[field] = ((HtmlEditor)FindCellControl(e.Item, i)).Text;
+							row[field] = ((HtmlEditor)FindCellControl(e.Item, i)).Text;
 							break;
 					}
 				}
 				string value;
 				if (new ixdavan.BaseClasses.UserControls().UserAllowPostHtml)
 				{
-					value = c[field].ToString();
+					value = row[field].ToString();
 				}
 				else
 				{
-					value = codeHelper.kbb_HTML(c[field].ToString(), false, false);
+					value = codeHelper.kbb_HTML(row[field].ToString(), false, false);
 				}
-				c[field] = codeHelper.kbb_UBB(value);
+				row[field] = codeHelper.kbb_UBB(value);
 			}
 
 			if (XML_Path.Text.Trim().Length > 0)
@@ -334,45 +330,45 @@ namespace ixdavan
 			}
 			else
 			{
-				object[][] p = GetParams(SQL_UPDATE_Params.Text.Trim());
-				for (int r = 0; r < p.Length; r++)
+				object[][] parms = GetParams(SQL_UPDATE_Params.Text.Trim());
+				for (int i = 0; i < parms.Length; i++)
 				{
-					for (int s = 0; s < columnParams.Length; s++)
+					for (int j = 0; j < columnParams.Length; j++)
 					{
-						if (columnParams[s][0] == p[r][2].ToString())
+						if (columnParams[j][0] == parms[i][2].ToString())
 						{
-							p[r][2] = c[Convert.ToInt32(columnParams[s][4])];
+							parms[i][2] = row[Convert.ToInt32(columnParams[j][4])];
 							break;
 						}
 					}
 				}
-				if (sqlHelper.query_none(SQL_UPDATE.Text.Trim(), p, SQL_UPDATE_SP.Text.Trim()) > 0 && CACHE_Relation.Text.Trim().Length > 0)
+				if (sqlHelper.query_none(SQL_UPDATE.Text.Trim(), parms, SQL_UPDATE_SP.Text.Trim()) > 0 && CACHE_Relation.Text.Trim().Length > 0)
 				{
 					int key = Convert.ToInt32(DataSource_PrimaryKeyIndex.Text.Trim());
-					string filter = string.Concat(CurrentView.Table.Columns[key].ColumnName, "=", c[key]);
+					string filter = string.Concat(CurrentView.Table.Columns[key].ColumnName, "=", row[key]);
 					DataRow cached = ixdavan.Utility.kCache.Instance.searchRow(ixdavan.Utility.kCache.Instance.getTableEnum(CACHE_Relation.Text.Trim()), null, filter, "", false);
 					if (cached != null)
 					{
 						ArrayList columns = new ArrayList();
-						for (int d = 0; d < cached.ItemArray.Length; d++)
+						for (int i = 0; i < cached.ItemArray.Length; i++)
 						{
-							for (int f = 0; f < c.Row.ItemArray.Length; f++)
+							for (int j = 0; j < row.Row.ItemArray.Length; j++)
 							{
-								if (c.Row.Table.Columns[f].ColumnName == cached.Table.Columns[d].ColumnName)
+								if (row.Row.Table.Columns[j].ColumnName == cached.Table.Columns[i].ColumnName)
 								{
-									columns.Add(c.Row.Table.Columns[f]);
+									columns.Add(row.Row.Table.Columns[j]);
 									break;
 								}
 							}
 						}
 						object[][] values = new object[columns.Count][];
-						for (int g = 0; g < columns.Count; g++)
+						for (int i = 0; i < columns.Count; i++)
 						{
-							DataColumn column = (DataColumn)columns[g];
-							values[g] = new object[3];
-							values[g][0] = column.ColumnName;
-							values[g][1] = c[column.ColumnName];
-							values[g][2] = ixdavan.Utility.kCache.Instance.getColumnEnum(column.DataType.ToString().Split('.')[1]);
+							DataColumn column = (DataColumn)columns[i];
+							values[i] = new object[3];
+							values[i][0] = column.ColumnName;
+							values[i][1] = row[column.ColumnName];
+							values[i][2] = ixdavan.Utility.kCache.Instance.getColumnEnum(column.DataType.ToString().Split('.')[1]);
 						}
 						ixdavan.Utility.kCache.Instance.updateRow(ixdavan.Utility.kCache.Instance.getTableEnum(CACHE_Relation.Text.Trim()), filter, "", values, true, null);
 					}
@@ -387,17 +383,17 @@ namespace ixdavan
 				case ListItemType.Header:
 					if (DESC_Sorted_ColumnCss.Text.Trim().Length > 0 || ASC_Sorted_ColumnCss.Text.Trim().Length > 0)
 					{
-						for (int b = 0; b < DataGridTemplate.Columns.Count; b++)
+						for (int i = 0; i < DataGridTemplate.Columns.Count; i++)
 						{
-							if (this.ViewState["SortField"].ToString() == DataGridTemplate.Columns[b].SortExpression)
+							if (this.ViewState["SortField"].ToString() == DataGridTemplate.Columns[i].SortExpression)
 							{
 								if (this.ViewState["SortIndex"].ToString() == "ASC")
 								{
-									e.Item.Cells[b].CssClass = ASC_Sorted_ColumnCss.Text.Trim();
+									e.Item.Cells[i].CssClass = ASC_Sorted_ColumnCss.Text.Trim();
 								}
 								else if (this.ViewState["SortIndex"].ToString() == "DESC")
 								{
-									e.Item.Cells[b].CssClass = DESC_Sorted_ColumnCss.Text.Trim();
+									e.Item.Cells[i].CssClass = DESC_Sorted_ColumnCss.Text.Trim();
 								}
 								break;
 							}
@@ -464,19 +460,19 @@ namespace ixdavan
 								break;
 							case "8":
 								{
-									string[] b = SQL_DropDownList.Text.Trim().Split('|');
-									string[] p = SQL_DropDownList_Params.Text.Trim().Split('|');
-									string[] r = SQL_DropDownList_SP.Text.Trim().Split('|');
-									for (int s = 0; s < b.Length; s++)
+									string[] queries = SQL_DropDownList.Text.Trim().Split('|');
+									string[] parms = SQL_DropDownList_Params.Text.Trim().Split('|');
+									string[] names = SQL_DropDownList_SP.Text.Trim().Split('|');
+									for (int j = 0; j < queries.Length; j++)
 									{
-										string[] a = b[s].Split('$');
-										if (a[0] == columnParams[i][0])
+										string[] query = queries[j].Split('$');
+										if (query[0] == columnParams[i][0])
 										{
-											DataTable table = sqlHelper.query_multiline_DataTable(a[1], GetParams(p[s]), r[s]);
+											DataTable table = sqlHelper.query_multiline_DataTable(query[1], GetParams(parms[j]), names[j]);
 											foreach (DataRow dr in table.Rows)
 											{
 												string text = table.Columns.Count <= 1 ? dr[0].ToString() : dr[1].ToString();
-												((DropDownList)FindCellControl(e.Item, i)).Items.Add(new ListItem(a[2].Replace("{0}", text), a[3].Replace("{0}", dr[0].ToString())));
+												((DropDownList)FindCellControl(e.Item, i)).Items.Add(new ListItem(query[2].Replace("{0}", text), query[3].Replace("{0}", dr[0].ToString())));
 											}
 										}
 									}
@@ -512,20 +508,19 @@ namespace ixdavan
 			}
 			else
 			{
-				object[][] c;
-				c = GetParams(SQL_DELETE_Params.Text.Trim());
-				for (int i = 0; i < c.Length; i++)
+				object[][] parms = GetParams(SQL_DELETE_Params.Text.Trim());
+				for (int i = 0; i < parms.Length; i++)
 				{
-					for (int p = 0; p < columnParams.Length; p++)
+					for (int j = 0; j < columnParams.Length; j++)
 					{
-						if (columnParams[p][0] == c[i][2].ToString())
+						if (columnParams[j][0] == parms[i][2].ToString())
 						{
-							c[i][2] = CurrentView[e.Item.ItemIndex][System.Convert.ToInt32(columnParams[p][4])];
+							parms[i][2] = CurrentView[e.Item.ItemIndex][System.Convert.ToInt32(columnParams[j][4])];
 							break;
 						}
 					}
 				}
-				if (sqlHelper.query_none(SQL_DELETE.Text.Trim(), c, SQL_DELETE_SP.Text.Trim()) > 0 && CACHE_Relation.Text.Trim().Length > 0)
+				if (sqlHelper.query_none(SQL_DELETE.Text.Trim(), parms, SQL_DELETE_SP.Text.Trim()) > 0 && CACHE_Relation.Text.Trim().Length > 0)
 				{
 					ixdavan.Utility.kCache.Instance.deleteRow(ixdavan.Utility.kCache.Instance.getTableEnum(CACHE_Relation.Text.Trim()), null, string.Concat(CurrentView.Table.Columns[Convert.ToInt32(DataSource_PrimaryKeyIndex.Text.Trim())].ColumnName, "=", CurrentView[e.Item.ItemIndex][Convert.ToInt32(DataSource_PrimaryKeyIndex.Text.Trim())]));
 				}
@@ -539,20 +534,20 @@ namespace ixdavan
 			Get_ParamsQuery();
 			DataBindInfo();
 			DataGridTemplate.EditItemIndex = -1;
-			String u ="";
-			int c = 0;
+			String keys ="";
+			int deleted = 0;
 			ArrayList filters = new ArrayList();
 			for (int i = 0; i < DataGridTemplate.Items.Count; i++)
 			{
-				System.Web.UI.WebControls.CheckBox p = DataGridTemplate.Items[i].FindControl("DataGridTemplate_Delete_Check") as System.Web.UI.WebControls.CheckBox;
-				if (null == p || !p.Checked) continue;
-				DataRowView row = CurrentView[DataGridTemplate.Items[i].ItemIndex - c];
-				u += row[Convert.ToInt32(DataSource_PrimaryKeyIndex.Text.Trim())] + ",";
+				System.Web.UI.WebControls.CheckBox check = DataGridTemplate.Items[i].FindControl("DataGridTemplate_Delete_Check") as System.Web.UI.WebControls.CheckBox;
+				if (null == check || !check.Checked) continue;
+				DataRowView row = CurrentView[DataGridTemplate.Items[i].ItemIndex - deleted];
+				keys += row[Convert.ToInt32(DataSource_PrimaryKeyIndex.Text.Trim())] + ",";
 				filters.Add(string.Concat(CurrentView.Table.Columns[Convert.ToInt32(DataSource_PrimaryKeyIndex.Text.Trim())].ColumnName, "=", row[Convert.ToInt32(DataSource_PrimaryKeyIndex.Text.Trim())]));
-				CurrentView.Delete(DataGridTemplate.Items[i].ItemIndex - c);
-				c++;
+				CurrentView.Delete(DataGridTemplate.Items[i].ItemIndex - deleted);
+				deleted++;
 			}
-			if (u.IndexOf(",") != -1)
+			if (keys.IndexOf(",") != -1)
 			{
 				if (XML_Path.Text.Trim().Length > 0)
 				{
@@ -560,8 +555,8 @@ namespace ixdavan
 				}
 				else
 				{
-					u = u.Substring(0, u.Length - 1);
-					int count = sqlHelper.query_none(SQL_DELETE_Checked.Text.Trim().Replace("[Key]", u), "", new object[0][]);
+					keys = keys.Substring(0, keys.Length - 1);
+					int count = sqlHelper.query_none(SQL_DELETE_Checked.Text.Trim().Replace("[Key]", keys), "", new object[0][]);
 					if (count > 0 && CACHE_Relation.Text.Trim().Length > 0)
 					{
 						foreach (string filter in filters)
@@ -575,34 +570,34 @@ namespace ixdavan
 		}
 		private void Item_Command(object sender, DataGridCommandEventArgs e)
 		{
-			string[] c;
+			string[] plugins;
 			if (Plugin_ItemCommand.Text.Trim().Length == 0)
 			{
-				c = new string[0];
+				plugins = new string[0];
 			}
 			else
 			{
-				c = Plugin_ItemCommand.Text.Trim().Split('|');
+				plugins = Plugin_ItemCommand.Text.Trim().Split('|');
 			}
-			for (int i = 0; i < c.Length; i++)
+			for (int i = 0; i < plugins.Length; i++)
 			{
-				string[] p = c[i].Split('$');
+				string[] plugin = plugins[i].Split('$');
 				bool matched;
-				if (p[4] == "0")
+				if (plugin[4] == "0")
 				{
-					matched = p[3] == e.CommandName;
+					matched = plugin[3] == e.CommandName;
 				}
-				else if (p[4] == "1")
+				else if (plugin[4] == "1")
 				{
-					matched = e.CommandName.StartsWith(p[3]);
+					matched = e.CommandName.StartsWith(plugin[3]);
 				}
-				else if (p[4] == "2")
+				else if (plugin[4] == "2")
 				{
-					matched = e.CommandName.EndsWith(p[3]);
+					matched = e.CommandName.EndsWith(plugin[3]);
 				}
-				else if (p[4] == "3")
+				else if (plugin[4] == "3")
 				{
-					matched = e.CommandName.IndexOf(p[3]) != -1;
+					matched = e.CommandName.IndexOf(plugin[3]) != -1;
 				}
 				else
 				{
@@ -610,7 +605,7 @@ namespace ixdavan
 				}
 				if (matched)
 				{
-					RunPlugin(p, sender, e);
+					RunPlugin(plugin, sender, e);
 					return;
 				}
 			}
