@@ -193,52 +193,52 @@ namespace ixdavan
 			if (_PC[11].Length > 0) //輸出RSS
 			{
 				string link = Global.GetHandlerUrl(false);
-				kCode CC = new kCode();
-				string[] temp = _PC[11].Split('|');
+				kCode code = new kCode();
+				string[] rss = _PC[11].Split('|');
 
 				StringBuilder nsNews = new StringBuilder();
 
 				foreach(DataRowView drow in _ReturnValue)
 				{
 					//解析 <a>
-					string temp2 = temp[2];
-					if (temp2.Length > 0)
+					string itemLink = rss[2];
+					if (itemLink.Length > 0)
 					{
-						MatchCollection mc = kCode.R_num.Matches(temp2);
+						MatchCollection mc = kCode.R_num.Matches(itemLink);
 						for(int i=0;i<mc.Count;i++)
 						{
-							temp2 = temp2.Replace(mc[i].ToString(),drow[Int32.Parse(mc[i].Groups["text"].Value)].ToString());
+							itemLink = itemLink.Replace(mc[i].ToString(),drow[Int32.Parse(mc[i].Groups["text"].Value)].ToString());
 						}
 					}
 
 					string title;
-					if (temp[1].Length > 0)
-						title = CC.kbb_UnHTML(CC.kbb_UBB(drow[Convert.ToInt32(temp[1])].ToString()));
+					if (rss[1].Length > 0)
+						title = code.kbb_UnHTML(code.kbb_UBB(drow[Convert.ToInt32(rss[1])].ToString()));
 					else
 						title = "";
 
 					string author;
-					if (temp[3].Length > 0)
-						author = drow[Convert.ToInt32(temp[6])] + " (" + drow[Convert.ToInt32(temp[3])] + ")";
+					if (rss[3].Length > 0)
+						author = drow[Convert.ToInt32(rss[6])] + " (" + drow[Convert.ToInt32(rss[3])] + ")";
 					else
 						author = "";
 
 					string date;
-					if (temp[4].Length > 0)
-						date = ((DateTime)drow[Convert.ToInt32(temp[4])]).ToString("r");
+					if (rss[4].Length > 0)
+						date = ((DateTime)drow[Convert.ToInt32(rss[4])]).ToString("r");
 					else
 						date = "";
 
 					string des;
-					if (temp[5].Length > 0)
-						des = CC.kbb_UBB(CC.kbb_UnUBB_Body(drow[Convert.ToInt32(temp[5])].ToString()));
+					if (rss[5].Length > 0)
+						des = code.kbb_UBB(code.kbb_UnUBB_Body(drow[Convert.ToInt32(rss[5])].ToString()));
 					else
 						des = "";
 
 					nsNews.Append("\r\n  <item>\r\n    <title>" 
 						+ HttpContext.Current.Server.HtmlEncode(title)
 						+ "</title> \r\n    <link>"
-						+ HttpContext.Current.Server.HtmlEncode(link+temp2)
+						+ HttpContext.Current.Server.HtmlEncode(link+itemLink)
 						+ "</link> \r\n    <author>"
 						+ HttpContext.Current.Server.HtmlEncode(author)
 						+ "</author> \r\n    <pubDate>"
@@ -253,7 +253,7 @@ namespace ixdavan
 				HttpContext.Current.Response.Write(   "<?xml version=\"1.0\" encoding=\"UTF-8\"?>" + "\r\n"
 													+ "<rss version=\"2.0\">" + "\r\n"
 													+ "<channel>" + "\r\n"
-													+ "  <title>" + HttpContext.Current.Server.HtmlEncode(Config.Instance.Const_String[3]+"-" + CC.kbb_UnHTML(CC.kbb_UBB(temp[0]))) + "</title> \r\n"
+													+ "  <title>" + HttpContext.Current.Server.HtmlEncode(Config.Instance.Const_String[3]+"-" + code.kbb_UnHTML(code.kbb_UBB(rss[0]))) + "</title> \r\n"
 													+ "  <link>" + HttpContext.Current.Server.HtmlEncode(Global.GetOriginalUrl().ToString()) + "</link> \r\n"
 													+ "  <language>" + HttpContext.Current.Server.HtmlEncode(kItem.getValue(kItem.cacheItem.Skin_CultureInfo).ToString()) + "</language> \r\n"
 													+ "  <description>" + HttpContext.Current.Server.HtmlEncode(Config.Instance.Const_String[3]) + "</description> \r\n"
@@ -289,11 +289,11 @@ namespace ixdavan
 			if (_PC[3].Trim().Length <= 0)
 				return;
 
-			string[] QL_Value2 = _PC[3].Trim().Split('|');
-			for (int i = 0; i <= QL_Value2.Length-1; i++)
+			string[] controls = _PC[3].Trim().Split('|');
+			for (int i = 0; i <= controls.Length-1; i++)
 			{
 				string tmp;
-				tmp = Global.GetCtlValue(Page, QL_Value2[i]);
+				tmp = Global.GetCtlValue(Page, controls[i]);
 				// 語法與快取篩選條件中的值按字串轉義（單引號成對），其餘字串中的值原樣帶入
 				string quoted = tmp.Replace("'", "''");
 				_PC[0] = _PC[0].Replace("[" + i + "]", quoted);
@@ -303,42 +303,41 @@ namespace ixdavan
 				_PC[12] = _PC[12].Replace("[" + i + "]", quoted);
 				_PC[13] = _PC[13].Replace("[" + i + "]", tmp);
 				_PC[14] = _PC[14].Replace("[" + i + "]", tmp);
-				_PC[3] = _PC[3].Replace(QL_Value2[i], "");
+				_PC[3] = _PC[3].Replace(controls[i], "");
 			}
 		}
 
-		private object[][] Create_SP_Value(string _P1)
+		private object[][] Create_SP_Value(string text)
 		{
 			// 轉換傳入的參數字串為要送出的二維陣列型態
-			if (_P1.Length <= 0)
+			if (text.Length <= 0)
 			{
 				// 預設要先傳回[空]的陣列
 				return (new object[0][]);
 			}
 			else
 			{
-				string[] PV = _P1.Split('|');
-				object[][] obj3 = new object[PV.Length][];
-				for (int i = 0; i <= obj3.Length-1; i++)
+				string[] items = text.Split('|');
+				object[][] parms = new object[items.Length][];
+				for (int i = 0; i <= parms.Length-1; i++)
 				{
-					string[] PV2 = PV[i].Split('$');
-					object[] obj2 = new object[3] {PV2[0], Convert.ToInt32(PV2[1]), PV2[2]};
-					obj3[i] = obj2;
+					string[] fields = items[i].Split('$');
+					parms[i] = new object[3] {fields[0], Convert.ToInt32(fields[1]), fields[2]};
 				}
-				return obj3;
+				return parms;
 			}
 		}
 
 		// 初始化模版語法
 		public void InitilizeTemplate()
 		{
-			DataTable ds;
+			DataTable table;
 			string[] strA;
 
 			doFormatString(ref _PC);
 
 			// 產生連線物件
-			Sql Sql = SqlProvider.createInstance();
+			Sql sql = SqlProvider.createInstance();
 
 			// 建置QL參數
 			CreateQL();
@@ -348,7 +347,7 @@ namespace ixdavan
 			{
 				if (_CacheTable == kCache.cacheTable.NULL)
 				{
-					strA = Sql.query_single(_PC[1],Create_SP_Value(_PC[5]),_PC[4]);
+					strA = sql.query_single(_PC[1],Create_SP_Value(_PC[5]),_PC[4]);
 					if (strA.Length > 0)
 						TotalCount = Convert.ToInt32(strA[0]);
 				}
@@ -374,17 +373,17 @@ namespace ixdavan
 					if (!_IsPagination)
 					{
 						// 回填一般sql
-						ds = Sql.query_multiline_DataTable(_PC[0],ThisPage,PageSize,0,0,Create_SP_Value(_PC[7]),_PC[6]);
+						table = sql.query_multiline_DataTable(_PC[0],ThisPage,PageSize,0,0,Create_SP_Value(_PC[7]),_PC[6]);
 					}
 					else
 					{
 						// 產生封存的SQL Server分頁語法
-						string[] T1 = _PC[0].Split('|');
-						string StandardSQL = Sql.DBHelper.SqlPagination(PageSize, ThisPage, T1[0],T1[1],T1[2],bool.Parse(T1[3]),T1[4]);
+						string[] parts = _PC[0].Split('|');
+						string StandardSQL = sql.DBHelper.SqlPagination(PageSize, ThisPage, parts[0],parts[1],parts[2],bool.Parse(parts[3]),parts[4]);
 						// 回填分頁Sql
-						ds = Sql.query_multiline_DataTable(StandardSQL,Create_SP_Value(_PC[7]),_PC[6]);
+						table = sql.query_multiline_DataTable(StandardSQL,Create_SP_Value(_PC[7]),_PC[6]);
 					}
-					_ReturnValue = ds.DefaultView;
+					_ReturnValue = table.DefaultView;
 				}
 				else
 				{
@@ -436,7 +435,7 @@ namespace ixdavan
 			{
 				if (_CacheTable == kCache.cacheTable.NULL)
 				{
-					ThisCount = Sql.query_none(_PC[0],Create_SP_Value(_PC[7]),_PC[6]);
+					ThisCount = sql.query_none(_PC[0],Create_SP_Value(_PC[7]),_PC[6]);
 				}
 				else
 				{
@@ -445,13 +444,13 @@ namespace ixdavan
 					if (_PC[14].Trim().Length > 0)
 					{
 						ArrayList list = new ArrayList();
-						string[] ss2 = _PC[14].Trim().Split('$');
-						for (int i = 0; i < ss2.Length; i++)
+						string[] items = _PC[14].Trim().Split('$');
+						for (int i = 0; i < items.Length; i++)
 						{
-							string ss3 = ss2[i];
-							if (ss3.Trim().Length > 0)
+							string item = items[i];
+							if (item.Trim().Length > 0)
 							{
-								string[] col = ss3.Trim().Split('|');
+								string[] col = item.Trim().Split('|');
 								if (col.Length == 3)
 									list.Add(col);
 							}
