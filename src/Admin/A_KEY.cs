@@ -38,8 +38,7 @@ namespace ixdavan.Admin {
 		}
 
 		private void BTN_ResetClassChild_Click(object sender, EventArgs e) {
-			kCache instance = kCache.Instance;
-			DataRow[] rows = instance.searchRows(null, kCache.cacheTable.cacheClass, "", "", 0, 0);
+			DataRow[] rows = kCache.Instance.searchRows(null, kCache.cacheTable.cacheClass, "", "", 0, 0);
 			for(int i = 0; i < rows.Length; i++) {
 				rows[i]["Child"] = kCache.Instance.searchRowsCount(kCache.cacheTable.cacheBoard, "RootCID=" + rows[i]["ClassID"].ToString(), 0, 0);
 				this.sql.query_none("UPDATE torralin_Class SET Child=@Child WHERE ClassID=@ClassID", new object[][] {
@@ -58,8 +57,7 @@ namespace ixdavan.Admin {
 		}
 
 		private void BTN_ResetBoardChild_Click(object sender, EventArgs e) {
-			kCache instance = kCache.Instance;
-			DataRow[] rows = instance.searchRows(null, kCache.cacheTable.cacheBoard, "", "", 0, 0);
+			DataRow[] rows = kCache.Instance.searchRows(null, kCache.cacheTable.cacheBoard, "", "", 0, 0);
 			for(int i = 0; i < rows.Length; i++) {
 				rows[i]["Child"] = kCache.Instance.searchRowsCount(kCache.cacheTable.cacheBoard, "ClassID=-" + rows[i]["BoardID"].ToString(), 0, 0);
 				this.sql.query_none("UPDATE torralin_Board SET Child=@Child WHERE BoardID=@BoardID", new object[][] {
@@ -78,8 +76,7 @@ namespace ixdavan.Admin {
 		}
 
 		private void BTN_ResetBoardRootCID_Click(object sender, EventArgs e) {
-			kCache instance = kCache.Instance;
-			DataRow[] rows = instance.searchRows(null, kCache.cacheTable.cacheBoard, "", "", 0, 0);
+			DataRow[] rows = kCache.Instance.searchRows(null, kCache.cacheTable.cacheBoard, "", "", 0, 0);
 			for(int i = 0; i < rows.Length; i++) {
 				object[][] args;
 				if((int)rows[i]["ClassID"] > 0) {
@@ -133,35 +130,28 @@ namespace ixdavan.Admin {
 		}
 
 		private void BTN_ClearTableListCache_Click(object sender, EventArgs e) {
-			System.Web.Caching.Cache cache = HttpContext.Current.Cache;
-			string[] constString = Config.Instance.Const_String;
-			if(cache[constString[10] + "_TableList"] != null) {
+			if(HttpContext.Current.Cache[Config.Instance.Const_String[10] + "_TableList"] != null) {
 				HttpContext.Current.Cache.Remove(Config.Instance.Const_String[10] + "_TableList");
 			}
 		}
 
 		private void BTN_ClearLockIPCache_Click(object sender, EventArgs e) {
-			System.Web.Caching.Cache cache = HttpContext.Current.Cache;
-			if(cache[Config.Instance.Const_String[10] + "_LockIP"] != null) {
+			if(HttpContext.Current.Cache[Config.Instance.Const_String[10] + "_LockIP"] != null) {
 				HttpContext.Current.Cache.Remove(Config.Instance.Const_String[10] + "_LockIP");
 			}
 		}
 
 		private void BTN_ClearLinkCache_Click(object sender, EventArgs e) {
-			HttpContext current = HttpContext.Current;
-			if(current.Cache[Config.Instance.Const_String[10] + "_Link"] != null) {
+			if(HttpContext.Current.Cache[Config.Instance.Const_String[10] + "_Link"] != null) {
 				HttpContext.Current.Cache.Remove(Config.Instance.Const_String[10] + "_Link");
 			}
 		}
 
 		private void BTN_ClearSkinCache_Click(object sender, EventArgs e) {
-			object skin = HttpContext.Current.Cache[Config.Instance.Const_String[10] + "_Skin"];
-			if(skin != null) {
+			if(HttpContext.Current.Cache[Config.Instance.Const_String[10] + "_Skin"] != null) {
 				HttpContext.Current.Cache.Remove(Config.Instance.Const_String[10] + "_Skin");
 			}
-			System.Web.Caching.Cache cache = HttpContext.Current.Cache;
-			string[] constString = Config.Instance.Const_String;
-			if(cache[constString[10] + "_SkinConfiguration"] != null) {
+			if(HttpContext.Current.Cache[Config.Instance.Const_String[10] + "_SkinConfiguration"] != null) {
 				HttpContext.Current.Cache.Remove(Config.Instance.Const_String[10] + "_SkinConfiguration");
 			}
 		}
