@@ -14,7 +14,7 @@ namespace ixdavan.Admin
 		protected System.Web.UI.WebControls.TextBox Table_String = new System.Web.UI.WebControls.TextBox();
 		protected System.Web.UI.WebControls.Button Submit = new System.Web.UI.WebControls.Button();
 		protected System.Web.UI.WebControls.Button Update = new System.Web.UI.WebControls.Button();
-		private Sql bz = SqlProvider.createInstance();
+		private Sql sql = SqlProvider.createInstance();
         protected override void OnInit(EventArgs e)
         {
             base.OnInit(e);
@@ -23,16 +23,8 @@ namespace ixdavan.Admin
             #region 初始化缓存
             if (HttpContext.Current.Cache[Config.Instance.Const_String[10] + "_TableList"] == null)
             {
-                System.Web.Caching.Cache _Cache = HttpContext.Current.Cache;
-                string _CacheKey = Config.Instance.Const_String[10] + "_TableList";
-                Sql _Sql = SqlProvider.createInstance();
-                string _SQLString = "SELECT Table_Name,Table_String FROM torralin_TableList";
-                string _Table = "ixdavan_TableList";
-                object[][] _QueryParams = new object[0][];
-                DataTable _Data = _Sql.query_multiline_DataTable(_SQLString, _Table, _QueryParams);
-                System.Web.Caching.CacheDependency _CacheDependency = null;
-                DateTime _CacheTime = DateTime.Now;
-                _Cache.Insert(_CacheKey, _Data, _CacheDependency, _CacheTime.AddMonths(1), TimeSpan.Zero);
+                DataTable _Data = SqlProvider.createInstance().query_multiline_DataTable("SELECT Table_Name,Table_String FROM torralin_TableList", "ixdavan_TableList", new object[0][]);
+                HttpContext.Current.Cache.Insert(Config.Instance.Const_String[10] + "_TableList", _Data, null, DateTime.Now.AddMonths(1), TimeSpan.Zero);
             }
             #endregion
         }
@@ -57,18 +49,14 @@ namespace ixdavan.Admin
             {
                 _Err = _Err + "<><><>" + this["AddTable_ExistErr"];
             }
-            int _ErrLen = _Err.Length;
-            if (_ErrLen > 0)
+            if (_Err.Length > 0)
             {
                 Global._ERR_Page(_Err);
             }
         }
         int checkTableName(string TName)
         {
-            System.Web.Caching.Cache _Cache = HttpContext.Current.Cache;
-            string _CacheKey = Config.Instance.Const_String[10] + "_TableList";
-            DataTable _TableCache = (System.Data.DataTable)(_Cache[_CacheKey]);
-            DataTable _Table = _TableCache;
+            DataTable _Table = (DataTable)HttpContext.Current.Cache[Config.Instance.Const_String[10] + "_TableList"];
             string _SQLStr = "Table_Name='" + (TName ?? "").Replace("'", "''") + "'";
             DataRow[] _Rows = _Table.Select(_SQLStr, "");
             return _Rows.Length;
@@ -100,7 +88,7 @@ namespace ixdavan.Admin
             object[][] _SQLParams = new object[2][];
             _SQLParams[0] = new object[] { "@Table_Name", 3, Table_Name.Text.Trim() };
             _SQLParams[1] = new object[] { "@Table_String", 3, Table_String.Text.Trim() };
-            if (this.bz.query_none("INSERT INTO torralin_TableList(Table_Name,Table_String) VALUES(@Table_Name,@Table_String)", _SQLParams, "ixdavan_A_TableInsert") > 0)
+            if (this.sql.query_none("INSERT INTO torralin_TableList(Table_Name,Table_String) VALUES(@Table_Name,@Table_String)", _SQLParams, "ixdavan_A_TableInsert") > 0)
             {
                 #region 建表SQL
                 string CreateTable_SQL = "";
@@ -109,7 +97,7 @@ namespace ixdavan.Admin
                     "\r\nCREATE TABLE "
                      ,Table_Name.Text.Trim()
                      ," (\r\n\tID int IDENTITY (1, 1) NOT NULL CONSTRAINT PrimaryKey PRIMARY KEY,\r\n\tBoardID int Default 0 ,\r\n\tParentID int Default 0 ,\r\n\tRootID int Default 0 ,\r\n\tTopic nvarchar (255) NULL ,\r\n\tBody ntext NULL ,\r\n\tAuthor nvarchar (100) NULL ,\r\n\tAuthorID int Default 0 ,\r\n\tAuthorIP nvarchar (100) NULL ,\r\n\tAdddate datetime Default "
-                     ,this.bz.DBHelper.NOW()
+                     ,this.sql.DBHelper.NOW()
                      ," ,\r\n\tEmailFlag int Default 0 ,\r\n\tSmsFlag int Default 0 ,\r\n\tSignFlag int Default 0 ,\r\n\tEmot nvarchar (100) NULL ,\r\n\tPostBuyUser ntext NULL ,\r\n\tLength int Default 0 ,\r\n\tFlag int Default 0 ,\r\n    AuditFlag int Default 0 ,\r\n    Score nvarchar(255) NULL\r\n)"
                 };
                 for (int i = 0; i < _CreateTable_SQLs.Length; i++)
@@ -123,7 +111,7 @@ namespace ixdavan.Admin
                 param[1] = 3;
                 param[2] = CreateTable_SQL;
                 CreateTable_SQLParams[0] = param;
-                bz.query_none(CreateTable_SQL, CreateTable_SQLParams, "ixdavan_A_DataTableInsert");
+                sql.query_none(CreateTable_SQL, CreateTable_SQLParams, "ixdavan_A_DataTableInsert");
                 if (HttpContext.Current.Cache[Config.Instance.Const_String[10] + "_TableList"] != null)
                 {
                     HttpContext.Current.Cache.Remove(Config.Instance.Const_String[10] + "_TableList");
@@ -142,8 +130,7 @@ namespace ixdavan.Admin
         #region 修改参数按钮
         private void btn_Update(object sender, EventArgs e)
         {
-            System.Collections.Specialized.NameValueCollection coll = HttpContext.Current.Request.QueryString;
-            if (checkTableName(coll["Table_Name"]) == 0)
+            if (checkTableName(HttpContext.Current.Request.QueryString["Table_Name"]) == 0)
             {
                 string _Err = "<><><>" + this["SetTable_ExistErr"];
                 Global._ERR_Page(_Err);
@@ -152,8 +139,7 @@ namespace ixdavan.Admin
             #region 重写配置表
             object[][] _SQLParams = new object[1][];
             _SQLParams[0] = new object[] { "@Forum_Settings", 4, "" + Config.Instance.Const_Int[3] + "|||" + Config.Instance.Const_Int[10] + "|||" + Config.Instance.Const_Int[9] + "|||" + Config.Instance.Const_Int[4] + "|||" + Config.Instance.Const_Int[5] + "|||" + Config.Instance.Const_Int[6] + "|||" + Config.Instance.Const_Int[7] + "|||" + Config.Instance.Const_Int[8] + "|||" + Config.Instance.Const_String[9] + "|||" + Config.Instance.Const_String[14] + "|||" + Config.Instance.Const_Int[24] + "|||" + HttpContext.Current.Request.QueryString["Table_Name"] + "|||" + Config.Instance.Const_Int[20] + "|||" + Config.Instance.Const_Int[21] + "|||" + Config.Instance.Const_String[33] + "|||" + Config.Instance.Const_Int[18] + "|||" + Config.Instance.Const_Int[22] + "|||" + Config.Instance.Const_Int[23] + "|||" + Config.Instance.Const_String[12] + "|||" + Config.Instance.Const_Int[25] + "|||" + Config.Instance.Const_String[0] + "|||" + Config.Instance.Const_String[42] + "|||" + ixdavan.Utility.Config.Instance.Const_Int[0] / 1024 + "|||" + ixdavan.Utility.Config.Instance.Const_Int[28] + "|||" + ixdavan.Utility.Config.Instance.Const_Int[29] + "|||" + ixdavan.Utility.Config.Instance.Const_Int[30] + "|||" + ixdavan.Utility.Config.Instance.Const_Int[31] + "|||" + ixdavan.Utility.Config.Instance.Const_Int[32] + "|||" + ixdavan.Utility.Config.Instance.Const_Int[33] };
-            int _SQLRes = bz.query_none("UPDATE torralin_Config SET Forum_Settings=@Forum_Settings", _SQLParams, "ixdavan_A_ChgTableConst");
-            if (_SQLRes > 0)
+            if (sql.query_none("UPDATE torralin_Config SET Forum_Settings=@Forum_Settings", _SQLParams, "ixdavan_A_ChgTableConst") > 0)
             {
                 ixdavan.Utility.Config.Instance.Const_String[24] = HttpContext.Current.Request.QueryString["Table_Name"];
                 string _JsInfo = this["jsInfoSet"];
