@@ -35,15 +35,12 @@ namespace ixdavan.Admin
         private void IP_FORMAT_Check()
         {
             string errMsg = "";
-            string staticIP_L = this.IP_L.Text.ToString();
-            char[] junith = new char[1];
+            string ipStart = this.IP_L.Text;
             System.Net.IPAddress ip;
-            junith = new char[1]{'.'} ;
-            if( staticIP_L.Split( junith ).Length != 4 || !System.Net.IPAddress.TryParse( staticIP_L.Trim(), out ip ) )
+            if( ipStart.Split( '.' ).Length != 4 || !System.Net.IPAddress.TryParse( ipStart.Trim(), out ip ) )
                 errMsg += "<><><>" + this[ "IPStart_FormatErr" ];
-            string staticIP_R = this.IP_R.Text.ToString();
-            junith = new char[1]{'.'} ;
-            if( staticIP_R.Split( junith ).Length != 4 || !System.Net.IPAddress.TryParse( staticIP_R.Trim(), out ip ) )
+            string ipEnd = this.IP_R.Text;
+            if( ipEnd.Split( '.' ).Length != 4 || !System.Net.IPAddress.TryParse( ipEnd.Trim(), out ip ) )
                 errMsg += "<><><>" + this[ "IPEnd_FormatErr" ];
             if( errMsg.Length > 0 )
                 Global._ERR_Page( errMsg );
@@ -55,21 +52,20 @@ namespace ixdavan.Admin
         /// <returns>int64型别</returns>
         private Int64 LongIP( String ipValue )
         {
-            string prePattern = "";
-            string numberPattern = "";
-            string patternIp = "";
+            string octet1 = "";
+            string octet2 = "";
+            string octet3 = "";
 
-            prePattern = ( ipValue.Substring( 0, ipValue.IndexOf( "." ) ) );
+            octet1 = ( ipValue.Substring( 0, ipValue.IndexOf( "." ) ) );
             ipValue = ( ipValue.Substring( ipValue.IndexOf( "." ) + 1 ) );
-            numberPattern = ( ipValue.Substring( 0, ipValue.IndexOf( "." ) ) );
+            octet2 = ( ipValue.Substring( 0, ipValue.IndexOf( "." ) ) );
             ipValue = ( ipValue.Substring( ipValue.IndexOf( "." ) + 1 ) );
-            patternIp = ( ipValue.Substring( 0, ipValue.IndexOf( "." ) ) );
+            octet3 = ( ipValue.Substring( 0, ipValue.IndexOf( "." ) ) );
 
             ipValue = ( ipValue.Substring( ipValue.IndexOf( "." ) + 1 ) );
-            Int64 val = Convert.ToInt32( prePattern ) * 256L * 256L * 256L
-                        + Convert.ToInt32( numberPattern ) * 256L * 256L + Convert.ToInt32( patternIp ) * 256L
+            return Convert.ToInt32( octet1 ) * 256L * 256L * 256L
+                        + Convert.ToInt32( octet2 ) * 256L * 256L + Convert.ToInt32( octet3 ) * 256L
                         + Convert.ToInt32( ipValue ) - 1L;
-            return val;
         }
 
         private void Submit_Click_Event(Object Src, EventArgs E)
