@@ -48,11 +48,11 @@ namespace ixdavan.Admin
                           ? HttpContext.Current.Request.Form["MoveMeta"].Trim()
                           : "" );
 
-        string[] tk = data.Split("$".ToCharArray());
+        string[] metas = data.Split("$".ToCharArray());
 
-        for (int i = 0; i < tk.Length; i++)
+        for (int i = 0; i < metas.Length; i++)
         {
-          id = tk[i];
+          id = metas[i];
           Components.bbsSingle a = new Components.bbsSingle(id);  
 
           m.Add(a);   
@@ -65,9 +65,9 @@ namespace ixdavan.Admin
       
       m.Move();
 
-      string ok = "";
-      string s = "";
-      string s1 = "";
+      string okList = "";
+      string errList = "";
+      string errInfo = "";
 
       for (int i = 0; i < m.List.Count; i++)
       {
@@ -75,47 +75,47 @@ namespace ixdavan.Admin
         switch (a._result)
         {
           case Components.bbsSingle.actionResult.Sucess:
-            ok = ok + a.bbsID + ",";
+            okList = okList + a.bbsID + ",";
             break;
 
           case Components.bbsSingle.actionResult.ErrUA:
-            s = s + a.bbsID + ",";
-            s1 = s1 + a.bbsID + "-" + this["ErrUA"] + "<br />";
+            errList = errList + a.bbsID + ",";
+            errInfo = errInfo + a.bbsID + "-" + this["ErrUA"] + "<br />";
             break;
           case Components.bbsSingle.actionResult.ErrLock:
-            s = s + a.bbsID + ",";
-            s1 = s1 + a.bbsID + "-" + this["ErrLock"] + "<br />";
+            errList = errList + a.bbsID + ",";
+            errInfo = errInfo + a.bbsID + "-" + this["ErrLock"] + "<br />";
             break;
           case Components.bbsSingle.actionResult.ErrID:
-            s = s + a.bbsID + ",";
-            s1 = s1 + a.bbsID + "-" + this["ErrID"] + "<br />";
+            errList = errList + a.bbsID + ",";
+            errInfo = errInfo + a.bbsID + "-" + this["ErrID"] + "<br />";
             break;
           case Components.bbsSingle.actionResult.ErrFID:
-            s = s + a.bbsID + ",";
-            s1 = s1 + a.bbsID + "-" + this["ErrFID"] + "<br />";
+            errList = errList + a.bbsID + ",";
+            errInfo = errInfo + a.bbsID + "-" + this["ErrFID"] + "<br />";
             break;
           case Components.bbsSingle.actionResult.ErrOther:
-            s = s + a.bbsID + ",";
-            s1 = s1 + a.bbsID + "-" + this["ErrOther"] + "<br />";
+            errList = errList + a.bbsID + ",";
+            errInfo = errInfo + a.bbsID + "-" + this["ErrOther"] + "<br />";
             break;
         }
 
       }
 
-      if ( s.Length > 0 )
-        s = s.Substring(0, s.Length - 1);
-      if ( s1.Length > 0 )
-        s1 = s1.Substring(0, s1.Length - 6);
-      if ( ok.Length > 0 )
-        ok = ok.Substring(0, ok.Length - 1);
+      if ( errList.Length > 0 )
+        errList = errList.Substring(0, errList.Length - 1);
+      if ( errInfo.Length > 0 )
+        errInfo = errInfo.Substring(0, errInfo.Length - 6);
+      if ( okList.Length > 0 )
+        okList = okList.Substring(0, okList.Length - 1);
 
-      if ( s.Length > 0 )
+      if ( errList.Length > 0 )
       {
-        Global._ERR_Page("<><><>" + this["moveErr"].Replace("{0}", ok).Replace("{1}", s).Replace("{2}", s1));
+        Global._ERR_Page("<><><>" + this["moveErr"].Replace("{0}", okList).Replace("{1}", errList).Replace("{2}", errInfo));
         return;
       }
       else
-        JsInfo(this["jsInfo"].Replace("{0}", ok));
+        JsInfo(this["jsInfo"].Replace("{0}", okList));
     }
   }
 }
