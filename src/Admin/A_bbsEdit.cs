@@ -157,8 +157,7 @@ namespace ixdavan.Admin
             sql.query_none("UPDATE " + FC.ThreadPostTable + " SET Score=@Score WHERE ID=@ID", obj_info, "ixdavan_A_UpdatebbsScore");
             BindScores();
 
-            string jsInfo1 = this["jsInfo1"];
-            JsInfo(jsInfo1);
+            JsInfo(this["jsInfo1"]);
         }
 
         protected override void CheckUA()
@@ -233,8 +232,7 @@ namespace ixdavan.Admin
                 if (rowt != null)
                 {
                     string nt = "," + rowt["Flag"].ToString() + ",";
-                    string commpath = ",";
-                    if (nt.IndexOf(commpath + FC.ThreadID.ToString() + ",") != -1)
+                    if (nt.IndexOf("," + FC.ThreadID.ToString() + ",") != -1)
                     {
                         this.TopLocation.Items[i].Selected = true;
                     }
@@ -247,8 +245,7 @@ namespace ixdavan.Admin
                 if (row != null)
                 {
                     string br = "," + row["Flag"].ToString() + ",";
-                    string commpath = ",";
-                    if (br.IndexOf(commpath + FC.ThreadID.ToString() + ",") != -1)
+                    if (br.IndexOf("," + FC.ThreadID.ToString() + ",") != -1)
                     {
                         this.CustomLocation.Items[i].Selected = true;
                     }
@@ -556,27 +553,27 @@ namespace ixdavan.Admin
                     row["Flag"] = row["Flag"].ToString().Remove(row["Flag"].ToString().Length - 1, 1);
                 }
 
-                object[][] obj_info3 = new object[][]
+                object[][] obj_info = new object[][]
 				        {
 					        new object[] { "@Flag", 4, row["Flag"].ToString() },
 					        new object[] { "@BoardID", 1, (int)row["BoardID"] }
 				        };
-                sql.query_none("UPDATE torralin_ThreadTop SET Flag=@Flag WHERE BoardID=@BoardID", obj_info3, "ixdavan_A_EditTopUpdate");
+                sql.query_none("UPDATE torralin_ThreadTop SET Flag=@Flag WHERE BoardID=@BoardID", obj_info, "ixdavan_A_EditTopUpdate");
 
                 if ((int)row["BoardID"] == FC.ForumID || (int)row["BoardID"] == 0)
                 {
-                    obj_info3 = new object[][]
+                    obj_info = new object[][]
 				        {
 					        new object[] { "TopNum", (FC.ForumTopNum > 0 ? FC.ForumTopNum - 1 : 0), kCache.columnType.Int32 }
 				        };
-                    kcd.updateRow(kCache.cacheTable.cacheBoard, "", "", obj_info3, true, FC.ForumID);
+                    kcd.updateRow(kCache.cacheTable.cacheBoard, "", "", obj_info, true, FC.ForumID);
 
-                    obj_info3 = new object[][]
+                    obj_info = new object[][]
 				        {
 					        new object[] { "@TopNum", 1, (FC.ForumTopNum > 0 ? FC.ForumTopNum - 1 : 0) },
 					        new object[] { "@BoardID", 1, FC.ForumID }
 				        };
-                    sql.query_none("UPDATE torralin_Board SET TopNum=@TopNum WHERE BoardID=@BoardID", obj_info3, "ixdavan_A_EditBoardUpdate");
+                    sql.query_none("UPDATE torralin_Board SET TopNum=@TopNum WHERE BoardID=@BoardID", obj_info, "ixdavan_A_EditBoardUpdate");
                 }
             }
         }
@@ -585,29 +582,29 @@ namespace ixdavan.Admin
         {
             kCache kcd = kCache.Instance;
             DataRow row = kcd.searchRow(kCache.cacheTable.cacheTop, Convert.ToInt32(boardID), "", "", false);
-            object[][] obj_info5 = null;
+            object[][] obj_info = null;
             if (row != null)
             {
                 string flag = (row["Flag"].ToString().Length == 0 ? FC.ThreadID.ToString() : row["Flag"].ToString() + "," + FC.ThreadID.ToString());
-                obj_info5 = new object[][]
+                obj_info = new object[][]
 					{
 						new object[] { "Flag", flag, kCache.columnType.String }
 					};
-                kcd.updateRow(kCache.cacheTable.cacheTop, "", "", obj_info5, true, Convert.ToInt32(boardID));
+                kcd.updateRow(kCache.cacheTable.cacheTop, "", "", obj_info, true, Convert.ToInt32(boardID));
 
-                obj_info5 = new object[][]
+                obj_info = new object[][]
 					{
 						new object[] { "@Flag", 4, row["Flag"].ToString() },
 						new object[] { "@BoardID", 1, boardID }
 					};
-                sql.query_none("UPDATE torralin_ThreadTop SET Flag=@Flag WHERE BoardID=@BoardID", obj_info5, "ixdavan_A_EditTopUpdate");
+                sql.query_none("UPDATE torralin_ThreadTop SET Flag=@Flag WHERE BoardID=@BoardID", obj_info, "ixdavan_A_EditTopUpdate");
             }
             else
             {
-                obj_info5 = new object[2][];
-                obj_info5[0] = new object[] { "@BoardID", 1, boardID };
-                obj_info5[1] = new object[] { "@Flag", 4, FC.ThreadID.ToString() };
-                sql.query_none("INSERT INTO torralin_ThreadTop(BoardID,Flag) VALUES(@BoardID,@Flag)", obj_info5, "ixdavan_A_EditIndexInsert");
+                obj_info = new object[2][];
+                obj_info[0] = new object[] { "@BoardID", 1, boardID };
+                obj_info[1] = new object[] { "@Flag", 4, FC.ThreadID.ToString() };
+                sql.query_none("INSERT INTO torralin_ThreadTop(BoardID,Flag) VALUES(@BoardID,@Flag)", obj_info, "ixdavan_A_EditIndexInsert");
 
                 row = kcd[kCache.cacheTable.cacheTop].NewRow();
                 row["BoardID"] = int.Parse(boardID);
@@ -618,10 +615,10 @@ namespace ixdavan.Admin
             if (boardID == FC.ForumID.ToString() || boardID == "0")
             {
                 row = kcd.searchRow(kCache.cacheTable.cacheBoard, FC.ForumID, "", "", false);
-                obj_info5 = new object[][] { new object[] { "TopNum", (int)row["TopNum"] + 1, kCache.columnType.Int32 } };
-                kcd.updateRow(kCache.cacheTable.cacheBoard, "", "", obj_info5, true, FC.ForumID);
+                obj_info = new object[][] { new object[] { "TopNum", (int)row["TopNum"] + 1, kCache.columnType.Int32 } };
+                kcd.updateRow(kCache.cacheTable.cacheBoard, "", "", obj_info, true, FC.ForumID);
 
-                object[][] obj_info = new object[1][]
+                obj_info = new object[1][]
 					{
 						new object[] { "@BoardID", 1, FC.ForumID }
 					};
@@ -630,10 +627,10 @@ namespace ixdavan.Admin
 
             if (FC.ForumID.ToString() == boardID)
             {
-                obj_info5 = new object[2][];
-                obj_info5[0] = new object[] { "@IsHide", 1, 1 };
-                obj_info5[1] = new object[] { "@ThreadID", 1, FC.ThreadID };
-                sql.query_none("UPDATE torralin_ThreadIndex SET IsHide=@IsHide WHERE ThreadID=@ThreadID", obj_info5, "ixdavan_A_EditIndexUpdate");
+                obj_info = new object[2][];
+                obj_info[0] = new object[] { "@IsHide", 1, 1 };
+                obj_info[1] = new object[] { "@ThreadID", 1, FC.ThreadID };
+                sql.query_none("UPDATE torralin_ThreadIndex SET IsHide=@IsHide WHERE ThreadID=@ThreadID", obj_info, "ixdavan_A_EditIndexUpdate");
                 indexHidden = true;
             }
         }
