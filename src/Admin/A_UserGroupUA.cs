@@ -146,8 +146,8 @@ namespace ixdavan.Admin
         }
 		#endregion
 		
-		#region _ERR
-        private void _ERR()
+		#region CheckInput
+        private void CheckInput()
         {
             string errmsg = "";
             if(!(Global.IsInteger(UploadOnceCount.Text.Trim())))
@@ -186,7 +186,7 @@ namespace ixdavan.Admin
 		#region 按钮提交
 		private void Submit_Click(object sender, System.EventArgs e)
 		{
-			_ERR();
+			CheckInput();
 			string[] arrUA=new string[89];
 			arrUA[0] = AcceptForumSetting.SelectedValue;
 			arrUA[1] = ",";
@@ -278,28 +278,23 @@ namespace ixdavan.Admin
 			arrUA[87] = ",";		
 			arrUA[88] = AllowAttachRef.SelectedValue;
 			string UASTR = string.Concat(arrUA);
-			object[][] parms0 = {
+			object[][] parms = {
 									new object[] { "@UA",4,UASTR },
 									new object[] { "@UserGroupID",1,rs[0]}
 						};
 			Sql sql = SqlProvider.createInstance();
-			string sqlstr = "UPDATE torralin_UserGroup SET UA=@UA WHERE UserGroupID=@UserGroupID";
-			if (sql.query_none(sqlstr, parms0, "ixdavan_A_UserGroupUpdate") <= 0)
+			if (sql.query_none("UPDATE torralin_UserGroup SET UA=@UA WHERE UserGroupID=@UserGroupID", parms, "ixdavan_A_UserGroupUpdate") <= 0)
 			{
 				Global._ERR_Page("<><><>" + this["UserGroupUA_UpdateErr"]);
 				return;
 			}
-			object[][] parms1 = {
+			object[][] values = {
 									new object[] { "UA",UASTR,kCache.columnType.String }
 						};
-			kCache bbscache = kCache.Instance;
-			bbscache.updateRow(kCache.cacheTable.cacheUserGroup,"", "", parms1, true, (int)rs[0]);
-			int id=(int)rs[0];
-			int[] constInt=Config.Instance.Const_Int;
-			if (id == constInt[26])
+			kCache.Instance.updateRow(kCache.cacheTable.cacheUserGroup,"", "", values, true, (int)rs[0]);
+			if ((int)rs[0] == Config.Instance.Const_Int[26])
 			{
-				string[] constString=Config.Instance.Const_String;
-				constString[31] = UASTR;
+				Config.Instance.Const_String[31] = UASTR;
 			}
 			this.JsInfo(this["jsInfo"].Replace("{0}", rs["UserTitle"].ToString()));
 		}
