@@ -74,16 +74,12 @@ namespace ixdavan.Admin
                 string classInsert = "INSERT INTO torralin_Class(ClassTitle,[Order],ClassMode) VALUES(@ClassTitle,@Order,@ClassMode)";
                 if (sql.query_none(classInsert, sqlParams, "ixdavan_A_ClassInsert") <= 0)
                 {
-                    string msgBox = "<><><>";
-                    msgBox = msgBox + this["Class_AddErr"];
-                    Global._ERR_Page(msgBox);
+                    Global._ERR_Page("<><><>" + this["Class_AddErr"]);
                     return;
                 }
 
                 DataRow classRow = kCache.Instance[kCache.cacheTable.cacheClass].NewRow();
-                string boardClass = "SELECT TOP 1 ClassID FROM torralin_Class ORDER BY ClassID DESC";
-                string functionName = "ixdavan_A_NewClassID";
-                string[] newClass = sql.query_single(boardClass, functionName, new object[0][]);
+                string[] newClass = sql.query_single("SELECT TOP 1 ClassID FROM torralin_Class ORDER BY ClassID DESC", "ixdavan_A_NewClassID", new object[0][]);
 
                 classRow["ClassID"] = int.Parse(newClass[0]);
                 classRow["ClassTitle"] = this.Name.Text.Trim();
@@ -95,8 +91,7 @@ namespace ixdavan.Admin
 
                 this.ParentCID.ReBind();
 
-                string onSaveScript = this["jsInfoClass"];
-                this.JsInfo(onSaveScript.Replace("{0}", Name.Text.Trim()));
+                this.JsInfo(this["jsInfoClass"].Replace("{0}", Name.Text.Trim()));
 
                 return;
             }
@@ -115,7 +110,7 @@ namespace ixdavan.Admin
                 rootCID = parentRow["RootCID"].ToString();
             }
 
-            string sqlesExecute = "INSERT INTO torralin_Board(ClassID,RootCID,BoardTitle,BoardInfo,BoardMaster,BoardPic,[Order],ClassMode,UA,LastPost)" + 
+            string boardInsert = "INSERT INTO torralin_Board(ClassID,RootCID,BoardTitle,BoardInfo,BoardMaster,BoardPic,[Order],ClassMode,UA,LastPost)" + 
                                     " VALUES(@ClassID,@RootCID,@BoardTitle,@BoardInfo,@BoardMaster,@BoardPic,@Order,@ClassMode,@UA,@LastPost)";
             
             sqlParams = new object[10][];
@@ -130,11 +125,9 @@ namespace ixdavan.Admin
             sqlParams[8] = new object[] { "@UA", 3, userAccess };
             sqlParams[9] = new object[] { "@LastPost", 3, lastPost };
 
-            if (sql.query_none(sqlesExecute, sqlParams, "ixdavan_A_BoardInsert") <= 0)
+            if (sql.query_none(boardInsert, sqlParams, "ixdavan_A_BoardInsert") <= 0)
             {
-                string exceptionMessage = "<><><>";
-                exceptionMessage = exceptionMessage + this["Board_AddErr"];
-                Global._ERR_Page(exceptionMessage);
+                Global._ERR_Page("<><><>" + this["Board_AddErr"]);
                 return;
             }
 

@@ -28,8 +28,7 @@ namespace ixdavan.Admin
         {
             string msgbox = "";
 
-            string linkText = Link.Text.Trim();
-            if (linkText.Length == 0)
+            if (Link.Text.Trim().Length == 0)
             {
                 msgbox = msgbox + "<><><>" + this["Link_NullErr"];
             }
@@ -71,9 +70,7 @@ namespace ixdavan.Admin
 
             if (sql.query_none(sqlExecute, parameters, "ixdavan_A_LinkInsert") <= 0)
             {
-                string exceptMessage = "<><><>";
-                exceptMessage = exceptMessage + this["Link_AddErr"]; ;
-                Global._ERR_Page(exceptMessage);
+                Global._ERR_Page("<><><>" + this["Link_AddErr"]);
                 return;
             }
 

@@ -37,8 +37,7 @@ namespace ixdavan.Admin
                 msgbox = msgbox + "<><><>" + this["Name_NullErr"];
             }
 
-            string text = this.Skin_Info.Text.Trim();
-            if (text.Length == 0)
+            if (this.Skin_Info.Text.Trim().Length == 0)
             {
                 msgbox = msgbox + "<><><>" + this["Info_NullErr"];
             }
@@ -48,8 +47,7 @@ namespace ixdavan.Admin
                 msgbox = msgbox + "<><><>" + this["Path_NullErr"];
             }
 
-            string cultureInfo = Skin_CultureInfo.Text.Trim();
-            if (cultureInfo.Length == 0)
+            if (this.Skin_CultureInfo.Text.Trim().Length == 0)
             {
                 msgbox = msgbox + "<><><>" + this["CultureInfo_NullErr"];
             }
@@ -66,9 +64,7 @@ namespace ixdavan.Admin
 
             try
             {
-                string name = this.Skin_Name.Text.Trim();
-
-                kSkin.addSkin(name, this.Skin_Info.Text.Trim(), this.Skin_Path.Text.Trim(), string.Empty, this.Skin_IsAdmin.SelectedValue, this.Skin_CultureInfo.Text.Trim(), this.Skin_IsUrlReWrite.SelectedValue);
+                kSkin.addSkin(this.Skin_Name.Text.Trim(), this.Skin_Info.Text.Trim(), this.Skin_Path.Text.Trim(), string.Empty, this.Skin_IsAdmin.SelectedValue, this.Skin_CultureInfo.Text.Trim(), this.Skin_IsUrlReWrite.SelectedValue);
 
                 this.JsInfo(this["jsInfo"].Replace("{0}", Skin_Name.Text.Trim()));
             }
