@@ -26,10 +26,8 @@ namespace ixdavan.Admin
 		{
 			string _info="";
 			if (Topic.Text.Trim().Length==0) _info+="<><><>"+this["Topic_NullErr"];
-			string _Body=Body.Text.Trim();
-			if (_Body.Length==0) _info+="<><><>"+this["Body_NullErr"];
-			int j=_info.Length;
-			if (j>0)	Global._ERR_Page(_info);
+			if (Body.Text.Trim().Length==0) _info+="<><><>"+this["Body_NullErr"];
+			if (_info.Length>0)	Global._ERR_Page(_info);
 		}
 
 		private void Submit_Click(object sender, System.EventArgs e)

@@ -40,8 +40,7 @@ namespace ixdavan.Admin
 			if (CSS_Name.Text.Trim().Length==0) _info+="<><><>"+this["Name_NullErr"];
 			if (CSS_Info.Text.Trim().Length==0) _info+="<><><>"+this["Info_NullErr"];
 			if (CSS_Path.Text.Trim().Length==0) _info+="<><><>"+this["Path_NullErr"];
-			int j=_info.Length;
-			if (j>0)	Global._ERR_Page(_info);
+			if (_info.Length>0)	Global._ERR_Page(_info);
 		}
 		
 
@@ -50,9 +49,7 @@ namespace ixdavan.Admin
 			_CheckData();
 			try
 			{
-				string _skin=Skin_Name.SelectedValue;
-				string _CSSName=CSS_Name.Text.Trim();
-				kSkin.addCSS(_skin,_CSSName,CSS_Info.Text.Trim(),CSS_Path.Text.Trim());
+				kSkin.addCSS(Skin_Name.SelectedValue,CSS_Name.Text.Trim(),CSS_Info.Text.Trim(),CSS_Path.Text.Trim());
 				if (CSS_IsDefault.SelectedValue=="1")
 				{
 					SkinConfiguration.SkinRow sr=kSkin.getSkin(Skin_Name.SelectedValue);

@@ -125,8 +125,7 @@ namespace ixdavan.Admin
           e.Item.ItemType == ListItemType.AlternatingItem ||
           e.Item.ItemType == ListItemType.EditItem)
       {
-        Button deleteButton;
-        deleteButton = (Button)e.Item.FindControl("DataGridTemplate_Delete");
+        Button deleteButton = (Button)e.Item.FindControl("DataGridTemplate_Delete");
         if (deleteButton != null)
         { 
           deleteButton.Attributes.Add("onclick", "return confirm('Are you sure?');");

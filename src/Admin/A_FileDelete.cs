@@ -40,7 +40,7 @@ namespace ixdavan.Admin
 	
 		#endregion
 
-		#region	Submit_Clic
+		#region	Submit_Click
 		private void Submit_Click(object sender, EventArgs e)
 		{
 			Sql theSql = SqlProvider.createInstance();

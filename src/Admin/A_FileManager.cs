@@ -265,14 +265,13 @@ namespace ixdavan.Admin
 			{
 				HttpServerUtility Server=Context.Server;
 
-				string strFileSource = strFILE;
-				string strFileTarget1 = Server.MapPath(strFILE)  ;
-				string strFileTarget2 = Server.MapPath(strFILE+".bak")  ;
-				File.Copy(strFileTarget1, strFileTarget2);
+				string strFileSource = Server.MapPath(strFILE)  ;
+				string strFileTarget = Server.MapPath(strFILE+".bak")  ;
+				File.Copy(strFileSource, strFileTarget);
 				
 
 				//改变当前路径至备份文件
-				strDIR = strFileSource.Substring(0, strFileSource.LastIndexOf("/"));
+				strDIR = strFILE.Substring(0, strFILE.LastIndexOf("/"));
 			}
 			catch
 			{

@@ -128,10 +128,8 @@ namespace ixdavan.Admin
                     + AccessIsUA.SelectedValue;
             Sql sql = SqlProvider.createInstance();
             object[][] param = new object[2][];
-            object[] p1 = new object[3] { "@UA", 4, dataUA };
-            object[] p2 = new object[3] { "@BoardID", 1, FC.ForumID };
-            param[0] = p1;
-            param[1] = p2;
+            param[0] = new object[3] { "@UA", 4, dataUA };
+            param[1] = new object[3] { "@BoardID", 1, FC.ForumID };
             if (sql.query_none("UPDATE torralin_Board SET UA=@UA WHERE BoardID=@BoardID", param, "ixdavan_A_ForumUAUpdate") <= 0)
             {
                 Global._ERR_Page("<><><>" + this["ForumUA_UpdateErr"]);
@@ -139,7 +137,7 @@ namespace ixdavan.Admin
             }
             param = new object[1][];
             param[0] = new object[3] { "UA", dataUA, kCache.columnType.String };
-            bool operateResult = kCache.Instance.updateRow(kCache.cacheTable.cacheBoard, "",
+            kCache.Instance.updateRow(kCache.cacheTable.cacheBoard, "",
                     "", param, true, FC.ForumID);
 
             JsInfo(this["jsInfo"].Replace("{0}", FC.ForumTitle));

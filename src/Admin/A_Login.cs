@@ -33,13 +33,13 @@ namespace ixdavan.Admin
             {
                 Global._ERR_Page( "<><><>" + this[ "Admin_UAErr" ] );
             }
-            bool f = Global.ChkOnlineAdmin();
-            if ( Request.QueryString[ "Logout" ] == "1" && f )
+            bool isOnlineAdmin = Global.ChkOnlineAdmin();
+            if ( Request.QueryString[ "Logout" ] == "1" && isOnlineAdmin )
             {
                 kSession.removeKey( kSession.cacheSession.OnlineAdmin );
                 Global.RedirectPage( "?" );
             }
-            if ( f )
+            if ( isOnlineAdmin )
             {
                 Global.RedirectPage( this.Admin_Login_RedirectURL.Text.Replace( "{0}", ixdavan.Utility.Config.Instance.Const_String[ 30 ] ).Replace( "{1}", Request.QueryString["_Skin"] ) );
             }
