@@ -1,5 +1,5 @@
 <%@ Control Language="C#" Inherits="ixdavan.Admin.A_TableList" %>
-<%@ Register TagPrefix="grid" TagName="TableList" Src="~/skins/default/Grid_TableList.ascx" %>
+<%@ Register TagPrefix="grid" TagName="TableList" Src="~/${skinpath}Grid_TableList.ascx" %>
 <form runat="server">
 <p>当前帖子数据表：<%= ixdavan.Utility.Config.Instance.Const_String[24] %></p>
 <grid:TableList ID="TableListGrid" runat="server" />
