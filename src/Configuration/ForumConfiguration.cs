@@ -31,8 +31,8 @@ namespace ixdavan.Configuration
 		private string _odbc;
 		private string _oracle;
 		private string _oledb;
-		private string _uaccessPath;
-		private string _uaccessIpPath;
+		private string _accessPath;
+		private string _accessIpPath;
 		private string _cookieName;
 		private string _skinconfigPath;
 		private string _uaconfigPath;
@@ -88,16 +88,16 @@ namespace ixdavan.Configuration
 		/// </summary>
 		public string access_db_path
 		{
-			get{ return this._uaccessPath; }
-			set{ this._uaccessPath = "PROVIDER=Microsoft.JET.OLEDB.4.0;Data Source=" + HttpContext.Current.Server.MapPath(value); }
+			get{ return this._accessPath; }
+			set{ this._accessPath = "PROVIDER=Microsoft.JET.OLEDB.4.0;Data Source=" + HttpContext.Current.Server.MapPath(value); }
 		}
 		/// <summary>
 		/// ip数据库的文件全路径
 		/// </summary>
 		public string access_ipdb_path
 		{
-			get{ return this._uaccessIpPath; }
-			set{ this._uaccessIpPath = "PROVIDER=Microsoft.JET.OLEDB.4.0;Data Source=" + HttpContext.Current.Server.MapPath(value); }
+			get{ return this._accessIpPath; }
+			set{ this._accessIpPath = "PROVIDER=Microsoft.JET.OLEDB.4.0;Data Source=" + HttpContext.Current.Server.MapPath(value); }
 		}
 		/// <summary>
 		/// cookie的名字

@@ -192,7 +192,7 @@ namespace ixdavan.DataProvider
                 ret = new string[0];
                 if (RedirectPageErr.Length > 0)
                 {
-                    RredirectPageInErr();
+                    RedirectPageInErr();
                 }
                 else
                 {
@@ -226,7 +226,7 @@ namespace ixdavan.DataProvider
                 ret = -1;
                 if (RedirectPageErr.Length > 0)
                 {
-                    RredirectPageInErr();
+                    RedirectPageInErr();
                 }
                 else
                 {
@@ -260,7 +260,7 @@ namespace ixdavan.DataProvider
             {
                 if (RedirectPageErr.Length > 0)
                 {
-                    RredirectPageInErr();
+                    RedirectPageInErr();
                 }
                 else
                 {
@@ -276,7 +276,7 @@ namespace ixdavan.DataProvider
             return query_reader(sql, Parameter, StoredProcedure);
         }
 
-        private void RredirectPageInErr()
+        private void RedirectPageInErr()
         {
             RollBackTrans();
             Global._ERR_Page("<><><>" + RedirectPageErr);
@@ -355,7 +355,7 @@ namespace ixdavan.DataProvider
                 dt = new DataTable();
                 if (RedirectPageErr.Length > 0)
                 {
-                    RredirectPageInErr();
+                    RedirectPageInErr();
                 }
                 else
                 {
@@ -410,7 +410,7 @@ namespace ixdavan.DataProvider
                 ret = new string[0][];
                 if (RedirectPageErr.Length > 0)
                 {
-                    RredirectPageInErr();
+                    RedirectPageInErr();
                 }
                 else
                 {
@@ -478,7 +478,7 @@ namespace ixdavan.DataProvider
                 dt = new DataTable();
                 if (RedirectPageErr.Length > 0)
                 {
-                    RredirectPageInErr();
+                    RedirectPageInErr();
                 }
                 else
                 {
@@ -543,7 +543,7 @@ namespace ixdavan.DataProvider
                 ret = new string[0][];
                 if (RedirectPageErr.Length > 0)
                 {
-                    RredirectPageInErr();
+                    RedirectPageInErr();
                 }
                 else
                 {

@@ -16,11 +16,11 @@ namespace ixdavan.Utility
         {
             return null;
         }
-		public string SqlPagination(int pageSize,int pageIndex, string tableName, string queryFields,string primaryKey,bool ascending,string condition)
+		public string SqlPagination(int pageSize,int pageIndex, string tableName, string queryFields,string primaryKey,bool isdesc,string condition)
 		{
 			return null;
 		}
-		public string SqlPagination(int pageSize,int pageIndex, string tableName, string queryFields,string primaryKey,bool ascending,string condition,bool iscount)
+		public string SqlPagination(int pageSize,int pageIndex, string tableName, string queryFields,string primaryKey,bool isdesc,string condition,bool iscount)
 		{
 			return null;
 		}

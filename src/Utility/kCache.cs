@@ -560,9 +560,9 @@ namespace ixdavan.Utility
                     endIndex = pageSize * page > result ? result : pageSize * page;
                     if (endIndex <= startIndex) { return new DataView(); }
 
-                    object[] something = new object[] { " AND ",this[table].Columns[0].ColumnName,">=",rs[startIndex][0],
+                    object[] pageRange = new object[] { " AND ",this[table].Columns[0].ColumnName,">=",rs[startIndex][0],
                                                               " AND ",this[table].Columns[0].ColumnName,"<=",rs[endIndex-1][0]};
-                    dv.RowFilter = exchgFilter(filterExpression, string.Concat(something));
+                    dv.RowFilter = exchgFilter(filterExpression, string.Concat(pageRange));
                 }
                 else
                 {
