@@ -558,7 +558,7 @@ namespace ixdavan.DataProvider
 				{
 					object[] values=new object[dr.FieldCount];
 					dr.GetValues(values);
-					(list).Add(values);
+					list.Add(values);
 				}
                 
 				dr.Close();
@@ -764,7 +764,7 @@ namespace ixdavan.DataProvider
 				{
 					object[] values=new object[dr.FieldCount];
 					dr.GetValues(values);
-					(list).Add(values);
+					list.Add(values);
 				}
                 
 				dr.Close();

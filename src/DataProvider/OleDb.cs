@@ -545,10 +545,8 @@ namespace ixdavan.DataProvider
                 //结构循环
                 foreach (DataRow schemaRow in t2.Rows)
                 {
-                    string colname = "ColumnName";
-                    string coltype = "DataType";
                     //循环构建表结构
-                    t.Columns.Add(new DataColumn(schemaRow[colname].ToString(), Type.GetType(schemaRow[coltype].ToString())));
+                    t.Columns.Add(new DataColumn(schemaRow["ColumnName"].ToString(), Type.GetType(schemaRow["DataType"].ToString())));
                 }
                 //声明新行
                 DataRow dNew;

@@ -392,7 +392,7 @@ namespace ixdavan.DataProvider
             }
 
             _SqlCmd.Dispose();
-            return (int)i;
+            return i;
 
         }
 
@@ -757,8 +757,7 @@ namespace ixdavan.DataProvider
             ArrayList objAL = new ArrayList();
             string[][] a = new string[0][];
 
-            int i = page, n = 0;
-            bool f = i > n && pagesize > 0 ? true : false;
+            bool f = page > 0 && pagesize > 0 ? true : false;
             if (f && sql.Length >= 15)
             {
                 const string Target = "SELECT TOP ";
@@ -792,7 +791,7 @@ namespace ixdavan.DataProvider
                 //二维数组
                 a = new string[objAL.Count][];
 
-                for (i = 0; i < objAL.Count; i++)
+                for (int i = 0; i < objAL.Count; i++)
                 {
                     int j = 0;
                     a[i] = new string[((object[])objAL[i]).Length];

@@ -45,7 +45,7 @@ namespace ixdavan.DataProvider
 			if (listTop && pc.ThisPage==1)
 			{	
 				DataRow cacheRow;
-				cacheRow=(DataRow)kCache.Instance.searchRow(kCache.cacheTable.cacheTop,pc.ForumID,"","",false);
+				cacheRow=kCache.Instance.searchRow(kCache.cacheTable.cacheTop,pc.ForumID,"","",false);
 				if (cacheRow!=null)
 				{
 					if (cacheRow["Flag"].ToString().Length>0)

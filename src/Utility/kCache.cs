@@ -151,8 +151,7 @@ namespace ixdavan.Utility
             //避免重复加载出现异常
             if (ds.Tables.Contains("cacheUserGroup")) { ds.Tables.Remove("cacheUserGroup"); }
 
-            DataTable dtt = dt;
-            dtt.TableName = "cacheUserGroup";
+            dt.TableName = "cacheUserGroup";
             ds.Tables.Add(dt);
         }
 
@@ -433,7 +432,7 @@ namespace ixdavan.Utility
         {
             this.rwl.AcquireReaderLock(-1);
 
-            DataRow[] rs, result;
+            DataRow[] rs;
             try
             {
                 if (key != null)
@@ -444,9 +443,8 @@ namespace ixdavan.Utility
                 }
 
                 rs = this[table].Select(includeLock ? filterExpression : exchgFilter(filterExpression, ""), sort);
-                result = rs;
 
-                foreach (DataRow dr in result) { return dr; }
+                foreach (DataRow dr in rs) { return dr; }
             }
             catch { this.InitializeFromReader(); }
             finally { this.rwl.ReleaseReaderLock(); }
