@@ -62,7 +62,7 @@ namespace ixdavan.DataProvider
 				SqlPara = new object[1][];
 				SqlPara[0] = new object[3];
 				SqlPara[0][0] = "@ThisFlag";
-				SqlPara[0][1] = 3;
+				SqlPara[0][1] = (int)SqlType.NVarChar;
 				SqlPara[0][2] = strThreadID;
 
 				dt=dbsql.query_multiline_DataTable("SELECT * FROM torralin_Thread WHERE ThreadID IN ("+strThreadID+")","ixdavan_ThreadGroups_Top",SqlPara);
@@ -78,19 +78,19 @@ namespace ixdavan.DataProvider
 				SqlPara = new object[4][];
 				SqlPara[0] = new object[3];
 				SqlPara[0][0] = "@PageSize";
-				SqlPara[0][1] = 1;
+				SqlPara[0][1] = (int)SqlType.Int;
 				SqlPara[0][2] = PageSize;
 				SqlPara[1] = new object[3];
 				SqlPara[1][0] = "@ThisPage";
-				SqlPara[1][1] = 1;
+				SqlPara[1][1] = (int)SqlType.Int;
 				SqlPara[1][2] = pc.ThisPage;
 				SqlPara[2] = new object[3];
 				SqlPara[2][0] = "@BoardID";
-				SqlPara[2][1] = 1;
+				SqlPara[2][1] = (int)SqlType.Int;
 				SqlPara[2][2] = pc.ForumID;
 				SqlPara[3] = new object[3];
 				SqlPara[3][0] = "@Category";
-				SqlPara[3][1] = 1;
+				SqlPara[3][1] = (int)SqlType.Int;
 				SqlPara[3][2] = ThisCategory;
 
 				dbtable=dbsql.query_multiline_DataTable(Sql,"ixdavan_ThreadGroups",SqlPara);
@@ -118,11 +118,11 @@ namespace ixdavan.DataProvider
 				SqlPara = new object[2][];
 				SqlPara[0] = new object[3];
 				SqlPara[0][0] = "@BoardID";
-				SqlPara[0][1] = 1;
+				SqlPara[0][1] = (int)SqlType.Int;
 				SqlPara[0][2] = pc.ForumID;
 				SqlPara[1] = new object[3];
 				SqlPara[1][0] = "@Category";
-				SqlPara[1][1] = 1;
+				SqlPara[1][1] = (int)SqlType.Int;
 				SqlPara[1][2] = ThisCategory;
 
 				string[] ds = dbsql.query_single(Sql,string.Empty,SqlPara);
@@ -196,11 +196,11 @@ namespace ixdavan.DataProvider
 					object[][] SqlPara = new object[2][];
 					SqlPara[0] = new object[3];
 					SqlPara[0][0] = "@Table";
-					SqlPara[0][1] = 3;
+					SqlPara[0][1] = (int)SqlType.NVarChar;
 					SqlPara[0][2] = pc.ThreadPostTable;
 					SqlPara[1] = new object[3];
 					SqlPara[1][0] = "@ThisFlag";
-					SqlPara[1][1] = 3;
+					SqlPara[1][1] = (int)SqlType.NVarChar;
 					SqlPara[1][2] = strFlag;
 
 					dbtable = dbsql.query_multiline_DataTable(Sql,"ixdavan_ThreadLists",SqlPara);
@@ -259,11 +259,11 @@ namespace ixdavan.DataProvider
 			object[][] SqlPara = new object[2][];
 			SqlPara[0] = new object[3];
 			SqlPara[0][0] = "@Table";
-			SqlPara[0][1] = 3;
+			SqlPara[0][1] = (int)SqlType.NVarChar;
 			SqlPara[0][2] = pc.ThreadPostTable;
 			SqlPara[1] = new object[3];
 			SqlPara[1][0] = "@ThisFlag";
-			SqlPara[1][1] = 3;
+			SqlPara[1][1] = (int)SqlType.NVarChar;
 			SqlPara[1][2] = strFlag;
 
 			dbtable = dbsql.query_multiline_DataTable(strSql,"ixdavan_ThreadAttachments",SqlPara);
