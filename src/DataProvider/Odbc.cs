@@ -172,13 +172,13 @@ namespace ixdavan.DataProvider
                         return (OdbcConnection)HttpContext.Current.Items[@"DbConnection"];
                 }
                 else
-                    return SqlConnection;
+                    return _Connection;
             }
 		}
 
-		private OdbcConnection SqlConnection = null;
+		private OdbcConnection _Connection = null;
 
-		private OdbcTransaction SqlTransaction = null;
+		private OdbcTransaction _Transaction = null;
 
 		private OdbcCommand cmd = null;
 
@@ -188,7 +188,7 @@ namespace ixdavan.DataProvider
                 if (!IsThis)
                     HttpContext.Current.Items.Add(@"DbConnection", new OdbcConnection(ixdavan.Utility.Config.DB_CONN[3]));
                 else
-                    SqlConnection = new OdbcConnection(ixdavan.Utility.Config.DB_CONN[3]);
+                    _Connection = new OdbcConnection(ixdavan.Utility.Config.DB_CONN[3]);
             if (Connection.State.ToString() == @"Closed") Connection.Open();
 		}
 
@@ -211,11 +211,11 @@ namespace ixdavan.DataProvider
 		/// <summary>
 		/// 根據參數類型代碼轉換成OdbcType
 		/// </summary>
-		/// <param name="OleDbType">參數類型代碼</param>
+		/// <param name="typeCode">參數類型代碼</param>
 		/// <returns>System.Data.Odbc.OdbcType</returns>
-		private OdbcType ChangeType(int OleDbType)
+		private OdbcType ChangeType(int typeCode)
 		{
-			switch(OleDbType)
+			switch(typeCode)
 			{
 				case 1 :
 					return OdbcType.Int;
@@ -255,7 +255,7 @@ namespace ixdavan.DataProvider
 				}				
 			}
 			command.CommandType = CommandType.Text;
-			command.Transaction=SqlTransaction;
+			command.Transaction=_Transaction;
 		}
 
 
@@ -425,7 +425,7 @@ namespace ixdavan.DataProvider
 		public void BeginTrans()
 		{
 			_ConnectionOpen();
-			SqlTransaction=Connection.BeginTransaction();
+			_Transaction=Connection.BeginTransaction();
 		}
 
 		/// <summary>
@@ -433,9 +433,9 @@ namespace ixdavan.DataProvider
 		/// </summary>
 		public void CommitTrans()
 		{
-			if(SqlTransaction!=null)
-				SqlTransaction.Commit();
-			SqlTransaction=null;
+			if(_Transaction!=null)
+				_Transaction.Commit();
+			_Transaction=null;
 		}
 
 		/// <summary>
@@ -443,9 +443,9 @@ namespace ixdavan.DataProvider
 		/// </summary>
 		public void RollBackTrans()
 		{
-			if(SqlTransaction != null)
-				SqlTransaction.Rollback();
-			SqlTransaction=null;
+			if(_Transaction != null)
+				_Transaction.Rollback();
+			_Transaction=null;
 		}
 
 		/// <summary>
@@ -455,7 +455,7 @@ namespace ixdavan.DataProvider
 		{
 			get 
 			{
-				if(SqlTransaction==null)
+				if(_Transaction==null)
 					return false;
 				else
 					return true;
