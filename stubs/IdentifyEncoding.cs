@@ -1,5 +1,5 @@
 // Stand-in for the outside class IdentifyEncoding (a public GB2312/GBK/Big5/UTF-8 text-encoding detector),
-// used by src/Admin/A_FILE.cs and src/ixdavan_90_js_js/App_Code/Utility/ControlLoader.cs.
+// used by src/Admin/A_FILE.cs and src/Utility/ControlLoader.cs.
 // It only tells Unicode (by BOM) and UTF-8 (valid byte sequences) from GB2312/GBK text.
 // The name it returns is passed to Encoding.GetEncoding (GB2312 needs Mono's I18N.CJK assembly).
 using System;
