@@ -14,7 +14,7 @@ namespace ixdavan
         /// <summary>
         /// 绑定首页分类模板: 首页列出全部分类, 分类页(ClassID)只列该分类, 版面页(ForumID)把其子版面作为一个分类(ClassID 为负)
         /// </summary>
-        private void nb(Control template)
+        private void BindTemplate(Control template)
         {
             // ?NormalClass= / ?SimpleClass= 切换分类的显示模式, 记入 Cookie
             string normalClass = HttpContext.Current.Request.QueryString["NormalClass"];
@@ -33,7 +33,7 @@ namespace ixdavan
             ArrayList classes = new ArrayList();
             if (this.ForumID > 0)
             {
-                if (this.mx(false, this.ForumID) > 0)
+                if (this.CountSubBoards(false, this.ForumID) > 0)
                 {
                     DataRow board = kCache.Instance.searchRow(kCache.cacheTable.cacheBoard, this.ForumID, "", "", false);
                     classes.Add(new ClassGroup(-this.ForumID, board["BoardTitle"].ToString(), (int)board["ClassMode"]));
@@ -51,7 +51,7 @@ namespace ixdavan
             for (int i = 0; i < classes.Count; i++)
             {
                 ClassGroup myclass = (ClassGroup)classes[i];
-                this.nc(ref myclass);
+                this.FormatClass(ref myclass);
             }
 
             RepeaterPlus control = (RepeaterPlus)template.FindControl("ForumGroup_Class");
@@ -80,18 +80,18 @@ namespace ixdavan
                 DataRow row = boards.Rows[i];
                 int boardID = (int)row["BoardID"];
                 bool isNew = Convert.ToInt32(row["TodayNum"]) > 0;
-                string url = ForumUrlManager.getNavigateUrl("?p=" + this.mv[6] + "&amp;ForumID=" + boardID);
+                string url = ForumUrlManager.getNavigateUrl("?p=" + this.texts[6] + "&amp;ForumID=" + boardID);
                 row["ForumUrl"] = url;
-                row["ForumPic"] = (row["Lock"].ToString() == "1") ? this.mv[2] : (isNew ? this.mv[0] : this.mv[1]);
-                row["ForumLastPic"] = isNew ? this.mv[15] : this.mv[14];
+                row["ForumPic"] = (row["Lock"].ToString() == "1") ? this.texts[2] : (isNew ? this.texts[0] : this.texts[1]);
+                row["ForumLastPic"] = isNew ? this.texts[15] : this.texts[14];
 
                 string title = "<a href=\"" + url + "\"";
-                if (this.mu && (this.mx(false, boardID) > 0))
+                if (this.showPopMenu && (this.CountSubBoards(false, boardID) > 0))
                 {
                     // 快速导航: 子版面菜单
-                    title = title + " onmouseover=\"showmenu(event,'" + HttpUtility.HtmlAttributeEncode(HttpUtility.JavaScriptStringEncode(this.mz(this.ForumID, -boardID, false))) + "',0);\" onmouseout=\"delayhidemenu();\"";
+                    title = title + " onmouseover=\"showmenu(event,'" + HttpUtility.HtmlAttributeEncode(HttpUtility.JavaScriptStringEncode(this.BoardMenu(this.ForumID, -boardID, false))) + "',0);\" onmouseout=\"delayhidemenu();\"";
                 }
-                row["ForumTitle"] = title + ((this.mv[11].Length > 0) ? (" class=\"" + this.mv[11] + "\"") : "") + ">" + row["BoardTitle"].ToString() + "</a>";
+                row["ForumTitle"] = title + ((this.texts[11].Length > 0) ? (" class=\"" + this.texts[11] + "\"") : "") + ">" + row["BoardTitle"].ToString() + "</a>";
 
                 string masters = "";
                 string[] names = row["BoardMaster"].ToString().Split('|');
@@ -101,12 +101,12 @@ namespace ixdavan
                     {
                         continue;
                     }
-                    masters = masters + ((masters.Length > 0) ? " " : "") + "<a href=\"" + ForumUrlManager.getNavigateUrl("?p=" + this.mv[7] + "&amp;UserName=" + HttpUtility.UrlEncode(names[j])) + "\"" + ((this.mv[12].Length > 0) ? (" class=\"" + this.mv[12] + "\"") : "") + ">" + HttpUtility.HtmlEncode(names[j]) + "</a>";
+                    masters = masters + ((masters.Length > 0) ? " " : "") + "<a href=\"" + ForumUrlManager.getNavigateUrl("?p=" + this.texts[7] + "&amp;UserName=" + HttpUtility.UrlEncode(names[j])) + "\"" + ((this.texts[12].Length > 0) ? (" class=\"" + this.texts[12] + "\"") : "") + ">" + HttpUtility.HtmlEncode(names[j]) + "</a>";
                 }
                 row["ForumMaster"] = masters;
 
                 string author = row["ForumLastAuthor"].ToString();
-                row["ForumLastAuthorLink"] = (author.Length == 0) ? "" : ("<a href=\"" + ForumUrlManager.getNavigateUrl("?p=" + this.mv[7] + "&amp;UserName=" + HttpUtility.UrlEncode(author)) + "\"" + ((this.mv[13].Length > 0) ? (" class=\"" + this.mv[13] + "\"") : "") + ">" + HttpUtility.HtmlEncode(author) + "</a>");
+                row["ForumLastAuthorLink"] = (author.Length == 0) ? "" : ("<a href=\"" + ForumUrlManager.getNavigateUrl("?p=" + this.texts[7] + "&amp;UserName=" + HttpUtility.UrlEncode(author)) + "\"" + ((this.texts[13].Length > 0) ? (" class=\"" + this.texts[13] + "\"") : "") + ">" + HttpUtility.HtmlEncode(author) + "</a>");
             }
             return boards;
         }

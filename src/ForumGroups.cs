@@ -13,26 +13,25 @@ namespace ixdavan
 
     public partial class ForumGroups : ForumControlUI
     {
-        private bool mu = true;
-        private string[] mv = new string[] {
+        private bool showPopMenu = true;
+        private string[] texts = new string[] {
             "", "", "", "", "", "", "forum", "user", "sms", "thread", "", "", "", "", "", "", "forum", "╋", "　├", "　", "︱", "├", "?"
          };
-        private Sql mw = SqlProvider.createInstance();
 
         protected override void CreateChildControls()
         {
             base.CreateChildControls();
-            this.doFormatString(ref this.mv);
+            this.doFormatString(ref this.texts);
             if (!base.UserAllowViewForum)
             {
                 Global._ERR_Page("<><><>" + this["UAErr"]);
             }
-            Control control = ControlLoader.LoadControl(this.mv[5], this.Page);
-            this.nb(control);
+            Control control = ControlLoader.LoadControl(this.texts[5], this.Page);
+            this.BindTemplate(control);
             this.Controls.Add(control);
         }
 
-        private int mx(bool me, int ClassID)
+        private int CountSubBoards(bool recursive, int ClassID)
         {
             int num = 0;
             DataRow[] rowArray = kCache.Instance.searchRows(null, kCache.cacheTable.cacheBoard, "", "", 0, 0);
@@ -42,40 +41,34 @@ namespace ixdavan
                 if ((int)row[1] == -ClassID)
                 {
                     num = num + 1;
-                    if (me)
+                    if (recursive)
                     {
-                        num = num + this.mx(me, (int)row[0]);
+                        num = num + this.CountSubBoards(recursive, (int)row[0]);
                     }
                 }
             }
             return num;
         }
 
-        private string my(int UserID, string pfn, string title, int Child, int ForumID)
+        private string SubBoardNodeScript(int index, string link, string title, int parentIndex, int ForumID)
         {
-            string[] strArray1 = new string[15];
-            strArray1[0] = "\r\nvar ___childNode = new Object();\r\n___childNode.pIndex = ";
-            strArray1[2] = ";\r\n___childNode.link = '";
-            strArray1[4] = "';\r\n___childNode.title = '";
-            strArray1[6] = "';\r\n___childNode.forumId = ";
-            strArray1[8] = ";\r\n___childNodes[";
-            strArray1[10] = "] = ___childNode;\r\n";
-            string[] textArray2 = strArray1;
-            textArray2[1] = Child.ToString();
-            string[] textArray3 = textArray2;
-            textArray3[3] = pfn.Replace("'", @"\'");
-            string[] textArray4 = textArray3;
-            textArray4[5] = title.Replace("'", @"\'");
-            string[] textArray5 = textArray4;
-            textArray5[7] = ForumID.ToString();
-            string[] textArray6 = textArray5;
-            textArray6[9] = UserID.ToString();
-            string[] textArray1 = textArray6;
-            return string.Concat(textArray1);
+            string[] script = new string[15];
+            script[0] = "\r\nvar ___childNode = new Object();\r\n___childNode.pIndex = ";
+            script[2] = ";\r\n___childNode.link = '";
+            script[4] = "';\r\n___childNode.title = '";
+            script[6] = "';\r\n___childNode.forumId = ";
+            script[8] = ";\r\n___childNodes[";
+            script[10] = "] = ___childNode;\r\n";
+            script[1] = parentIndex.ToString();
+            script[3] = link.Replace("'", @"\'");
+            script[5] = title.Replace("'", @"\'");
+            script[7] = ForumID.ToString();
+            script[9] = index.ToString();
+            return string.Concat(script);
 
         }
 
-        private string mz(int myclass, int root, bool isManager)
+        private string BoardMenu(int currentID, int root, bool isManager)
         {
             int child = 0;
             string str = "";
@@ -91,14 +84,12 @@ namespace ixdavan
                     DataRow row = rowArray2[i];
                     if (((int)row["ClassID"] == ClassID) && (ForumID == 0))
                     {
-                        string[] textArray1 = new string[] { str, "<a>", this.ClassStr, row["ClassTitle"].ToString(), "</a><br />" };
-                        str = string.Concat(textArray1);
+                        str = string.Concat(new string[] { str, "<a>", this.ClassStr, row["ClassTitle"].ToString(), "</a><br />" });
                     }
                     else
                     {
                         string pfn = ForumUrlManager.getNavigateUrl("?p=" + this.ClassPage + "&amp;ClassID=" + row["ClassID"]);
-                        string[] textArray2 = new string[] { str, "<a href=\"", pfn, "\">", this.ClassStr, row["ClassTitle"].ToString(), "</a><br />" };
-                        str = string.Concat(textArray2);
+                        str = string.Concat(new string[] { str, "<a href=\"", pfn, "\">", this.ClassStr, row["ClassTitle"].ToString(), "</a><br />" });
                     }
                     DataRow[] rowArray = kCache.Instance.searchRows(null, kCache.cacheTable.cacheBoard, "ClassID=" + row["ClassID"].ToString(), "Order ASC", 0, 0);
                     for (int j = 0; j < rowArray.Length; j++)
@@ -106,28 +97,26 @@ namespace ixdavan
                         DataRow dr = rowArray[j];
                         if (isManager)
                         {
-                            string navigateUrl = ForumUrlManager.getNavigateUrl("?p=" + this.mv[6] + "&amp;ForumID=" + dr["BoardID"]);
-                            str = str + this.my(child, navigateUrl, dr["BoardTitle"].ToString(), child, (int)dr["BoardID"]);
+                            string navigateUrl = ForumUrlManager.getNavigateUrl("?p=" + this.texts[6] + "&amp;ForumID=" + dr["BoardID"]);
+                            str = str + this.SubBoardNodeScript(child, navigateUrl, dr["BoardTitle"].ToString(), child, (int)dr["BoardID"]);
                             child++;
                         }
-                        else if ((int)dr["BoardID"] == myclass)
+                        else if ((int)dr["BoardID"] == currentID)
                         {
-                            string[] textArray3 = new string[] { str, "<a>", this.ForumStr, dr["BoardTitle"].ToString(), "</a><br />" };
-                            str = string.Concat(textArray3);
+                            str = string.Concat(new string[] { str, "<a>", this.ForumStr, dr["BoardTitle"].ToString(), "</a><br />" });
                         }
                         else
                         {
-                            string navigateUrl = ForumUrlManager.getNavigateUrl("?p=" + this.mv[6] + "&amp;ForumID=" + dr["BoardID"]);
-                            string[] textArray4 = new string[] { str, "<a href=\"", navigateUrl, "\">", this.ForumStr, dr["BoardTitle"].ToString(), "</a><br />" };
-                            str = string.Concat(textArray4);
+                            string navigateUrl = ForumUrlManager.getNavigateUrl("?p=" + this.texts[6] + "&amp;ForumID=" + dr["BoardID"]);
+                            str = string.Concat(new string[] { str, "<a href=\"", navigateUrl, "\">", this.ForumStr, dr["BoardTitle"].ToString(), "</a><br />" });
                         }
-                        str = str + this.na(myclass, 1, (int)dr["BoardID"], isManager, ref child, child - 1);
+                        str = str + this.SubBoardMenu(currentID, 1, (int)dr["BoardID"], isManager, ref child, child - 1);
                     }
                 }
             }
             else if (root < 0)
             {
-                str = str + this.na(myclass, 1, -root, isManager, ref child, child);
+                str = str + this.SubBoardMenu(currentID, 1, -root, isManager, ref child, child);
             }
             else
             {
@@ -137,22 +126,20 @@ namespace ixdavan
                     DataRow dr = rowArray[j];
                     if (isManager)
                     {
-                        string navigateUrl = ForumUrlManager.getNavigateUrl("?p=" + this.mv[6] + "&amp;ForumID=" + dr["BoardID"]);
-                        str = str + this.my(child, navigateUrl, dr["BoardTitle"].ToString(), child, (int)dr["BoardID"]);
+                        string navigateUrl = ForumUrlManager.getNavigateUrl("?p=" + this.texts[6] + "&amp;ForumID=" + dr["BoardID"]);
+                        str = str + this.SubBoardNodeScript(child, navigateUrl, dr["BoardTitle"].ToString(), child, (int)dr["BoardID"]);
                         child++;
                     }
-                    else if ((int)dr["BoardID"] == myclass)
+                    else if ((int)dr["BoardID"] == currentID)
                     {
-                        string[] textArray5 = new string[] { str, "<a>", this.ForumStr, dr["BoardTitle"].ToString(), "</a><br />" };
-                        str = string.Concat(textArray5);
+                        str = string.Concat(new string[] { str, "<a>", this.ForumStr, dr["BoardTitle"].ToString(), "</a><br />" });
                     }
                     else
                     {
-                        string navigateUrl = ForumUrlManager.getNavigateUrl("?p=" + this.mv[6] + "&amp;ForumID=" + dr["BoardID"]);
-                        string[] textArray6 = new string[] { str, "<a href=\"", navigateUrl, "\">", this.ForumStr, dr["BoardTitle"].ToString(), "</a><br />" };
-                        str = string.Concat(textArray6);
+                        string navigateUrl = ForumUrlManager.getNavigateUrl("?p=" + this.texts[6] + "&amp;ForumID=" + dr["BoardID"]);
+                        str = string.Concat(new string[] { str, "<a href=\"", navigateUrl, "\">", this.ForumStr, dr["BoardTitle"].ToString(), "</a><br />" });
                     }
-                    str = str + this.na(myclass, 1, (int)dr["BoardID"], isManager, ref child, child - 1);
+                    str = str + this.SubBoardMenu(currentID, 1, (int)dr["BoardID"], isManager, ref child, child - 1);
                 }
             }
             if (isManager)
@@ -162,7 +149,7 @@ namespace ixdavan
             return str;
         }
 
-        private string na(int BoardID, int Child, int ClassID, bool isManager, ref int num, int parentno)
+        private string SubBoardMenu(int BoardID, int Child, int ClassID, bool isManager, ref int num, int parentno)
         {
             string str = "";
             string str2 = "";
@@ -176,74 +163,72 @@ namespace ixdavan
                 DataRow row = rowArray[j];
                 if (isManager)
                 {
-                    string navigateUrl = ForumUrlManager.getNavigateUrl("?p=" + this.mv[6] + "&amp;ForumID=" + row["BoardID"]);
-                    str = str + this.my(num, navigateUrl, row["BoardTitle"].ToString(), parentno, (int)row["BoardID"]);
+                    string navigateUrl = ForumUrlManager.getNavigateUrl("?p=" + this.texts[6] + "&amp;ForumID=" + row["BoardID"]);
+                    str = str + this.SubBoardNodeScript(num, navigateUrl, row["BoardTitle"].ToString(), parentno, (int)row["BoardID"]);
                     num++;
                 }
                 else if ((int)row["BoardID"] == BoardID)
                 {
-                    string[] textArray1 = new string[] { str, "<a>", this.ForumStrL, str2, this.ForumStrR, row["BoardTitle"].ToString(), "</a><br />" };
-                    str = string.Concat(textArray1);
+                    str = string.Concat(new string[] { str, "<a>", this.ForumStrL, str2, this.ForumStrR, row["BoardTitle"].ToString(), "</a><br />" });
                 }
                 else
                 {
-                    string navigateUrl = ForumUrlManager.getNavigateUrl("?p=" + this.mv[6] + "&amp;ForumID=" + row["BoardID"]);
-                    string[] textArray2 = new string[] { str, "<a href=\"", navigateUrl, "\">", this.ForumStrL, str2, this.ForumStrR, row["BoardTitle"].ToString(), "</a><br />" };
-                    str = string.Concat(textArray2);
+                    string navigateUrl = ForumUrlManager.getNavigateUrl("?p=" + this.texts[6] + "&amp;ForumID=" + row["BoardID"]);
+                    str = string.Concat(new string[] { str, "<a href=\"", navigateUrl, "\">", this.ForumStrL, str2, this.ForumStrR, row["BoardTitle"].ToString(), "</a><br />" });
                 }
-                str = str + this.na(BoardID, Child + 1, (int)row["BoardID"], isManager, ref num, num - 1);
+                str = str + this.SubBoardMenu(BoardID, Child + 1, (int)row["BoardID"], isManager, ref num, num - 1);
             }
             return str;
         }
 
-        private void nc(ref ClassGroup myclass)
+        private void FormatClass(ref ClassGroup myclass)
         {
             string str2 = ForumUrlManager.getNavigateUrl("?p=" + this.ClassPage + "&amp;ClassID=" + myclass.ClassID);
             if (myclass.ClassID < 0)
             {
-                str2 = ForumUrlManager.getNavigateUrl("?p=" + this.mv[6] + "&amp;ForumID=" + myclass.ClassID.ToString().Replace("-", ""));
+                str2 = ForumUrlManager.getNavigateUrl("?p=" + this.texts[6] + "&amp;ForumID=" + myclass.ClassID.ToString().Replace("-", ""));
             }
-            myclass.ClassChildLevel1 = this.mx(false, -myclass.ClassID);
+            myclass.ClassChildLevel1 = this.CountSubBoards(false, -myclass.ClassID);
             if ((kCookie.getValue("SimpleClass" + myclass.ClassID) == "1") || ((kCookie.getValue("NormalClass" + myclass.ClassID) != "1") && (myclass.ClassMode == 1)))
             {
-                string[] textArray1 = new string[9];
-                textArray1[0] = "<a name=\"";
-                textArray1[1] = myclass.ClassID.ToString().Replace("-", "_");
-                textArray1[2] = "\" href=\"";
-                textArray1[3] = ForumUrlManager.getNavigateUrl(this.mv[22] + "NormalClass=" + myclass.ClassID + "#" + myclass.ClassID.ToString().Replace("-", "_"));
-                textArray1[4] = "\"><img src=\"";
-                textArray1[5] = this.mv[3];
-                textArray1[6] = "\" alt=\"";
-                textArray1[7] = this["Link_Normal"];
-                textArray1[8] = "\" /></a>";
-                myclass.ClassModeLink = string.Concat(textArray1);
+                string[] link = new string[9];
+                link[0] = "<a name=\"";
+                link[1] = myclass.ClassID.ToString().Replace("-", "_");
+                link[2] = "\" href=\"";
+                link[3] = ForumUrlManager.getNavigateUrl(this.texts[22] + "NormalClass=" + myclass.ClassID + "#" + myclass.ClassID.ToString().Replace("-", "_"));
+                link[4] = "\"><img src=\"";
+                link[5] = this.texts[3];
+                link[6] = "\" alt=\"";
+                link[7] = this["Link_Normal"];
+                link[8] = "\" /></a>";
+                myclass.ClassModeLink = string.Concat(link);
                 myclass.ClassModeNow = 1;
             }
             else
             {
-                string[] textArray2 = new string[9];
-                textArray2[0] = "<a name=\"";
-                textArray2[1] = myclass.ClassID.ToString();
-                textArray2[2] = "\" href=\"";
-                textArray2[3] = ForumUrlManager.getNavigateUrl(this.mv[22] + "SimpleClass=" + myclass.ClassID + "#" + myclass.ClassID);
-                textArray2[4] = "\"><img src=\"";
-                textArray2[5] = this.mv[4];
-                textArray2[6] = "\" alt=\"";
-                textArray2[7] = this["Link_Simple"];
-                textArray2[8] = "\" /></a>";
-                myclass.ClassModeLink = string.Concat(textArray2);
+                string[] link = new string[9];
+                link[0] = "<a name=\"";
+                link[1] = myclass.ClassID.ToString();
+                link[2] = "\" href=\"";
+                link[3] = ForumUrlManager.getNavigateUrl(this.texts[22] + "SimpleClass=" + myclass.ClassID + "#" + myclass.ClassID);
+                link[4] = "\"><img src=\"";
+                link[5] = this.texts[4];
+                link[6] = "\" alt=\"";
+                link[7] = this["Link_Simple"];
+                link[8] = "\" /></a>";
+                myclass.ClassModeLink = string.Concat(link);
                 myclass.ClassModeNow = 0;
             }
             myclass.ClassTitleText = myclass.ClassTitle;
-            string[] textArray4 = new string[7];
-            textArray4[0] = "<a href=\"";
-            textArray4[1] = str2;
-            textArray4[2] = "\"";
-            textArray4[3] = (this.mv[10].Length > 0) ? (" class=\"" + this.mv[10] + "\"") : "";
-            textArray4[4] = ">";
-            textArray4[5] = myclass.ClassTitle;
-            textArray4[6] = "</a>";
-            myclass.ClassTitle = string.Concat(textArray4);
+            string[] titleLink = new string[7];
+            titleLink[0] = "<a href=\"";
+            titleLink[1] = str2;
+            titleLink[2] = "\"";
+            titleLink[3] = (this.texts[10].Length > 0) ? (" class=\"" + this.texts[10] + "\"") : "";
+            titleLink[4] = ">";
+            titleLink[5] = myclass.ClassTitle;
+            titleLink[6] = "</a>";
+            myclass.ClassTitle = string.Concat(titleLink);
 
         }
 
@@ -285,11 +270,11 @@ namespace ixdavan
         {
             get
             {
-                return this.mu;
+                return this.showPopMenu;
             }
             set
             {
-                this.mu = value;
+                this.showPopMenu = value;
             }
         }
 
@@ -297,11 +282,11 @@ namespace ixdavan
         {
             get
             {
-                return this.mv[0];
+                return this.texts[0];
             }
             set
             {
-                this.mv[0] = value;
+                this.texts[0] = value;
             }
         }
 
@@ -309,11 +294,11 @@ namespace ixdavan
         {
             get
             {
-                return this.mv[1];
+                return this.texts[1];
             }
             set
             {
-                this.mv[1] = value;
+                this.texts[1] = value;
             }
         }
 
@@ -321,11 +306,11 @@ namespace ixdavan
         {
             get
             {
-                return this.mv[2];
+                return this.texts[2];
             }
             set
             {
-                this.mv[2] = value;
+                this.texts[2] = value;
             }
         }
 
@@ -333,11 +318,11 @@ namespace ixdavan
         {
             get
             {
-                return this.mv[15];
+                return this.texts[15];
             }
             set
             {
-                this.mv[15] = value;
+                this.texts[15] = value;
             }
         }
 
@@ -345,11 +330,11 @@ namespace ixdavan
         {
             get
             {
-                return this.mv[14];
+                return this.texts[14];
             }
             set
             {
-                this.mv[14] = value;
+                this.texts[14] = value;
             }
         }
 
@@ -357,11 +342,11 @@ namespace ixdavan
         {
             get
             {
-                return this.mv[5];
+                return this.texts[5];
             }
             set
             {
-                this.mv[5] = value;
+                this.texts[5] = value;
             }
         }
 
@@ -369,11 +354,11 @@ namespace ixdavan
         {
             get
             {
-                return this.mv[16];
+                return this.texts[16];
             }
             set
             {
-                this.mv[16] = value;
+                this.texts[16] = value;
             }
         }
 
@@ -381,11 +366,11 @@ namespace ixdavan
         {
             get
             {
-                return this.mv[6];
+                return this.texts[6];
             }
             set
             {
-                this.mv[6] = value;
+                this.texts[6] = value;
             }
         }
 
@@ -393,11 +378,11 @@ namespace ixdavan
         {
             get
             {
-                return this.mv[7];
+                return this.texts[7];
             }
             set
             {
-                this.mv[7] = value;
+                this.texts[7] = value;
             }
         }
 
@@ -405,11 +390,11 @@ namespace ixdavan
         {
             get
             {
-                return this.mv[8];
+                return this.texts[8];
             }
             set
             {
-                this.mv[8] = value;
+                this.texts[8] = value;
             }
         }
 
@@ -417,11 +402,11 @@ namespace ixdavan
         {
             get
             {
-                return this.mv[9];
+                return this.texts[9];
             }
             set
             {
-                this.mv[9] = value;
+                this.texts[9] = value;
             }
         }
 
@@ -429,11 +414,11 @@ namespace ixdavan
         {
             get
             {
-                return this.mv[10];
+                return this.texts[10];
             }
             set
             {
-                this.mv[10] = value;
+                this.texts[10] = value;
             }
         }
 
@@ -441,11 +426,11 @@ namespace ixdavan
         {
             get
             {
-                return this.mv[11];
+                return this.texts[11];
             }
             set
             {
-                this.mv[11] = value;
+                this.texts[11] = value;
             }
         }
 
@@ -453,11 +438,11 @@ namespace ixdavan
         {
             get
             {
-                return this.mv[12];
+                return this.texts[12];
             }
             set
             {
-                this.mv[12] = value;
+                this.texts[12] = value;
             }
         }
 
@@ -465,11 +450,11 @@ namespace ixdavan
         {
             get
             {
-                return this.mv[13];
+                return this.texts[13];
             }
             set
             {
-                this.mv[13] = value;
+                this.texts[13] = value;
             }
         }
 
@@ -477,11 +462,11 @@ namespace ixdavan
         {
             get
             {
-                return this.mv[3];
+                return this.texts[3];
             }
             set
             {
-                this.mv[3] = value;
+                this.texts[3] = value;
             }
         }
 
@@ -489,11 +474,11 @@ namespace ixdavan
         {
             get
             {
-                return this.mv[4];
+                return this.texts[4];
             }
             set
             {
-                this.mv[4] = value;
+                this.texts[4] = value;
             }
         }
 
@@ -501,11 +486,11 @@ namespace ixdavan
         {
             get
             {
-                return this.mv[17];
+                return this.texts[17];
             }
             set
             {
-                this.mv[17] = value;
+                this.texts[17] = value;
             }
         }
 
@@ -513,11 +498,11 @@ namespace ixdavan
         {
             get
             {
-                return this.mv[18];
+                return this.texts[18];
             }
             set
             {
-                this.mv[18] = value;
+                this.texts[18] = value;
             }
         }
 
@@ -525,11 +510,11 @@ namespace ixdavan
         {
             get
             {
-                return this.mv[19];
+                return this.texts[19];
             }
             set
             {
-                this.mv[19] = value;
+                this.texts[19] = value;
             }
         }
 
@@ -537,11 +522,11 @@ namespace ixdavan
         {
             get
             {
-                return this.mv[20];
+                return this.texts[20];
             }
             set
             {
-                this.mv[20] = value;
+                this.texts[20] = value;
             }
         }
 
@@ -549,11 +534,11 @@ namespace ixdavan
         {
             get
             {
-                return this.mv[21];
+                return this.texts[21];
             }
             set
             {
-                this.mv[21] = value;
+                this.texts[21] = value;
             }
         }
     }
