@@ -10,17 +10,17 @@ namespace ixdavan
 {
     public class ForumBirths : BaseClasses.ForumControlUI
     {
-        string mt = "";
+        string template = "";
         public string Template
         {
-            get { return mt; }
-            set { mt = value; }
+            get { return template; }
+            set { template = value; }
         }
         protected override void CreateChildControls()
         {
             base.CreateChildControls();
             string cacheKey;
-            doFormatString(ref mt);
+            doFormatString(ref template);
             cacheKey = Utility.Config.Instance.Const_String[10] + "_Birth";
 
             Control c;
@@ -34,7 +34,7 @@ namespace ixdavan
                     System.Web.Caching.Cache.NoSlidingExpiration);
             }
 
-            c = Utility.ControlLoader.LoadControl(mt, this.Page);
+            c = Utility.ControlLoader.LoadControl(template, this.Page);
 
             RepeaterPlus rp = (RepeaterPlus)c.FindControl("ForumBirth");
             if (rp != null)

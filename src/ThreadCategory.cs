@@ -11,16 +11,16 @@ namespace ixdavan
 {
 	public class ThreadCategory : ForumControlUI
 	{
-		private string	qp="";
+		private string	template="";
 		public string Template
 		{
 			get
 			{
-				return qp;
+				return template;
 			}
 			set
 			{
-				qp=value;
+				template=value;
 			}
 		}
 
@@ -30,8 +30,8 @@ namespace ixdavan
 			base.CreateChildControls();
 
 			Control C;
-			doFormatString(ref qp);
-			C=ControlLoader.LoadControl( qp , Page );
+			doFormatString(ref template);
+			C=ControlLoader.LoadControl( template , Page );
 
 			RepeaterPlus			ctrlClass=(RepeaterPlus)C.FindControl( "ThreadCategory" );
 			

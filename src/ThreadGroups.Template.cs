@@ -15,7 +15,7 @@ namespace ixdavan
 		/// <summary>
 		/// 绑定主题列表模板: RepeaterPlus "ThreadGroup", 置顶帖在前(总置顶、区置顶、本版置顶、普通帖)
 		/// </summary>
-		private void qr(Control template)
+		private void BindTemplate(Control template)
 		{
 			DataTable dt = ThreadGroupsModule.getData(this, flags[2], flags[3], flags[4]);
 			DataTable list = dt.Clone();
@@ -76,12 +76,12 @@ namespace ixdavan
 						row["ThreadPages"] = texts[20].Replace("{0}", builder.ToString());
 					}
 
-					row["AuthorLink"] = au(dr["Author"].ToString(), "UserID=" + dr["AuthorID"], texts[18]);
+					row["AuthorLink"] = UserLink(dr["Author"].ToString(), "UserID=" + dr["AuthorID"], texts[18]);
 
 					//最后回复: LastPost 为 作者$时间$内容$地址
 					string[] last = dr["LastPost"].ToString().Split('$');
 					string lastAuthor = (last[0].Length > 0) ? last[0] : dr["Author"].ToString();
-					row["LastAuthorLink"] = au(lastAuthor, "UserName=" + HttpUtility.UrlEncode(lastAuthor), texts[19]);
+					row["LastAuthorLink"] = UserLink(lastAuthor, "UserName=" + HttpUtility.UrlEncode(lastAuthor), texts[19]);
 					string lastPic = isNew ? texts[31] : texts[32];
 					if (lastPic.Length > 0)
 					{
@@ -107,7 +107,7 @@ namespace ixdavan
 		/// <summary>
 		/// 用户链接; ShowPopMenu 时用页面的 showmenu/modify 弹出菜单(同 OnlineList)
 		/// </summary>
-		private string au(string name, string query, string cls)
+		private string UserLink(string name, string query, string cls)
 		{
 			string html = "<a href=\"" + ForumUrlManager.getNavigateUrl("?p=" + texts[14] + "&amp;" + query) + "\"" + css(cls);
 			if (flags[0])

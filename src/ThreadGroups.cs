@@ -496,7 +496,7 @@ namespace ixdavan
 				string cls=texts[12];
 
 				var C=ControlLoader.LoadControl( cls, this.Page );
-				qr( C );
+				BindTemplate( C );
 
 				Controls.Add( C );
 			}

@@ -13,12 +13,12 @@ namespace ixdavan
     {
         private StringBuilder sbb = new StringBuilder();
 
-        private string qs = "thread";
+        private string threadPage = "thread";
 
         public string ThreadPage
         {
-            get { return qs; }
-            set { qs = value; }
+            get { return threadPage; }
+            set { threadPage = value; }
         }
 
         protected override void CreateChildControls()

@@ -44,7 +44,7 @@ namespace ixdavan
                 item.ThreadForumID = ForumID;
                 item.ThreadTag = i % PageSize + 1;          //页内位置, 即 Global.Forum_URL 的锚点
                 item.ThreadLocation = (i + 1).ToString();   //楼层
-                item.ThreadCss = (i % 2 == 0) ? t[1] : t[2];
+                item.ThreadCss = (i % 2 == 0) ? texts[1] : texts[2];
 
                 string topic = Global.ReplaceBadWord(kc.kbb_HTML(r["Topic"].ToString(), false, false));
                 string body = kc.kbb_UBB(kc.kbb_UBB_Filter(r["Body"].ToString(), uc));
@@ -73,17 +73,17 @@ namespace ixdavan
 
                 //作者资料
                 item.AuthorID = Convert.ToInt32(r["AuthorID"]);
-                item.AuthorQQ = ic(r["Oicq"].ToString(), t[7], "");
-                item.AuthorIcq = ic(r["icq"].ToString(), t[8], "");
-                item.AuthorMsn = ic(r["msn"].ToString(), t[9], "");
-                item.AuthorAim = ic(r["aim"].ToString(), t[10], "");
-                item.AuthorYim = ic(r["yim"].ToString(), t[11], "");
-                item.AuthorWeb = ic(r["homepage"].ToString(), t[12], r["homepage"].ToString());
-                item.AuthorEmail = ic(r["UserEmail"].ToString(), t[13], "mailto:" + r["UserEmail"]);
+                item.AuthorQQ = ContactIcon(r["Oicq"].ToString(), texts[7], "");
+                item.AuthorIcq = ContactIcon(r["icq"].ToString(), texts[8], "");
+                item.AuthorMsn = ContactIcon(r["msn"].ToString(), texts[9], "");
+                item.AuthorAim = ContactIcon(r["aim"].ToString(), texts[10], "");
+                item.AuthorYim = ContactIcon(r["yim"].ToString(), texts[11], "");
+                item.AuthorWeb = ContactIcon(r["homepage"].ToString(), texts[12], r["homepage"].ToString());
+                item.AuthorEmail = ContactIcon(r["UserEmail"].ToString(), texts[13], "mailto:" + r["UserEmail"]);
                 if (ShowOnline)
                 {
                     bool male = r["Sex"].ToString() == "1";
-                    string pic = kOnline.UserIsOnline(item.AuthorID) ? (male ? t[14] : t[16]) : (male ? t[15] : t[17]);
+                    string pic = kOnline.UserIsOnline(item.AuthorID) ? (male ? texts[14] : texts[16]) : (male ? texts[15] : texts[17]);
                     if (pic.Length > 0) item.AuthorOnline = "<img src=\"" + pic + "\" alt=\"\" />";
                 }
                 if (r["face"].ToString().Length > 0)
@@ -102,7 +102,7 @@ namespace ixdavan
                 item.AuthorLocation = r["location"].ToString();
                 if (!hide && r["SignFlag"].ToString() == "1" && r["underwrite"].ToString().Length > 0)
                 {
-                    item.AuthorSign = t[18] + Global.ReplaceBadWord(kc.kbb_UBB(kc.kbb_UBB_Filter(r["underwrite"].ToString(), uc)));
+                    item.AuthorSign = texts[18] + Global.ReplaceBadWord(kc.kbb_UBB(kc.kbb_UBB_Filter(r["underwrite"].ToString(), uc)));
                 }
                 item.ThreadScores = bbsScores.Parse(r["Score"].ToString());
                 threads.Add(item);
@@ -167,7 +167,7 @@ namespace ixdavan
         /// <summary>
         /// 作者联系方式的图标: 有值时显示 pic (无图标时显示值本身), href 非空时加链接
         /// </summary>
-        private string ic(string value, string pic, string href)
+        private string ContactIcon(string value, string pic, string href)
         {
             if (value.Trim().Length == 0) return string.Empty;
             string html = (pic.Length > 0) ? "<img src=\"" + pic + "\" alt=\"" + HttpUtility.HtmlEncode(value.Trim()) + "\" title=\"" + HttpUtility.HtmlEncode(value.Trim()) + "\" />" : HttpUtility.HtmlEncode(value);

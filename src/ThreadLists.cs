@@ -21,8 +21,8 @@ namespace ixdavan
             if (ThreadID > 0)
             {
                 base.CreateChildControls();
-                doFormatString(ref t);
-                Control cl = ControlLoader.LoadControl(t[0], Page);
+                doFormatString(ref texts);
+                Control cl = ControlLoader.LoadControl(texts[0], Page);
                 InitTemplate(cl);
                 Controls.Add(cl);
             }
@@ -34,17 +34,17 @@ namespace ixdavan
 
         #region Public Propertys
 
-        private string[] t = new string[] { "", "", "", "user", "sms", "thread", "post", "", "", "", "", "", "", "", "", "", "", "", "" };
+        private string[] texts = new string[] { "", "", "", "user", "sms", "thread", "post", "", "", "", "", "", "", "", "", "", "", "", "" };
 
         public string Template
         {
             get
             {
-                return t[0];
+                return texts[0];
             }
             set
             {
-                t[0] = value;
+                texts[0] = value;
             }
         }
 
@@ -52,11 +52,11 @@ namespace ixdavan
         {
             get
             {
-                return t[1];
+                return texts[1];
             }
             set
             {
-                t[1] = value;
+                texts[1] = value;
             }
         }
 
@@ -64,22 +64,22 @@ namespace ixdavan
         {
             get
             {
-                return t[2];
+                return texts[2];
             }
             set
             {
-                t[2] = value;
+                texts[2] = value;
             }
         }
         public string UserPage
         {
             get
             {
-                return t[3];
+                return texts[3];
             }
             set
             {
-                t[3] = value;
+                texts[3] = value;
             }
         }
 
@@ -87,11 +87,11 @@ namespace ixdavan
         {
             get
             {
-                return t[5];
+                return texts[5];
             }
             set
             {
-                t[5] = value;
+                texts[5] = value;
             }
         }
 
@@ -99,11 +99,11 @@ namespace ixdavan
         {
             get
             {
-                return t[4];
+                return texts[4];
             }
             set
             {
-                t[4] = value;
+                texts[4] = value;
             }
         }
 
@@ -111,22 +111,22 @@ namespace ixdavan
         {
             get
             {
-                return t[6];
+                return texts[6];
             }
             set
             {
-                t[6] = value;
+                texts[6] = value;
             }
         }
         public string AimPic
         {
             get
             {
-                return t[10];
+                return texts[10];
             }
             set
             {
-                t[10] = value;
+                texts[10] = value;
             }
         }
 
@@ -134,11 +134,11 @@ namespace ixdavan
         {
             get
             {
-                return t[11];
+                return texts[11];
             }
             set
             {
-                t[11] = value;
+                texts[11] = value;
             }
         }
 
@@ -146,11 +146,11 @@ namespace ixdavan
         {
             get
             {
-                return t[9];
+                return texts[9];
             }
             set
             {
-                t[9] = value;
+                texts[9] = value;
             }
         }
 
@@ -158,11 +158,11 @@ namespace ixdavan
         {
             get
             {
-                return t[8];
+                return texts[8];
             }
             set
             {
-                t[8] = value;
+                texts[8] = value;
             }
         }
 
@@ -170,11 +170,11 @@ namespace ixdavan
         {
             get
             {
-                return t[7];
+                return texts[7];
             }
             set
             {
-                t[7] = value;
+                texts[7] = value;
             }
         }
 
@@ -182,11 +182,11 @@ namespace ixdavan
         {
             get
             {
-                return t[12];
+                return texts[12];
             }
             set
             {
-                t[12] = value;
+                texts[12] = value;
             }
         }
 
@@ -194,22 +194,22 @@ namespace ixdavan
         {
             get
             {
-                return t[13];
+                return texts[13];
             }
             set
             {
-                t[13] = value;
+                texts[13] = value;
             }
         }
         public string OnlineMalePic
         {
             get
             {
-                return t[14];
+                return texts[14];
             }
             set
             {
-                t[14] = value;
+                texts[14] = value;
             }
         }
 
@@ -217,11 +217,11 @@ namespace ixdavan
         {
             get
             {
-                return t[15];
+                return texts[15];
             }
             set
             {
-                t[15] = value;
+                texts[15] = value;
             }
         }
 
@@ -229,11 +229,11 @@ namespace ixdavan
         {
             get
             {
-                return t[16];
+                return texts[16];
             }
             set
             {
-                t[16] = value;
+                texts[16] = value;
             }
         }
 
@@ -241,24 +241,24 @@ namespace ixdavan
         {
             get
             {
-                return t[17];
+                return texts[17];
             }
             set
             {
-                t[17] = value;
+                texts[17] = value;
             }
         }
 
-        private bool su = true;
+        private bool showOnline = true;
         public bool ShowOnline
         {
             get
             {
-                return su;
+                return showOnline;
             }
             set
             {
-                su = value;
+                showOnline = value;
             }
         }
 
@@ -266,16 +266,15 @@ namespace ixdavan
         {
             get
             {
-                return t[18];
+                return texts[18];
             }
             set
             {
-                t[18] = value;
+                texts[18] = value;
             }
         }
         #endregion
 
-        private StringBuilder sbb = new StringBuilder();
         DataTable aBackupFileList = null;
         DataTable tThreadFileList = null;
         kCode kc = new kCode();
@@ -292,37 +291,36 @@ namespace ixdavan
                     rpt.DataSource = thread.ThreadScores;
                     rpt.DataBind();
                 }
-                Literal theOther1 = (Literal)e.Item.FindControl("NoAttUA");
-                bool UserAllowDown = UserAllowDownUpfile;
-                if (UserAllowDown == true)
+                Literal noAttachmentUA = (Literal)e.Item.FindControl("NoAttUA");
+                if (UserAllowDownUpfile)
                 {
                     rpt = (RepeaterPlus)e.Item.FindControl("ThreadAttachment");
                     if (rpt != null && tThreadFileList != null)
                     {
-                        DataView aPointSystem_PostP = tThreadFileList.DefaultView;
-                        aPointSystem_PostP.RowFilter = string.Empty;
-                        if (aPointSystem_PostP.Count > 0)
+                        DataView files = tThreadFileList.DefaultView;
+                        files.RowFilter = string.Empty;
+                        if (files.Count > 0)
                         {
-                            aPointSystem_PostP.RowFilter = "File_bbsID=" + thread.ThreadID;
+                            files.RowFilter = "File_bbsID=" + thread.ThreadID;
                             string aExcluded = excludedFiles[thread.ThreadID.ToString()];
                             if (aExcluded != null)
                             {
-                                aPointSystem_PostP.RowFilter = aPointSystem_PostP.RowFilter + " AND File_ID<>" + aExcluded.Replace(",", " AND File_ID<>");
+                                files.RowFilter = files.RowFilter + " AND File_ID<>" + aExcluded.Replace(",", " AND File_ID<>");
                             }
                         }
-                        rpt.DataSource = aPointSystem_PostP;
+                        rpt.DataSource = files;
                         rpt.DataBind();
                     }
-                    if (theOther1 != null)
+                    if (noAttachmentUA != null)
                     {
-                        theOther1.Visible = false;
+                        noAttachmentUA.Visible = false;
                     }
                 }
                 else
                 {
-                    if (theOther1 != null)
+                    if (noAttachmentUA != null)
                     {
-                        theOther1.Visible = tThreadFileList.Select("File_bbsID=" + thread.ThreadID).Length > 0;
+                        noAttachmentUA.Visible = tThreadFileList.Select("File_bbsID=" + thread.ThreadID).Length > 0;
                     }
                 }
             }

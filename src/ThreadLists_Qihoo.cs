@@ -10,17 +10,17 @@ namespace ixdavan
 {
     public class ThreadLists_Qihoo : PageControl
     {
-        private string[] t = new string[] { "thread", "forum" };
+        private string[] texts = new string[] { "thread", "forum" };
 
         public string ThreadPage
         {
             get
             {
-                return t[0];
+                return texts[0];
             }
             set
             {
-                t[0] = value;
+                texts[0] = value;
             }
         }
 
@@ -28,11 +28,11 @@ namespace ixdavan
         {
             get
             {
-                return t[1];
+                return texts[1];
             }
             set
             {
-                t[1] = value;
+                texts[1] = value;
             }
         }
 

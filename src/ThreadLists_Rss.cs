@@ -10,12 +10,12 @@ namespace ixdavan
 {
     public class ThreadLists_Rss : PageControl
     {
-        private string sss = "thread";
+        private string threadPage = "thread";
 
         public string ThreadPage
         {
-            get { return sss; }
-            set { sss = value; }
+            get { return threadPage; }
+            set { threadPage = value; }
         }
         private StringBuilder sbb = new StringBuilder();
         protected override void CreateChildControls()
