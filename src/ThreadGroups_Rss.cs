@@ -27,9 +27,8 @@ namespace ixdavan
             kCode kc = new kCode();
             string aTitle = string.Empty;
             string hu = Global.GetHandlerUrl(false);
-            foreach (DataRow dr in aT.Rows)
+            foreach (DataRow dRow in aT.Rows)
             {
-                DataRow dRow = dr;
                 aTitle = kc.kbb_UnHTML(Global.ReplaceBadWord(kc.kbb_UBB(dRow["Topic"].ToString())));
                 sbb.Append("\r\n  <item>\r\n    <title>" + Context.Server.HtmlEncode(aTitle) + "</title> \r\n    <link>" + Context.Server.HtmlEncode(hu + ForumUrlManager.getNavigateUrl("?p=" + ThreadPage + "&ThreadID=" + dRow["ThreadID"].ToString())) + "</link> \r\n    <pubDate>" + ((DateTime)dRow["Adddate"]).ToString("r") + "</pubDate> \r\n    <description>To browse this information please click the headline.</description>\r\n  </item>");
             }

@@ -16,9 +16,8 @@ namespace ixdavan
             DataTable aT = FunctionModules.ThreadGroupsModule.getData(this);
             kCode kc = new kCode();
             string aTitle = string.Empty;
-            foreach (DataRow dr in aT.Rows)
+            foreach (DataRow dRow in aT.Rows)
             {
-                DataRow dRow = dr;
                 aTitle = kc.kbb_UnHTML(Global.ReplaceBadWord(kc.kbb_UBB(dRow["Topic"].ToString())));
                 sbb.Append("\r\n" + aTitle + " - " + dRow["Author"].ToString() + " (" + dRow["Adddate"].ToString() + ")");
             }

@@ -24,9 +24,8 @@ namespace ixdavan
             kCode kc = new kCode();
             string aTitle = string.Empty;
             string hu = Global.GetHandlerUrl(false);
-            foreach (System.Data.DataRow dr in aT.Rows)
+            foreach (System.Data.DataRow dRow in aT.Rows)
             {
-                System.Data.DataRow dRow = dr;
                 aTitle = kc.kbb_UnHTML(Global.ReplaceBadWord(kc.kbb_UBB(dRow["Topic"].ToString())));
                 sbb.Append("\r\n  <item>\r\n    <title>" + Context.Server.HtmlEncode(aTitle) + "</title> \r\n    <link>" + Context.Server.HtmlEncode(hu + ForumUrlManager.getNavigateUrl("?p=" + ThreadPage + "&" + Global.Forum_URL((int)dRow["ID"], ThreadID, ForumID, ThreadFlag, PageMeta, ThreadPostTable, "&"))) + "</link> \r\n    <pubDate>" + ((DateTime)dRow["Adddate"]).ToString("r") + "</pubDate> \r\n    <description>To browse this information please click the headline.</description>\r\n  </item>");
             }

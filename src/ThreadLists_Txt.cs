@@ -35,7 +35,6 @@ namespace ixdavan
 						string[] text = getText(this, rows, dbEngine, kBB);
 						Title = text[0];
 						Body = text[1];
-						StringBuilder String = outputText;
 						string[] ttps = {
 							 "\r\n",
 							 rows["Author"].ToString(),
@@ -47,7 +46,7 @@ namespace ixdavan
 							 Body,
 							 "\r\n\r\n----------------------------------------"
 						};
-						String.Append(string.Concat(ttps));
+						outputText.Append(string.Concat(ttps));
 					}
 				}
 			}
