@@ -25,7 +25,7 @@ namespace ixdavan {
 			}
 
 			if (parentID < 0)
-				return getForumNav(currentID,1,-parentID);
+				return getSubBoardMenu(currentID,1,-parentID);
 
 			DataRow[] rows = Utility.kCache.Instance.searchRows(null, Utility.kCache.cacheTable.cacheBoard, "ClassID=" + parentID.ToString(), "Order ASC", 0, 0);
 			for (int I = 0; I < rows.Length; I++)
@@ -35,7 +35,7 @@ namespace ixdavan {
 					s += "<a>"+_DataFormat[11]+dr["BoardTitle"].ToString()+"</a><br />";
 				else
 					s += "<a href=\""+ixdavan.UrlManager.ForumUrlManager.getNavigateUrl("?p="+_DataFormat[2]+"&amp;ForumID="+dr["BoardID"])+"\">"+_DataFormat[11]+dr["BoardTitle"].ToString()+"</a><br />";
-				s += getForumNav(currentID,1,(int)dr["BoardID"]);
+				s += getSubBoardMenu(currentID,1,(int)dr["BoardID"]);
 			}
 			return s;
 		}

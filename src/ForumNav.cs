@@ -179,7 +179,7 @@ namespace ixdavan {
 			return sb.ToString();
 		}
 
-		private string getForumNav(int currentID,int depth,int classID)
+		private string getSubBoardMenu(int currentID,int depth,int classID)
 		{
 			string s="";
 			string s1="";
@@ -195,7 +195,7 @@ namespace ixdavan {
 					s += "<a>"+_DataFormat[12]+s1+_DataFormat[14]+dr["BoardTitle"].ToString()+"</a><br />";
 				else
 					s += "<a href=\""+ixdavan.UrlManager.ForumUrlManager.getNavigateUrl("?p="+_DataFormat[2]+"&amp;ForumID="+dr["BoardID"])+"\">"+_DataFormat[12]+s1+_DataFormat[14]+dr["BoardTitle"].ToString()+"</a><br />";
-				s += getForumNav(currentID,depth+1,(int)dr["BoardID"]);
+				s += getSubBoardMenu(currentID,depth+1,(int)dr["BoardID"]);
 			}
 
 			return s;

@@ -40,7 +40,7 @@ namespace ixdavan
 			}
 			if (parameters["p"]==null && parameters["Logout"]!=null)
 			{
-				_Logou(int.Parse(parameters["Logout"]));
+				_Logout(int.Parse(parameters["Logout"]));
 				return;
 			}
 			#region 投票
@@ -70,7 +70,7 @@ namespace ixdavan
 
 		private void _LoadReplay(int LoadReplay,string ThreadPage,string UserPage,string TreeNodePic,string TreeNodePic1,string TableUse,int Blank,string TreeNodeString,string TreeNodeString1,string Hide)
 		{
-			bool __DeclareRetry = false;
+			bool hasReplies = false;
 			string ReplayBody = "";
 			bool IsPage = false;
 			if (HttpContext.Current.Request.QueryString["Page"]!=null && Global.IsInteger(HttpContext.Current.Request.QueryString["Page"]))
@@ -122,7 +122,7 @@ namespace ixdavan
 						SqlParam[0][1] = 1;
 						SqlParam[0][2] = LoadReplay;
 						string Flag = torralin_sql.query_single("SELECT Flag FROM torralin_Thread WHERE ThreadID=@ThreadID",SqlParam,"ixdavan_LoadReplayTFlag")[0];
-						__DeclareRetry = true;
+						hasReplies = true;
 						for (int i=0;i<_ReplaySet.Length;i++)
 						{
 							ReplayBody = ReplayBody+Indent+"<img src=\""+HttpUtility.HtmlAttributeEncode(TreeNodePic)+"\" align=\"absmiddle\" border=\"0\" alt=\"\" /><a href=\"?p="+HttpUtility.UrlEncode(ThreadPage)+"&amp;"+Global.Forum_URL(int.Parse(_ReplaySet[i][0]),LoadReplay,int.Parse(_ReplaySet[i][1]),Flag,"Page",TableUse)+"\" target=\"_parent\">"+_Code.kbb_HTML(_ReplaySet[i][2],false,false)+"</a> - <a href=\"?p="+HttpUtility.UrlEncode(UserPage)+"&amp;UserName="+HttpUtility.UrlEncode(_ReplaySet[i][3])+"\">"+HttpUtility.HtmlEncode(_ReplaySet[i][3])+"</a> <em>("+_ReplaySet[i][4]+")</em>";
@@ -156,7 +156,7 @@ namespace ixdavan
 				"<meta http-equiv=\"Content-Type\" content=\"text/html; charset=utf-8\" />\r\n"+
 				"</head>\r\n"+
 				"<body>\r\n");
-			if (__DeclareRetry || Hide=="Off")
+			if (hasReplies || Hide=="Off")
 			{
 				HttpContext.Current.Response.Write(
 					"\r\n<script type=\"text/javascript\">\r\n<!--\r\nvar isPage="+(IsPage ? "true" : "false")+";\r\n"+
@@ -200,7 +200,7 @@ namespace ixdavan
 			Global.RedirectPage(HttpContext.Current.Request.QueryString["Url"]!=null ? HttpContext.Current.Request.QueryString["Url"] : "?");
 		}
 
-		private void _Logou(int r)
+		private void _Logout(int r)
 		{
 			switch (r)
 			{

@@ -130,20 +130,20 @@ namespace ixdavan
 			string page_id = HttpContext.Current.Request.QueryString["p"];
 			if (Global_PageInfo[1].Length>0) page_id = Global_PageInfo[1];
 			if (page_id==null || page_id.Length==0) page_id = skinTable.Rows[0]["DefaultPage"].ToString();
-			string __DeclareErrMsg = _CheckAccess();
+			string accessErr = _CheckAccess();
 			#region 判断当前页面是否禁止
-			if (__DeclareErrMsg.Length>0)
+			if (accessErr.Length>0)
 			{
 				try
 				{
 					if (skinTable.Rows[0][page_id].ToString().Split('|')[3]=="0")
 					{
-						_doWriteTemplate(kLang.Instance["Kernel","InitilizeErr_Title"],__DeclareErrMsg);
+						_doWriteTemplate(kLang.Instance["Kernel","InitilizeErr_Title"],accessErr);
 					}
 				}
 				catch
 				{
-					_doWriteTemplate(kLang.Instance["Kernel","InitilizeErr_Title"],__DeclareErrMsg);
+					_doWriteTemplate(kLang.Instance["Kernel","InitilizeErr_Title"],accessErr);
 				}
 			}
 			#endregion
