@@ -35,7 +35,7 @@ namespace ixdavan
                 s = string.Concat(s, "<div style=\"display:none;\" id=\"onlineListString\"><div style=\"width:240px;margin-left:18px;border:1px solid black;background-color:lightyellow;color:black;padding:2px;\">", _s[2], "</div></div>");
                 if (_b[0])
                 {
-                    object[] objArray8 = new object[] {
+                    s = string.Concat(new object[] {
                         s,
                         "\n<script type=\"text/javascript\">\nfunction __doOnlineList(){\nwindow.frames[\"hiddenframe\"].location.replace(\"?OnlineList=",
                         forumId.ToString(),
@@ -64,8 +64,7 @@ namespace ixdavan
                         "&HRcolor=",
                         HttpUtility.UrlEncode(_s[6]),
                         "\");\n}\nsetTimeout(\"__doOnlineList();\",0);\n</script>\n"
-                    };
-                    s = string.Concat(objArray8);
+                    });
                 }
             }
             else if ((_Type == SType.NormalList) || (_Type == SType.NormalTable))
@@ -120,7 +119,7 @@ namespace ixdavan
                 for (int index = 0; index < rows.Length; index++)
                 {
                     DataRow row = rows[index];
-                    if ((showMode == 3) && (column == rowSize))
+                    if ((showMode == (int)SType.NormalTable) && (column == rowSize))
                     {
                         html += "</tr><tr>";
                         column = 0;
@@ -174,7 +173,7 @@ namespace ixdavan
                         userNameHtml = userName;
                         isMember = false;
                     }
-                    if (showMode == 3)
+                    if (showMode == (int)SType.NormalTable)
                     {
                         html = html + "<td width=\"" + (100 / Math.Max(rowSize, 1)) + "%\" colspan=\"1\" style=\"font-family: Tahoma; font-size: 12px; line-height: 15px;\">&nbsp;";
                     }
@@ -184,7 +183,7 @@ namespace ixdavan
                     }
                     if (showPopMenu)
                     {
-                        string[] strArray7 = new string[] {
+                        html = string.Concat(new string[] {
                             html,
                             "<a onmouseover=\"showmenu(event,modify('",
                             HttpUtility.HtmlAttributeEncode(HttpUtility.JavaScriptStringEncode(string.Concat(new string[] { forumText, osText, browserText, firstTimeText, activeTimeText, ipText, addressText, this["OnlineList_UserAnalyzeString"], displayName }))),
@@ -201,8 +200,7 @@ namespace ixdavan
                             "','",
                             this["OnlineList_ProfileLink"],
                             "'));\" style=\"cursor: hand;\" onmouseout=\"delayhidemenu();\">"
-                        };
-                        html = string.Concat(strArray7);
+                        });
                     }
                     else
                     {
@@ -215,17 +213,17 @@ namespace ixdavan
                         html += ">";
                     }
                     html = html + row[13].ToString().Replace("{0}", userNameHtml) + "</a>";
-                    if (showMode == 3)
+                    if (showMode == (int)SType.NormalTable)
                     {
                         html = html + "</td>";
                     }
-                    else if (showMode == 1)
+                    else if (showMode == (int)SType.NormalList)
                     {
                         html += " ";
                     }
                     column++;
                 }
-                if (showMode == 3)
+                if (showMode == (int)SType.NormalTable)
                 {
                     for (int k = 0; k < (rowSize - column); k++)
                     {
@@ -245,10 +243,10 @@ namespace ixdavan
                 {
                     pageCount = total / pageSize;
                 }
-                if ((pageCount > 1) && (html.Length > 0) && ((showMode == 3) || (showMode == 1)))
+                if ((pageCount > 1) && (html.Length > 0) && ((showMode == (int)SType.NormalTable) || (showMode == (int)SType.NormalList)))
                 {
                     string pagerText = this["OnlineList_Pager"].Replace("{0}", total.ToString()).Replace("{1}", pageSize.ToString()).Replace("{2}", pageCount.ToString()).Replace("{3}", page.ToString()).Replace("{4}", pager.page_component(page, pageCount, pageSize, total, pager.LinkUrl, "Page", "hiddenframe"));
-                    if (showMode == 3)
+                    if (showMode == (int)SType.NormalTable)
                     {
                         html = html + "<table cellSpacing=\"0\" cellPadding=\"0\" width=\"100%\"><tr><td style=\"font-family: Tahoma; font-size: 12px; line-height: 15px;\"><hr size=\"1\"" + ((hrColor.Trim().Length > 0) ? (" color=\"" + hrColor + "\"") : "") + " /></td></tr><tr><td style=\"font-family: Tahoma; font-size: 12px; line-height: 15px;\">&nbsp;&nbsp;" + pagerText + "</td></tr></table>";
                     }
@@ -258,7 +256,7 @@ namespace ixdavan
                     }
                 }
             }
-            if (showMode == 3)
+            if (showMode == (int)SType.NormalTable)
             {
                 html = "<table cellSpacing=\"0\" cellPadding=\"0\" width=\"100%\"><tr>" + html + "</tr></table>";
             }
