@@ -18,27 +18,24 @@ namespace ixdavan
             base.CreateChildControls();
 
 
-            ForumControlUI xx=new ForumControlUI();
+            ForumControlUI formatter=new ForumControlUI();
 
 
-            DataTable xs;
+            DataTable tables;
 
             string key=Utility.Config.Instance.Const_String[10].ToString()+"_TableList";
 
             if (HttpContext.Current.Cache[key]==null)
             {
-                Cache ff=HttpContext.Current.Cache;
-                string command_000="SELECT Table_Name,Table_String FROM torralin_TableList";
-                Sql sqlJazzy=SqlProvider.createInstance ();
-                xs=sqlJazzy.query_multiline_DataTable (command_000,Utility.Config.Instance.Const_String[10].ToString()+"_TableList");
-                ff.Insert(key, xs,null,DateTime.Now.AddMonths(1), System.TimeSpan.Zero);
+                tables=SqlProvider.createInstance().query_multiline_DataTable("SELECT Table_Name,Table_String FROM torralin_TableList",Utility.Config.Instance.Const_String[10].ToString()+"_TableList");
+                HttpContext.Current.Cache.Insert(key, tables,null,DateTime.Now.AddMonths(1), System.TimeSpan.Zero);
             }
             else
             {
-                xs=(DataTable)HttpContext.Current.Cache[key];
+                tables=(DataTable)HttpContext.Current.Cache[key];
             }
 
-            this.DataSource=xs;   
+            this.DataSource=tables;   
 
             this.DataValueField="Table_Name";
             this.DataTextField="Table_String";
@@ -47,15 +44,11 @@ namespace ixdavan
 
             string str=ShowTitle;
 
-            xx.doFormatString (ref str);
+            formatter.doFormatString (ref str);
 
             if (str.Length > 0)
             {
-                ListItemCollection p=this.Items;
-
-                int i=0;
-
-                p.Insert (i,new ListItem(str,Utility.Config.Instance.Const_String[24]));
+                this.Items.Insert (0,new ListItem(str,Utility.Config.Instance.Const_String[24]));
             }
 
         }
