@@ -43,7 +43,7 @@ namespace ixdavan
             }
             else if ((HttpContext.Current.Request.QueryString["Type"] == "0") || HttpContext.Current.Request.QueryString["Type"] == "1")
             {
-                this.VerifyLine();
+                this.DrawVoteChart();
             }
         }
 
@@ -70,14 +70,11 @@ namespace ixdavan
             ixdavan.Utility.CaptchaImage image = new ixdavan.Utility.CaptchaImage(str, width, height,"Century Schoolbook");
             this.Response.Clear();
             this.Response.ContentType = "image/jpeg";
-            Bitmap image2 = image.Image;
-            Stream outputStream = this.Response.OutputStream;
-            ImageFormat jpeg = ImageFormat.Jpeg;
-            image2.Save(outputStream, jpeg);
+            image.Image.Save(this.Response.OutputStream, ImageFormat.Jpeg);
             image.Dispose();
         }
 
-        private void VerifyLine()
+        private void DrawVoteChart()
         {
             this.mWidth = Convert.ToInt32(HttpContext.Current.Request.QueryString["Width"]);
             this.mHeight = Convert.ToInt32(HttpContext.Current.Request.QueryString["Height"]);
@@ -87,11 +84,9 @@ namespace ixdavan
             {
                 itemData[i] = Convert.ToInt32(strArray[i]);
             }
-            string[] strArray3 = HttpContext.Current.Request.QueryString["Body"].Split(new char[] { '|' });
-            this.add_item(strArray3, itemData);
+            this.add_item(HttpContext.Current.Request.QueryString["Body"].Split(new char[] { '|' }), itemData);
             this.mCenterText = HttpContext.Current.Request.QueryString["Topic"];
-            bool flag = this.draw();
-            if (!flag)
+            if (!this.draw())
             {
                 HttpContext.Current.Response.Write(this.ErrMsg);
             }
