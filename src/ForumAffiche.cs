@@ -25,15 +25,15 @@ namespace ixdavan
         }
         public string AffichePage
         {
-            get { return sformat[(int)fs.affichecss]; }
-            set { sformat[(int)fs.affichecss] = value; }
+            get { return sformat[(int)fs.affichepage]; }
+            set { sformat[(int)fs.affichepage] = value; }
         }
         public string ShowDefault
         {
             get { return sformat[(int)fs.none]; }
             set { sformat[(int)fs.none] = value; }
         }
-        enum fs { affichecss, picurl, none }
+        enum fs { affichepage, picurl, none }
         int iForumID;
         public ForumAffiche()
         {
@@ -109,9 +109,9 @@ namespace ixdavan
         {
             string[] vr = new string[5];
 
-            vr[0] = (sformat[1].Length > 0 ? "<img src=\"" + sformat[1] + "\" alt=\"\" /> " : "");
+            vr[0] = (sformat[(int)fs.picurl].Length > 0 ? "<img src=\"" + sformat[(int)fs.picurl] + "\" alt=\"\" /> " : "");
 
-            vr[1] = ((int)row["AfficheID"] != 0) ? "<a href=\"" + UrlManager.ForumUrlManager.getNavigateUrl("?p=" + sformat[0] + "&amp;ForumID=" + iForumID + "&amp;AfficheID=" + row["AfficheID"]) + "\">" + topicHtml(row) + "</a>" : topicHtml(row);
+            vr[1] = ((int)row["AfficheID"] != 0) ? "<a href=\"" + UrlManager.ForumUrlManager.getNavigateUrl("?p=" + sformat[(int)fs.affichepage] + "&amp;ForumID=" + iForumID + "&amp;AfficheID=" + row["AfficheID"]) + "\">" + topicHtml(row) + "</a>" : topicHtml(row);
 
             vr[2] = " (";
 
@@ -127,9 +127,9 @@ namespace ixdavan
 
             par[0] = "<div style=\"text-align: center;\">";
 
-            par[1] = (sformat[1].Length > 0 ? "<img src=\"" + sformat[1] + "\" alt=\"\" /> " : "");
+            par[1] = (sformat[(int)fs.picurl].Length > 0 ? "<img src=\"" + sformat[(int)fs.picurl] + "\" alt=\"\" /> " : "");
 
-            par[2] = ((int)row["AfficheID"] != 0) ? "<a href=\"" + UrlManager.ForumUrlManager.getNavigateUrl("?p=" + sformat[0] + "&amp;ForumID=" + iForumID + "&amp;AfficheID=" + row["AfficheID"]) + "\">" + topicHtml(row) + "</a>" : topicHtml(row);
+            par[2] = ((int)row["AfficheID"] != 0) ? "<a href=\"" + UrlManager.ForumUrlManager.getNavigateUrl("?p=" + sformat[(int)fs.affichepage] + "&amp;ForumID=" + iForumID + "&amp;AfficheID=" + row["AfficheID"]) + "\">" + topicHtml(row) + "</a>" : topicHtml(row);
 
             par[3] = " (";
 
@@ -148,9 +148,9 @@ namespace ixdavan
 
             html += "/Fader.js\" type=\"text/javascript\"></script>\r\n<script type=\"text/javascript\">\r\n<!--\r\nprefix=\"\";\r\narNews = [\"<acronym>";
 
-            html += (sformat[1].Length > 0 ? "<img src='" + sformat[1] + "' alt='' /> " : "");
+            html += (sformat[(int)fs.picurl].Length > 0 ? "<img src='" + sformat[(int)fs.picurl] + "' alt='' /> " : "");
 
-            html += ((int)row["AfficheID"] != 0) ? "<a href='" + UrlManager.ForumUrlManager.getNavigateUrl("?p=" + sformat[0] + "&amp;ForumID=" + iForumID + "&amp;AfficheID=" + row["AfficheID"]) + "'>" + HttpUtility.JavaScriptStringEncode(topicHtml(row)) + "</a>" : HttpUtility.JavaScriptStringEncode(topicHtml(row));
+            html += ((int)row["AfficheID"] != 0) ? "<a href='" + UrlManager.ForumUrlManager.getNavigateUrl("?p=" + sformat[(int)fs.affichepage] + "&amp;ForumID=" + iForumID + "&amp;AfficheID=" + row["AfficheID"]) + "'>" + HttpUtility.JavaScriptStringEncode(topicHtml(row)) + "</a>" : HttpUtility.JavaScriptStringEncode(topicHtml(row));
 
             html += " (";
 
@@ -165,9 +165,9 @@ namespace ixdavan
 
             ze[0] = "<marquee onmouseover=\"this.stop();\" onmouseout=\"this.start();\" scrollamount=\"3\">";
 
-            ze[1] = (sformat[1].Length > 0 ? "<img src=\"" + sformat[1] + "\" alt=\"\" /> " : "");
+            ze[1] = (sformat[(int)fs.picurl].Length > 0 ? "<img src=\"" + sformat[(int)fs.picurl] + "\" alt=\"\" /> " : "");
 
-            ze[2] = ((int)row["AfficheID"] != 0) ? "<a href=\"" + UrlManager.ForumUrlManager.getNavigateUrl("?p=" + sformat[0] + "&amp;ForumID=" + iForumID + "&amp;AfficheID=" + row["AfficheID"]) + "\">" + topicHtml(row) + "</a>" : topicHtml(row);
+            ze[2] = ((int)row["AfficheID"] != 0) ? "<a href=\"" + UrlManager.ForumUrlManager.getNavigateUrl("?p=" + sformat[(int)fs.affichepage] + "&amp;ForumID=" + iForumID + "&amp;AfficheID=" + row["AfficheID"]) + "\">" + topicHtml(row) + "</a>" : topicHtml(row);
 
             ze[3] = " (";
 
