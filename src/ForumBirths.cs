@@ -39,8 +39,7 @@ namespace ixdavan
             RepeaterPlus rp = (RepeaterPlus)c.FindControl("ForumBirth");
             if (rp != null)
             {
-                System.Web.Caching.Cache ws = HttpContext.Current.Cache;
-                rp.DataSource = (System.Collections.ArrayList)ws[Utility.Config.Instance.Const_String[10] + "_Birth"];
+                rp.DataSource = (System.Collections.ArrayList)HttpContext.Current.Cache[cacheKey];
                 rp.DataBind();
             }
 

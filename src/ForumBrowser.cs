@@ -110,11 +110,9 @@ namespace ixdavan{
 
         private void InitBrowserTree()
         {
-            System.Web.UI.WebControls.ListItemCollection ic = Items;
-            ic.Clear();
+            Items.Clear();
 
-            int RootID = rootID;
-            this.BrowserBoards(RootID);
+            this.BrowserBoards(rootID);
             if (this.Page.IsPostBack == false && this.IsBrowser==true)
             {
                 int ClassID = -this.forumControl.ClassID;
@@ -217,9 +215,7 @@ namespace ixdavan{
 		protected override void OnInit(EventArgs e){
 			base.OnInit(e);
 
-			System.Web.HttpServerUtility ht = System.Web.HttpContext.Current.Server;
-			string[] cms = ixdavan.Utility.Config.Instance.Const_String;
-			string[] files = System.IO.Directory.GetFiles(ht.MapPath(cms[15]),FileFilter);
+			string[] files = System.IO.Directory.GetFiles(System.Web.HttpContext.Current.Server.MapPath(ixdavan.Utility.Config.Instance.Const_String[15]),FileFilter);
 			for(int i=0;i<files.Length;i++){
 				string file = files[i];
 				int p = file.LastIndexOf(System.IO.Path.DirectorySeparatorChar);
@@ -280,7 +276,7 @@ namespace ixdavan{
 				strfFile = new string[0] ;
 			}
 
-			strReturn = Convert.ToString(string.Join("|",strfDir) + "|||" + string.Join("|",strfFile));
+			strReturn = string.Join("|",strfDir) + "|||" + string.Join("|",strfFile);
 			LiteralControl li = new LiteralControl();
 			li.Text = strReturn.Replace("\\","\\\\");
 			Controls.Add(li);

@@ -58,10 +58,8 @@ namespace ixdavan {
         container = new ForumControlUIContainer(_DataFormatString);
 				if (_DataFormatString1.Length > 0) {
           InitVars1();
-          string _SubString=_DataFormatString1;
-					if (_SubString=="1") {
-            ITemplate _oItemTp2 = _oItemTp;
-            _oItemTp2.InstantiateIn(container);
+					if (_DataFormatString1=="1") {
+            _oItemTp.InstantiateIn(container);
 					} else {
             _oItemTp1.InstantiateIn(container);
 					}

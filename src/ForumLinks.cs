@@ -27,9 +27,8 @@ namespace ixdavan {
       Func_LoadControl=ControlLoader.LoadControl(vTemplate , Page);
       RepeaterPlus Rep=(RepeaterPlus)Func_LoadControl.FindControl("ForumLink");
       if (Rep!=null) {
-        RepeaterPlus Reps=Rep;         
-        Reps.DataSource=  (ArrayList)HttpContext.Current.Cache[My_cache_id] ;
-        Reps.DataBind();       
+        Rep.DataSource=  (ArrayList)HttpContext.Current.Cache[My_cache_id] ;
+        Rep.DataBind();       
       }  
       Controls.Add(Func_LoadControl);
       

@@ -41,8 +41,7 @@ namespace ixdavan.BaseClasses
 			if (info.Trim().Length>0)
 			{
 				info=Utility.kCode.R_js.Replace(info,"${text}\\'");
-				string temp=Utility.kCode.R_js1.Replace(info,"${left}\\\\${right}");
-				info=temp;
+				info=Utility.kCode.R_js1.Replace(info,"${left}\\\\${right}");
 				if (info.Substring(info.Length-1)=="\\" && info.Substring(info.Length-2,1)!="\\")
 					info+="\\";
 				this.Page.RegisterStartupScript("Info","\r\n"+"<script type=\"text/javascript\">\r\n"+"<!--\r\n"+"alert('"+info+"');\r\n"+"//-->\r\n"+"</script>\r\n");

@@ -323,8 +323,7 @@ namespace ixdavan.BaseClasses
 				kSession.setValue(kSession.cacheSession.U_UserPass,Config.Instance.Const_String[37]);
 			}
 
-			string strCount = kCookie.getValue("StatUserID");
-			kSession.setValue(kSession.cacheSession.U_StatID,Convert.ToInt64(strCount));
+			kSession.setValue(kSession.cacheSession.U_StatID,Convert.ToInt64(kCookie.getValue("StatUserID")));
 		}
 
 		/// <summary>

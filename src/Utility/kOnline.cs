@@ -84,10 +84,7 @@ namespace ixdavan.Utility
 			dr[16] = GetInfo(Location_2);
 			dr[17] = 0;
 			dr[18] = string.Empty;
-
-			System.DateTime _date_time = System.DateTime.Now;
-
-			dr[19] = _date_time.Ticks;
+			dr[19] = System.DateTime.Now.Ticks;
 
 			cache.insertRow(kCache.cacheTable.cacheOnline, dr, false);
 		}

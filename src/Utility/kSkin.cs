@@ -292,8 +292,7 @@ namespace ixdavan.Utility
 						return false;
 
 					string cv = kCookie.getValue("ClientVersion");
-					string[] ia = Config.Instance.Const_String;
-					if (cv == ia[29]) {
+					if (cv == Config.Instance.Const_String[29]) {
 						return true;
 					}
 				}
