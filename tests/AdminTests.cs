@@ -7,7 +7,7 @@ using Xunit;
 
 namespace ixdavan.Tests
 {
-    /// <summary>Back office, part 1 (issue 11): admin login, admins, forum settings, boards, access rules, user groups, points, categories.</summary>
+    /// <summary>Back office, the forum: admin login, admins, forum settings, boards, access rules, user groups, points, categories.</summary>
     [Collection("forum")]
     public class AdminTests
     {

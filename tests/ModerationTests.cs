@@ -7,7 +7,7 @@ using Xunit;
 
 namespace ixdavan.Tests
 {
-    /// <summary>Issue 10: moderation (C1 A_bbsEdit, C2 A_bbsMove, C3 A_bbsMoveMore, C4 A_bbsDeleteMore).</summary>
+    /// <summary>Moderation: editing, rating, moving and deleting threads (A_bbsEdit, A_bbsMove, A_bbsMoveMore, A_bbsDeleteMore).</summary>
     [Collection("forum")]
     public class ModerationTests
     {

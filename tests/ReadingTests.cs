@@ -6,7 +6,7 @@ using Xunit;
 
 namespace ixdavan.Tests
 {
-    /// <summary>Reading jobs: thread lists, threads, profiles, inline replies, feeds (issue 7).
+    /// <summary>Reading: thread lists, threads, profiles, inline replies, feeds.
     /// Boards, threads and posts are put into the database here; the forum caches boards, pinned threads,
     /// groups and settings, so each test reloads the application (web.config touched) after writing them.</summary>
     [Collection("forum")]

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace ixdavan.Tests
 {
-    /// <summary>URL rewriting in and out (skin "rewrite" has IsUrlReWrite 1), code translators, the forum hosted in a user control (issue 13).</summary>
+    /// <summary>URL rewriting in and out (skin "rewrite" has IsUrlReWrite 1), code translators, the forum hosted in a user control.</summary>
     [Collection("forum")]
     public class RewriteTests
     {

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace ixdavan.Tests
 {
-    /// <summary>Search (B14, B35), short messages (B17, B18, F1) and ForumServices.asmx (E2-E4, E6).</summary>
+    /// <summary>Search, short messages and ForumServices.asmx.</summary>
     [Collection("forum")]
     public class SearchSmsTests
     {

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace ixdavan.Tests
 {
-    /// <summary>Issue 4: the kernel jobs on Default.aspx (A1-A5, A13-A16), the board index and the class page (B6, B7).</summary>
+    /// <summary>The kernel on Default.aspx (views, skins and CSS, closed forum, online count, login cookie, copyright line), the board index and the class page.</summary>
     [Collection("forum")]
     public class StartTests
     {
@@ -149,7 +149,7 @@ namespace ixdavan.Tests
         [Fact]
         public void VisitorWithoutAValidLoginCookieIsAGuest()
         {
-            // the log-in from the remember-me cookie needs a member log-in to issue the cookie (issue 6)
+            // the log-in from the remember-me cookie needs a member log-in to issue the cookie
             Browser first = new Browser(site);
             Match before = Regex.Match(first.Get("Default.aspx"), @"会员 (\d+) 人，游客 (\d+) 人");
             Browser b = new Browser(site);

@@ -7,13 +7,13 @@ using Xunit;
 
 namespace ixdavan.Tests
 {
-    /// <summary>Back office, part 2 (issue 12): announcements, links, locked IPs, skins and CSS, post tables,
+    /// <summary>Back office, the site: announcements, links, locked IPs, skins and CSS, post tables,
     /// maintenance, files and the generic list grid.</summary>
     [Collection("forum")]
-    public class BackOffice2Tests
+    public class AdminSiteTests
     {
         readonly ForumSite site;
-        public BackOffice2Tests(ForumSite site) { this.site = site; }
+        public AdminSiteTests(ForumSite site) { this.site = site; }
 
         static string NewName(string prefix) { return prefix + Guid.NewGuid().ToString("N").Substring(0, 8); }
 
