@@ -12,7 +12,6 @@ namespace ixdavan {
 		private Control container;
     private ITemplate _oItemTp;		
 		private ITemplate _oItemTp1;
-    private kCode cs=new kCode();
     private string _DataFormatString=string.Empty;
     private string _DataFormatString1=string.Empty;
 

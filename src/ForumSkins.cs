@@ -31,21 +31,21 @@ namespace ixdavan
                 ForumSkin c;
                 ArrayList p=new ArrayList();
 
-                string skindefault=kItem.getValue( kItem.cacheItem.Skin_Name).ToString();
+                string currentSkin=kItem.getValue( kItem.cacheItem.Skin_Name).ToString();
 
-                DataRow[] xr=kSkin.Skin.Select("Visible=1");
+                DataRow[] rows=kSkin.Skin.Select("Visible=1");
 
-                for(int i=0;i<xr.Length;i++)
+                for(int i=0;i<rows.Length;i++)
                 {
-                    DataRow x=xr[i];
+                    DataRow row=rows[i];
 
                     c=new ForumSkin ();
 
-                    c.Name=x["Name"].ToString();
-                    c.Info=x["Info"].ToString();
-                    c.Path=x["Path"].ToString();
-                    c.IsNow=c.Name==skindefault?1:0;
-                    c.IsDefault=c.Name==Config.Instance.Const_String[11].ToString()?1:0;
+                    c.Name=row["Name"].ToString();
+                    c.Info=row["Info"].ToString();
+                    c.Path=row["Path"].ToString();
+                    c.IsNow=c.Name==currentSkin?1:0;
+                    c.IsDefault=c.Name==Config.Instance.Const_String[11]?1:0;
 
 
                     p.Add(c);
@@ -69,24 +69,24 @@ namespace ixdavan
 
                 SkinConfiguration.SkinCSSRow[] csss=kSkin.getAllCSS(skinname);
 
-                SkinConfiguration.SkinRow xs=kSkin.getSkin(skinname);
+                SkinConfiguration.SkinRow skin=kSkin.getSkin(skinname);
 
                 for(int i=0;i<csss.Length;i++)
                 {
-                    SkinConfiguration.SkinCSSRow fc=csss[i];
+                    SkinConfiguration.SkinCSSRow css=csss[i];
 				
                     c=new  ForumSkinCSS() ;
 
-                    c.Name =fc.Name;
-                    c.Info =fc.Info;
-                    c.Path =fc.Path;
+                    c.Name =css.Name;
+                    c.Info =css.Info;
+                    c.Path =css.Path;
 				
-                    string skindefault=kItem.getValue( kItem.cacheItem.CSS_Name).ToString();
+                    string currentCSS=kItem.getValue( kItem.cacheItem.CSS_Name).ToString();
 				
 
                     c.SkinName =skinname;
-                    c.IsNow =skindefault==fc.Name?1:0;
-                    c.IsDefault =xs.CSS==fc.Name?1:0;
+                    c.IsNow =currentCSS==css.Name?1:0;
+                    c.IsDefault =skin.CSS==css.Name?1:0;
 				
                     p.Add(c);
 

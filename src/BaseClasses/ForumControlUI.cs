@@ -381,18 +381,18 @@ namespace ixdavan.BaseClasses
 				#region 论坛管理访问限制--IsUserGID
 				if (UserAcceptForumSetting && ForumAccessIsUA)
 				{
-                    bool _Ising = false;
+                    bool isAllowed = false;
                     string[] ts = ForumAccessUserGID;
                     for (int j = 0; j < ts.Length; j++)
                     {
 						string s = ts[j];
 						if (s == UserGroupID.ToString() || s == UserParentGID.ToString())
 						{
-						    _Ising = true;
+						    isAllowed = true;
 							break;
 						}
 					}
-					if (!_Ising)
+					if (!isAllowed)
 					{
 						string[] namearray = ForumAccessUserName;
 						for (int j = 0; j < namearray.Length; j++)
@@ -400,12 +400,12 @@ namespace ixdavan.BaseClasses
 							string tmpuserName = namearray[j];
 							if (tmpuserName == UserName)
 							{
-								_Ising = true;
+								isAllowed = true;
 								break;
 							}
 						}
 					}
-					if (!_Ising)
+					if (!isAllowed)
 					{
 						Access_IsErr = true;
 						if (!IgnoreErr) Global._ERR_Page("<><><>" + kLang.Instance["ForumControlUI", "ForumUserGID_Err"]);
