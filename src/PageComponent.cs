@@ -10,7 +10,7 @@ namespace ixdavan
 {
   public class PageComponent : PageControl
   {
-    string[] CSS = {"",           // 0 : ControlTo
+    string[] texts = {"",           // 0 : ControlTo
                      "&nbsp;",     // 1 : SplitString
                      "<span style=\"font-family: Webdings;\">7</span>",    // 2  : PreviousString
                      "<span style=\"font-family: Webdings;\">8</span>",    // 3  : NextString
@@ -43,8 +43,8 @@ namespace ixdavan
     protected override void CreateChildControls()
     {
       base.CreateChildControls();
-      doFormatString(ref CSS);
-      System.Web.UI.Control tmpCtl = Utility.Global.GetCtl(Page, this.CSS[0]);
+      doFormatString(ref texts);
+      System.Web.UI.Control tmpCtl = Utility.Global.GetCtl(Page, this.texts[0]);
       if (tmpCtl != null)
       {
         PageControl DataControl = (PageControl)tmpCtl;
@@ -59,17 +59,17 @@ namespace ixdavan
       }
       if (this.Bounded)
       {
-        CSS[11] = CSS[11].Replace("{0}", this.ThisPage.ToString());
-        CSS[11] = CSS[11].Replace("{1}", this.TotalPage.ToString());
-        CSS[11] = CSS[11].Replace("{2}", this.ThisCount.ToString());
-        CSS[11] = CSS[11].Replace("{3}", this.TotalCount.ToString());
-        CSS[11] = CSS[11].Replace("{4}", this.LinkUrl);
-        CSS[11] = CSS[11].Replace("{5}", this.PageMeta);
-        if (CSS[11].IndexOf("{6}") != -1)
-          CSS[11] = CSS[11].Replace("{6}", this.page_component(this.ThisPage,this.TotalPage,this.ThisCount,this.TotalCount,this.LinkUrl,this.PageMeta,this.CSS[10]));
-        CSS[11] = CSS[11].Replace("{7}", PageSize.ToString());
+        texts[11] = texts[11].Replace("{0}", this.ThisPage.ToString());
+        texts[11] = texts[11].Replace("{1}", this.TotalPage.ToString());
+        texts[11] = texts[11].Replace("{2}", this.ThisCount.ToString());
+        texts[11] = texts[11].Replace("{3}", this.TotalCount.ToString());
+        texts[11] = texts[11].Replace("{4}", this.LinkUrl);
+        texts[11] = texts[11].Replace("{5}", this.PageMeta);
+        if (texts[11].IndexOf("{6}") != -1)
+          texts[11] = texts[11].Replace("{6}", this.page_component(this.ThisPage,this.TotalPage,this.ThisCount,this.TotalCount,this.LinkUrl,this.PageMeta,this.texts[10]));
+        texts[11] = texts[11].Replace("{7}", PageSize.ToString());
 
-        Controls.Add(new LiteralControl(CSS[11]));
+        Controls.Add(new LiteralControl(texts[11]));
       }
     }
 
@@ -89,8 +89,8 @@ namespace ixdavan
       {
         string js_end = "";
         System.Web.UI.Control HtmlForm = null;
-        if (this.CSS[12].Length > 0)
-          HtmlForm = Utility.Global.GetCtl(Page, this.CSS[12]);
+        if (this.texts[12].Length > 0)
+          HtmlForm = Utility.Global.GetCtl(Page, this.texts[12]);
         if (HtmlForm == null)
           js_end = "forms[0]";
         else
@@ -99,7 +99,7 @@ namespace ixdavan
         Page.RegisterClientScriptBlock("submit", form);
       }
 
-      if (this.CSS[4].Length > 0)
+      if (this.texts[4].Length > 0)
       {
         rst_str = String.Format(@"{0}<a {1}{2} title=""1""{3}>{4}</a>&nbsp;",
           new object[5] {rst_str, 
@@ -107,11 +107,11 @@ namespace ixdavan
             (this._PageMode == PMode.Link) ? 
               "href=\"" + UrlManager.ForumUrlManager.getNavigateUrl(link_url + page_meta + "=1") + "\"" : 
               "style=\"cursor: hand;\" onclick=\"__submit(1);\"",
-            (this.CSS[8].Length > 0) ? " class=\"" + this.CSS[8] + "\"" : "",
-            this.CSS[4]});
+            (this.texts[8].Length > 0) ? " class=\"" + this.texts[8] + "\"" : "",
+            this.texts[4]});
       }
 
-      if (page > 1 && this.CSS[2].Length > 0)
+      if (page > 1 && this.texts[2].Length > 0)
       {
         rst_str = String.Format(@"{0}<a {1}{2} title=""{3}""{4}>{5}</a>&nbsp;",
           new object[6] {rst_str, 
@@ -120,8 +120,8 @@ namespace ixdavan
               "href=\"" + UrlManager.ForumUrlManager.getNavigateUrl(link_url + page_meta + "=" + (page-1).ToString()) + "\"" : 
               "style=\"cursor: hand;\" onclick=\"__submit(" + (page-1) + ");\"",
             page-1,
-            (this.CSS[8].Length > 0) ? " class=\"" + this.CSS[8] + "\"" : "",
-            this.CSS[2]});
+            (this.texts[8].Length > 0) ? " class=\"" + this.texts[8] + "\"" : "",
+            this.texts[2]});
       }
 
       if (this._ShowMode == SMode.Mode1)
@@ -152,19 +152,19 @@ namespace ixdavan
                   "href=\"" + UrlManager.ForumUrlManager.getNavigateUrl(link_url + page_meta + "=" + i.ToString()) + "\"" : 
                   "style=\"cursor: hand;\" onclick=\"__submit(" + i + ");\"",
                 i,
-                (this.CSS[8].Length > 0) ? " class=\"" + this.CSS[8] + "\"" : "",
-                this.CSS[7].Replace("{0}", i.ToString())});
+                (this.texts[8].Length > 0) ? " class=\"" + this.texts[8] + "\"" : "",
+                this.texts[7].Replace("{0}", i.ToString())});
             if (i != 3)
-              rst_str += CSS[1];
+              rst_str += texts[1];
           }
-          rst_str += this.CSS[7].Replace("{0}", " ... ");
+          rst_str += this.texts[7].Replace("{0}", " ... ");
         }
 
         /* 中间项 */
         for (int i=start; i <= end; i ++)
         {
           if (page == i)
-            rst_str += this.CSS[6].Replace("{0}", i.ToString());
+            rst_str += this.texts[6].Replace("{0}", i.ToString());
           else
             rst_str = String.Format(@"{0}<a {1}{2} title=""{3}""{4}>{5}</a>",
               new object[6] {rst_str, 
@@ -173,15 +173,15 @@ namespace ixdavan
                   "href=\"" + UrlManager.ForumUrlManager.getNavigateUrl(link_url + page_meta + "=" + i.ToString()) + "\"" : 
                   "style=\"cursor: hand;\" onclick=\"__submit(" + i + ");\"",
                 i,
-                (this.CSS[8].Length > 0) ? " class=\"" + this.CSS[8] + "\"" : "",
-                this.CSS[7].Replace("{0}", i.ToString())});
+                (this.texts[8].Length > 0) ? " class=\"" + this.texts[8] + "\"" : "",
+                this.texts[7].Replace("{0}", i.ToString())});
           if (i != end)
-            rst_str += CSS[1];
+            rst_str += texts[1];
         }
 
         if (end != all_page)
         {
-          rst_str += this.CSS[7].Replace("{0}", " ... ");
+          rst_str += this.texts[7].Replace("{0}", " ... ");
           for (int i=all_page - 2; i <= all_page; i ++)
           {
             rst_str = String.Format(@"{0}<a {1}{2} title=""{3}""{4}>{5}</a>",
@@ -191,10 +191,10 @@ namespace ixdavan
                   "href=\"" + UrlManager.ForumUrlManager.getNavigateUrl(link_url + page_meta + "=" + i.ToString()) + "\"" : 
                   "style=\"cursor: hand;\" onclick=\"__submit(" + i + ");\"",
                 i,
-                (this.CSS[8].Length > 0) ? " class=\"" + this.CSS[8] + "\"" : "",
-                this.CSS[7].Replace("{0}", i.ToString())});
+                (this.texts[8].Length > 0) ? " class=\"" + this.texts[8] + "\"" : "",
+                this.texts[7].Replace("{0}", i.ToString())});
             if (i != all_page)
-              rst_str += CSS[1];
+              rst_str += texts[1];
           }
         }
       }
@@ -211,7 +211,7 @@ namespace ixdavan
         for (int i=start; i <= end; i ++)
         {
           if (page == i)
-            rst_str += this.CSS[6].Replace("{0}", i.ToString());
+            rst_str += this.texts[6].Replace("{0}", i.ToString());
           else
             rst_str = String.Format(@"{0}<a {1}{2} title=""{3}""{4}>{5}</a>",
               new object[6] {rst_str, 
@@ -220,15 +220,15 @@ namespace ixdavan
                   "href=\"" + UrlManager.ForumUrlManager.getNavigateUrl(link_url + page_meta + "=" + i.ToString()) + "\"" : 
                   "style=\"cursor: hand;\" onclick=\"__submit(" + i + ");\"",
                 i,
-                (this.CSS[8].Length > 0) ? " class=\"" + this.CSS[8] + "\"" : "",
-                this.CSS[7].Replace("{0}", i.ToString())});
+                (this.texts[8].Length > 0) ? " class=\"" + this.texts[8] + "\"" : "",
+                this.texts[7].Replace("{0}", i.ToString())});
           if (i != end)
-            rst_str += CSS[1];
+            rst_str += texts[1];
         }
       }
 
       /* 后一页 */
-      if (page < all_page && this.CSS[3].Length > 0)
+      if (page < all_page && this.texts[3].Length > 0)
       {
         rst_str = String.Format(@"{0}&nbsp;<a {1}{2} title=""{3}""{4}>{5}</a>",
           new object[6] {rst_str,
@@ -237,11 +237,11 @@ namespace ixdavan
               "href=\"" + UrlManager.ForumUrlManager.getNavigateUrl(link_url + page_meta + "=" + (page+1).ToString()) + "\"" : 
               "style=\"cursor: hand;\" onclick=\"__submit(" + (page+1) + ");\"",
             page+1,
-            (this.CSS[8].Length > 0) ? " class=\"" + this.CSS[8] + "\"" : "",
-            CSS[3]});
+            (this.texts[8].Length > 0) ? " class=\"" + this.texts[8] + "\"" : "",
+            texts[3]});
       }
 
-      if (this.CSS[5].Length > 0)
+      if (this.texts[5].Length > 0)
       {
         rst_str = String.Format(@"{0}&nbsp;<a {1}{2} title=""{3}""{4}>{5}</a>",
           new object[6] {rst_str,
@@ -250,8 +250,8 @@ namespace ixdavan
               "href=\"" + UrlManager.ForumUrlManager.getNavigateUrl(link_url + page_meta + "=" + all_page.ToString()) + "\"" : 
               "style=\"cursor: hand;\" onclick=\"__submit(" + all_page + ");\"",
             all_page,
-            (this.CSS[8].Length > 0) ? " class=\"" + this.CSS[8] + "\"" : "",
-            CSS[5]});
+            (this.texts[8].Length > 0) ? " class=\"" + this.texts[8] + "\"" : "",
+            texts[5]});
       }
       return rst_str;
     }
@@ -263,92 +263,92 @@ namespace ixdavan
     [Bindable(false), Category("Appearance"), DefaultValue(""), Description("留空表示 Paging 组件独立使用, 非留空表示与 PageControl 控制集绑定.")]
     public string DataFormatString
     {
-      get { return this.CSS[11]; }
-      set { this.CSS[11] = value; }
+      get { return this.texts[11]; }
+      set { this.texts[11] = value; }
     }
 
     [Bindable(false), Category("Appearance"), DefaultValue(""), Description("该组件应该对应的 PageControl 控制集.")]
     public string ControlTo
     {
-      get { return this.CSS[0]; }
-      set { this.CSS[0] = value; }
+      get { return this.texts[0]; }
+      set { this.texts[0] = value; }
     }
 
     [Bindable(false), Category("Appearance"), DefaultValue(""), Description("当前页的 CSS 类样式集.")]
     public string ThisPageStyle
     {
-      get { return this.CSS[6]; }
-      set { this.CSS[6] = value; }
+      get { return this.texts[6]; }
+      set { this.texts[6] = value; }
     }
 
     [Bindable(false), Category("Appearance"), DefaultValue(""), Description("其他页的 CSS 类样式集.")]
     public string OtherPageStyle
     {
-      get { return this.CSS[7]; }
-      set { this.CSS[7] = value; }
+      get { return this.texts[7]; }
+      set { this.texts[7] = value; }
     }
 
     [Bindable(false), Category("Appearance"), DefaultValue(""), Description("页面间的分隔字符.")]
     public string SplitString
     {
-      get { return this.CSS[1]; }
-      set { this.CSS[1] = value; }
+      get { return this.texts[1]; }
+      set { this.texts[1] = value; }
     }
 
     [Bindable(false), Category("Appearance"), DefaultValue(""), Description("上一页的显示字符")]
     public string PreviousString
     {
-      get { return this.CSS[2]; }
-      set { this.CSS[2] = value; }
+      get { return this.texts[2]; }
+      set { this.texts[2] = value; }
     }
 
     [Bindable(false), Category("Appearance"), DefaultValue(""), Description("下一页的显示字符.")]
     public string NextString
     {
-      get { return this.CSS[3]; }
-      set { this.CSS[3] = value; }
+      get { return this.texts[3]; }
+      set { this.texts[3] = value; }
     }
 
     [Bindable(false), Category("Appearance"), DefaultValue(""), Description("首页的显示字符")]
     public string FirstString
     {
-      get { return this.CSS[4]; }
-      set { this.CSS[4] = value; }
+      get { return this.texts[4]; }
+      set { this.texts[4] = value; }
     }
 
     [Bindable(false), Category("Appearance"), DefaultValue(""), Description("末页的显示字符")]
     public string LastString
     {
-      get { return this.CSS[5]; }
-      set { this.CSS[5] = value; }
+      get { return this.texts[5]; }
+      set { this.texts[5] = value; }
     }
 
     [Bindable(false), Category("Appearance"), DefaultValue(""), Description("链接到别的页面时的类样式.")]
     public string LinkCss
     {
-      get { return this.CSS[8]; }
-      set { this.CSS[8] = value; }
+      get { return this.texts[8]; }
+      set { this.texts[8] = value; }
     }
 
     [Bindable(false), Category("Appearance"), DefaultValue(""), Description("点击页面按钮时触发的属性.")]
     public string SubmitAttributes
     {
-      get { return this.CSS[9]; }
-      set { this.CSS[9] = value; }
+      get { return this.texts[9]; }
+      set { this.texts[9] = value; }
     }
 
     [Bindable(false), Category("Appearance"), DefaultValue(""), Description("连接到的目标目标框架.(_blank, _parent 等)")]
     public string LinkTarget
     {
-      get { return this.CSS[10]; }
-      set { this.CSS[10] = value; }
+      get { return this.texts[10]; }
+      set { this.texts[10] = value; }
     }
 
     [Bindable(false), Category("Appearance"), DefaultValue(""), Description("表单的 Id 属性.")]
     public string FormId
     {
-      get { return this.CSS[12]; }
-      set { this.CSS[12] = value; }
+      get { return this.texts[12]; }
+      set { this.texts[12] = value; }
     }
 
   }
