@@ -16,7 +16,7 @@ namespace ixdavan {
     }
 
     protected override void CreateChildControls() {
-      Control Func_LoadControl;
+      Control template;
       base.CreateChildControls ();
 
       doFormatString(ref vTemplate);
@@ -24,13 +24,13 @@ namespace ixdavan {
       if(HttpContext.Current.Cache[My_cache_id] == null) {       
         HttpContext.Current.Cache.Insert(My_cache_id, getCollection(), null, DateTime.Now.AddMonths(1), TimeSpan.Zero);
       } 
-      Func_LoadControl=ControlLoader.LoadControl(vTemplate , Page);
-      RepeaterPlus Rep=(RepeaterPlus)Func_LoadControl.FindControl("ForumLink");
+      template=ControlLoader.LoadControl(vTemplate , Page);
+      RepeaterPlus Rep=(RepeaterPlus)template.FindControl("ForumLink");
       if (Rep!=null) {
         Rep.DataSource=  (ArrayList)HttpContext.Current.Cache[My_cache_id] ;
         Rep.DataBind();       
       }  
-      Controls.Add(Func_LoadControl);
+      Controls.Add(template);
       
     }
 

@@ -314,19 +314,19 @@ namespace ixdavan
 			{
 				Global._ERR_Page("<><><>"+kLang.Instance["Kernel","DownFile_UAErr"]);
 			}
-			bool IsTargeFrom = true;
+			bool fromThisSite = true;
 			if (HttpContext.Current.Request.UrlReferrer!=null)
 			{
 				if (HttpContext.Current.Request.UrlReferrer.ToString().Substring(0,HttpContext.Current.Request.UrlReferrer.ToString().LastIndexOf("/"))!=HttpContext.Current.Request.Url.ToString().Substring(0,HttpContext.Current.Request.Url.ToString().LastIndexOf("/")))
 				{
-					IsTargeFrom = false;
+					fromThisSite = false;
 				}
 			}
 			else
 			{
-				IsTargeFrom = false;
+				fromThisSite = false;
 			}
-			if (!IsTargeFrom)
+			if (!fromThisSite)
 			{
 				Global._ERR_Page("<><><>"+kLang.Instance["Kernel","DownFile_UrlErr"]);
 				return;

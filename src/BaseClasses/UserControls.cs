@@ -296,7 +296,7 @@ namespace ixdavan.BaseClasses
 		}
 
 		/// <summary>
-		/// 重置为一个没有登录的用户
+		/// 由登录 Cookie 识别会员, 没有有效的登录时设为游客
 		/// </summary>
 		private void chk()
 		{

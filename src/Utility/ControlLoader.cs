@@ -103,10 +103,8 @@ namespace ixdavan.Utility
 
 		private static void DeleteUserControls(string tuserControl, string compiledPath)
 		{
-			string[] tempPath;
 			string[] compiledfiles = Directory.GetFiles(compiledPath, String.Concat(tuserControl, "_", kItem.getValue(kItem.cacheItem.CSS_Name).ToString(), "_*.ascx"));
-			tempPath = compiledfiles;
-			for (int i = 0; i < tempPath.Length; i++)
+			for (int i = 0; i < compiledfiles.Length; i++)
 			{
 				Global.DeleteFile(compiledfiles[i], false);
 			}

@@ -19,12 +19,12 @@ namespace ixdavan.Utility
 				SkinConfiguration knetskin = (SkinConfiguration)context.Cache[cache_key];
 
 				if (knetskin == null) {
-					string k = context.Server.MapPath(ixdavan.Configuration.ForumConfigurationSettings.Instance().skinconfig_path);
+					string file = context.Server.MapPath(ixdavan.Configuration.ForumConfigurationSettings.Instance().skinconfig_path);
 
 					knetskin = new SkinConfiguration();
-					knetskin.ReadXml(k);
+					knetskin.ReadXml(file);
 
-					HttpRuntime.Cache.Insert(cache_key, knetskin, new CacheDependency(k));
+					HttpRuntime.Cache.Insert(cache_key, knetskin, new CacheDependency(file));
 				}
 
 				return knetskin;
