@@ -62,7 +62,7 @@ namespace ixdavan
             {
                 string[] dp;
 
-                dp = Utility.SqlProvider.createInstance().query_single("SELECT TOP 1 Topic,Adddate,AfficheID FROM torralin_Affiche WHERE BoardID=@BoardID ORDER BY AfficheID DESC", new object[][] { new object[] { "@BoardID", 1, iForumID } }, "ixdavan_Affiche");
+                dp = Utility.SqlProvider.createInstance().query_single("SELECT TOP 1 Topic,Adddate,AfficheID FROM torralin_Affiche WHERE BoardID=@BoardID ORDER BY AfficheID DESC", new object[][] { new object[] { "@BoardID", (int)Utility.SqlType.Int, iForumID } }, "ixdavan_Affiche");
 
                 if (dp.Length == 0)
                 {

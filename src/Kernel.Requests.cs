@@ -98,19 +98,19 @@ namespace ixdavan
 					object [][] SqlParam = new object[4][];
 					SqlParam[0] = new object[3];
 					SqlParam[0][0] = "@Table";
-					SqlParam[0][1] = 3;
+					SqlParam[0][1] = (int)SqlType.NVarChar;
 					SqlParam[0][2] = TableUse;
 					SqlParam[1] = new object[3];
 					SqlParam[1][0] = "@RootID";
-					SqlParam[1][1] = 1;
+					SqlParam[1][1] = (int)SqlType.Int;
 					SqlParam[1][2] = LoadReplay;
 					SqlParam[2] = new object[3];
 					SqlParam[2][0] = "@Page";
-					SqlParam[2][1] = 1;
+					SqlParam[2][1] = (int)SqlType.Int;
 					SqlParam[2][2] = _Page;
 					SqlParam[3] = new object[3];
 					SqlParam[3][0] = "@PageSize";
-					SqlParam[3][1] = 1;
+					SqlParam[3][1] = (int)SqlType.Int;
 					SqlParam[3][2] = _Size;
 					string[][] _ReplaySet = _IsTableName(TableUse) ? torralin_sql.query_multiline("SELECT ID,Boardid,Topic,Author,Adddate FROM "+TableUse+" WHERE ParentID>0 AND RootID=@RootID ORDER BY ID DESC",_Page,_Size,0,0,SqlParam,"ixdavan_LoadReplay") : new string[0][];
 
@@ -119,7 +119,7 @@ namespace ixdavan
 						SqlParam = new object[1][];
 						SqlParam[0] = new object[3];
 						SqlParam[0][0] = "@ThreadID";
-						SqlParam[0][1] = 1;
+						SqlParam[0][1] = (int)SqlType.Int;
 						SqlParam[0][2] = LoadReplay;
 						string Flag = torralin_sql.query_single("SELECT Flag FROM torralin_Thread WHERE ThreadID=@ThreadID",SqlParam,"ixdavan_LoadReplayTFlag")[0];
 						hasReplies = true;
@@ -133,7 +133,7 @@ namespace ixdavan
 						SqlParam = new object[1][];
 						SqlParam[0] = new object[3];
 						SqlParam[0][0] = "@ThreadID";
-						SqlParam[0][1] = 1;
+						SqlParam[0][1] = (int)SqlType.Int;
 						SqlParam[0][2] = LoadReplay;
 						int _Total = int.Parse(torralin_sql.query_single("SELECT Recount FROM torralin_Thread WHERE ThreadID=@ThreadID",SqlParam,"ixdavan_LoadReplayCount")[0]);
 						int _TotalPage = (_Total%_Size == 0) ? (_Total/_Size) : (((_Total-_Total%_Size)/_Size)+1);
@@ -242,33 +242,33 @@ namespace ixdavan
 		private void _Vote(int VoteID,string VoteData)
 		{
 			//已经投过票的用户不能再投
-			if (_Forum.UserAllowVoteInPoll && torralin_sql.query_single("SELECT COUNT(*) FROM torralin_VoteUser WHERE VoteID=@VoteID AND UserID=@UserID",new object[][]{new object[]{"@VoteID",1,VoteID},new object[]{"@UserID",1,kSession.getValue(kSession.cacheSession.U_UserID).ToString()}},"ixdavan_VoteUserCount")[0]=="0")
+			if (_Forum.UserAllowVoteInPoll && torralin_sql.query_single("SELECT COUNT(*) FROM torralin_VoteUser WHERE VoteID=@VoteID AND UserID=@UserID",new object[][]{new object[]{"@VoteID",(int)SqlType.Int,VoteID},new object[]{"@UserID",(int)SqlType.Int,kSession.getValue(kSession.cacheSession.U_UserID).ToString()}},"ixdavan_VoteUserCount")[0]=="0")
 			{
 				VoteData = VoteData.Replace(",","|");
 				string[] VoteOptions = VoteData.Split('|');
 				object [][] SqlParam1 = new object[4][];
 				SqlParam1[0] = new object[3];
 				SqlParam1[0][0] = "@VoteID";
-				SqlParam1[0][1] = 1;
+				SqlParam1[0][1] = (int)SqlType.Int;
 				SqlParam1[0][2] = VoteID;
 				SqlParam1[1] = new object[3];
 				SqlParam1[1][0] = "@UserID";
-				SqlParam1[1][1] = 1;
+				SqlParam1[1][1] = (int)SqlType.Int;
 				SqlParam1[1][2] = kSession.getValue(kSession.cacheSession.U_UserID).ToString();
 				SqlParam1[2] = new object[3];
 				SqlParam1[2][0] = "@VoteOption";
-				SqlParam1[2][1] = 3;
+				SqlParam1[2][1] = (int)SqlType.NVarChar;
 				SqlParam1[2][2] = VoteData;
 				SqlParam1[3] = new object[3];
 				SqlParam1[3][0] = "@VoteDate";
-				SqlParam1[3][1] = 5;
+				SqlParam1[3][1] = (int)SqlType.DateTime;
 				SqlParam1[3][2] = DateTime.Now.ToString();
 				torralin_sql.query_none("INSERT INTO torralin_VoteUser(VoteID,UserID,VoteOption,VoteDate) VALUES(@VoteID,@UserID,@VoteOption,@VoteDate)",SqlParam1,"ixdavan_InsertVote");
 
 				SqlParam1 = new object[1][];
 				SqlParam1[0] = new object[3];
 				SqlParam1[0][0] = "@voteid";
-				SqlParam1[0][1] = 1;
+				SqlParam1[0][1] = (int)SqlType.Int;
 				SqlParam1[0][2] = VoteID;
 				string[] GetThreadID = torralin_sql.query_single("SELECT votedata,id FROM torralin_Vote WHERE voteid=@voteid",SqlParam1,"ixdavan_VoteData");
 				string ThreadID = GetThreadID[1];
@@ -288,18 +288,18 @@ namespace ixdavan
 				SqlParam1 = new object[2][];
 				SqlParam1[0] = new object[3];
 				SqlParam1[0][0] = "@votedata";
-				SqlParam1[0][1] = 3;
+				SqlParam1[0][1] = (int)SqlType.NVarChar;
 				SqlParam1[0][2] = VoteData;
 				SqlParam1[1] = new object[3];
 				SqlParam1[1][0] = "@voteid";
-				SqlParam1[1][1] = 1;
+				SqlParam1[1][1] = (int)SqlType.Int;
 				SqlParam1[1][2] = VoteID;
 				torralin_sql.query_none("UPDATE torralin_Vote SET votedata=@votedata,voters=voters+1 WHERE voteid=@voteid",SqlParam1,"ixdavan_VoteUpdateVote");
 
 				SqlParam1 = new object[1][];
 				SqlParam1[0] = new object[3];
 				SqlParam1[0][0] = "@ThreadID";
-				SqlParam1[0][1] = 1;
+				SqlParam1[0][1] = (int)SqlType.Int;
 				SqlParam1[0][2] = ThreadID;
 				torralin_sql.query_none("UPDATE torralin_Thread SET VoteTotal=VoteTotal+1 WHERE ThreadID=@ThreadID",SqlParam1,"ixdavan_VoteUpdateThread");
 				Global.RedirectPage();
@@ -350,7 +350,7 @@ namespace ixdavan
 				object [][] SqlParam = new object[1][];
 				SqlParam[0] = new object[3];
 				SqlParam[0][0] = "@File_ID";
-				SqlParam[0][1] = 1;
+				SqlParam[0][1] = (int)SqlType.Int;
 				SqlParam[0][2] = _File_ID;
 				r = torralin_sql.query_single("SELECT File_Name,File_Size,File_Ext,Real_Name FROM torralin_UpFile WHERE File_ID=@File_ID",SqlParam,"ixdavan_File");
 			}
@@ -364,11 +364,11 @@ namespace ixdavan
 						object [][] SqlParam = new object[2][];
 						SqlParam[0] = new object[3];
 						SqlParam[0][0] = "@File_Name";
-						SqlParam[0][1] = 3;
+						SqlParam[0][1] = (int)SqlType.NVarChar;
 						SqlParam[0][2] = r[0];
 						SqlParam[1] = new object[3];
 						SqlParam[1][0] = "@File_ID";
-						SqlParam[1][1] = 1;
+						SqlParam[1][1] = (int)SqlType.Int;
 						SqlParam[1][2] = _File_ID;
 						torralin_sql.query_none("UPDATE torralin_UpFile SET File_Name=@File_Name,File_ViewCount=File_ViewCount+1 WHERE File_ID=@File_ID",SqlParam,"ixdavan_FileUpdate");
 						kItem.setValue(kItem.cacheItem.Cahce_FLAG,true);
@@ -477,11 +477,11 @@ namespace ixdavan
 			object [][] SqlParam1 = new object[2][];
 			SqlParam1[0] = new object[3];
 			SqlParam1[0][0] = "@Table";
-			SqlParam1[0][1] = 3;
+			SqlParam1[0][1] = (int)SqlType.NVarChar;
 			SqlParam1[0][2] = _Table;
 			SqlParam1[1] = new object[3];
 			SqlParam1[1][0] = "@ID";
-			SqlParam1[1][1] = 1;
+			SqlParam1[1][1] = (int)SqlType.Int;
 			SqlParam1[1][2] = _Value;
 			string[] result = torralin_sql.query_single("SELECT Body,PostBuyUser,AuthorID FROM "+_Table+" WHERE ID=@ID",SqlParam1,"ixdavan_Buybbs");
 			if (result.Length>0)
@@ -494,11 +494,11 @@ namespace ixdavan
 						SqlParam1 = new object[2][];
 						SqlParam1[0] = new object[3];
 						SqlParam1[0][0] = "@UserWealth";
-						SqlParam1[0][1] = 1;
+						SqlParam1[0][1] = (int)SqlType.Int;
 						SqlParam1[0][2] = _Forum.UserWealth-_UserWealth;
 						SqlParam1[1] = new object[3];
 						SqlParam1[1][0] = "@UserID";
-						SqlParam1[1][1] = 1;
+						SqlParam1[1][1] = (int)SqlType.Int;
 						SqlParam1[1][2] = _Forum.UserID;
 						torralin_sql.query_none("UPDATE torralin_User SET UserWealth=@UserWealth WHERE UserID=@UserID",SqlParam1,"ixdavan_BuybbsWealth");
 
@@ -514,7 +514,7 @@ namespace ixdavan
 						SqlParam1 = new object[3][];
 						SqlParam1[0] = new object[3];
 						SqlParam1[0][0] = "@Table";
-						SqlParam1[0][1] = 3;
+						SqlParam1[0][1] = (int)SqlType.NVarChar;
 						SqlParam1[0][2] = _Table;
 						SqlParam1[1] = new object[3];
 						SqlParam1[1][0] = "@PostBuyUser";
@@ -522,18 +522,18 @@ namespace ixdavan
 						SqlParam1[1][2] = WriteResult;
 						SqlParam1[2] = new object[3];
 						SqlParam1[2][0] = "@ID";
-						SqlParam1[2][1] = 1;
+						SqlParam1[2][1] = (int)SqlType.Int;
 						SqlParam1[2][2] = _Value;
 						torralin_sql.query_none("UPDATE "+_Table+" SET PostBuyUser=@PostBuyUser WHERE ID=@ID",SqlParam1,"ixdavan_BuybbsTable");
 
 						SqlParam1 = new object[2][];
 						SqlParam1[0] = new object[3];
 						SqlParam1[0][0] = "@UserWealth";
-						SqlParam1[0][1] = 1;
+						SqlParam1[0][1] = (int)SqlType.Int;
 						SqlParam1[0][2] = _UserWealth;
 						SqlParam1[1] = new object[3];
 						SqlParam1[1][0] = "@UserID";
-						SqlParam1[1][1] = 1;
+						SqlParam1[1][1] = (int)SqlType.Int;
 						SqlParam1[1][2] = result[2];
 						torralin_sql.query_none("UPDATE torralin_User SET UserWealth=UserWealth+@UserWealth WHERE UserID=@UserID",SqlParam1,"ixdavan_BuybbsAuthorWealth");
 

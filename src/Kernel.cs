@@ -226,15 +226,15 @@ namespace ixdavan
 				object [][] SqlParam = new object[3][];
 				SqlParam[0] = new object[3];
 				SqlParam[0][0] = "@Maxonline_Date";
-				SqlParam[0][1] = 5;
+				SqlParam[0][1] = (int)SqlType.DateTime;
 				SqlParam[0][2] = DateTime.Now.ToString();
 				SqlParam[1] = new object[3];
 				SqlParam[1][0] = "@Maxonline_Num";
-				SqlParam[1][1] = 1;
+				SqlParam[1][1] = (int)SqlType.Int;
 				SqlParam[1][2] = onlineNum;
 				SqlParam[2] = new object[3];
 				SqlParam[2][0] = "@online_Num";
-				SqlParam[2][1] = 1;
+				SqlParam[2][1] = (int)SqlType.Int;
 				SqlParam[2][2] = onlineNum;
 				if (SqlProvider.createInstance().query_none(UpdateSql,SqlParam,"ixdavan_UpdateOnlineConst")>0)
 				{

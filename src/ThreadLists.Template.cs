@@ -21,7 +21,7 @@ namespace ixdavan
             Sql sql = SqlProvider.createInstance();
 
             //浏览数加一
-            sql.query_none("UPDATE torralin_Thread SET Reads=Reads+1 WHERE ThreadID=@ThreadID", new object[][] { new object[] { "@ThreadID", 1, ThreadID } }, "ixdavan_ThreadReads");
+            sql.query_none("UPDATE torralin_Thread SET Reads=Reads+1 WHERE ThreadID=@ThreadID", new object[][] { new object[] { "@ThreadID", (int)SqlType.Int, ThreadID } }, "ixdavan_ThreadReads");
 
             //本页附件
             tThreadFileList = ThreadListsModule.getAtts(this);
@@ -120,7 +120,7 @@ namespace ixdavan
             ArrayList votes = new ArrayList();
             if (ThreadIsVote)
             {
-                string[] v = sql.query_single("SELECT voteid,vote,votedata,votetype,voters,timeout,votetitle FROM torralin_Vote WHERE id=@ThreadID", new object[][] { new object[] { "@ThreadID", 1, ThreadID } }, "ixdavan_ThreadVote");
+                string[] v = sql.query_single("SELECT voteid,vote,votedata,votetype,voters,timeout,votetitle FROM torralin_Vote WHERE id=@ThreadID", new object[][] { new object[] { "@ThreadID", (int)SqlType.Int, ThreadID } }, "ixdavan_ThreadVote");
                 if (v.Length > 0)
                 {
                     ThreadVote vote = new ThreadVote();
@@ -143,7 +143,7 @@ namespace ixdavan
                         option.OptionPercent = (total > 0) ? (float)option.OptionNum / total : 0;
                         vote.VoteOptions.Add(option);
                     }
-                    string[][] users = sql.query_multiline("SELECT v.UserID,u.UserName,v.VoteOption,v.VoteDate FROM torralin_VoteUser v INNER JOIN torralin_User u ON v.UserID=u.UserID WHERE v.VoteID=@VoteID", new object[][] { new object[] { "@VoteID", 1, vote.VoteID } }, "ixdavan_ThreadVoteUser");
+                    string[][] users = sql.query_multiline("SELECT v.UserID,u.UserName,v.VoteOption,v.VoteDate FROM torralin_VoteUser v INNER JOIN torralin_User u ON v.UserID=u.UserID WHERE v.VoteID=@VoteID", new object[][] { new object[] { "@VoteID", (int)SqlType.Int, vote.VoteID } }, "ixdavan_ThreadVoteUser");
                     foreach (string[] u in users)
                     {
                         ThreadVoteUser user = new ThreadVoteUser();

@@ -542,18 +542,18 @@ namespace ixdavan.BaseClasses
 				//query prev
 				_s=SqlProvider.createInstance();
 				rowInfo=_s.query_single("SELECT TOP 1 ThreadID,Topic,Reads,Recount,IsVote,PostTable,Flag,IsFav,IsLock,Author,AuthorID,AuthorIP,TopMode,LastPost,Score,Category,Adddate,LastreDate,BoardID FROM torralin_Thread WHERE " + (ForumID>0?"BoardID=@BoardID AND ":"") + "ThreadID<@ThreadID ORDER BY ThreadID DESC",new object[][]{
-														new object[]{"@BoardID",1,ForumID},
-														new object[]{"@ThreadID",1,ThreadID}},"ixdavan_ThreadID_Prev");
+														new object[]{"@BoardID",(int)SqlType.Int,ForumID},
+														new object[]{"@ThreadID",(int)SqlType.Int,ThreadID}},"ixdavan_ThreadID_Prev");
 			}else if(HttpContext.Current.Request.QueryString["View"]=="New"){
 				//query next
 				_s=SqlProvider.createInstance();
 				rowInfo=_s.query_single("SELECT TOP 1 ThreadID,Topic,Reads,Recount,IsVote,PostTable,Flag,IsFav,IsLock,Author,AuthorID,AuthorIP,TopMode,LastPost,Score,Category,Adddate,LastreDate,BoardID FROM torralin_Thread WHERE " + (ForumID>0?"BoardID=@BoardID AND ":"") + "ThreadID>@ThreadID ORDER BY ThreadID ASC",new object[][]{
-														new object[]{"@BoardID",1,ForumID},
-														new object[]{"@ThreadID",1,ThreadID}},"ixdavan_ThreadID_Next");
+														new object[]{"@BoardID",(int)SqlType.Int,ForumID},
+														new object[]{"@ThreadID",(int)SqlType.Int,ThreadID}},"ixdavan_ThreadID_Next");
 			}else{
 				_s=SqlProvider.createInstance();
 				rowInfo=_s.query_single("SELECT ThreadID,Topic,Reads,Recount,IsVote,PostTable,Flag,IsFav,IsLock,Author,AuthorID,AuthorIP,TopMode,LastPost,Score,Category,Adddate,LastreDate,BoardID FROM torralin_Thread WHERE ThreadID=@ThreadID",new object[][]{
-														new object[]{"@ThreadID",1,ThreadID}},"ixdavan_ThreadID");
+														new object[]{"@ThreadID",(int)SqlType.Int,ThreadID}},"ixdavan_ThreadID");
 			}
 			if(rowInfo.Length>0){
 				tableThreadRow=new string[18];
@@ -593,9 +593,9 @@ namespace ixdavan.BaseClasses
 			if(tableThreadRow!=null){
 				_s=SqlProvider.createInstance();
 				rowInfo=_s.query_single("SELECT ID,Topic,Body,Emot,Author,Adddate,PostBuyUser,EmailFlag,SmsFlag,SignFlag,AuthorID,AuthorIP,ParentID,AuditFlag,BoardID,Score FROM "+ThreadPostTable+" WHERE RootID=@RootID AND ID=@ID",new object[][]{
-												new object[]{"@Table",3,ThreadPostTable},
-												new object[]{"@ID",1,id},
-												new object[]{"@RootID",1,ThreadID}},"ixdavan_bbsID_Simple");
+												new object[]{"@Table",(int)SqlType.NVarChar,ThreadPostTable},
+												new object[]{"@ID",(int)SqlType.Int,id},
+												new object[]{"@RootID",(int)SqlType.Int,ThreadID}},"ixdavan_bbsID_Simple");
 				if(rowInfo.Length>0){
 					tablebbsRow=new string[15];
 					tablebbsRow[0]=rowInfo[0];
@@ -626,8 +626,8 @@ namespace ixdavan.BaseClasses
 			}
 			_s=SqlProvider.createInstance();
 			rowInfo=_s.query_single("SELECT b.ID,b.RootID,t.Topic,t.Reads,t.Recount,t.IsVote,t.PostTable,t.Flag,b.Topic,b.Body,b.Emot,b.Author,b.Adddate,b.PostBuyUser,t.IsFav,t.IsLock,t.Author,b.EmailFlag,b.SmsFlag,b.SignFlag,b.AuthorID,b.AuthorIP,t.AuthorID,t.AuthorIP,b.ParentID,t.TopMode,b.AuditFlag,t.LastPost,t.Score,t.Category,t.Adddate,t.LastreDate,t.BoardID,b.Score FROM "+Config.Instance.Const_String[24]+" b INNER JOIN torralin_Thread t ON b.RootID=t.ThreadID WHERE ID=@ID",new object[][]{
-											new object[]{"@Table",3,Config.Instance.Const_String[24]},
-											new object[]{"@ID",1,id}},"ixdavan_bbsID");
+											new object[]{"@Table",(int)SqlType.NVarChar,Config.Instance.Const_String[24]},
+											new object[]{"@ID",(int)SqlType.Int,id}},"ixdavan_bbsID");
 			if(rowInfo.Length>0){
 				tablebbsRow=new string[15];
 				tablebbsRow[0]=rowInfo[0];

@@ -92,7 +92,7 @@ namespace ixdavan.BaseClasses
 			if(userID>0)
 			{
 				object[][] _tmpParams = new object[1][];
-				_tmpParams[0] = new object[]{"@UserID",1,userID};
+				_tmpParams[0] = new object[]{"@UserID",(int)SqlType.Int,userID};
 
 				string[] tmp_search = SqlProvider.createInstance().query_single(
 					"SELECT TodayUpload,TodayPost,thislogin,UserWealth,UserEP,UserCP,Article,reann,UserEmail,usertitle,Sex,homepage,addDate,logins,face,face_Width,face_Height,lastlogin,birthday,Oicq,icq,msn,aim,yim,job,location,interest,underwrite,UserDel,UserFav,UserMP,TimeSpan,lockuser,NewSms,LastPost,Question,Answer,TodaySms,sms,TitlePic,UserLastIP,UserThisIP,ActiveExpires,ActiveCode,ActivePwd,UserID,UserName,UserGroupID,UserPassword FROM torralin_User WHERE UserID=@UserID"
@@ -184,7 +184,7 @@ namespace ixdavan.BaseClasses
 			if(username.Length>0)
 			{
 				object[][] _tmpParams = new object[1][];
-				_tmpParams[0] = new object[]{"@UserName",3,username};
+				_tmpParams[0] = new object[]{"@UserName",(int)SqlType.NVarChar,username};
 				string[] tmp_search = SqlProvider.createInstance().query_single(
 					"SELECT TodayUpload,TodayPost,thislogin,UserWealth,UserEP,UserCP,Article,reann,UserEmail,usertitle,Sex,homepage,addDate,logins,face,face_Width,face_Height,lastlogin,birthday,Oicq,icq,msn,aim,yim,job,location,interest,underwrite,UserDel,UserFav,UserMP,TimeSpan,lockuser,NewSms,LastPost,Question,Answer,TodaySms,sms,TitlePic,UserLastIP,UserThisIP,ActiveExpires,ActiveCode,ActivePwd,UserID,UserName,UserGroupID,UserPassword FROM torralin_User WHERE UserName=@UserName",
 					"ixdavan_UserName", _tmpParams);
