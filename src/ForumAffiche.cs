@@ -107,37 +107,37 @@ namespace ixdavan
         }
         private string renderPlain(DataRow row)
         {
-            string[] vr = new string[5];
+            string[] parts = new string[5];
 
-            vr[0] = (sformat[(int)fs.picurl].Length > 0 ? "<img src=\"" + sformat[(int)fs.picurl] + "\" alt=\"\" /> " : "");
+            parts[0] = (sformat[(int)fs.picurl].Length > 0 ? "<img src=\"" + sformat[(int)fs.picurl] + "\" alt=\"\" /> " : "");
 
-            vr[1] = ((int)row["AfficheID"] != 0) ? "<a href=\"" + UrlManager.ForumUrlManager.getNavigateUrl("?p=" + sformat[(int)fs.affichepage] + "&amp;ForumID=" + iForumID + "&amp;AfficheID=" + row["AfficheID"]) + "\">" + topicHtml(row) + "</a>" : topicHtml(row);
+            parts[1] = ((int)row["AfficheID"] != 0) ? "<a href=\"" + UrlManager.ForumUrlManager.getNavigateUrl("?p=" + sformat[(int)fs.affichepage] + "&amp;ForumID=" + iForumID + "&amp;AfficheID=" + row["AfficheID"]) + "\">" + topicHtml(row) + "</a>" : topicHtml(row);
 
-            vr[2] = " (";
+            parts[2] = " (";
 
-            vr[3] = row["Adddate"].ToString();
+            parts[3] = row["Adddate"].ToString();
 
-            vr[4] = ")";
+            parts[4] = ")";
 
-            return String.Concat(vr);
+            return String.Concat(parts);
         }
         private string renderNormal(DataRow row)
         {
-            string[] par = new string[6];
+            string[] parts = new string[6];
 
-            par[0] = "<div style=\"text-align: center;\">";
+            parts[0] = "<div style=\"text-align: center;\">";
 
-            par[1] = (sformat[(int)fs.picurl].Length > 0 ? "<img src=\"" + sformat[(int)fs.picurl] + "\" alt=\"\" /> " : "");
+            parts[1] = (sformat[(int)fs.picurl].Length > 0 ? "<img src=\"" + sformat[(int)fs.picurl] + "\" alt=\"\" /> " : "");
 
-            par[2] = ((int)row["AfficheID"] != 0) ? "<a href=\"" + UrlManager.ForumUrlManager.getNavigateUrl("?p=" + sformat[(int)fs.affichepage] + "&amp;ForumID=" + iForumID + "&amp;AfficheID=" + row["AfficheID"]) + "\">" + topicHtml(row) + "</a>" : topicHtml(row);
+            parts[2] = ((int)row["AfficheID"] != 0) ? "<a href=\"" + UrlManager.ForumUrlManager.getNavigateUrl("?p=" + sformat[(int)fs.affichepage] + "&amp;ForumID=" + iForumID + "&amp;AfficheID=" + row["AfficheID"]) + "\">" + topicHtml(row) + "</a>" : topicHtml(row);
 
-            par[3] = " (";
+            parts[3] = " (";
 
-            par[4] = row["Adddate"].ToString();
+            parts[4] = row["Adddate"].ToString();
 
-            par[5] = ")</div>";
+            parts[5] = ")</div>";
 
-            return String.Concat(par);
+            return String.Concat(parts);
         }
         private string renderFade(DataRow row)
         {
@@ -161,21 +161,21 @@ namespace ixdavan
         }
         private string renderMarquee(DataRow row)
         {
-            string[] ze = new string[6];
+            string[] parts = new string[6];
 
-            ze[0] = "<marquee onmouseover=\"this.stop();\" onmouseout=\"this.start();\" scrollamount=\"3\">";
+            parts[0] = "<marquee onmouseover=\"this.stop();\" onmouseout=\"this.start();\" scrollamount=\"3\">";
 
-            ze[1] = (sformat[(int)fs.picurl].Length > 0 ? "<img src=\"" + sformat[(int)fs.picurl] + "\" alt=\"\" /> " : "");
+            parts[1] = (sformat[(int)fs.picurl].Length > 0 ? "<img src=\"" + sformat[(int)fs.picurl] + "\" alt=\"\" /> " : "");
 
-            ze[2] = ((int)row["AfficheID"] != 0) ? "<a href=\"" + UrlManager.ForumUrlManager.getNavigateUrl("?p=" + sformat[(int)fs.affichepage] + "&amp;ForumID=" + iForumID + "&amp;AfficheID=" + row["AfficheID"]) + "\">" + topicHtml(row) + "</a>" : topicHtml(row);
+            parts[2] = ((int)row["AfficheID"] != 0) ? "<a href=\"" + UrlManager.ForumUrlManager.getNavigateUrl("?p=" + sformat[(int)fs.affichepage] + "&amp;ForumID=" + iForumID + "&amp;AfficheID=" + row["AfficheID"]) + "\">" + topicHtml(row) + "</a>" : topicHtml(row);
 
-            ze[3] = " (";
+            parts[3] = " (";
 
-            ze[4] = row["Adddate"].ToString();
+            parts[4] = row["Adddate"].ToString();
 
-            ze[5] = ")</marquee>";
+            parts[5] = ")</marquee>";
 
-            return String.Concat(ze);
+            return String.Concat(parts);
         }
         private string topicHtml(DataRow row)
         {
