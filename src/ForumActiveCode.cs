@@ -52,7 +52,7 @@ namespace ixdavan
             this.Page_Verify();
             Sql sql = SqlProvider.createInstance();
                 object[][] parameters = new object[1][];
-                parameters[0] = new object[] { "@UserName", 3, Global.QueryFilter(this.UserName.Text.Trim(), false) };
+                parameters[0] = new object[] { "@UserName", (int)SqlType.NVarChar, Global.QueryFilter(this.UserName.Text.Trim(), false) };
                 string[] user = sql.query_single("SELECT ActiveCode,ActiveExpires,UserID,ActivePwd FROM torralin_User WHERE UserName=@UserName", parameters, "ixdavan_AC");
                 if (user.Length <= 0)
                 {
@@ -78,18 +78,18 @@ namespace ixdavan
 						if (user[3].Length > 0)
 						{
 							object[][] passParameters = new object[4][];
-							passParameters[0] = new object[] { "@ActiveCode", 3, string.Empty };
-							passParameters[1] = new object[] { "@UserPassword", 3, user[3] };
-							passParameters[2] = new object[] { "@UserID", 1, user[2] };
-							passParameters[3] = new object[] { "@ActivePwd", 3, string.Empty };
+							passParameters[0] = new object[] { "@ActiveCode", (int)SqlType.NVarChar, string.Empty };
+							passParameters[1] = new object[] { "@UserPassword", (int)SqlType.NVarChar, user[3] };
+							passParameters[2] = new object[] { "@UserID", (int)SqlType.Int, user[2] };
+							passParameters[3] = new object[] { "@ActivePwd", (int)SqlType.NVarChar, string.Empty };
 							updated = sql.query_none("UPDATE torralin_User SET ActiveCode=@ActiveCode,UserPassword=@UserPassword,ActivePwd=@ActivePwd WHERE UserID=@UserID", passParameters, "ixdavan_ACLostPass");
 						}
 						else
 						{
 							object[][] activeParameters = new object[3][];
-							activeParameters[0] = new object[] { "@ActiveCode", 3, string.Empty };
-							activeParameters[1] = new object[] { "@lockuser", 1, 0 };
-							activeParameters[2] = new object[] { "@UserID", 1, user[2] };
+							activeParameters[0] = new object[] { "@ActiveCode", (int)SqlType.NVarChar, string.Empty };
+							activeParameters[1] = new object[] { "@lockuser", (int)SqlType.Int, 0 };
+							activeParameters[2] = new object[] { "@UserID", (int)SqlType.Int, user[2] };
 							updated = sql.query_none("UPDATE torralin_User SET ActiveCode=@ActiveCode,lockuser=@lockuser WHERE UserID=@UserID", activeParameters, "ixdavan_ACReg");
 						}
 					if (updated > 0)

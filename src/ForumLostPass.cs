@@ -64,7 +64,7 @@ namespace ixdavan {
 
             objValues[0] = new object[3];
             objValues[0][0] = "@UserName";
-            objValues[0][1] = 3;
+            objValues[0][1] = (int)SqlType.NVarChar;
             objValues[0][2] = Global.QueryFilter(Panel_1_UserName.Text.Trim(), false);
             string[] userInfo = sql.query_single("SELECT UserID,Question,Answer,UserEmail FROM torralin_User WHERE UserName=@UserName", objValues, "ixdavan_LPUser");
             if (userInfo.Length > 0) {
@@ -170,19 +170,19 @@ namespace ixdavan {
                     object[][] objValues = new object[4][];
                     objValues[0] = new object[3];
                     objValues[0][0] = "@ActivePwd";
-                    objValues[0][1] = 3;
+                    objValues[0][1] = (int)SqlType.NVarChar;
                     objValues[0][2] = FormsAuthentication.HashPasswordForStoringInConfigFile(Panel_3_UserPassConfirm.Text.Trim(), "md5");
                     objValues[1] = new object[3];
                     objValues[1][0] = "@ActiveCode";
-                    objValues[1][1] = 3;
+                    objValues[1][1] = (int)SqlType.NVarChar;
                     objValues[1][2] = cacheCode;
                     objValues[2] = new object[3];
                     objValues[2][0] = "@ActiveExpires";
-                    objValues[2][1] = 5;
+                    objValues[2][1] = (int)SqlType.DateTime;
                     objValues[2][2] = expireDate;
                     objValues[3] = new object[3];
                     objValues[3][0] = "@UserID";
-                    objValues[3][1] = 1;
+                    objValues[3][1] = (int)SqlType.Int;
                     objValues[3][2] = userInfo[0];
                     if (sql.query_none("UPDATE torralin_User SET ActivePwd=@ActivePwd,ActiveCode=@ActiveCode,ActiveExpires=@ActiveExpires WHERE UserID=@UserID", objValues, "ixdavan_LPUserActiveCode") <= 0) {
                         Global._ERR_Page("<><><>" + this["Update_Err"]);
@@ -194,12 +194,12 @@ namespace ixdavan {
                 object[][] objValues2 = new object[2][];
                 objValues2[0] = new object[3];
                 objValues2[0][0] = "@UserID";
-                objValues2[0][1] = 1;
+                objValues2[0][1] = (int)SqlType.Int;
                 objValues2[0][2] = userInfo[0];
 
                 objValues2[1] = new object[3];
                 objValues2[1][0] = "@UserPassword";
-                objValues2[1][1] = 3;
+                objValues2[1][1] = (int)SqlType.NVarChar;
                 objValues2[1][2] = FormsAuthentication.HashPasswordForStoringInConfigFile(Panel_3_UserPassConfirm.Text.Trim(), "md5");
 
                 if (sql.query_none("UPDATE torralin_User SET UserPassword=@UserPassword WHERE UserID=@UserID", objValues2, "ixdavan_LPUserActivePass") <= 0) {

@@ -81,16 +81,16 @@ namespace ixdavan
 				if (FC.bbsAuditFlag) auditLock = 1;
 
 				db.query_none("UPDATE " + postTable + " SET Topic=@Topic,Body=@Body,EmailFlag=@EmailFlag,SmsFlag=@SmsFlag,SignFlag=@SignFlag,Emot=@Emot,Length=@Length,AuditFlag=@AuditFlag WHERE ID=@ID", new object[][]{
-					new object[]{"@Table",3,postTable},
-					new object[]{"@Topic",3,topic},
-					new object[]{"@Body",4,body},
-					new object[]{"@EmailFlag",1,emailFlag},
-					new object[]{"@SmsFlag",1,smsFlag},
-					new object[]{"@SignFlag",1,signFlag},
-					new object[]{"@Emot",3,emot},
-					new object[]{"@Length",1,Global.ChkStrLength(body)},
-					new object[]{"@AuditFlag",1,auditLock},
-					new object[]{"@ID",1,postID}}, "ixdavan_PostEditbbsUpdate");
+					new object[]{"@Table",(int)SqlType.NVarChar,postTable},
+					new object[]{"@Topic",(int)SqlType.NVarChar,topic},
+					new object[]{"@Body",(int)SqlType.NText,body},
+					new object[]{"@EmailFlag",(int)SqlType.Int,emailFlag},
+					new object[]{"@SmsFlag",(int)SqlType.Int,smsFlag},
+					new object[]{"@SignFlag",(int)SqlType.Int,signFlag},
+					new object[]{"@Emot",(int)SqlType.NVarChar,emot},
+					new object[]{"@Length",(int)SqlType.Int,Global.ChkStrLength(body)},
+					new object[]{"@AuditFlag",(int)SqlType.Int,auditLock},
+					new object[]{"@ID",(int)SqlType.Int,postID}}, "ixdavan_PostEditbbsUpdate");
 
 				savePostFiles(postID, postTable, body);
 
@@ -98,15 +98,15 @@ namespace ixdavan
 				if (postID == topicPostID)
 				{
 					db.query_none("UPDATE torralin_Thread SET Topic=@Topic,Emot=@Emot,Category=@Category,FilePic=@FilePic WHERE ThreadID=@ThreadID", new object[][]{
-						new object[]{"@Topic",3,topic},
-						new object[]{"@Emot",3,emot},
-						new object[]{"@Category",1,category},
-						new object[]{"@FilePic",3,thumbImage},
-						new object[]{"@ThreadID",1,threadID}}, "ixdavan_PostEditThreadUpdate");
+						new object[]{"@Topic",(int)SqlType.NVarChar,topic},
+						new object[]{"@Emot",(int)SqlType.NVarChar,emot},
+						new object[]{"@Category",(int)SqlType.Int,category},
+						new object[]{"@FilePic",(int)SqlType.NVarChar,thumbImage},
+						new object[]{"@ThreadID",(int)SqlType.Int,threadID}}, "ixdavan_PostEditThreadUpdate");
 
 					db.query_none("UPDATE torralin_ThreadIndex SET Category=@Category WHERE ThreadID=@ThreadID", new object[][]{
-						new object[]{"@Category",1,category},
-						new object[]{"@ThreadID",1,threadID}}, "ixdavan_PostEditIndexUpdate");
+						new object[]{"@Category",(int)SqlType.Int,category},
+						new object[]{"@ThreadID",(int)SqlType.Int,threadID}}, "ixdavan_PostEditIndexUpdate");
 				}
 
 				db.CommitTrans();
@@ -120,57 +120,57 @@ namespace ixdavan
 			if (isTopic)
 			{
 				db.query_none("INSERT INTO torralin_Thread(BoardID,Topic,Reads,Recount,IsVote,PostTable,IsFav,IsLock,Author,AuthorID,AuthorIP,TopMode,LastPost,Score,Category,Adddate,LastreDate,Emot,VoteTotal,FilePic) VALUES(@BoardID,@Topic,@Reads,@Recount,@IsVote,@PostTable,@IsFav,@IsLock,@Author,@AuthorID,@AuthorIP,@TopMode,@LastPost,@Score,@Category,@Adddate,@LastreDate,@Emot,@VoteTotal,@FilePic)", new object[][]{
-					new object[]{"@BoardID",1,forumID},
-					new object[]{"@Topic",3,topic},
-					new object[]{"@Reads",1,0},
-					new object[]{"@Recount",1,0},
-					new object[]{"@IsVote",1,addVote ? 1 : 0},
-					new object[]{"@PostTable",3,postTable},
-					new object[]{"@IsFav",1,0},
-					new object[]{"@IsLock",1,0},
-					new object[]{"@Author",3,FC.UserName},
-					new object[]{"@AuthorID",1,FC.UserID},
-					new object[]{"@AuthorIP",3,Global.UserIP()},
-					new object[]{"@TopMode",1,0},
-					new object[]{"@LastPost",3,""},
-					new object[]{"@Score",3,""},
-					new object[]{"@Category",1,category},
-					new object[]{"@Adddate",5,now},
-					new object[]{"@LastreDate",5,now},
-					new object[]{"@Emot",3,emot},
-					new object[]{"@VoteTotal",1,0},
-					new object[]{"@FilePic",3,""}}, "ixdavan_PostAddThread");
+					new object[]{"@BoardID",(int)SqlType.Int,forumID},
+					new object[]{"@Topic",(int)SqlType.NVarChar,topic},
+					new object[]{"@Reads",(int)SqlType.Int,0},
+					new object[]{"@Recount",(int)SqlType.Int,0},
+					new object[]{"@IsVote",(int)SqlType.Int,addVote ? 1 : 0},
+					new object[]{"@PostTable",(int)SqlType.NVarChar,postTable},
+					new object[]{"@IsFav",(int)SqlType.Int,0},
+					new object[]{"@IsLock",(int)SqlType.Int,0},
+					new object[]{"@Author",(int)SqlType.NVarChar,FC.UserName},
+					new object[]{"@AuthorID",(int)SqlType.Int,FC.UserID},
+					new object[]{"@AuthorIP",(int)SqlType.NVarChar,Global.UserIP()},
+					new object[]{"@TopMode",(int)SqlType.Int,0},
+					new object[]{"@LastPost",(int)SqlType.NVarChar,""},
+					new object[]{"@Score",(int)SqlType.NVarChar,""},
+					new object[]{"@Category",(int)SqlType.Int,category},
+					new object[]{"@Adddate",(int)SqlType.DateTime,now},
+					new object[]{"@LastreDate",(int)SqlType.DateTime,now},
+					new object[]{"@Emot",(int)SqlType.NVarChar,emot},
+					new object[]{"@VoteTotal",(int)SqlType.Int,0},
+					new object[]{"@FilePic",(int)SqlType.NVarChar,""}}, "ixdavan_PostAddThread");
 
 				threadID = int.Parse(db.query_single("SELECT TOP 1 ThreadID FROM torralin_Thread WHERE AuthorID=@AuthorID ORDER BY ThreadID DESC", new object[][]{
-					new object[]{"@AuthorID",1,FC.UserID}}, "ixdavan_PostThreadID")[0]);
+					new object[]{"@AuthorID",(int)SqlType.Int,FC.UserID}}, "ixdavan_PostThreadID")[0]);
 			}
 			#endregion
 
 			#region 帖子
 			db.query_none("INSERT INTO " + postTable + "(BoardID,ParentID,RootID,Topic,Body,Author,AuthorID,AuthorIP,Adddate,EmailFlag,SmsFlag,SignFlag,Emot,PostBuyUser,Length,Flag,AuditFlag,Score) VALUES(@BoardID,@ParentID,@RootID,@Topic,@Body,@Author,@AuthorID,@AuthorIP,@Adddate,@EmailFlag,@SmsFlag,@SignFlag,@Emot,@PostBuyUser,@Length,@Flag,@AuditFlag,@Score)", new object[][]{
-				new object[]{"@Table",3,postTable},
-				new object[]{"@BoardID",1,forumID},
-				new object[]{"@ParentID",1,isTopic ? 0 : (quotePostID > 0 ? quotePostID : topicPostID)},
-				new object[]{"@RootID",1,threadID},
-				new object[]{"@Topic",3,topic},
-				new object[]{"@Body",4,body},
-				new object[]{"@Author",3,FC.UserName},
-				new object[]{"@AuthorID",1,FC.UserID},
-				new object[]{"@AuthorIP",3,Global.UserIP()},
-				new object[]{"@Adddate",5,now},
-				new object[]{"@EmailFlag",1,emailFlag},
-				new object[]{"@SmsFlag",1,smsFlag},
-				new object[]{"@SignFlag",1,signFlag},
-				new object[]{"@Emot",3,emot},
-				new object[]{"@PostBuyUser",4,""},
-				new object[]{"@Length",1,Global.ChkStrLength(body)},
-				new object[]{"@Flag",1,nextFloor},
-				new object[]{"@AuditFlag",1,auditLock},
-				new object[]{"@Score",3,""}}, "ixdavan_PostAddbbs");
+				new object[]{"@Table",(int)SqlType.NVarChar,postTable},
+				new object[]{"@BoardID",(int)SqlType.Int,forumID},
+				new object[]{"@ParentID",(int)SqlType.Int,isTopic ? 0 : (quotePostID > 0 ? quotePostID : topicPostID)},
+				new object[]{"@RootID",(int)SqlType.Int,threadID},
+				new object[]{"@Topic",(int)SqlType.NVarChar,topic},
+				new object[]{"@Body",(int)SqlType.NText,body},
+				new object[]{"@Author",(int)SqlType.NVarChar,FC.UserName},
+				new object[]{"@AuthorID",(int)SqlType.Int,FC.UserID},
+				new object[]{"@AuthorIP",(int)SqlType.NVarChar,Global.UserIP()},
+				new object[]{"@Adddate",(int)SqlType.DateTime,now},
+				new object[]{"@EmailFlag",(int)SqlType.Int,emailFlag},
+				new object[]{"@SmsFlag",(int)SqlType.Int,smsFlag},
+				new object[]{"@SignFlag",(int)SqlType.Int,signFlag},
+				new object[]{"@Emot",(int)SqlType.NVarChar,emot},
+				new object[]{"@PostBuyUser",(int)SqlType.NText,""},
+				new object[]{"@Length",(int)SqlType.Int,Global.ChkStrLength(body)},
+				new object[]{"@Flag",(int)SqlType.Int,nextFloor},
+				new object[]{"@AuditFlag",(int)SqlType.Int,auditLock},
+				new object[]{"@Score",(int)SqlType.NVarChar,""}}, "ixdavan_PostAddbbs");
 
 			postID = int.Parse(db.query_single("SELECT TOP 1 ID FROM " + postTable + " WHERE AuthorID=@AuthorID ORDER BY ID DESC", new object[][]{
-				new object[]{"@Table",3,postTable},
-				new object[]{"@AuthorID",1,FC.UserID}}, "ixdavan_PostbbsID")[0]);
+				new object[]{"@Table",(int)SqlType.NVarChar,postTable},
+				new object[]{"@AuthorID",(int)SqlType.Int,FC.UserID}}, "ixdavan_PostbbsID")[0]);
 
 			savePostFiles(postID, postTable, body);
 			#endregion
@@ -186,48 +186,48 @@ namespace ixdavan
 			if (isTopic)
 			{
 				db.query_none("UPDATE torralin_Thread SET Flag=@Flag,LastPost=@LastPost,FilePic=@FilePic WHERE ThreadID=@ThreadID", new object[][]{
-					new object[]{"@Flag",4,flag},
-					new object[]{"@LastPost",3,lastPost},
-					new object[]{"@FilePic",3,thumbImage},
-					new object[]{"@ThreadID",1,threadID}}, "ixdavan_PostThreadFlag");
+					new object[]{"@Flag",(int)SqlType.NText,flag},
+					new object[]{"@LastPost",(int)SqlType.NVarChar,lastPost},
+					new object[]{"@FilePic",(int)SqlType.NVarChar,thumbImage},
+					new object[]{"@ThreadID",(int)SqlType.Int,threadID}}, "ixdavan_PostThreadFlag");
 
 				db.query_none("INSERT INTO torralin_ThreadIndex(ThreadID,BoardID,Category,IsHide) VALUES(@ThreadID,@BoardID,@Category,@IsHide)", new object[][]{
-					new object[]{"@ThreadID",1,threadID},
-					new object[]{"@BoardID",1,forumID},
-					new object[]{"@Category",1,category},
-					new object[]{"@IsHide",1,0}}, "ixdavan_PostAddIndex");
+					new object[]{"@ThreadID",(int)SqlType.Int,threadID},
+					new object[]{"@BoardID",(int)SqlType.Int,forumID},
+					new object[]{"@Category",(int)SqlType.Int,category},
+					new object[]{"@IsHide",(int)SqlType.Int,0}}, "ixdavan_PostAddIndex");
 
 				if (addVote)
 				{
 					db.query_none("INSERT INTO torralin_Vote(id,votetitle,vote,votedata,votetype,timeout,voters,lockvote) VALUES(@id,@votetitle,@vote,@votedata,@votetype,@timeout,@voters,@lockvote)", new object[][]{
-						new object[]{"@id",1,threadID},
-						new object[]{"@votetitle",3,Post_Vote_Topic.Text.Trim()},
-						new object[]{"@vote",4,V_Setting},
-						new object[]{"@votedata",3,V_Content},
-						new object[]{"@votetype",1,Post_Vote_Type.SelectedValue == "1" ? 1 : 0},
-						new object[]{"@timeout",5,V_OverTime},
-						new object[]{"@voters",1,0},
-						new object[]{"@lockvote",1,0}}, "ixdavan_PostAddVote");
+						new object[]{"@id",(int)SqlType.Int,threadID},
+						new object[]{"@votetitle",(int)SqlType.NVarChar,Post_Vote_Topic.Text.Trim()},
+						new object[]{"@vote",(int)SqlType.NText,V_Setting},
+						new object[]{"@votedata",(int)SqlType.NVarChar,V_Content},
+						new object[]{"@votetype",(int)SqlType.Int,Post_Vote_Type.SelectedValue == "1" ? 1 : 0},
+						new object[]{"@timeout",(int)SqlType.DateTime,V_OverTime},
+						new object[]{"@voters",(int)SqlType.Int,0},
+						new object[]{"@lockvote",(int)SqlType.Int,0}}, "ixdavan_PostAddVote");
 				}
 			}
 			else
 			{
 				db.query_none("UPDATE torralin_Thread SET Flag=@Flag,Recount=Recount+1,LastPost=@LastPost,LastreDate=@LastreDate WHERE ThreadID=@ThreadID", new object[][]{
-					new object[]{"@Flag",4,flag},
-					new object[]{"@LastPost",3,lastPost},
-					new object[]{"@LastreDate",5,now},
-					new object[]{"@ThreadID",1,threadID}}, "ixdavan_PostReplayThread");
+					new object[]{"@Flag",(int)SqlType.NText,flag},
+					new object[]{"@LastPost",(int)SqlType.NVarChar,lastPost},
+					new object[]{"@LastreDate",(int)SqlType.DateTime,now},
+					new object[]{"@ThreadID",(int)SqlType.Int,threadID}}, "ixdavan_PostReplayThread");
 
 				//回复后主题排到版面最前：重建索引记录
 				string[] index = db.query_single("SELECT IsHide FROM torralin_ThreadIndex WHERE ThreadID=@ThreadID", new object[][]{
-					new object[]{"@ThreadID",1,threadID}}, "ixdavan_PostIndexHide");
+					new object[]{"@ThreadID",(int)SqlType.Int,threadID}}, "ixdavan_PostIndexHide");
 				db.query_none("DELETE FROM torralin_ThreadIndex WHERE ThreadID=@ThreadID", new object[][]{
-					new object[]{"@ThreadID",1,threadID}}, "ixdavan_PostDeleteIndex");
+					new object[]{"@ThreadID",(int)SqlType.Int,threadID}}, "ixdavan_PostDeleteIndex");
 				db.query_none("INSERT INTO torralin_ThreadIndex(ThreadID,BoardID,Category,IsHide) VALUES(@ThreadID,@BoardID,@Category,@IsHide)", new object[][]{
-					new object[]{"@ThreadID",1,threadID},
-					new object[]{"@BoardID",1,forumID},
-					new object[]{"@Category",1,FC.ThreadCategory},
-					new object[]{"@IsHide",1,index.Length > 0 ? Global.StrToInt(index[0]) : 0}}, "ixdavan_PostAddIndex");
+					new object[]{"@ThreadID",(int)SqlType.Int,threadID},
+					new object[]{"@BoardID",(int)SqlType.Int,forumID},
+					new object[]{"@Category",(int)SqlType.Int,FC.ThreadCategory},
+					new object[]{"@IsHide",(int)SqlType.Int,index.Length > 0 ? Global.StrToInt(index[0]) : 0}}, "ixdavan_PostAddIndex");
 			}
 			#endregion
 
@@ -239,14 +239,14 @@ namespace ixdavan
 			int todayPost = (Global.CultureTimeT(FC.UserLastPost).Date == now.Date ? FC.UserTodayPost : 0) + 1;
 
 			db.query_none("UPDATE torralin_User SET Article=Article+@ArticleAdd,reann=reann+@reannAdd,TodayPost=@TodayPost,LastPost=@LastPost,UserWealth=UserWealth+@UserWealthAdd,UserEP=UserEP+@UserEPAdd,UserCP=UserCP+@UserCPAdd WHERE UserID=@UserID", new object[][]{
-				new object[]{"@ArticleAdd",1,isTopic ? 1 : 0},
-				new object[]{"@reannAdd",1,isTopic ? 0 : 1},
-				new object[]{"@TodayPost",1,todayPost},
-				new object[]{"@LastPost",5,now},
-				new object[]{"@UserWealthAdd",1,wealthAdd},
-				new object[]{"@UserEPAdd",1,epAdd},
-				new object[]{"@UserCPAdd",1,cpAdd},
-				new object[]{"@UserID",1,FC.UserID}}, "ixdavan_PostUpdateUser");
+				new object[]{"@ArticleAdd",(int)SqlType.Int,isTopic ? 1 : 0},
+				new object[]{"@reannAdd",(int)SqlType.Int,isTopic ? 0 : 1},
+				new object[]{"@TodayPost",(int)SqlType.Int,todayPost},
+				new object[]{"@LastPost",(int)SqlType.DateTime,now},
+				new object[]{"@UserWealthAdd",(int)SqlType.Int,wealthAdd},
+				new object[]{"@UserEPAdd",(int)SqlType.Int,epAdd},
+				new object[]{"@UserCPAdd",(int)SqlType.Int,cpAdd},
+				new object[]{"@UserID",(int)SqlType.Int,FC.UserID}}, "ixdavan_PostUpdateUser");
 			#endregion
 
 			#region 版面及论坛统计
@@ -269,7 +269,7 @@ namespace ixdavan
 			if (newDay)
 			{
 				db.query_none("UPDATE torralin_Board SET TodayNum=@TodayNum", new object[][]{
-					new object[]{"@TodayNum",1,0}}, "ixdavan_PostBoardTodayReset");
+					new object[]{"@TodayNum",(int)SqlType.Int,0}}, "ixdavan_PostBoardTodayReset");
 			}
 
 			DataRow boardRow = cache.searchRow(kCache.cacheTable.cacheBoard, forumID, "", "", false);
@@ -278,25 +278,25 @@ namespace ixdavan
 			int boardTodayNum = (newDay ? 0 : Convert.ToInt32(boardRow["TodayNum"])) + 1;
 
 			db.query_none("UPDATE torralin_Board SET TopicNum=@TopicNum,ReNum=@ReNum,TodayNum=@TodayNum,LastPost=@LastPost WHERE BoardID=@BoardID", new object[][]{
-				new object[]{"@TopicNum",1,boardTopicNum},
-				new object[]{"@ReNum",1,boardReNum},
-				new object[]{"@TodayNum",1,boardTodayNum},
-				new object[]{"@LastPost",3,lastPost},
-				new object[]{"@BoardID",1,forumID}}, "ixdavan_PostUpdateBoard");
+				new object[]{"@TopicNum",(int)SqlType.Int,boardTopicNum},
+				new object[]{"@ReNum",(int)SqlType.Int,boardReNum},
+				new object[]{"@TodayNum",(int)SqlType.Int,boardTodayNum},
+				new object[]{"@LastPost",(int)SqlType.NVarChar,lastPost},
+				new object[]{"@BoardID",(int)SqlType.Int,forumID}}, "ixdavan_PostUpdateBoard");
 
 			db.query_none("UPDATE torralin_Config SET Forum_PostNum=@Forum_PostNum,Forum_ThreadNum=@Forum_ThreadNum,Forum_TodayNum=@Forum_TodayNum,Forum_YesterdayNum=@Forum_YesterdayNum", new object[][]{
-				new object[]{"@Forum_PostNum",1,postNum},
-				new object[]{"@Forum_ThreadNum",1,threadNum},
-				new object[]{"@Forum_TodayNum",1,todayNum},
-				new object[]{"@Forum_YesterdayNum",1,yesterdayNum}}, "ixdavan_PostUpdateConst");
+				new object[]{"@Forum_PostNum",(int)SqlType.Int,postNum},
+				new object[]{"@Forum_ThreadNum",(int)SqlType.Int,threadNum},
+				new object[]{"@Forum_TodayNum",(int)SqlType.Int,todayNum},
+				new object[]{"@Forum_YesterdayNum",(int)SqlType.Int,yesterdayNum}}, "ixdavan_PostUpdateConst");
 
 			//最高日发帖
 			bool maxPost = todayNum > myConst[1];
 			if (maxPost)
 			{
 				db.query_none("UPDATE torralin_Config SET Maxpost_Date=@Maxpost_Date,Maxpost_Num=@Maxpost_Num", new object[][]{
-					new object[]{"@Maxpost_Date",5,now},
-					new object[]{"@Maxpost_Num",1,todayNum}}, "ixdavan_PostUpdateMaxpost");
+					new object[]{"@Maxpost_Date",(int)SqlType.DateTime,now},
+					new object[]{"@Maxpost_Num",(int)SqlType.Int,todayNum}}, "ixdavan_PostUpdateMaxpost");
 			}
 			#endregion
 
@@ -363,8 +363,8 @@ namespace ixdavan
 			if (atts.Length > 0)
 			{
 				db.query_none("UPDATE torralin_UpFile SET File_bbsID=@File_bbsID WHERE File_ID IN (" + atts + ") AND File_UploaderID=@File_UploaderID AND File_bbsID=0", new object[][]{
-					new object[]{"@File_bbsID",1,postID},
-					new object[]{"@File_UploaderID",1,FC.UserID}}, "ixdavan_PostFileUpdate");
+					new object[]{"@File_bbsID",(int)SqlType.Int,postID},
+					new object[]{"@File_UploaderID",(int)SqlType.Int,FC.UserID}}, "ixdavan_PostFileUpdate");
 			}
 
 			//随帖上传的附件
@@ -386,16 +386,16 @@ namespace ixdavan
 			if (Post_Flag_UpBodyFile.Checked && kImg.ImageToLocal(ref body, postID, db))
 			{
 				db.query_none("UPDATE " + postTable + " SET Body=@Body,Length=@Length WHERE ID=@ID", new object[][]{
-					new object[]{"@Table",3,postTable},
-					new object[]{"@Body",4,body},
-					new object[]{"@Length",1,Global.ChkStrLength(body)},
-					new object[]{"@ID",1,postID}}, "ixdavan_PostUpdateBody");
+					new object[]{"@Table",(int)SqlType.NVarChar,postTable},
+					new object[]{"@Body",(int)SqlType.NText,body},
+					new object[]{"@Length",(int)SqlType.Int,Global.ChkStrLength(body)},
+					new object[]{"@ID",(int)SqlType.Int,postID}}, "ixdavan_PostUpdateBody");
 			}
 
 			if (thumbImage.Length == 0)
 			{
 				string[] ext = db.query_single("SELECT TOP 1 File_Ext FROM torralin_UpFile WHERE File_bbsID=@File_bbsID ORDER BY File_ID", new object[][]{
-					new object[]{"@File_bbsID",1,postID}}, "ixdavan_PostFilePic");
+					new object[]{"@File_bbsID",(int)SqlType.Int,postID}}, "ixdavan_PostFilePic");
 				if (ext.Length > 0)
 				{
 					thumbImage = Config.Instance.Const_String[32] + "/" + ext[0] + ".gif";

@@ -62,8 +62,8 @@ namespace ixdavan
 				topicPostID = Convert.ToInt32(flag[0]);
 
 				object[][] Params = new object[2][];
-				Params[0] = new object[3] { "@Table", 3, FC.ThreadPostTable };
-				Params[1] = new object[3] { "@ID", 1, flag[flag.Length - 1] };
+				Params[0] = new object[3] { "@Table", (int)SqlType.NVarChar, FC.ThreadPostTable };
+				Params[1] = new object[3] { "@ID", (int)SqlType.Int, flag[flag.Length - 1] };
 
 				string[] lastFlag = db.query_single("SELECT Flag FROM " + FC.ThreadPostTable + " WHERE ID=@ID", "ixdavan_PostbbsFlag", Params);
 				nextFloor = Convert.ToInt32(lastFlag[0]) + 1;
@@ -128,8 +128,8 @@ namespace ixdavan
 			string s = "";
 
 			object[][] Params = new object[2][];
-			Params[0] = new object[3] { "@Table", 3, FC.ThreadPostTable };
-			Params[1] = new object[3] { "@ThisFlag", 3, FC.bbsID };
+			Params[0] = new object[3] { "@Table", (int)SqlType.NVarChar, FC.ThreadPostTable };
+			Params[1] = new object[3] { "@ThisFlag", (int)SqlType.NVarChar, FC.bbsID };
 
             DataTable dt = db.query_multiline_DataTable("SELECT * FROM torralin_UpFile WHERE File_bbsID IN (" + FC.bbsID + ")", Params, "ixdavan_ThreadAttachments");
 
@@ -151,8 +151,8 @@ namespace ixdavan
 			{
 				int file_id = int.Parse(e.CommandArgument.ToString());
 
-				object[][] Params = {new object[3] {"@File_ID",1,file_id},
-				                     new object[3] {"@File_bbsID",1,editPostID}};
+				object[][] Params = {new object[3] {"@File_ID",(int)SqlType.Int,file_id},
+				                     new object[3] {"@File_bbsID",(int)SqlType.Int,editPostID}};
 
 				string[] filesrs = db.query_single("SELECT File_Name FROM torralin_UpFile WHERE File_ID=@File_ID AND File_bbsID=@File_bbsID",Params,"ixdavan_A_FileDelete");
 
@@ -162,11 +162,11 @@ namespace ixdavan
 					db.BeginTrans();
 					db.RedirectPageErr = this["DeleteAtt_Err"].Replace("{0}", file_id.ToString());
 
-					db.query_none("DELETE FROM torralin_UpFile WHERE File_ID=@File_ID",new object[][]{new object[3]{"@File_ID",1,file_id}},"ixdavan_UploadDeleteAction");
+					db.query_none("DELETE FROM torralin_UpFile WHERE File_ID=@File_ID",new object[][]{new object[3]{"@File_ID",(int)SqlType.Int,file_id}},"ixdavan_UploadDeleteAction");
 
                     if (Config.Instance.Const_Int[13] > 0) Config.Instance.Const_Int[13]--;
 						
-					db.query_none("UPDATE torralin_Config SET Forum_UploadNum=@Forum_UploadNum",new object[][]{new object[3]{"@Forum_UploadNum",1,Config.Instance.Const_Int[13]}},"ixdavan_A_FileDeleteConstUpdate");
+					db.query_none("UPDATE torralin_Config SET Forum_UploadNum=@Forum_UploadNum",new object[][]{new object[3]{"@Forum_UploadNum",(int)SqlType.Int,Config.Instance.Const_Int[13]}},"ixdavan_A_FileDeleteConstUpdate");
 
 					db.CommitTrans();
 
@@ -174,8 +174,8 @@ namespace ixdavan
 
 					if (FC.bbsID == topicPostID)
 					{
-						db.query_none("UPDATE torralin_Thread SET FilePic=@FilePic WHERE ThreadID=@ThreadID",new object[][]{new object[3]{"@FilePic",3,thumbImage},
-                                                                                                                           new object[3]{"@ThreadID",1,threadID}},
+						db.query_none("UPDATE torralin_Thread SET FilePic=@FilePic WHERE ThreadID=@ThreadID",new object[][]{new object[3]{"@FilePic",(int)SqlType.NVarChar,thumbImage},
+                                                                                                                           new object[3]{"@ThreadID",(int)SqlType.Int,threadID}},
                                                                                                                            "ixdavan_PostEditThreadUpdate");
 					}
 				}

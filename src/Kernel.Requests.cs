@@ -518,7 +518,7 @@ namespace ixdavan
 						SqlParam1[0][2] = _Table;
 						SqlParam1[1] = new object[3];
 						SqlParam1[1][0] = "@PostBuyUser";
-						SqlParam1[1][1] = 4;
+						SqlParam1[1][1] = (int)SqlType.NText;
 						SqlParam1[1][2] = WriteResult;
 						SqlParam1[2] = new object[3];
 						SqlParam1[2][0] = "@ID";

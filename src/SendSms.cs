@@ -59,7 +59,7 @@ namespace ixdavan
 
 			//添加好友列表
 			//	Friend
-			pars[0]=new object[3]{"@UserID",3,FC.UserID};
+			pars[0]=new object[3]{"@UserID",(int)SqlType.NVarChar,FC.UserID};
 			
 			DataTable dt_friend=db.query_multiline_DataTable("SELECT u.UserName FROM torralin_Friend f INNER JOIN torralin_User u ON f.FriendID=u.UserID WHERE f.UserID=@UserID",pars,"ixdavan_SMSFriend");
 			foreach(DataRow dr_friend in dt_friend.Rows)
@@ -84,8 +84,8 @@ namespace ixdavan
 				&& Convert.ToInt32( request.QueryString["MessageID"] ) > 0)
 			{
 				pars=new object[2][];
-				pars[0]=new object[3]{"@Sender",3,FC.UserName};
-				pars[1]=new object[3]{"@MessageID",1,request.QueryString["MessageID"]};
+				pars[0]=new object[3]{"@Sender",(int)SqlType.NVarChar,FC.UserName};
+				pars[1]=new object[3]{"@MessageID",(int)SqlType.Int,request.QueryString["MessageID"]};
 				
 				DataTable dt_draft=db.query_multiline_DataTable("SELECT Incept,Topic,Body FROM torralin_Message WHERE Sender=@Sender AND IsOutBox=1 AND IsSendBox=0 AND IsSaveBox=0 AND MessageID=@MessageID",pars,"ixdavan_SMSOutBox");
 				if( dt_draft.Rows.Count > 0 )
@@ -102,8 +102,8 @@ namespace ixdavan
 				&& Convert.ToInt32( request.QueryString["ReID"] ) > 0)
 			{
 				pars=new object[2][];
-				pars[0]=new object[3]{"@Incept",3,FC.UserName};
-				pars[1]=new object[3]{"@MessageID",1,request.QueryString["ReID"]};
+				pars[0]=new object[3]{"@Incept",(int)SqlType.NVarChar,FC.UserName};
+				pars[1]=new object[3]{"@MessageID",(int)SqlType.Int,request.QueryString["ReID"]};
 				
 				DataTable dt_re=db.query_multiline_DataTable("SELECT Sender,Topic,Body,Adddate FROM torralin_Message WHERE Incept=@Incept AND IsOutBox=0 AND IsSendBox=0 AND IsSaveBox=0 AND MessageID=@MessageID",pars,"ixdavan_SMSRe");
 				if( dt_re.Rows.Count > 0 )
@@ -124,8 +124,8 @@ namespace ixdavan
 				&& Convert.ToInt32( request.QueryString["FwID"] ) > 0)
 			{
 				pars=new object[2][];
-				pars[0]=new object[3]{"@Incept",3,FC.UserName};
-				pars[1]=new object[3]{"@MessageID",1,request.QueryString["FwID"]};
+				pars[0]=new object[3]{"@Incept",(int)SqlType.NVarChar,FC.UserName};
+				pars[1]=new object[3]{"@MessageID",(int)SqlType.Int,request.QueryString["FwID"]};
 				
 				DataTable dt_fw=db.query_multiline_DataTable("SELECT Sender,Topic,Body,Adddate FROM torralin_Message WHERE Incept=@Incept AND IsOutBox=0 AND IsSendBox=0 AND IsSaveBox=0 AND MessageID=@MessageID",pars,"ixdavan_SMSFw");
 				if( dt_fw.Rows.Count > 0 )
@@ -190,7 +190,7 @@ namespace ixdavan
 		{
 			object[][] pars={new object[3]};
 			//-->检查用户
-			pars[0]=new object[3]{"@UserName",3,Global.QueryFilter( SmsTo.Text.Trim() , false )};
+			pars[0]=new object[3]{"@UserName",(int)SqlType.NVarChar,Global.QueryFilter( SmsTo.Text.Trim() , false )};
 			userInfo=db.query_single("SELECT UserID,sms,UserGroupID FROM torralin_User WHERE UserName=@UserName",pars,"ixdavan_SMSChkUser");
 
 			if( userInfo.Length == 0 )

@@ -61,7 +61,7 @@ namespace ixdavan
 				//删除过时文件
 				Object[][] runSql;
 				runSql = new Object[ 1 ][];
-				runSql[0] = new Object[3] {"@File_UploaderID", 1, UserControl.UserID};
+				runSql[0] = new Object[3] {"@File_UploaderID", (int)SqlType.Int, UserControl.UserID};
                 string olderThanOneDay = sql.DBHelper.DATEDIFF("d", ">1", "File_Adddate", "");
                 string[][] oldFiles = sql.query_multiline("SELECT File_Name,File_ID,File_BoardID FROM torralin_UpFile WHERE File_bbsID=0 AND File_UploaderID=@File_UploaderID AND " + olderThanOneDay, runSql, "ixdavan_UploadDeleteFile");
 				int i;
@@ -75,7 +75,7 @@ namespace ixdavan
 					if ( Global.DeleteFile(PagePath + filepath + "/" + oldFiles[i][0]) )
 					{
 						runSql = new Object[ 1 ][];
-						runSql[0] = new Object[3] {"@File_ID", 1, oldFiles[i][1]};
+						runSql[0] = new Object[3] {"@File_ID", (int)SqlType.Int, oldFiles[i][1]};
 						sql.query_none("DELETE FROM torralin_UpFile WHERE File_ID=@File_ID", runSql, "ixdavan_UploadDeleteAction");
 					}
 				}

@@ -97,8 +97,8 @@ namespace ixdavan
                     sqlText = sqlText + "UserName=@QueryUserName";
                 }
                 object[][] parameters = new object[][] {
-                    new object[] { "@QueryUserID", 1, this.queryUserID },
-                    new object[] { "@QueryUserName", 3, this.queryUserName }
+                    new object[] { "@QueryUserID", (int)SqlType.Int, this.queryUserID },
+                    new object[] { "@QueryUserName", (int)SqlType.NVarChar, this.queryUserName }
                 };
                 result = this.sql.query_single(sqlText, parameters, "ixdavan_UserProfile");
                 if (result.Length == 0)

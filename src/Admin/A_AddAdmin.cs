@@ -49,9 +49,9 @@ namespace ixdavan.Admin
 			Object[][] SQLForUserList=new Object[3][];
 			for(;;)
 			{
-				SQLForUserList[0]=new Object[3] {"@AdminUser",3,Admin_Name.Text.Trim()};
-				SQLForUserList[1]=new Object[3] {"@AdminPass",3,FormsAuthentication.HashPasswordForStoringInConfigFile(Admin_Pass_Confirm.Text.Trim(),"md5")};
-				SQLForUserList[2]=new Object[3] {"@UserName",3,Admin_UserName.Text.Trim()};
+				SQLForUserList[0]=new Object[3] {"@AdminUser",(int)SqlType.NVarChar,Admin_Name.Text.Trim()};
+				SQLForUserList[1]=new Object[3] {"@AdminPass",(int)SqlType.NVarChar,FormsAuthentication.HashPasswordForStoringInConfigFile(Admin_Pass_Confirm.Text.Trim(),"md5")};
+				SQLForUserList[2]=new Object[3] {"@UserName",(int)SqlType.NVarChar,Admin_UserName.Text.Trim()};
 				if ( _db.query_none("INSERT INTO torralin_Admin(AdminUser,AdminPass,UserName) VALUES(@AdminUser,@AdminPass,@UserName)"
 					,SQLForUserList
 					,"ixdavan_A_AdminInsert")<=0)

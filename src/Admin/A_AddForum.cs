@@ -67,9 +67,9 @@ namespace ixdavan.Admin
             if (!isBoard)
             {
                 sqlParams = new object[3][];
-                sqlParams[0] = new object[] { "@ClassTitle", 3, Name.Text.Trim() };
-                sqlParams[1] = new object[] { "@Order", 1, Order.Text.Trim() };
-                sqlParams[2] = new object[] { "@ClassMode", 1, ClassMode.SelectedValue };
+                sqlParams[0] = new object[] { "@ClassTitle", (int)SqlType.NVarChar, Name.Text.Trim() };
+                sqlParams[1] = new object[] { "@Order", (int)SqlType.Int, Order.Text.Trim() };
+                sqlParams[2] = new object[] { "@ClassMode", (int)SqlType.Int, ClassMode.SelectedValue };
 
                 string classInsert = "INSERT INTO torralin_Class(ClassTitle,[Order],ClassMode) VALUES(@ClassTitle,@Order,@ClassMode)";
                 if (sql.query_none(classInsert, sqlParams, "ixdavan_A_ClassInsert") <= 0)
@@ -114,16 +114,16 @@ namespace ixdavan.Admin
                                     " VALUES(@ClassID,@RootCID,@BoardTitle,@BoardInfo,@BoardMaster,@BoardPic,@Order,@ClassMode,@UA,@LastPost)";
             
             sqlParams = new object[10][];
-            sqlParams[0] = new object[] { "@ClassID", 1, ParentCID.SelectedValue };
-            sqlParams[1] = new object[] { "@RootCID", 1, rootCID };
-            sqlParams[2] = new object[] { "@BoardTitle", 3, Name.Text.Trim() };
-            sqlParams[3] = new object[] { "@BoardInfo", 3, Info.Text.Trim() };
-            sqlParams[4] = new object[] { "@BoardMaster", 3, Moderator.Text.Trim() };
-            sqlParams[5] = new object[] { "@BoardPic", 3, Pic.Text.Trim() };
-            sqlParams[6] = new object[] { "@Order", 1, Order.Text.Trim() };
-            sqlParams[7] = new object[] { "@ClassMode", 1, ClassMode.SelectedValue };
-            sqlParams[8] = new object[] { "@UA", 3, userAccess };
-            sqlParams[9] = new object[] { "@LastPost", 3, lastPost };
+            sqlParams[0] = new object[] { "@ClassID", (int)SqlType.Int, ParentCID.SelectedValue };
+            sqlParams[1] = new object[] { "@RootCID", (int)SqlType.Int, rootCID };
+            sqlParams[2] = new object[] { "@BoardTitle", (int)SqlType.NVarChar, Name.Text.Trim() };
+            sqlParams[3] = new object[] { "@BoardInfo", (int)SqlType.NVarChar, Info.Text.Trim() };
+            sqlParams[4] = new object[] { "@BoardMaster", (int)SqlType.NVarChar, Moderator.Text.Trim() };
+            sqlParams[5] = new object[] { "@BoardPic", (int)SqlType.NVarChar, Pic.Text.Trim() };
+            sqlParams[6] = new object[] { "@Order", (int)SqlType.Int, Order.Text.Trim() };
+            sqlParams[7] = new object[] { "@ClassMode", (int)SqlType.Int, ClassMode.SelectedValue };
+            sqlParams[8] = new object[] { "@UA", (int)SqlType.NVarChar, userAccess };
+            sqlParams[9] = new object[] { "@LastPost", (int)SqlType.NVarChar, lastPost };
 
             if (sql.query_none(boardInsert, sqlParams, "ixdavan_A_BoardInsert") <= 0)
             {
@@ -134,7 +134,7 @@ namespace ixdavan.Admin
             DataRow cacheRow = null;
 
             sqlParams = new object[1][];
-            sqlParams[0] = new object[] { "@ClassID", 1, rootCID };
+            sqlParams[0] = new object[] { "@ClassID", (int)SqlType.Int, rootCID };
             sql.query_none("UPDATE torralin_Class SET Child=Child+1 WHERE ClassID=@ClassID", sqlParams, "ixdavan_A_BoardInsertClassUpdate");
 
             cacheRow = kCache.Instance.searchRow(kCache.cacheTable.cacheClass, int.Parse(rootCID), "", "", false);
@@ -150,7 +150,7 @@ namespace ixdavan.Admin
             if (rootCID != ParentCID.SelectedValue)
             {
                 sqlParams = new object[1][];
-                sqlParams[0] = new object[] { "@BoardID", 1, ParentCID.SelectedValue.Replace("-", "") };
+                sqlParams[0] = new object[] { "@BoardID", (int)SqlType.Int, ParentCID.SelectedValue.Replace("-", "") };
                 sql.query_none("UPDATE torralin_Board SET Child=Child+1 WHERE BoardID=@BoardID", sqlParams, "ixdavan_A_BoardInsertBoardUpdate");
 
                 cacheRow = kCache.Instance.searchRow(kCache.cacheTable.cacheBoard, int.Parse(ParentCID.SelectedValue.Replace("-", "")), "", "", false);

@@ -55,13 +55,13 @@ namespace ixdavan.Admin
 
             object[][] parameters = new object[4][];
 
-            parameters[0] = new object[] { "@Type", 1, Type.SelectedValue };
+            parameters[0] = new object[] { "@Type", (int)SqlType.Int, Type.SelectedValue };
 
-            parameters[1] = new object[] { "@Object", 3, Object.Text.Trim() };
+            parameters[1] = new object[] { "@Object", (int)SqlType.NVarChar, Object.Text.Trim() };
 
-            parameters[2] = new object[] { "@Link", 3, Link.Text.Trim() };
+            parameters[2] = new object[] { "@Link", (int)SqlType.NVarChar, Link.Text.Trim() };
 
-            parameters[3] = new object[] { "@LinkWord", 3, LinkWord.Text.Trim() };
+            parameters[3] = new object[] { "@LinkWord", (int)SqlType.NVarChar, LinkWord.Text.Trim() };
 
             Sql sql = SqlProvider.createInstance();
 

@@ -44,7 +44,7 @@ namespace ixdavan.Admin
       CheckPwd(); 
 
       object[][] para = new object[1][];
-      para[0] = new object[] { "@UserName", 3,
+      para[0] = new object[] { "@UserName", (int)SqlType.NVarChar,
                                ixdavan.Utility.kSession.getValue(ixdavan.Utility.kSession.cacheSession.U_UserName).ToString() };
       
       string[] rt;
@@ -59,8 +59,8 @@ namespace ixdavan.Admin
       }  
       
       para = new object[2][];
-      para[0] = new object[] { "@AdminPass", 3, System.Web.Security.FormsAuthentication.HashPasswordForStoringInConfigFile(Admin_Pass_Confirm.Text.Trim(),"md5") };
-      para[1] = new object[] { "@AdminID", 1, rt[1] };
+      para[0] = new object[] { "@AdminPass", (int)SqlType.NVarChar, System.Web.Security.FormsAuthentication.HashPasswordForStoringInConfigFile(Admin_Pass_Confirm.Text.Trim(),"md5") };
+      para[1] = new object[] { "@AdminID", (int)SqlType.Int, rt[1] };
       
       if ( query.query_none("UPDATE torralin_Admin SET AdminPass=@AdminPass WHERE AdminID=@AdminID", 
                               para, "ixdavan_A_ChgAdminPassUpdate")>0 )

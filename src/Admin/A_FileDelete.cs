@@ -48,7 +48,7 @@ namespace ixdavan.Admin
 			//删除单个记录
 			object[][] theParms;
 			theParms  = new object[1][];
-			theParms[0] = new object[3]{"@File_ID",1 ,FileID.DataFormatString};
+			theParms[0] = new object[3]{"@File_ID",(int)SqlType.Int ,FileID.DataFormatString};
 			string[] ret = theSql.query_single 
 				( 
 				"SELECT File_Name FROM torralin_UpFile WHERE File_ID=@File_ID" , 
@@ -83,7 +83,7 @@ namespace ixdavan.Admin
 			}
 			object[][] theParmsite;
 			theParmsite  = new object[1][];
-			theParmsite[0] = new object[3]{"@Forum_UploadNum",1 , 
+			theParmsite[0] = new object[3]{"@Forum_UploadNum",(int)SqlType.Int , 
 											  Config.Instance.Const_Int[13]};
 			theSql.query_none(
 				"UPDATE torralin_Config SET Forum_UploadNum=@Forum_UploadNum" , 

@@ -128,8 +128,8 @@ namespace ixdavan.Admin
                     + AccessIsUA.SelectedValue;
             Sql sql = SqlProvider.createInstance();
             object[][] param = new object[2][];
-            param[0] = new object[3] { "@UA", 4, dataUA };
-            param[1] = new object[3] { "@BoardID", 1, FC.ForumID };
+            param[0] = new object[3] { "@UA", (int)SqlType.NText, dataUA };
+            param[1] = new object[3] { "@BoardID", (int)SqlType.Int, FC.ForumID };
             if (sql.query_none("UPDATE torralin_Board SET UA=@UA WHERE BoardID=@BoardID", param, "ixdavan_A_ForumUAUpdate") <= 0)
             {
                 Global._ERR_Page("<><><>" + this["ForumUA_UpdateErr"]);

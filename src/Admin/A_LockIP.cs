@@ -75,10 +75,10 @@ namespace ixdavan.Admin
             object[][] sqlParams = new object[ 4 ][];
 
             //IP1
-            sqlParams[ 0 ] = new Object[ 3 ] { "@ip1", 2, LongIP( this.IP_L.Text.Trim() ) };
-            sqlParams[ 1 ] = new Object[ 3 ] { "@ip2", 2, LongIP( this.IP_R.Text.Trim() ) }; //IP2
-            sqlParams[ 2 ] = new Object[ 3 ] { "@sip1", 3, this.IP_L.Text.Trim() }; //SIP1
-            sqlParams[ 3 ] = new Object[ 3 ] { "@sip2", 3, this.IP_R.Text.Trim() }; //SIP2
+            sqlParams[ 0 ] = new Object[ 3 ] { "@ip1", (int)SqlType.BigInt, LongIP( this.IP_L.Text.Trim() ) };
+            sqlParams[ 1 ] = new Object[ 3 ] { "@ip2", (int)SqlType.BigInt, LongIP( this.IP_R.Text.Trim() ) }; //IP2
+            sqlParams[ 2 ] = new Object[ 3 ] { "@sip1", (int)SqlType.NVarChar, this.IP_L.Text.Trim() }; //SIP1
+            sqlParams[ 3 ] = new Object[ 3 ] { "@sip2", (int)SqlType.NVarChar, this.IP_R.Text.Trim() }; //SIP2
             if (SqlProvider.createInstance().query_none(
                     "INSERT INTO torralin_LockIP(ip1,ip2,sip1,sip2) VALUES(@ip1,@ip2,@sip1,@sip2)"
                     , sqlParams, "ixdavan_A_LockIP" ) <= 0 )

@@ -79,9 +79,9 @@ namespace ixdavan.Admin
 
             object[][] sqlParams = new object[ 3 ][];
 
-            sqlParams[ 0 ] = new Object[ 3 ] { "@UserName", 3, kSession.getValue(kSession.cacheSession.U_UserName).ToString() };
-            sqlParams[ 1 ] = new Object[ 3 ] { "@AdminUser", 3, this.Admin_Login_User.Text.Trim() };
-            sqlParams[ 2 ] = new Object[ 3 ] { "@AdminPass", 3, FormsAuthentication.HashPasswordForStoringInConfigFile( this.Admin_Login_Pass.Text.Trim(), "md5" ) };
+            sqlParams[ 0 ] = new Object[ 3 ] { "@UserName", (int)SqlType.NVarChar, kSession.getValue(kSession.cacheSession.U_UserName).ToString() };
+            sqlParams[ 1 ] = new Object[ 3 ] { "@AdminUser", (int)SqlType.NVarChar, this.Admin_Login_User.Text.Trim() };
+            sqlParams[ 2 ] = new Object[ 3 ] { "@AdminPass", (int)SqlType.NVarChar, FormsAuthentication.HashPasswordForStoringInConfigFile( this.Admin_Login_Pass.Text.Trim(), "md5" ) };
             string[] ary = this.sql.query_single(
                 "SELECT AdminID FROM torralin_Admin WHERE UserName=@UserName AND AdminUser=@AdminUser AND AdminPass=@AdminPass"
                 , sqlParams, "ixdavan_A_LoginUser" );
@@ -90,9 +90,9 @@ namespace ixdavan.Admin
             {
                 kSession.setValue(kSession.cacheSession.OnlineAdmin, true);
                 sqlParams = new object[ 3 ][];
-                sqlParams[ 0 ] = new Object[ 3 ] { "@LastLogin", 5, System.DateTime.Now.ToString() };
-                sqlParams[ 1 ] = new Object[ 3 ] { "@LastLoginIP", 3,   Global.UserIP() };
-                sqlParams[ 2 ] = new Object[ 3 ] { "@AdminID", 1,            ary[0] };
+                sqlParams[ 0 ] = new Object[ 3 ] { "@LastLogin", (int)SqlType.DateTime, System.DateTime.Now.ToString() };
+                sqlParams[ 1 ] = new Object[ 3 ] { "@LastLoginIP", (int)SqlType.NVarChar,   Global.UserIP() };
+                sqlParams[ 2 ] = new Object[ 3 ] { "@AdminID", (int)SqlType.Int,            ary[0] };
                 this.sql.query_none(
                         "UPDATE torralin_Admin SET LastLogin=@LastLogin,LastLoginIP=@LastLoginIP WHERE AdminID=@AdminID"
                         , sqlParams, "ixdavan_A_LoginUserUpdate" );

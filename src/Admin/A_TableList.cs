@@ -86,8 +86,8 @@ namespace ixdavan.Admin
                 return;
             }
             object[][] _SQLParams = new object[2][];
-            _SQLParams[0] = new object[] { "@Table_Name", 3, Table_Name.Text.Trim() };
-            _SQLParams[1] = new object[] { "@Table_String", 3, Table_String.Text.Trim() };
+            _SQLParams[0] = new object[] { "@Table_Name", (int)SqlType.NVarChar, Table_Name.Text.Trim() };
+            _SQLParams[1] = new object[] { "@Table_String", (int)SqlType.NVarChar, Table_String.Text.Trim() };
             if (this.sql.query_none("INSERT INTO torralin_TableList(Table_Name,Table_String) VALUES(@Table_Name,@Table_String)", _SQLParams, "ixdavan_A_TableInsert") > 0)
             {
                 #region 建表SQL
@@ -138,7 +138,7 @@ namespace ixdavan.Admin
             }
             #region 重写配置表
             object[][] _SQLParams = new object[1][];
-            _SQLParams[0] = new object[] { "@Forum_Settings", 4, "" + Config.Instance.Const_Int[3] + "|||" + Config.Instance.Const_Int[10] + "|||" + Config.Instance.Const_Int[9] + "|||" + Config.Instance.Const_Int[4] + "|||" + Config.Instance.Const_Int[5] + "|||" + Config.Instance.Const_Int[6] + "|||" + Config.Instance.Const_Int[7] + "|||" + Config.Instance.Const_Int[8] + "|||" + Config.Instance.Const_String[9] + "|||" + Config.Instance.Const_String[14] + "|||" + Config.Instance.Const_Int[24] + "|||" + HttpContext.Current.Request.QueryString["Table_Name"] + "|||" + Config.Instance.Const_Int[20] + "|||" + Config.Instance.Const_Int[21] + "|||" + Config.Instance.Const_String[33] + "|||" + Config.Instance.Const_Int[18] + "|||" + Config.Instance.Const_Int[22] + "|||" + Config.Instance.Const_Int[23] + "|||" + Config.Instance.Const_String[12] + "|||" + Config.Instance.Const_Int[25] + "|||" + Config.Instance.Const_String[0] + "|||" + Config.Instance.Const_String[42] + "|||" + ixdavan.Utility.Config.Instance.Const_Int[0] / 1024 + "|||" + ixdavan.Utility.Config.Instance.Const_Int[28] + "|||" + ixdavan.Utility.Config.Instance.Const_Int[29] + "|||" + ixdavan.Utility.Config.Instance.Const_Int[30] + "|||" + ixdavan.Utility.Config.Instance.Const_Int[31] + "|||" + ixdavan.Utility.Config.Instance.Const_Int[32] + "|||" + ixdavan.Utility.Config.Instance.Const_Int[33] };
+            _SQLParams[0] = new object[] { "@Forum_Settings", (int)SqlType.NText, "" + Config.Instance.Const_Int[3] + "|||" + Config.Instance.Const_Int[10] + "|||" + Config.Instance.Const_Int[9] + "|||" + Config.Instance.Const_Int[4] + "|||" + Config.Instance.Const_Int[5] + "|||" + Config.Instance.Const_Int[6] + "|||" + Config.Instance.Const_Int[7] + "|||" + Config.Instance.Const_Int[8] + "|||" + Config.Instance.Const_String[9] + "|||" + Config.Instance.Const_String[14] + "|||" + Config.Instance.Const_Int[24] + "|||" + HttpContext.Current.Request.QueryString["Table_Name"] + "|||" + Config.Instance.Const_Int[20] + "|||" + Config.Instance.Const_Int[21] + "|||" + Config.Instance.Const_String[33] + "|||" + Config.Instance.Const_Int[18] + "|||" + Config.Instance.Const_Int[22] + "|||" + Config.Instance.Const_Int[23] + "|||" + Config.Instance.Const_String[12] + "|||" + Config.Instance.Const_Int[25] + "|||" + Config.Instance.Const_String[0] + "|||" + Config.Instance.Const_String[42] + "|||" + ixdavan.Utility.Config.Instance.Const_Int[0] / 1024 + "|||" + ixdavan.Utility.Config.Instance.Const_Int[28] + "|||" + ixdavan.Utility.Config.Instance.Const_Int[29] + "|||" + ixdavan.Utility.Config.Instance.Const_Int[30] + "|||" + ixdavan.Utility.Config.Instance.Const_Int[31] + "|||" + ixdavan.Utility.Config.Instance.Const_Int[32] + "|||" + ixdavan.Utility.Config.Instance.Const_Int[33] };
             if (sql.query_none("UPDATE torralin_Config SET Forum_Settings=@Forum_Settings", _SQLParams, "ixdavan_A_ChgTableConst") > 0)
             {
                 ixdavan.Utility.Config.Instance.Const_String[24] = HttpContext.Current.Request.QueryString["Table_Name"];

@@ -279,8 +279,8 @@ namespace ixdavan.Admin
 			arrUA[88] = AllowAttachRef.SelectedValue;
 			string UASTR = string.Concat(arrUA);
 			object[][] parms = {
-									new object[] { "@UA",4,UASTR },
-									new object[] { "@UserGroupID",1,rs[0]}
+									new object[] { "@UA",(int)SqlType.NText,UASTR },
+									new object[] { "@UserGroupID",(int)SqlType.Int,rs[0]}
 						};
 			Sql sql = SqlProvider.createInstance();
 			if (sql.query_none("UPDATE torralin_UserGroup SET UA=@UA WHERE UserGroupID=@UserGroupID", parms, "ixdavan_A_UserGroupUpdate") <= 0)

@@ -134,10 +134,10 @@ namespace ixdavan.Admin
             object[][] point_info;
             point_info = new object[][]
 				{
-					new object[]{"@UserWealthAdd",1,scores.TotalWealth-lastScore.TotalWealth },
-					new object[]{"@UserEPAdd",1,scores.TotalEP-lastScore.TotalEP },
-					new object[]{"@UserCPAdd",1,scores.TotalCP-lastScore.TotalCP },
-					new object[]{"@UserID",1,FC.bbsAuthorID }
+					new object[]{"@UserWealthAdd",(int)SqlType.Int,scores.TotalWealth-lastScore.TotalWealth },
+					new object[]{"@UserEPAdd",(int)SqlType.Int,scores.TotalEP-lastScore.TotalEP },
+					new object[]{"@UserCPAdd",(int)SqlType.Int,scores.TotalCP-lastScore.TotalCP },
+					new object[]{"@UserID",(int)SqlType.Int,FC.bbsAuthorID }
 				};
             sql.query_none("UPDATE torralin_User SET UserWealth=UserWealth+@UserWealthAdd,UserEP=UserEP+@UserEPAdd,UserCP=UserCP+@UserCPAdd WHERE UserID=@UserID", point_info, "ixdavan_A_UpdateUserScore");
 
@@ -150,9 +150,9 @@ namespace ixdavan.Admin
 
             object[][] obj_info; obj_info = new object[][]
 				{
-					new object[] { "@Table",3,FC.ThreadPostTable},
-					new object[] { "@Score",3,scores.OutString},
-					new object[] { "@ID",1,FC.bbsID}
+					new object[] { "@Table",(int)SqlType.NVarChar,FC.ThreadPostTable},
+					new object[] { "@Score",(int)SqlType.NVarChar,scores.OutString},
+					new object[] { "@ID",(int)SqlType.Int,FC.bbsID}
 				};
             sql.query_none("UPDATE " + FC.ThreadPostTable + " SET Score=@Score WHERE ID=@ID", obj_info, "ixdavan_A_UpdatebbsScore");
             BindScores();
@@ -298,40 +298,40 @@ namespace ixdavan.Admin
             object[][] obj_info;
             obj_info = new object[][]
 				{
-					new object[]{"@Table",3,FC.ThreadPostTable},
-					new object[]{"@Topic",3,sql.DBHelper.FilterSStr(Topic.Text.Trim())},
-					new object[]{"@Body",4,sql.DBHelper.FilterSStr(Body.Text.Trim())},
-					new object[]{"@Author",3,sql.DBHelper.FilterSStr(Author.Text.Trim())},
-					new object[]{"@AuthorID",1,sql.DBHelper.FilterSStr(AuthorID.Text.Trim())},
-					new object[]{"@AuthorIP",3,sql.DBHelper.FilterSStr(AuthorIP.Text.Trim())},
-					new object[]{"@Adddate",5,sql.DBHelper.FilterSStr(Adddate.Text.Trim())},
-					new object[]{"@EmailFlag",1,EmailFlag.SelectedValue},
-					new object[]{"@SignFlag",1,SignFlag.SelectedValue},
-					new object[]{"@SmsFlag",1,SmsFlag.SelectedValue},
-					new object[]{"@Emot",3,sql.DBHelper.FilterSStr(Emot.SelectedValue)},
-					new object[]{"@PostBuyUser",4,sql.DBHelper.FilterSStr(PostBuyUser.Text.Trim())},
-					new object[]{"@Length",1,Global.ChkStrLength(Body.Text.Trim())},
-					new object[]{"@AuditFlag",1,AuditFlag.SelectedValue},
-					new object[]{"@Score",3,scores.OutString},
-					new object[]{"@ID",1,FC.bbsID}
+					new object[]{"@Table",(int)SqlType.NVarChar,FC.ThreadPostTable},
+					new object[]{"@Topic",(int)SqlType.NVarChar,sql.DBHelper.FilterSStr(Topic.Text.Trim())},
+					new object[]{"@Body",(int)SqlType.NText,sql.DBHelper.FilterSStr(Body.Text.Trim())},
+					new object[]{"@Author",(int)SqlType.NVarChar,sql.DBHelper.FilterSStr(Author.Text.Trim())},
+					new object[]{"@AuthorID",(int)SqlType.Int,sql.DBHelper.FilterSStr(AuthorID.Text.Trim())},
+					new object[]{"@AuthorIP",(int)SqlType.NVarChar,sql.DBHelper.FilterSStr(AuthorIP.Text.Trim())},
+					new object[]{"@Adddate",(int)SqlType.DateTime,sql.DBHelper.FilterSStr(Adddate.Text.Trim())},
+					new object[]{"@EmailFlag",(int)SqlType.Int,EmailFlag.SelectedValue},
+					new object[]{"@SignFlag",(int)SqlType.Int,SignFlag.SelectedValue},
+					new object[]{"@SmsFlag",(int)SqlType.Int,SmsFlag.SelectedValue},
+					new object[]{"@Emot",(int)SqlType.NVarChar,sql.DBHelper.FilterSStr(Emot.SelectedValue)},
+					new object[]{"@PostBuyUser",(int)SqlType.NText,sql.DBHelper.FilterSStr(PostBuyUser.Text.Trim())},
+					new object[]{"@Length",(int)SqlType.Int,Global.ChkStrLength(Body.Text.Trim())},
+					new object[]{"@AuditFlag",(int)SqlType.Int,AuditFlag.SelectedValue},
+					new object[]{"@Score",(int)SqlType.NVarChar,scores.OutString},
+					new object[]{"@ID",(int)SqlType.Int,FC.bbsID}
 				};
             sql.query_none("UPDATE " + FC.ThreadPostTable + " SET Topic=@Topic,Body=@Body,Author=@Author,AuthorID=@AuthorID,AuthorIP=@AuthorIP,Adddate=@Adddate,EmailFlag=@EmailFlag,SmsFlag=@SmsFlag,SignFlag=@SignFlag,Emot=@Emot,PostBuyUser=@PostBuyUser,Length=@Length,AuditFlag=@AuditFlag,Score=@Score WHERE ID=@ID", obj_info, "ixdavan_A_EditbbsUpdate");
             if (this.FC.bbsParentID == 0)
             {
                 obj_info = new object[][]
 					{
-						new object[]{"@Topic",3,Topic.Text.Trim()},
-						new object[]{"@Author",3,Author.Text.Trim()},
-						new object[]{"@AuthorID",1,AuthorID.Text.Trim()},
-						new object[]{"@AuthorIP",3,AuthorIP.Text.Trim()},
-						new object[]{"@Adddate",5,Adddate.Text.Trim()},
-						new object[]{"@Emot",3,Emot.SelectedValue},
-						new object[]{"@TopMode",1,TopMode.SelectedValue},
-						new object[]{"@IsVote",1,IsVote.SelectedValue},
-						new object[]{"@IsLock",1,IsLock.SelectedValue},
-						new object[]{"@IsFav",1,IsFav.SelectedValue},
-						new object[]{"@Score",3,scores.OutString},
-						new object[]{"@ThreadID",1,FC.ThreadID}
+						new object[]{"@Topic",(int)SqlType.NVarChar,Topic.Text.Trim()},
+						new object[]{"@Author",(int)SqlType.NVarChar,Author.Text.Trim()},
+						new object[]{"@AuthorID",(int)SqlType.Int,AuthorID.Text.Trim()},
+						new object[]{"@AuthorIP",(int)SqlType.NVarChar,AuthorIP.Text.Trim()},
+						new object[]{"@Adddate",(int)SqlType.DateTime,Adddate.Text.Trim()},
+						new object[]{"@Emot",(int)SqlType.NVarChar,Emot.SelectedValue},
+						new object[]{"@TopMode",(int)SqlType.Int,TopMode.SelectedValue},
+						new object[]{"@IsVote",(int)SqlType.Int,IsVote.SelectedValue},
+						new object[]{"@IsLock",(int)SqlType.Int,IsLock.SelectedValue},
+						new object[]{"@IsFav",(int)SqlType.Int,IsFav.SelectedValue},
+						new object[]{"@Score",(int)SqlType.NVarChar,scores.OutString},
+						new object[]{"@ThreadID",(int)SqlType.Int,FC.ThreadID}
 					};
                 sql.query_none("UPDATE torralin_Thread SET Topic=@Topic,Author=@Author,AuthorID=@AuthorID,AuthorIP=@AuthorIP,Adddate=@Adddate,Emot=@Emot,TopMode=@TopMode,IsVote=@IsVote,IsLock=@IsLock,IsFav=@IsFav,Score=@Score WHERE ThreadID=@ThreadID", obj_info, "ixdavan_A_EditThreadUpdate");
             }
@@ -342,16 +342,16 @@ namespace ixdavan.Admin
                 if (this.FC.bbsParentID == 0 && this.IsFav.SelectedValue == "0" && this.FC.ThreadIsFav)
                 {
                     favAdd--;
-                    obj_info[0] = new object[] { "@UserWealthAdd", 1, -scoreModule.Score.G_UserWealth };
-                    obj_info[1] = new object[] { "@UserEPAdd", 1, -scoreModule.Score.G_UserEP };
-                    obj_info[2] = new object[] { "@UserCPAdd", 1, -scoreModule.Score.G_UserCP };
+                    obj_info[0] = new object[] { "@UserWealthAdd", (int)SqlType.Int, -scoreModule.Score.G_UserWealth };
+                    obj_info[1] = new object[] { "@UserEPAdd", (int)SqlType.Int, -scoreModule.Score.G_UserEP };
+                    obj_info[2] = new object[] { "@UserCPAdd", (int)SqlType.Int, -scoreModule.Score.G_UserCP };
                 }
                 else if (this.FC.bbsParentID == 0 && this.IsFav.SelectedValue == "1" && this.FC.ThreadIsFav == false)
                 {
                     favAdd++;
-                    obj_info[0] = new object[] { "@UserWealthAdd", 1, scoreModule.Score.G_UserWealth };
-                    obj_info[1] = new object[] { "@UserEPAdd", 1, scoreModule.Score.G_UserEP };
-                    obj_info[2] = new object[] { "@UserCPAdd", 1, scoreModule.Score.G_UserCP };
+                    obj_info[0] = new object[] { "@UserWealthAdd", (int)SqlType.Int, scoreModule.Score.G_UserWealth };
+                    obj_info[1] = new object[] { "@UserEPAdd", (int)SqlType.Int, scoreModule.Score.G_UserEP };
+                    obj_info[2] = new object[] { "@UserCPAdd", (int)SqlType.Int, scoreModule.Score.G_UserCP };
                 }
 
                 if (scoreChanged == true)
@@ -359,9 +359,9 @@ namespace ixdavan.Admin
                     bbsScores lastScore = FC.bbsScore;
                     if (obj_info[0] == null)
                     {
-                        obj_info[0] = new object[] { "@UserWealthAdd", 1, scores.TotalWealth - lastScore.TotalWealth };
-                        obj_info[1] = new object[] { "@UserEPAdd", 1, scores.TotalEP - lastScore.TotalEP };
-                        obj_info[2] = new object[] { "@UserCPAdd", 1, scores.TotalCP - lastScore.TotalCP };
+                        obj_info[0] = new object[] { "@UserWealthAdd", (int)SqlType.Int, scores.TotalWealth - lastScore.TotalWealth };
+                        obj_info[1] = new object[] { "@UserEPAdd", (int)SqlType.Int, scores.TotalEP - lastScore.TotalEP };
+                        obj_info[2] = new object[] { "@UserCPAdd", (int)SqlType.Int, scores.TotalCP - lastScore.TotalCP };
                     }
                     else
                     {
@@ -373,8 +373,8 @@ namespace ixdavan.Admin
 
                 if (obj_info[0] != null)
                 {
-                    obj_info[3] = new object[] { "@UserFavAdd", 1, favAdd };
-                    obj_info[4] = new object[] { "@UserID", 1, FC.bbsAuthorID };
+                    obj_info[3] = new object[] { "@UserFavAdd", (int)SqlType.Int, favAdd };
+                    obj_info[4] = new object[] { "@UserID", (int)SqlType.Int, FC.bbsAuthorID };
                     sql.query_none("UPDATE torralin_User SET UserWealth=UserWealth+@UserWealthAdd,UserEP=UserEP+@UserEPAdd,UserCP=UserCP+@UserCPAdd,UserFav=UserFav+@UserFavAdd WHERE UserID=@UserID", obj_info, "ixdavan_A_EditThreadUpdateScore");
 
                     if (this.FC.bbsAuthorID == this.FC.UserID)
@@ -403,8 +403,8 @@ namespace ixdavan.Admin
                     Config.Instance.Const_Int[19] += topAdd;
                     obj_info = new object[][]
 						{
-							new object[] { "@Forum_FavNum", 1, Config.Instance.Const_Int[17] },
-							new object[] { "@Forum_TopNum", 1, Config.Instance.Const_Int[19] }
+							new object[] { "@Forum_FavNum", (int)SqlType.Int, Config.Instance.Const_Int[17] },
+							new object[] { "@Forum_TopNum", (int)SqlType.Int, Config.Instance.Const_Int[19] }
 						};
                     sql.query_none("UPDATE torralin_Config SET Forum_FavNum=@Forum_FavNum,Forum_TopNum=@Forum_TopNum", obj_info, "ixdavan_A_EditConstUpdate");
                 }
@@ -435,8 +435,8 @@ namespace ixdavan.Admin
                     {
                         obj_info = new object[][]
 							{
-								new object[]{"@IsHide",1,0},
-								new object[]{"@ThreadID",1,FC.ThreadID}
+								new object[]{"@IsHide",(int)SqlType.Int,0},
+								new object[]{"@ThreadID",(int)SqlType.Int,FC.ThreadID}
 							};
                         sql.query_none("UPDATE torralin_ThreadIndex SET IsHide=@IsHide WHERE ThreadID=@ThreadID", obj_info, "ixdavan_A_EditIndexUpdate");
                     }
@@ -555,8 +555,8 @@ namespace ixdavan.Admin
 
                 object[][] obj_info = new object[][]
 				        {
-					        new object[] { "@Flag", 4, row["Flag"].ToString() },
-					        new object[] { "@BoardID", 1, (int)row["BoardID"] }
+					        new object[] { "@Flag", (int)SqlType.NText, row["Flag"].ToString() },
+					        new object[] { "@BoardID", (int)SqlType.Int, (int)row["BoardID"] }
 				        };
                 sql.query_none("UPDATE torralin_ThreadTop SET Flag=@Flag WHERE BoardID=@BoardID", obj_info, "ixdavan_A_EditTopUpdate");
 
@@ -570,8 +570,8 @@ namespace ixdavan.Admin
 
                     obj_info = new object[][]
 				        {
-					        new object[] { "@TopNum", 1, (FC.ForumTopNum > 0 ? FC.ForumTopNum - 1 : 0) },
-					        new object[] { "@BoardID", 1, FC.ForumID }
+					        new object[] { "@TopNum", (int)SqlType.Int, (FC.ForumTopNum > 0 ? FC.ForumTopNum - 1 : 0) },
+					        new object[] { "@BoardID", (int)SqlType.Int, FC.ForumID }
 				        };
                     sql.query_none("UPDATE torralin_Board SET TopNum=@TopNum WHERE BoardID=@BoardID", obj_info, "ixdavan_A_EditBoardUpdate");
                 }
@@ -594,16 +594,16 @@ namespace ixdavan.Admin
 
                 obj_info = new object[][]
 					{
-						new object[] { "@Flag", 4, row["Flag"].ToString() },
-						new object[] { "@BoardID", 1, boardID }
+						new object[] { "@Flag", (int)SqlType.NText, row["Flag"].ToString() },
+						new object[] { "@BoardID", (int)SqlType.Int, boardID }
 					};
                 sql.query_none("UPDATE torralin_ThreadTop SET Flag=@Flag WHERE BoardID=@BoardID", obj_info, "ixdavan_A_EditTopUpdate");
             }
             else
             {
                 obj_info = new object[2][];
-                obj_info[0] = new object[] { "@BoardID", 1, boardID };
-                obj_info[1] = new object[] { "@Flag", 4, FC.ThreadID.ToString() };
+                obj_info[0] = new object[] { "@BoardID", (int)SqlType.Int, boardID };
+                obj_info[1] = new object[] { "@Flag", (int)SqlType.NText, FC.ThreadID.ToString() };
                 sql.query_none("INSERT INTO torralin_ThreadTop(BoardID,Flag) VALUES(@BoardID,@Flag)", obj_info, "ixdavan_A_EditIndexInsert");
 
                 row = kcd[kCache.cacheTable.cacheTop].NewRow();
@@ -620,7 +620,7 @@ namespace ixdavan.Admin
 
                 obj_info = new object[1][]
 					{
-						new object[] { "@BoardID", 1, FC.ForumID }
+						new object[] { "@BoardID", (int)SqlType.Int, FC.ForumID }
 					};
                 sql.query_none("UPDATE torralin_Board SET TopNum=TopNum+1 WHERE BoardID=@BoardID", obj_info, "ixdavan_A_EditBoardUpdateOther");
             }
@@ -628,8 +628,8 @@ namespace ixdavan.Admin
             if (FC.ForumID.ToString() == boardID)
             {
                 obj_info = new object[2][];
-                obj_info[0] = new object[] { "@IsHide", 1, 1 };
-                obj_info[1] = new object[] { "@ThreadID", 1, FC.ThreadID };
+                obj_info[0] = new object[] { "@IsHide", (int)SqlType.Int, 1 };
+                obj_info[1] = new object[] { "@ThreadID", (int)SqlType.Int, FC.ThreadID };
                 sql.query_none("UPDATE torralin_ThreadIndex SET IsHide=@IsHide WHERE ThreadID=@ThreadID", obj_info, "ixdavan_A_EditIndexUpdate");
                 indexHidden = true;
             }

@@ -343,16 +343,16 @@ namespace ixdavan.FunctionModules
             {
                 //创建属性集合
                 object[][] sqlParam = new object[10][];
-                sqlParam[0] = new object[] { "@File_BoardID", 1, _fc.ForumID };
-                sqlParam[1] = new object[] { "@File_Name", 3, filepath };
-                sqlParam[2] = new object[] { "@File_Ext", 3, ext };
-                sqlParam[3] = new object[] { "@File_Uploader", 3, _fc.UserName };
-                sqlParam[4] = new object[] { "@File_UploaderID", 1, _fc.UserID };
-                sqlParam[5] = new object[] { "@File_Size", 1, _size };
-                sqlParam[6] = new object[] { "@File_bbsID", 1, _bbsID };
-                sqlParam[7] = new object[] { "@Real_Name", 3, upload_file_name };
-                sqlParam[8] = new object[] { "@File_Type", 3, FileType };
-                sqlParam[9] = new object[] { "@File_Info", 3, File_Info };
+                sqlParam[0] = new object[] { "@File_BoardID", (int)SqlType.Int, _fc.ForumID };
+                sqlParam[1] = new object[] { "@File_Name", (int)SqlType.NVarChar, filepath };
+                sqlParam[2] = new object[] { "@File_Ext", (int)SqlType.NVarChar, ext };
+                sqlParam[3] = new object[] { "@File_Uploader", (int)SqlType.NVarChar, _fc.UserName };
+                sqlParam[4] = new object[] { "@File_UploaderID", (int)SqlType.Int, _fc.UserID };
+                sqlParam[5] = new object[] { "@File_Size", (int)SqlType.Int, _size };
+                sqlParam[6] = new object[] { "@File_bbsID", (int)SqlType.Int, _bbsID };
+                sqlParam[7] = new object[] { "@Real_Name", (int)SqlType.NVarChar, upload_file_name };
+                sqlParam[8] = new object[] { "@File_Type", (int)SqlType.NVarChar, FileType };
+                sqlParam[9] = new object[] { "@File_Info", (int)SqlType.NVarChar, File_Info };
 
                 //添加记录
                 _query.query_none("INSERT INTO torralin_UpFile(File_BoardID,File_Name,File_Ext,File_Uploader,File_UploaderID,File_Size,File_bbsID,Real_Name,File_Type,File_Info) VALUES(@File_BoardID,@File_Name,@File_Ext,@File_Uploader,@File_UploaderID,@File_Size,@File_bbsID,@Real_Name,@File_Type,@File_Info)", sqlParam, "ixdavan_UploadAddFile");
@@ -393,15 +393,15 @@ namespace ixdavan.FunctionModules
 
                 //获取更新了文件之后的文件编号（文件名唯一，同一用户同时上传也不会取错）
                 object[][] sqlParam_ = new object[2][];
-                sqlParam_[0] = new object[] { "@File_UploaderID", 1, _fc.UserID };
-                sqlParam_[1] = new object[] { "@File_Name", 3, filepath };
+                sqlParam_[0] = new object[] { "@File_UploaderID", (int)SqlType.Int, _fc.UserID };
+                sqlParam_[1] = new object[] { "@File_Name", (int)SqlType.NVarChar, filepath };
 
                 file_id = int.Parse(_query.query_single("SELECT TOP 1 File_ID FROM torralin_UpFile WHERE File_UploaderID=@File_UploaderID AND File_Name=@File_Name ORDER BY File_ID DESC", sqlParam_, "ixdavan_UploadFileID")[0]);
 
                 //更改用户当天上传数
                 object[][] userParam = new object[2][];
-                userParam[0] = new object[] { "@TodayUpload", 1, _fc.UserTodayUpload + 1 };
-                userParam[1] = new object[] { "@UserID", 1, _fc.UserID };
+                userParam[0] = new object[] { "@TodayUpload", (int)SqlType.Int, _fc.UserTodayUpload + 1 };
+                userParam[1] = new object[] { "@UserID", (int)SqlType.Int, _fc.UserID };
                 _query.query_none("UPDATE torralin_User SET TodayUpload=@TodayUpload WHERE UserID=@UserID", userParam, "ixdavan_UploadUpdateUser");
                 _fc.UserTodayUpload = _fc.UserTodayUpload + 1;
 

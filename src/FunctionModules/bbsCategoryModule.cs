@@ -60,7 +60,7 @@ namespace ixdavan.FunctionModules
 				Config.Instance.Const_String[42] = Config.Instance.Const_String[42] + "|" + c.ID + "$" + c.Name + "$" + c.ForumID;
 			else
 				Config.Instance.Const_String[42] = c.ID + "$" + c.Name + "$" + c.ForumID;
-			object[][] Param_Array_ = new object[1][] { new object[3] { "@Forum_Settings", 4, GetSettingsString() } };
+			object[][] Param_Array_ = new object[1][] { new object[3] { "@Forum_Settings", (int)SqlType.NText, GetSettingsString() } };
 			if (Utility.SqlProvider.createInstance().query_none("UPDATE torralin_Config SET Forum_Settings=@Forum_Settings", Param_Array_, "ixdavan_A_ChgTableConst") > 0) return true; else return false;
 		}
 		/// <summary>
@@ -74,7 +74,7 @@ namespace ixdavan.FunctionModules
 			if (cAct == null)
 				return false;
 			Config.Instance.Const_String[42] = ("|" + Config.Instance.Const_String[42] + "|").Replace("|" + cAct.ID + "$" + cAct.Name + "$" + cAct.ForumID + "|", "|" + c.NewID + "$" + c.Name + "$" + c.ForumID + "|").Trim('|');
-			object[][] Param_Array_ = new object[1][] { new object[3] { "@Forum_Settings", 4, GetSettingsString() } };
+			object[][] Param_Array_ = new object[1][] { new object[3] { "@Forum_Settings", (int)SqlType.NText, GetSettingsString() } };
 			int ret = Utility.SqlProvider.createInstance().query_none("UPDATE torralin_Config SET Forum_Settings=@Forum_Settings", Param_Array_, "ixdavan_A_ChgTableConst");
 			if (ret > 0)
 				return true;
@@ -102,7 +102,7 @@ namespace ixdavan.FunctionModules
 				Config.Instance.Const_String[42] = Config.Instance.Const_String[42].Remove(0, 1);
 			if (Config.Instance.Const_String[42].EndsWith("|"))
 				Config.Instance.Const_String[42] = Config.Instance.Const_String[42].Remove(Config.Instance.Const_String[42].Length - 1, 1);
-			object[][] Param_Array_ = new object[1][] { new object[3] { "@Forum_Settings", 4, GetSettingsString() } };
+			object[][] Param_Array_ = new object[1][] { new object[3] { "@Forum_Settings", (int)SqlType.NText, GetSettingsString() } };
 			int ret = Utility.SqlProvider.createInstance().query_none("UPDATE torralin_Config SET Forum_Settings=@Forum_Settings", Param_Array_, "ixdavan_A_ChgTableConst");
 			if (ret > 0)
 				return true;

@@ -32,10 +32,10 @@ namespace ixdavan.FunctionModules
 			bool isTopic = dc.bbsParentID == 0;
 			object[][] args = new object[][]
 				{
-					new object[] { "@Table", 3, table },
-					new object[] { "@ThreadID", 1, threadID },
-					new object[] { "@RootID", 1, threadID },
-					new object[] { "@ID", 1, dc.bbsID }
+					new object[] { "@Table", (int)SqlType.NVarChar, table },
+					new object[] { "@ThreadID", (int)SqlType.Int, threadID },
+					new object[] { "@RootID", (int)SqlType.Int, threadID },
+					new object[] { "@ID", (int)SqlType.Int, dc.bbsID }
 				};
 			sql.Err = "";
 
@@ -108,8 +108,8 @@ namespace ixdavan.FunctionModules
 				removeID(ref flag, dc.bbsID.ToString());
 				sql.query_none("UPDATE torralin_Thread SET Flag=@Flag,Recount=Recount-1 WHERE ThreadID=@ThreadID", new object[][]
 					{
-						new object[] { "@Flag", 4, flag },
-						new object[] { "@ThreadID", 1, threadID }
+						new object[] { "@Flag", (int)SqlType.NText, flag },
+						new object[] { "@ThreadID", (int)SqlType.Int, threadID }
 					}, "ixdavan_bbsDeleteThreadUpdate");
 			}
 			if (files.Length > 0)
@@ -119,10 +119,10 @@ namespace ixdavan.FunctionModules
 
 			sql.query_none("UPDATE torralin_Config SET Forum_PostNum=@Forum_PostNum,Forum_ThreadNum=@Forum_ThreadNum,Forum_TodayNum=@Forum_TodayNum,Forum_UploadNum=@Forum_UploadNum", new object[][]
 				{
-					new object[] { "@Forum_PostNum", 1, forumNum[0] },
-					new object[] { "@Forum_ThreadNum", 1, forumNum[1] },
-					new object[] { "@Forum_TodayNum", 1, forumNum[2] },
-					new object[] { "@Forum_UploadNum", 1, forumNum[3] }
+					new object[] { "@Forum_PostNum", (int)SqlType.Int, forumNum[0] },
+					new object[] { "@Forum_ThreadNum", (int)SqlType.Int, forumNum[1] },
+					new object[] { "@Forum_TodayNum", (int)SqlType.Int, forumNum[2] },
+					new object[] { "@Forum_UploadNum", (int)SqlType.Int, forumNum[3] }
 				}, "ixdavan_bbsDeleteConstUpdate");
 
 			//作者: 主题数、回复数、被删帖数, 并按版面积分设置扣除删帖积分(D_)
@@ -131,13 +131,13 @@ namespace ixdavan.FunctionModules
 				int[] n = (int[])author.Value;
 				sql.query_none("UPDATE torralin_User SET Article=Article-@Article,reann=reann-@reann,UserDel=UserDel+@UserDel,UserWealth=UserWealth-@UserWealthSub,UserEP=UserEP-@UserEPSub,UserCP=UserCP-@UserCPSub WHERE UserID=@UserID", new object[][]
 					{
-						new object[] { "@Article", 1, n[0] },
-						new object[] { "@reann", 1, n[1] },
-						new object[] { "@UserDel", 1, n[0] + n[1] },
-						new object[] { "@UserWealthSub", 1, score.D_UserWealth * (n[0] + n[1]) },
-						new object[] { "@UserEPSub", 1, score.D_UserEP * (n[0] + n[1]) },
-						new object[] { "@UserCPSub", 1, score.D_UserCP * (n[0] + n[1]) },
-						new object[] { "@UserID", 1, (int)author.Key }
+						new object[] { "@Article", (int)SqlType.Int, n[0] },
+						new object[] { "@reann", (int)SqlType.Int, n[1] },
+						new object[] { "@UserDel", (int)SqlType.Int, n[0] + n[1] },
+						new object[] { "@UserWealthSub", (int)SqlType.Int, score.D_UserWealth * (n[0] + n[1]) },
+						new object[] { "@UserEPSub", (int)SqlType.Int, score.D_UserEP * (n[0] + n[1]) },
+						new object[] { "@UserCPSub", (int)SqlType.Int, score.D_UserCP * (n[0] + n[1]) },
+						new object[] { "@UserID", (int)SqlType.Int, (int)author.Key }
 					}, "ixdavan_bbsDeleteUserUpdate");
 			}
 
@@ -192,11 +192,11 @@ namespace ixdavan.FunctionModules
 		{
 			sql.query_none("UPDATE torralin_Board SET TopicNum=@TopicNum,ReNum=@ReNum,TodayNum=@TodayNum,TopNum=@TopNum WHERE BoardID=@BoardID", new object[][]
 				{
-					new object[] { "@TopicNum", 1, num[0] },
-					new object[] { "@ReNum", 1, num[1] },
-					new object[] { "@TodayNum", 1, num[2] },
-					new object[] { "@TopNum", 1, num[3] },
-					new object[] { "@BoardID", 1, boardID }
+					new object[] { "@TopicNum", (int)SqlType.Int, num[0] },
+					new object[] { "@ReNum", (int)SqlType.Int, num[1] },
+					new object[] { "@TodayNum", (int)SqlType.Int, num[2] },
+					new object[] { "@TopNum", (int)SqlType.Int, num[3] },
+					new object[] { "@BoardID", (int)SqlType.Int, boardID }
 				}, "ixdavan_bbsBoardUpdate");
 			kCache.Instance.updateRow(kCache.cacheTable.cacheBoard, "", "", new object[][]
 				{
@@ -212,7 +212,7 @@ namespace ixdavan.FunctionModules
 		/// </summary>
 		internal static void setTop(Sql sql, int boardID, string flag)
 		{
-			object[][] args = new object[][] { new object[] { "@Flag", 4, flag }, new object[] { "@BoardID", 1, boardID } };
+			object[][] args = new object[][] { new object[] { "@Flag", (int)SqlType.NText, flag }, new object[] { "@BoardID", (int)SqlType.Int, boardID } };
 			kCache kcd = kCache.Instance;
 			if (kcd.updateRow(kCache.cacheTable.cacheTop, "", "", new object[][] { new object[] { "Flag", flag, kCache.columnType.String } }, true, boardID))
 			{

@@ -35,10 +35,10 @@ namespace ixdavan.FunctionModules
 			string table = dc.ThreadPostTable;
 			object[][] args = new object[][]
 				{
-					new object[] { "@Table", 3, table },
-					new object[] { "@BoardID", 1, tagforum },
-					new object[] { "@ThreadID", 1, threadID },
-					new object[] { "@RootID", 1, threadID }
+					new object[] { "@Table", (int)SqlType.NVarChar, table },
+					new object[] { "@BoardID", (int)SqlType.Int, tagforum },
+					new object[] { "@ThreadID", (int)SqlType.Int, threadID },
+					new object[] { "@RootID", (int)SqlType.Int, threadID }
 				};
 			sql.Err = "";
 

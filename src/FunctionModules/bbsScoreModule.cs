@@ -108,7 +108,7 @@ namespace ixdavan.FunctionModules
                 scorestr = scorestr.Length > 0 ? scorestr + "|" + record : record;
             }
             Config.Instance.Const_String[0] = scorestr;
-            object[][] Param_Array_ = new object[1][] { new object[3] { "@Forum_Settings", 4, bbsCategoryModule.GetSettingsString() } };
+            object[][] Param_Array_ = new object[1][] { new object[3] { "@Forum_Settings", (int)SqlType.NText, bbsCategoryModule.GetSettingsString() } };
             return SqlProvider.createInstance().query_none("UPDATE torralin_Config SET Forum_Settings=@Forum_Settings", Param_Array_, "ixdavan_A_ChgScoreConst") > 0;
         }
 

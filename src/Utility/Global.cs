@@ -334,8 +334,8 @@ namespace ixdavan.Utility
 					long IPTemp = (Convert.ToInt32(ip1) * 256L * 256L * 256L) + (Convert.ToInt32(ip2) * 256L * 256L) + (Convert.ToInt32(ip3) * 256L) + (Convert.ToInt32(ip4));
 					long EIP = IPTemp - 1;
 					object[][] args=new object[2][];
-					args[0]=new object[]{"@StartIP",2,EIP};
-					args[1]=new object[]{"@EndIP",2,EIP};
+					args[0]=new object[]{"@StartIP",(int)SqlType.BigInt,EIP};
+					args[1]=new object[]{"@EndIP",(int)SqlType.BigInt,EIP};
 					string[][] IPResult = query.query_multiline("SELECT Country,[Local] FROM torralin_IPData WHERE StartIP<=@StartIP AND EndIP>=@EndIP",args,"ixdavan_IPAddress");
 					for(int j=0; j<IPResult.Length; j ++)
 					{
@@ -375,8 +375,8 @@ namespace ixdavan.Utility
 			string UTR;
 			object[][] args=new object[2][];
 			//执行数据库操作
-			object[] sinfo=new object[]{"@UserName",3,User};
-			object[] minfo=new object[]{"@UserPassword",3,(IsEncrypt?System.Web.Security.FormsAuthentication.HashPasswordForStoringInConfigFile(Pass, "md5"):Pass)};
+			object[] sinfo=new object[]{"@UserName",(int)SqlType.NVarChar,User};
+			object[] minfo=new object[]{"@UserPassword",(int)SqlType.NVarChar,(IsEncrypt?System.Web.Security.FormsAuthentication.HashPasswordForStoringInConfigFile(Pass, "md5"):Pass)};
 			args[0]=sinfo;
 			args[1]=minfo;
 			string[] Result = query.query_single(SqlStr, args, "ixdavan_SaveGetUser");
@@ -399,15 +399,15 @@ namespace ixdavan.Utility
 				string SqlStr_Update = "UPDATE torralin_User SET TodayUpload=@TodayUpload,TodayPost=@TodayPost,TodaySms=@TodaySms,logins=logins+1,lastlogin=thislogin,thislogin=@thislogin,UserLastIP=UserThisIP,UserThisIP=@UserThisIP,UserWealth=UserWealth+@UserWealthAdd,UserEP=UserEP+@UserEPAdd,UserCP=UserCP+@UserCPAdd WHERE UserID=@UserID";
 				object[][] args1=new object[9][];
 				//将积分设置内的默认数据写入数据
-				object[] tinfo1 = new object[]{"@TodayUpload",1,IsToday?System.Convert.ToInt32(Result[4]):0};
-				object[] tinfo2 = new object[]{"@TodayPost",1,IsToday?System.Convert.ToInt32(Result[5]):0};
-				object[] tinfo3 = new object[]{"@TodaySms",1,IsToday?System.Convert.ToInt32(Result[6]):0};
-				object[] tinfo4 = new object[]{"@thislogin",5,DateTime.Now.ToString()};
-				object[] tinfo5 = new object[]{"@UserThisIP",3,UserIP()};
-				object[] tinfo6 = new object[]{"@UserWealthAdd",1,tmpScore.Score.L_UserWealth};
-				object[] tinfo7 = new object[]{"@UserEPAdd",1,tmpScore.Score.L_UserEP};
-				object[] tinfo8 = new object[]{"@UserCPAdd",1,tmpScore.Score.L_UserCP};
-				object[] tinfo9 = new object[]{"@UserID",1,Result[0]};
+				object[] tinfo1 = new object[]{"@TodayUpload",(int)SqlType.Int,IsToday?System.Convert.ToInt32(Result[4]):0};
+				object[] tinfo2 = new object[]{"@TodayPost",(int)SqlType.Int,IsToday?System.Convert.ToInt32(Result[5]):0};
+				object[] tinfo3 = new object[]{"@TodaySms",(int)SqlType.Int,IsToday?System.Convert.ToInt32(Result[6]):0};
+				object[] tinfo4 = new object[]{"@thislogin",(int)SqlType.DateTime,DateTime.Now.ToString()};
+				object[] tinfo5 = new object[]{"@UserThisIP",(int)SqlType.NVarChar,UserIP()};
+				object[] tinfo6 = new object[]{"@UserWealthAdd",(int)SqlType.Int,tmpScore.Score.L_UserWealth};
+				object[] tinfo7 = new object[]{"@UserEPAdd",(int)SqlType.Int,tmpScore.Score.L_UserEP};
+				object[] tinfo8 = new object[]{"@UserCPAdd",(int)SqlType.Int,tmpScore.Score.L_UserCP};
+				object[] tinfo9 = new object[]{"@UserID",(int)SqlType.Int,Result[0]};
 				args1[0]=tinfo1;
 				args1[1]=tinfo2;
 				args1[2]=tinfo3;
@@ -475,10 +475,10 @@ namespace ixdavan.Utility
 				Sql query=SqlProvider.createInstance();
 				string SqlStr="UPDATE torralin_User SET UserGroupID=@UserGroupID,UserTitle=@UserTitle,TitlePic=@TitlePic WHERE UserID=@UserID";
 				object[][] args=new object[4][];
-				object[] gid=new object[]{"@UserGroupID", 1, UserGroupID};
-				object[] title=new object[]{"@UserTitle", 3, row["UserTitle"].ToString()};
-				object[] pic=new object[]{"@TitlePic", 3, row["TitlePic"].ToString()};
-				object[] uid=new object[]{"@UserID", 1, UserID};
+				object[] gid=new object[]{"@UserGroupID", (int)SqlType.Int, UserGroupID};
+				object[] title=new object[]{"@UserTitle", (int)SqlType.NVarChar, row["UserTitle"].ToString()};
+				object[] pic=new object[]{"@TitlePic", (int)SqlType.NVarChar, row["TitlePic"].ToString()};
+				object[] uid=new object[]{"@UserID", (int)SqlType.Int, UserID};
 				args[0]=gid;
 				args[1]=title;
 				args[2]=pic;
@@ -500,7 +500,7 @@ namespace ixdavan.Utility
 		{
 			int result=0;
 			object[][] args=new object[1][];
-			args[0]=new object[]{"@UserName",3,name};
+			args[0]=new object[]{"@UserName",(int)SqlType.NVarChar,name};
 			string[] Result = query.query_single("SELECT UserPassword,lockuser,UserID FROM torralin_User WHERE UserName=@UserName", args, "ixdavan_ChkLogin");
 			if(Result.Length>0)
 			{
@@ -511,8 +511,8 @@ namespace ixdavan.Utility
 					if(md5Pass.Substring(8,16) == Result[0])
 					{
 						object[][] uargs=new object[2][];
-						uargs[0]=new object[]{"@UserPassword",3,md5Pass};
-						uargs[1]=new object[]{"@UserID",1,System.Convert.ToInt32(Result[2])};
+						uargs[0]=new object[]{"@UserPassword",(int)SqlType.NVarChar,md5Pass};
+						uargs[1]=new object[]{"@UserID",(int)SqlType.Int,System.Convert.ToInt32(Result[2])};
 						query.query_none("UPDATE torralin_User SET UserPassword=@UserPassword WHERE UserID=@UserID", uargs, "ixdavan_LPUserActivePass");
 					}
 					result = 1;
@@ -610,8 +610,8 @@ namespace ixdavan.Utility
 				string tableName = (PostTable.Length==0 || !tableNameRegex.IsMatch(PostTable))?Config.Instance.Const_String[24]:PostTable;
 				Sql query=SqlProvider.createInstance();
 				object[][] argsa=new object[2][];
-				argsa[0]=new object[]{"@Table",3,tableName};
-				argsa[1]=new object[]{"@ID",1,id};
+				argsa[0]=new object[]{"@Table",(int)SqlType.NVarChar,tableName};
+				argsa[1]=new object[]{"@ID",(int)SqlType.Int,id};
 				string[] res = query.query_single("SELECT t.Flag FROM "+tableName+" b INNER JOIN torralin_Thread t ON b.RootID=t.ThreadID WHERE b.ID=@ID",argsa,"ixdavan_GetbbsURL");
 				int resCount=res.Length;
 				if(resCount>0)

@@ -6,7 +6,9 @@ namespace ixdavan.Utility
 	public enum SqlType : int
 	{
 		Int = 1,
+		BigInt = 2,
 		NVarChar = 3,
+		NText = 4,
 		DateTime = 5
 	}
 

@@ -723,9 +723,9 @@ namespace ixdavan.Utility
 			if (R_replyview.IsMatch(str))
 			{
 				object[][] parms = new object[3][];
-				parms[0] = new object[] { "@Table", 3, PostTable };
-				parms[1] = new object[] { "@RootID", 1, ThreadID };
-				parms[2] = new object[] { "@AuthorID", 1, uc.UserID };
+				parms[0] = new object[] { "@Table", (int)SqlType.NVarChar, PostTable };
+				parms[1] = new object[] { "@RootID", (int)SqlType.Int, ThreadID };
+				parms[2] = new object[] { "@AuthorID", (int)SqlType.Int, uc.UserID };
 
 				bool Replied = false;
 				//表名只允许标识符字符

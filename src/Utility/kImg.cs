@@ -417,22 +417,22 @@ namespace ixdavan.Utility
                     //存附件信息
                     query.query_none("INSERT INTO torralin_UpFile(File_BoardID,File_Name,File_Ext,File_Uploader,File_UploaderID,File_Size,File_bbsID,Real_Name,File_Type,File_Info) VALUES(@File_BoardID,@File_Name,@File_Ext,@File_Uploader,@File_UploaderID,@File_Size,@File_bbsID,@Real_Name,@File_Type,@File_Info)",
             new object[][] {
-            new object[] {"@File_BoardID",1,forumControl.ForumID},
-            new object[] {"@File_Name",3,fname},
-            new object[]{"@File_Ext",3,f1Ext},
-            new object[]{"@File_Uploader",3,forumControl.UserName},
-            new object[]{"@File_UploaderID",1,forumControl.UserID},
-            new object[]{"@File_Size",1,fileSize},
-            new object[]{"@File_bbsID",1,bbsID},
-            new object[]{"@Real_Name",3,Real_Name},
-            new object[]{"@File_Type",3,""},
-            new object[]{"@File_Info",3,""},
+            new object[] {"@File_BoardID",(int)SqlType.Int,forumControl.ForumID},
+            new object[] {"@File_Name",(int)SqlType.NVarChar,fname},
+            new object[]{"@File_Ext",(int)SqlType.NVarChar,f1Ext},
+            new object[]{"@File_Uploader",(int)SqlType.NVarChar,forumControl.UserName},
+            new object[]{"@File_UploaderID",(int)SqlType.Int,forumControl.UserID},
+            new object[]{"@File_Size",(int)SqlType.Int,fileSize},
+            new object[]{"@File_bbsID",(int)SqlType.Int,bbsID},
+            new object[]{"@Real_Name",(int)SqlType.NVarChar,Real_Name},
+            new object[]{"@File_Type",(int)SqlType.NVarChar,""},
+            new object[]{"@File_Info",(int)SqlType.NVarChar,""},
                             }, "ixdavan_UploadAddFile");
 
                     string[] obj = query.query_single("SELECT TOP 1 File_ID FROM torralin_UpFile WHERE File_UploaderID=@File_UploaderID AND File_Name=@File_Name ORDER BY File_ID DESC", "ixdavan_UploadFileID", 
                           new object[][] {
-                            new object[]{"@File_UploaderID",1,forumControl.UserID},
-                            new object[]{"@File_Name",3,fname},
+                            new object[]{"@File_UploaderID",(int)SqlType.Int,forumControl.UserID},
+                            new object[]{"@File_Name",(int)SqlType.NVarChar,fname},
                           }
                           );
                     Src = Src.Replace(mctwo[lto].ToString(), "[attach1]" + obj[0] + "[/attach1]");
@@ -531,16 +531,16 @@ namespace ixdavan.Utility
                     //存附件信息
                     query.query_none("INSERT INTO torralin_UpFile(File_BoardID,File_Name,File_Ext,File_Uploader,File_UploaderID,File_Size,File_bbsID,Real_Name,File_Type,File_Info) VALUES(@File_BoardID,@File_Name,@File_Ext,@File_Uploader,@File_UploaderID,@File_Size,@File_bbsID,@Real_Name,@File_Type,@File_Info)",
             new object[][] {
-            new object[] {"@File_BoardID",1,forumControl.ForumID},
-            new object[] {"@File_Name",3,fname},
-            new object[]{"@File_Ext",3,f1Ext},
-            new object[]{"@File_Uploader",3,forumControl.UserName},
-            new object[]{"@File_UploaderID",1,forumControl.UserID},
-            new object[]{"@File_Size",1,fileSize},
-            new object[]{"@File_bbsID",1,bbsID},
-            new object[]{"@Real_Name",3,Real_Name},
-            new object[]{"@File_Type",3,""},
-            new object[]{"@File_Info",3,""},
+            new object[] {"@File_BoardID",(int)SqlType.Int,forumControl.ForumID},
+            new object[] {"@File_Name",(int)SqlType.NVarChar,fname},
+            new object[]{"@File_Ext",(int)SqlType.NVarChar,f1Ext},
+            new object[]{"@File_Uploader",(int)SqlType.NVarChar,forumControl.UserName},
+            new object[]{"@File_UploaderID",(int)SqlType.Int,forumControl.UserID},
+            new object[]{"@File_Size",(int)SqlType.Int,fileSize},
+            new object[]{"@File_bbsID",(int)SqlType.Int,bbsID},
+            new object[]{"@Real_Name",(int)SqlType.NVarChar,Real_Name},
+            new object[]{"@File_Type",(int)SqlType.NVarChar,""},
+            new object[]{"@File_Info",(int)SqlType.NVarChar,""},
                             }, "ixdavan_UploadAddFile");
 
                     Src = Src.Replace(mcone[lto].ToString(), string.Empty);
@@ -555,14 +555,14 @@ namespace ixdavan.Utility
             int[] myConst = Config.Instance.Const_Int;
             query.query_none("UPDATE torralin_User SET TodayUpload=@TodayUpload WHERE UserID=@UserID",
                 new object[][] {
-                    new object[]{"@TodayUpload",1, forumControl.UserTodayUpload + (startUpload - canUpload)},
-                    new object[]{"@UserID",1, forumControl.UserID},
+                    new object[]{"@TodayUpload",(int)SqlType.Int, forumControl.UserTodayUpload + (startUpload - canUpload)},
+                    new object[]{"@UserID",(int)SqlType.Int, forumControl.UserID},
                 }, "ixdavan_UploadUpdateUser");
             forumControl.UserTodayUpload = forumControl.UserTodayUpload + (startUpload - canUpload);
 
             query.query_none("UPDATE torralin_Config SET Forum_UploadNum=@Forum_UploadNum",
                 new object[][] {
-                 new object[]{"@Forum_UploadNum", 1, myConst[13] + (startUpload - canUpload)},
+                 new object[]{"@Forum_UploadNum", (int)SqlType.Int, myConst[13] + (startUpload - canUpload)},
                 }, "ixdavan_UploadUpdateConst");
 
             myConst[13] = myConst[13] + (startUpload - canUpload);
