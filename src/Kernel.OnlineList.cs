@@ -52,7 +52,7 @@ namespace ixdavan
 					"}\r\n");
 			}
 			HttpContext.Current.Response.Write("//-->\r\n</script>\r\n\r\n</body>\r\n</html>\r\n");
-			kItem.setValue(kItem.cacheItem.Cahce_FLAG,true);
+			kItem.setValue(kItem.cacheItem.Cache_FLAG,true);
 		}
 	}
 }

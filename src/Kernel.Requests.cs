@@ -184,7 +184,7 @@ namespace ixdavan
 				HttpContext.Current.Response.Write(ReplayBody);
 			}
 			HttpContext.Current.Response.Write("\r\n\r\n</body>\r\n</html>\r\n");
-			kItem.setValue(kItem.cacheItem.Cahce_FLAG,true);
+			kItem.setValue(kItem.cacheItem.Cache_FLAG,true);
 		}
 
 		private void _SetSkin(string SkinID)
@@ -371,7 +371,7 @@ namespace ixdavan
 						SqlParam[1][1] = (int)SqlType.Int;
 						SqlParam[1][2] = _File_ID;
 						torralin_sql.query_none("UPDATE torralin_UpFile SET File_Name=@File_Name,File_ViewCount=File_ViewCount+1 WHERE File_ID=@File_ID",SqlParam,"ixdavan_FileUpdate");
-						kItem.setValue(kItem.cacheItem.Cahce_FLAG,true);
+						kItem.setValue(kItem.cacheItem.Cache_FLAG,true);
 						HttpContext.Current.Response.Clear();
 						if (!DownloadFile(HttpContext.Current.Request,HttpContext.Current.Response,r[3],HttpContext.Current.Server.MapPath(Config.Instance.Const_String[7] + "/" + r[0]),Config.Instance.Const_Int[0])) HttpContext.Current.Response.Write("download error!!!");
 					}

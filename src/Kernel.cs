@@ -41,12 +41,12 @@ namespace ixdavan
 		{
 			if (Config.Instance.Const_Int[3]>0) HttpContext.Current.Session.Timeout = Config.Instance.Const_Int[3];
 			if (!kCookie.VerifyForumCookie) kCookie.SetForumCookie();
-			if (kSession.getValue(kSession.cacheSession.Cahce_SQL)!=null)
+			if (kSession.getValue(kSession.cacheSession.Cache_SQL)!=null)
 			{
 				if (HttpContext.Current.Request.UrlReferrer!=null && HttpContext.Current.Request.UrlReferrer.ToString()!=HttpContext.Current.Request.Url.ToString())
 				{
-					Global_PageInfo[2] = kSession.getValue(kSession.cacheSession.Cahce_SQL).ToString();
-					kSession.removeKey(kSession.cacheSession.Cahce_SQL);
+					Global_PageInfo[2] = kSession.getValue(kSession.cacheSession.Cache_SQL).ToString();
+					kSession.removeKey(kSession.cacheSession.Cache_SQL);
 				}
 			}
 		}
@@ -92,7 +92,7 @@ namespace ixdavan
 					"</html>"
 					);
 			}
-			kItem.setValue(kItem.cacheItem.Cahce_FLAG,true);
+			kItem.setValue(kItem.cacheItem.Cache_FLAG,true);
 		}
 
 		public void __Page()
@@ -155,7 +155,7 @@ namespace ixdavan
 				_Forum = new ForumControl();
 				_Code = new kCode();
 				_ParseRequest();
-				if (kItem.getValue(kItem.cacheItem.Cahce_FLAG)==null)
+				if (kItem.getValue(kItem.cacheItem.Cache_FLAG)==null)
 				{
 					int FID = _Forum.ForumID!=0 || _Forum.ClassID==0 ? _Forum.ForumID : -_Forum.ClassID;
 					_UpdateOnline(FID,FID!=0 ? _Forum.ThreadID : Convert.ToInt32(PageSetting[1]));
@@ -309,7 +309,7 @@ namespace ixdavan
 
 		private void _SetCopyright(string _Copyright)
 		{
-			if (kItem.getValue(kItem.cacheItem.Cahce_FLAG)==null)
+			if (kItem.getValue(kItem.cacheItem.Cache_FLAG)==null)
 			{
 				Control tempControl = Global.GetCtl(doLoadControl(this,new LoadControlEventArgs("")),"__COPYRIGHT");
 				if (tempControl!=null) ((Literal)tempControl).Text = _Copyright;

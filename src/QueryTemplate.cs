@@ -262,7 +262,7 @@ namespace ixdavan
 													+ "</channel>" + "\r\n"
 													+ "</rss>");
 
-				kItem.setValue(kItem.cacheItem.Cahce_FLAG , true);
+				kItem.setValue(kItem.cacheItem.Cache_FLAG , true);
 				
 			}
 		}
@@ -274,7 +274,7 @@ namespace ixdavan
 			// 啟動模式
 			if (_IsActive)
 			{
-				InitilizeTemplate();
+				InitializeTemplate();
 			}
 		}
 
@@ -329,7 +329,7 @@ namespace ixdavan
 		}
 
 		// 初始化模版語法
-		public void InitilizeTemplate()
+		public void InitializeTemplate()
 		{
 			DataTable table;
 			string[] strA;
@@ -522,7 +522,7 @@ namespace ixdavan
 			}
 			if (c != null)
 			{
-				((QueryTemplate)c).InitilizeTemplate();
+				((QueryTemplate)c).InitializeTemplate();
 			}
 		}
 

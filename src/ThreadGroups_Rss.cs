@@ -41,7 +41,7 @@ namespace ixdavan
             Context.Response.Clear();
             Context.Response.ContentType = "text/xml";
             Context.Response.Write("<?xml version=\"1.0\" encoding=\"UTF-8\"?>\r\n<rss version=\"2.0\">\r\n<channel>\r\n  <title>" + Context.Server.HtmlEncode(Config.Instance.Const_String[3] + "-" + new kCode().kbb_UnHTML(ForumTitle)) + "</title> \r\n  <link>" + Context.Server.HtmlEncode(Global.GetOriginalUrl().ToString()) + "</link> \r\n  <language>" + Context.Server.HtmlEncode(kItem.getValue(kItem.cacheItem.Skin_CultureInfo).ToString()) + "</language> \r\n  <description>" + Context.Server.HtmlEncode(Config.Instance.Const_String[3]) + "</description> \r\n  <webMaster>" + Context.Server.HtmlEncode(Config.Instance.Const_String[13]) + "</webMaster>" + sbb.ToString() + "\r\n</channel>\r\n</rss>");
-            kItem.setValue(kItem.cacheItem.Cahce_FLAG, true);
+            kItem.setValue(kItem.cacheItem.Cache_FLAG, true);
 
         }
     }

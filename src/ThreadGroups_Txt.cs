@@ -34,7 +34,7 @@ namespace ixdavan
             Context.Response.ContentEncoding = System.Text.Encoding.UTF8;
             byte[] abytes = new UTF8Encoding().GetBytes(atxt);
             Context.Response.OutputStream.Write(abytes, 0, abytes.Length);
-            kItem.setValue(kItem.cacheItem.Cahce_FLAG, true);
+            kItem.setValue(kItem.cacheItem.Cache_FLAG, true);
 
         }
     }

@@ -69,7 +69,7 @@ namespace ixdavan
                 Context.Response.Write("\r\n    <StatusElement>\r\n       <Deleted>false</Deleted>\r\n       <Access>false</Access>\r\n    </StatusElement>\r\n");
             }
             Context.Response.Write("\r\n  </BBSData>\r\n");
-            kItem.setValue(kItem.cacheItem.Cahce_FLAG, true);
+            kItem.setValue(kItem.cacheItem.Cache_FLAG, true);
         }
     }
 }

@@ -72,7 +72,7 @@ namespace ixdavan
 			System.Text.UTF8Encoding utf8 = new System.Text.UTF8Encoding();
 			byte[] buff = utf8.GetBytes(str);
 			this.Context.Response.OutputStream.Write(buff, 0, buff.Length);
-			setValue(cacheItem.Cahce_FLAG, true);
+			setValue(cacheItem.Cache_FLAG, true);
 		}
 	}
 }

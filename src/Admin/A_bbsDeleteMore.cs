@@ -65,7 +65,7 @@ namespace ixdavan.Admin
 							ErrList+=id+",";
 							DelString+=id+"-"+this["ErrUA"]+"<br />";
 							break;
-						case ixdavan.Components.bbsSingle.actionResult.Sucess:
+						case ixdavan.Components.bbsSingle.actionResult.Success:
 							RightList+=id+",";
 							break;
 						default:

@@ -36,7 +36,7 @@ namespace ixdavan.Admin
         case Components.bbsSingle.actionResult.ErrFID:  Global._ERR_Page("<><><>" + this["ErrFID"]); return;
         case Components.bbsSingle.actionResult.ErrOther:Global._ERR_Page("<><><>" + this["moveErr"].Replace("{0}", FC.bbsID.ToString())); return;
         case Components.bbsSingle.actionResult.ErrLock: Global._ERR_Page("<><><>" + this["bbs_ModeErr"]);  return;
-        case Components.bbsSingle.actionResult.Sucess:  
+        case Components.bbsSingle.actionResult.Success:  
           JsInfo(this["jsInfo"].Replace("{0}", FC.bbsID.ToString()).Replace("{1}", TargetForum.SelectedItem.Text).Replace("{2}", TargetForum.SelectedValue)); 
           return;
       }

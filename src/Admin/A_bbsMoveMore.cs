@@ -74,7 +74,7 @@ namespace ixdavan.Admin
         Components.bbsSingle a = (Components.bbsSingle)m.List[i];
         switch (a._result)
         {
-          case Components.bbsSingle.actionResult.Sucess:
+          case Components.bbsSingle.actionResult.Success:
             okList = okList + a.bbsID + ",";
             break;
 

@@ -7,7 +7,7 @@ namespace ixdavan.Components
 	{
 		public enum actionResult
 		{
-			Sucess,
+			Success,
 			ErrUA,
 			ErrLock,
 			ErrID,

@@ -425,7 +425,7 @@ namespace ixdavan.DataProvider
 			Query_Template.SqlCount = "SELECT COUNT(*) FROM "+sqlFrom+((Sql=="")?"":" WHERE "+Sql);
 
 			Query_Template.EnableViewState = false;
-			Query_Template.InitilizeTemplate();
+			Query_Template.InitializeTemplate();
 			Query_Template.IsActive = false;
 			return true;
 		}

@@ -382,7 +382,7 @@ namespace ixdavan.DataProvider
 			Query_Template.PCount = sql_count;
 			Query_Template.EnableViewState = false;
 
-			Query_Template.InitilizeTemplate();
+			Query_Template.InitializeTemplate();
 			Query_Template.IsActive = false;
 			return true;
 		}

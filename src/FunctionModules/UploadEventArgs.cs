@@ -97,7 +97,7 @@ namespace ixdavan.FunctionModules
 		/// <summary>
 		/// 判断上传是否成功
 		/// </summary>
-		public bool IsSucess
+		public bool IsSuccess
 		{
 			get
 			{

@@ -182,7 +182,7 @@ namespace ixdavan.FunctionModules
 				dc.UserEP -= score.D_UserEP * (n[0] + n[1]);
 				dc.UserCP -= score.D_UserCP * (n[0] + n[1]);
 			}
-			return bbsSingle.actionResult.Sucess;
+			return bbsSingle.actionResult.Success;
 		}
 
 		/// <summary>

@@ -91,7 +91,7 @@ namespace ixdavan.FunctionModules
 				flag = top == null ? "" : top["Flag"].ToString();
 				bbsDeleteModule.setTop(sql, tagforum, (flag.Length > 0 ? flag + "," : "") + threadID);
 			}
-			return bbsSingle.actionResult.Sucess;
+			return bbsSingle.actionResult.Success;
 		}
 	}
 }

@@ -36,7 +36,7 @@ namespace ixdavan.UrlManager
             {
                 if (url.Length == 0 || url.StartsWith("?"))
                 {
-                    url = Global.GetHanderPage() + url;
+                    url = Global.GetHandlerPage() + url;
                 }
 
                 //去掉锚点

@@ -1081,7 +1081,7 @@ namespace ixdavan.Utility
 		{
 			string tmpobj=(string)kItem.getValue(kItem.cacheItem.Cache_SQL);
 			if(tmpobj!=null)
-				kSession.setValue(kSession.cacheSession.Cahce_SQL, tmpobj);
+				kSession.setValue(kSession.cacheSession.Cache_SQL, tmpobj);
 			kSession.setValue(kSession.cacheSession.RedirectMsg, kItem.getValue(kItem.cacheItem.Page_Info).ToString() + err);
 			string redirectStr = "?" + skinState() + "p=" + kItem.getValue(kItem.cacheItem.Page_EoI).ToString() + "&Mode=Err";
 			RedirectPage(redirectStr);
@@ -1094,7 +1094,7 @@ namespace ixdavan.Utility
 		{
 			string tmpobj=(string)kItem.getValue(kItem.cacheItem.Cache_SQL);
 			if(tmpobj!=null)
-				kSession.setValue(kSession.cacheSession.Cahce_SQL, tmpobj);
+				kSession.setValue(kSession.cacheSession.Cache_SQL, tmpobj);
 			kSession.setValue(kSession.cacheSession.RedirectMsg, info);
 			string redirectStr = "?" + skinState() + "p=" + kItem.getValue(kItem.cacheItem.Page_EoI).ToString() + "&Mode=Info";
 			RedirectPage(redirectStr);
@@ -1126,7 +1126,7 @@ namespace ixdavan.Utility
 			SqlProvider.createInstance().DBClose();
 			if(!p.ToLower().StartsWith("http://") && !p.ToLower().StartsWith("https://"))
 			{
-				string p2 = GetHanderPage();
+				string p2 = GetHandlerPage();
 				if(p2.ToLower() != "default.aspx")
 					p = p2 + p;
 			}
@@ -1138,7 +1138,7 @@ namespace ixdavan.Utility
 		/// <summary>
 		/// 获得当前文件名和路径
 		/// </summary>
-		public static string GetHanderPage()
+		public static string GetHandlerPage()
 		{
 			string output = HttpContext.Current.Request.ServerVariables["PATH_TRANSLATED"];
 			string[] temp = output.Split("\\/".ToCharArray());
@@ -1268,7 +1268,7 @@ namespace ixdavan.Utility
 			string serverUrl = HttpContext.Current.Request.Url.ToString(), handlerPage;
 			handlerPage = serverUrl.Substring(0, HttpContext.Current.Request.Url.ToString().LastIndexOf("/")+1);
 			if(includePage)
-				handlerPage += GetHanderPage();
+				handlerPage += GetHandlerPage();
 			return handlerPage;
 		}
 		#endregion

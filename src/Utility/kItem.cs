@@ -13,7 +13,7 @@ namespace ixdavan.Utility
 			Cache_bbs,
 			Cache_Thread,
 			Cache_User,
-			Cahce_FLAG,
+			Cache_FLAG,
 			Page_Dir,
 			Page_EoI,
 			Page_Info,

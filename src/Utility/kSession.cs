@@ -7,7 +7,7 @@ namespace ixdavan.Utility
 	{
 		public enum cacheSession : int
 		{
-			Cahce_SQL,
+			Cache_SQL,
 			Cache_User,
 			U_UserGroupID,
 			U_UserHide,
