@@ -17,7 +17,7 @@ namespace ixdavan{
 				string boardTitle = this.ForumStrL + indent + this.ForumStrR + this.kc.kbb_UnHTML(rr["BoardTitle"].ToString());
 				if(this.IsBrowser==true){
 					this.Items.Add(new ListItem(boardTitle,
-						ixdavan.UrlManager.ForumUrlManager.getNavigateUrl(string.Concat(new object[] { "?p=", this.keyStrings[0], "&ForumID=", rr["BoardID"] }))));
+						ixdavan.UrlManager.ForumUrlManager.getNavigateUrl("?p=" + this.keyStrings[0] + "&ForumID=" + rr["BoardID"])));
 				}else{
 					string boardValue = this.fMode == IdMode.Positive ? rr["BoardID"].ToString() : (this.fMode == IdMode.Negative ? "-" + rr["BoardID"].ToString() : "");
 					this.Items.Add(new ListItem(boardTitle, boardValue));

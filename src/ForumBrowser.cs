@@ -148,7 +148,7 @@ namespace ixdavan{
 					string classTitle = this.ClassStr + this.kc.kbb_UnHTML(row["ClassTitle"].ToString());
 					if(this.IsBrowser==true){
 						Items.Add(new System.Web.UI.WebControls.ListItem(classTitle,
-							ixdavan.UrlManager.ForumUrlManager.getNavigateUrl(string.Concat(new object[] { "?p=", this.ClassPage, "&ClassID=", row["ClassID"] }))));
+							ixdavan.UrlManager.ForumUrlManager.getNavigateUrl("?p=" + this.ClassPage + "&ClassID=" + row["ClassID"])));
 					}else{
 						string classValue = this.cMode == IdMode.Positive ? row["ClassID"].ToString() : (this.cMode == IdMode.Negative ? "-" + row["ClassID"].ToString() : "");
 						Items.Add(new System.Web.UI.WebControls.ListItem(classTitle, classValue));
@@ -160,7 +160,7 @@ namespace ixdavan{
 						string boardTitle = this.ForumStr + this.kc.kbb_UnHTML(rr["BoardTitle"].ToString());
 						if(this.IsBrowser==true){
 		                    Items.Add(new System.Web.UI.WebControls.ListItem(boardTitle,
-		                        ixdavan.UrlManager.ForumUrlManager.getNavigateUrl(string.Concat(new object[] { "?p=", this.keyStrings[0], "&ForumID=", rr["BoardID"] }))));
+		                        ixdavan.UrlManager.ForumUrlManager.getNavigateUrl("?p=" + this.keyStrings[0] + "&ForumID=" + rr["BoardID"])));
 						}else{
 							string boardValue = this.fMode == IdMode.Positive ? rr["BoardID"].ToString() : (this.fMode == IdMode.Negative ? "-" + rr["BoardID"].ToString() : "");
 							Items.Add(new System.Web.UI.WebControls.ListItem(boardTitle, boardValue));
@@ -178,7 +178,7 @@ namespace ixdavan{
 					string boardTitle = this.ForumStr + this.kc.kbb_UnHTML(rr["BoardTitle"].ToString());
 					if(this.IsBrowser==true){
 						this.Items.Add(new System.Web.UI.WebControls.ListItem(boardTitle,
-	                        ixdavan.UrlManager.ForumUrlManager.getNavigateUrl(string.Concat(new object[] { "?p=", this.keyStrings[0], "&ForumID=", rr["BoardID"] }))));
+	                        ixdavan.UrlManager.ForumUrlManager.getNavigateUrl("?p=" + this.keyStrings[0] + "&ForumID=" + rr["BoardID"])));
 					}else{
 						string boardValue = this.fMode == IdMode.Positive ? rr["BoardID"].ToString() : (this.fMode == IdMode.Negative ? "-" + rr["BoardID"].ToString() : "");
 						this.Items.Add(new System.Web.UI.WebControls.ListItem(boardTitle, boardValue));

@@ -84,12 +84,12 @@ namespace ixdavan
                     DataRow row = rowArray2[i];
                     if (((int)row["ClassID"] == ClassID) && (ForumID == 0))
                     {
-                        str = string.Concat(new string[] { str, "<a>", this.ClassStr, row["ClassTitle"].ToString(), "</a><br />" });
+                        str += "<a>" + this.ClassStr + row["ClassTitle"].ToString() + "</a><br />";
                     }
                     else
                     {
                         string pfn = ForumUrlManager.getNavigateUrl("?p=" + this.ClassPage + "&amp;ClassID=" + row["ClassID"]);
-                        str = string.Concat(new string[] { str, "<a href=\"", pfn, "\">", this.ClassStr, row["ClassTitle"].ToString(), "</a><br />" });
+                        str += "<a href=\"" + pfn + "\">" + this.ClassStr + row["ClassTitle"].ToString() + "</a><br />";
                     }
                     DataRow[] rowArray = kCache.Instance.searchRows(null, kCache.cacheTable.cacheBoard, "ClassID=" + row["ClassID"].ToString(), "Order ASC", 0, 0);
                     for (int j = 0; j < rowArray.Length; j++)
@@ -103,12 +103,12 @@ namespace ixdavan
                         }
                         else if ((int)dr["BoardID"] == currentID)
                         {
-                            str = string.Concat(new string[] { str, "<a>", this.ForumStr, dr["BoardTitle"].ToString(), "</a><br />" });
+                            str += "<a>" + this.ForumStr + dr["BoardTitle"].ToString() + "</a><br />";
                         }
                         else
                         {
                             string navigateUrl = ForumUrlManager.getNavigateUrl("?p=" + this.texts[6] + "&amp;ForumID=" + dr["BoardID"]);
-                            str = string.Concat(new string[] { str, "<a href=\"", navigateUrl, "\">", this.ForumStr, dr["BoardTitle"].ToString(), "</a><br />" });
+                            str += "<a href=\"" + navigateUrl + "\">" + this.ForumStr + dr["BoardTitle"].ToString() + "</a><br />";
                         }
                         str = str + this.SubBoardMenu(currentID, 1, (int)dr["BoardID"], isManager, ref child, child - 1);
                     }
@@ -132,12 +132,12 @@ namespace ixdavan
                     }
                     else if ((int)dr["BoardID"] == currentID)
                     {
-                        str = string.Concat(new string[] { str, "<a>", this.ForumStr, dr["BoardTitle"].ToString(), "</a><br />" });
+                        str += "<a>" + this.ForumStr + dr["BoardTitle"].ToString() + "</a><br />";
                     }
                     else
                     {
                         string navigateUrl = ForumUrlManager.getNavigateUrl("?p=" + this.texts[6] + "&amp;ForumID=" + dr["BoardID"]);
-                        str = string.Concat(new string[] { str, "<a href=\"", navigateUrl, "\">", this.ForumStr, dr["BoardTitle"].ToString(), "</a><br />" });
+                        str += "<a href=\"" + navigateUrl + "\">" + this.ForumStr + dr["BoardTitle"].ToString() + "</a><br />";
                     }
                     str = str + this.SubBoardMenu(currentID, 1, (int)dr["BoardID"], isManager, ref child, child - 1);
                 }
@@ -152,10 +152,10 @@ namespace ixdavan
         private string SubBoardMenu(int BoardID, int Child, int ClassID, bool isManager, ref int num, int parentno)
         {
             string str = "";
-            string str2 = "";
+            string indent = "";
             for (int i = 0; i < Child; i++)
             {
-                str2 = str2 + this.ForumStrS;
+                indent = indent + this.ForumStrS;
             }
             DataRow[] rowArray = kCache.Instance.searchRows(null, kCache.cacheTable.cacheBoard, "ClassID=-" + ClassID.ToString(), "Order ASC", 0, 0);
             for (int j = 0; j < rowArray.Length; j++)
@@ -169,12 +169,12 @@ namespace ixdavan
                 }
                 else if ((int)row["BoardID"] == BoardID)
                 {
-                    str = string.Concat(new string[] { str, "<a>", this.ForumStrL, str2, this.ForumStrR, row["BoardTitle"].ToString(), "</a><br />" });
+                    str += "<a>" + this.ForumStrL + indent + this.ForumStrR + row["BoardTitle"].ToString() + "</a><br />";
                 }
                 else
                 {
                     string navigateUrl = ForumUrlManager.getNavigateUrl("?p=" + this.texts[6] + "&amp;ForumID=" + row["BoardID"]);
-                    str = string.Concat(new string[] { str, "<a href=\"", navigateUrl, "\">", this.ForumStrL, str2, this.ForumStrR, row["BoardTitle"].ToString(), "</a><br />" });
+                    str += "<a href=\"" + navigateUrl + "\">" + this.ForumStrL + indent + this.ForumStrR + row["BoardTitle"].ToString() + "</a><br />";
                 }
                 str = str + this.SubBoardMenu(BoardID, Child + 1, (int)row["BoardID"], isManager, ref num, num - 1);
             }
@@ -183,10 +183,10 @@ namespace ixdavan
 
         private void FormatClass(ref ClassGroup myclass)
         {
-            string str2 = ForumUrlManager.getNavigateUrl("?p=" + this.ClassPage + "&amp;ClassID=" + myclass.ClassID);
+            string classUrl = ForumUrlManager.getNavigateUrl("?p=" + this.ClassPage + "&amp;ClassID=" + myclass.ClassID);
             if (myclass.ClassID < 0)
             {
-                str2 = ForumUrlManager.getNavigateUrl("?p=" + this.texts[6] + "&amp;ForumID=" + myclass.ClassID.ToString().Replace("-", ""));
+                classUrl = ForumUrlManager.getNavigateUrl("?p=" + this.texts[6] + "&amp;ForumID=" + myclass.ClassID.ToString().Replace("-", ""));
             }
             myclass.ClassChildLevel1 = this.CountSubBoards(false, -myclass.ClassID);
             if ((kCookie.getValue("SimpleClass" + myclass.ClassID) == "1") || ((kCookie.getValue("NormalClass" + myclass.ClassID) != "1") && (myclass.ClassMode == 1)))
@@ -222,7 +222,7 @@ namespace ixdavan
             myclass.ClassTitleText = myclass.ClassTitle;
             string[] titleLink = new string[7];
             titleLink[0] = "<a href=\"";
-            titleLink[1] = str2;
+            titleLink[1] = classUrl;
             titleLink[2] = "\"";
             titleLink[3] = (this.texts[10].Length > 0) ? (" class=\"" + this.texts[10] + "\"") : "";
             titleLink[4] = ">";
