@@ -164,8 +164,8 @@ namespace ixdavan
 				for (int i = 0; i < controls.Length; i++)
 				{
 					string value = ixdavan.Utility.Global.GetCtlValue(this.Page, controls[i]);
-					//语句中的值按 Jet 字符串转义（单引号成对），参数串中的值原样作为参数值
-					string q = value.Replace("'", "''");
+					//语句中的值按数据库的字符串转义（单引号成对），参数串中的值原样作为参数值
+					string q = sqlHelper.DBHelper.FilterSStr(value);
 					SQL.Text = SQL.Text.Replace(string.Concat("[", i, "]"), q);
 					SQL_Params.Text = SQL_Params.Text.Replace(string.Concat("[", i, "]"), value);
 					SQL_UPDATE.Text = SQL_UPDATE.Text.Replace(string.Concat("[", i, "]"), q);

@@ -279,7 +279,7 @@ namespace ixdavan
 		}
 
 		// 建置時使用
-		private void CreateQL()
+		private void CreateQL(Sql sql)
 		{
 			_PC[0] = _PC[0].Replace("[Table]", Config.Instance.Const_String[24]);
 			_PC[1] = _PC[1].Replace("[Table]", Config.Instance.Const_String[24]);
@@ -295,7 +295,7 @@ namespace ixdavan
 				string tmp;
 				tmp = Global.GetCtlValue(Page, controls[i]);
 				// 語法與快取篩選條件中的值按字串轉義（單引號成對），其餘字串中的值原樣帶入
-				string quoted = tmp.Replace("'", "''");
+				string quoted = sql.DBHelper.FilterSStr(tmp);
 				_PC[0] = _PC[0].Replace("[" + i + "]", quoted);
 				_PC[1] = _PC[1].Replace("[" + i + "]", quoted);
 				_PC[5] = _PC[5].Replace("[" + i + "]", tmp);
@@ -340,7 +340,7 @@ namespace ixdavan
 			Sql sql = SqlProvider.createInstance();
 
 			// 建置QL參數
-			CreateQL();
+			CreateQL(sql);
 
 			// 計算回傳總數
 			if (PageSize > 0)
