@@ -52,19 +52,11 @@ namespace ixdavan
 
         private string SubBoardNodeScript(int index, string link, string title, int parentIndex, int ForumID)
         {
-            string[] script = new string[15];
-            script[0] = "\r\nvar ___childNode = new Object();\r\n___childNode.pIndex = ";
-            script[2] = ";\r\n___childNode.link = '";
-            script[4] = "';\r\n___childNode.title = '";
-            script[6] = "';\r\n___childNode.forumId = ";
-            script[8] = ";\r\n___childNodes[";
-            script[10] = "] = ___childNode;\r\n";
-            script[1] = parentIndex.ToString();
-            script[3] = link.Replace("'", @"\'");
-            script[5] = title.Replace("'", @"\'");
-            script[7] = ForumID.ToString();
-            script[9] = index.ToString();
-            return string.Concat(script);
+            return "\r\nvar ___childNode = new Object();\r\n___childNode.pIndex = " + parentIndex +
+                ";\r\n___childNode.link = '" + link.Replace("'", @"\'") +
+                "';\r\n___childNode.title = '" + title.Replace("'", @"\'") +
+                "';\r\n___childNode.forumId = " + ForumID +
+                ";\r\n___childNodes[" + index + "] = ___childNode;\r\n";
 
         }
 
