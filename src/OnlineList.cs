@@ -181,12 +181,13 @@ namespace ixdavan
                     {
                         html = html + "<img src=\"" + HttpUtility.HtmlAttributeEncode(miniPic) + "\" alt=\"" + displayName + "\" />&nbsp;";
                     }
+                    string title = string.Concat(new string[] { forumText, osText, browserText, firstTimeText, activeTimeText, ipText, addressText, this["OnlineList_UserAnalyzeString"], displayName });
                     if (showPopMenu)
                     {
                         html = string.Concat(new string[] {
                             html,
                             "<a onmouseover=\"showmenu(event,modify('",
-                            HttpUtility.HtmlAttributeEncode(HttpUtility.JavaScriptStringEncode(string.Concat(new string[] { forumText, osText, browserText, firstTimeText, activeTimeText, ipText, addressText, this["OnlineList_UserAnalyzeString"], displayName }))),
+                            HttpUtility.HtmlAttributeEncode(HttpUtility.JavaScriptStringEncode(title)),
                             "','",
                             HttpUtility.HtmlAttributeEncode(HttpUtility.JavaScriptStringEncode(HttpUtility.UrlEncode(userName))),
                             "','",
@@ -204,7 +205,6 @@ namespace ixdavan
                     }
                     else
                     {
-                        string title = string.Concat(new string[] { forumText, osText, browserText, firstTimeText, activeTimeText, ipText, addressText, this["OnlineList_UserAnalyzeString"], displayName });
                         html = html + "<a title=\"" + title.Replace("[BR]", "&#13;&#10;") + "\"";
                         if (isMember)
                         {
