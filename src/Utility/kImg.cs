@@ -292,6 +292,21 @@ namespace ixdavan.Utility
             return true;
         }
 
+        /// <summary>
+        /// 取远程图片（转向的地址未经检查，不跟随）；取不到或不是 200 时返回 null
+        /// </summary>
+        private static HttpWebResponse GetImageResponse(string Url, string f1Ext)
+        {
+            HttpWebRequest request = (HttpWebRequest)WebRequest.Create(Url);
+            request.ContentType = "image/" + f1Ext;
+            request.AllowAutoRedirect = false;
+            HttpWebResponse result;
+            try { result = (HttpWebResponse)request.GetResponse(); }
+            catch (WebException) { return null; }
+            if (result.StatusCode != HttpStatusCode.OK) { result.Close(); return null; }
+            return result;
+        }
+
 		/// <summary>
         /// 保存远程图片文件至本地
 		/// </summary>
@@ -364,16 +379,9 @@ namespace ixdavan.Utility
                 {
                     f1Ext = Url.Split('.')[Url.Split('.').Length - 1];
 
-                    HttpWebRequest request;
-                    HttpWebResponse result;
-                    Stream receiveStream;
-                    request = (HttpWebRequest)WebRequest.Create(Url);
-                    request.ContentType = "image/" + f1Ext;
-                    request.AllowAutoRedirect = false; //转向的地址未经检查，不跟随
-                    try { result = (HttpWebResponse)request.GetResponse(); }
-                    catch (WebException) { lto++; continue; } //取不到的图片保留原链接
-                    if (result.StatusCode != HttpStatusCode.OK) { result.Close(); lto++; continue; }
-                    receiveStream = result.GetResponseStream();
+                    HttpWebResponse result = GetImageResponse(Url, f1Ext);
+                    if (result == null) { lto++; continue; } //取不到的图片保留原链接
+                    Stream receiveStream = result.GetResponseStream();
                     BinaryReader br = new BinaryReader(receiveStream);
                     byte[] bt = new byte[256];
                     int bytes;
@@ -478,16 +486,9 @@ namespace ixdavan.Utility
                 {
                     f1Ext = Url.Split('.')[Url.Split('.').Length - 1];
 
-                    HttpWebRequest request;
-                    HttpWebResponse result;
-                    Stream receiveStream;
-                    request = (HttpWebRequest)WebRequest.Create(Url);
-                    request.ContentType = "image/" + f1Ext;
-                    request.AllowAutoRedirect = false; //转向的地址未经检查，不跟随
-                    try { result = (HttpWebResponse)request.GetResponse(); }
-                    catch (WebException) { lto++; continue; } //取不到的图片保留原链接
-                    if (result.StatusCode != HttpStatusCode.OK) { result.Close(); lto++; continue; }
-                    receiveStream = result.GetResponseStream();
+                    HttpWebResponse result = GetImageResponse(Url, f1Ext);
+                    if (result == null) { lto++; continue; } //取不到的图片保留原链接
+                    Stream receiveStream = result.GetResponseStream();
                     BinaryReader br = new BinaryReader(receiveStream);
                     byte[] bt = new byte[256];
                     int bytes;
